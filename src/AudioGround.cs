@@ -1,0 +1,11 @@
+using PrilaRia;
+using TalGameCommon.Data.Map;
+using TalGameCommon.ExtensionMethods;
+using UnityEngine;
+
+/// <summary>
+/// Empty type. All behaviour comes from the base class.
+/// </summary>
+public class AudioGround : UKListedBehaviour<AudioGround>
+{
+}

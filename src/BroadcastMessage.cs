@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class BroadcastMessage : MonoBehaviour
+{
+	public string Message;
+
+	public void Do()
+	{
+		UKMessenger.Broadcast(Message);
+	}
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class InGameRoot : UKUnitySingletonManuallyCreated<InGameRoot> {
+	public UKObjectRecycler Recycler;
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UKImageVectorization;
+
+/// <summary>
+/// Attaches a vectorization raster configuration to a scene object.
+/// </summary>
+public class RasterConfig : MonoBehaviour
+{
+    public UKImageVectorization.RasterConfig Config;
+}

@@ -1,0 +1,187 @@
+using System.Collections;
+using log4net;
+using UnityEngine;
+
+/// <summary>
+/// Builds a character mesh from the factory, hangs it under Root, rewires animation and look-at,
+/// and hands the previous mesh back.
+/// </summary>
+public class SkinnedMeshBaker : MonoBehaviour
+{
+  private static readonly ILog log = LogManager.GetLogger(typeof (SkinnedMeshBaker));
+  public BodyState BodyState;
+  public BodyStateToAnimation BodyStateToAnimation;
+  public BodyStateToLookAt BodyStateToLookAt;
+  public EquipmentState EquipmentState;
+  public GameObject Root;
+  public Texture TagTexture;
+  private GameObject lastBakedObject;
+  public Color? TintColor;
+  public SkinnedMeshRenderer LastBakedSkinnedMeshRenderer;
+
+  public void Bake(string weapon, string armor, string[] skinParts, Material[] sharedMaterials)
+  {
+    // The mesh is made before Root is checked, so without Root it is handed straight back to the
+    // factory.
+    GameObject skinnedMesh = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Bake(skinParts, weapon, armor, this.TagTexture, sharedMaterials);
+    if (this.Root == null)
+    {
+      SkinnedMeshBaker.log.Info((object) "no root there so destroy the baked object");
+      UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(skinnedMesh);
+    }
+    else
+    {
+      if (this.EquipmentState != null)
+      {
+        this.EquipmentState.Weapon = weapon;
+        this.EquipmentState.Armor = armor;
+      }
+      // Only one baked mesh is kept; the old one goes back to the factory before the new one takes
+      // its place.
+      if (this.lastBakedObject != null)
+        UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(this.lastBakedObject);
+      this.lastBakedObject = skinnedMesh;
+      skinnedMesh.transform.parent = this.Root.transform;
+      skinnedMesh.ResetTransformLocal();
+      this.EnsureZeroPosAndRotationHack(skinnedMesh);
+      Animator component1 = skinnedMesh.GetComponent<Animator>();
+      // Expects a child named Renderer with a SkinnedMeshRenderer and the animation components on
+      // the Animator object; missing ones throw here.
+      SkinnedMeshRenderer component2 = ((Component) skinnedMesh.transform.Find("Renderer")).GetComponent<SkinnedMeshRenderer>();
+      ((Component) component1).gameObject.GetComponent<BodyStateToLookAtIkCall>().BodyStateToLookAt = this.BodyStateToLookAt;
+      ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation = ((Component) this).gameObject.GetComponent<BodyStateToAnimation>();
+      ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation.HasLayerWeights = true;
+      this.BodyStateToAnimation.Animator = component1;
+      ((Renderer) component2).enabled = true;
+      int num = LayerMask.NameToLayer("Character");
+      ((Component) component1).gameObject.layer = num;
+      ((Component) component2).gameObject.layer = num;
+      // Resetting the avatar makes the Animator rebind to the new skeleton.
+      Avatar avatar = component1.avatar;
+      component1.avatar = (Avatar) null;
+      component1.avatar = avatar;
+      if (this.TintColor.HasValue)
+      {
+        // Shared materials are changed, so the tint reaches every renderer using those materials.
+        foreach (Material sharedMaterial in ((Renderer) component2).sharedMaterials)
+          sharedMaterial.SetColor("_ClanColor", this.TintColor.Value);
+      }
+      this.LastBakedSkinnedMeshRenderer = component2;
+      this.BodyStateToAnimation.SetInitialState();
+      FOWRenderers component3 = this.GetComponent<FOWRenderers>();
+      if (component3 != null)
+        component3.Rebuild();
+      ((Component) this).gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
+    }
+  }
+
+  /// <summary>
+  /// Gives the last mesh back on despawn; the field is not cleared, so a later bake returns it
+  /// again.
+  /// </summary>
+  public void OnDespawn()
+  {
+    if (this.lastBakedObject == null)
+      return;
+    UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(this.lastBakedObject);
+  }
+
+  /// <summary>
+  /// Bakes a single non-equipment asset; weapon and armor are cleared and every component on it is
+  /// treated as optional.
+  /// </summary>
+  public void Bake(string otherAsset)
+  {
+    GameObject skinnedMesh = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Bake(otherAsset);
+    AssetOther assetOther = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Others.FindByName(otherAsset);
+    if (assetOther != null)
+    {
+      this.BodyState.LevitateHeight = assetOther.LevitateHeight;
+      this.BodyState.BendRotation = assetOther.BendRotation;
+    }
+    if (this.Root == null)
+    {
+      SkinnedMeshBaker.log.Info((object) "no root there so destroy the baked object");
+      UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(skinnedMesh);
+    }
+    else
+    {
+      if (this.EquipmentState != null)
+      {
+        this.EquipmentState.Weapon = (string) null;
+        this.EquipmentState.Armor = (string) null;
+      }
+      if (this.lastBakedObject != null)
+        UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(this.lastBakedObject);
+      this.lastBakedObject = skinnedMesh;
+      skinnedMesh.transform.parent = this.Root.transform;
+      skinnedMesh.ResetTransformLocal();
+      this.EnsureZeroPosAndRotationHack(skinnedMesh);
+      Animator component1 = skinnedMesh.GetComponent<Animator>();
+      SkinnedMeshRenderer componentInChildren = ((Component) skinnedMesh.transform).GetComponentInChildren<SkinnedMeshRenderer>();
+      if (component1 != null)
+      {
+        BodyStateToLookAtIkCall component2 = ((Component) component1).gameObject.GetComponent<BodyStateToLookAtIkCall>();
+        if (component2 != null)
+          component2.BodyStateToLookAt = this.BodyStateToLookAt;
+        CharacterAnimationEvents component3 = ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>();
+        if (component3 != null)
+        {
+          component3.BodyStateToAnimation = ((Component) this).gameObject.GetComponent<BodyStateToAnimation>();
+          // Unlike equipment meshes these run without animation layer weights.
+          component3.BodyStateToAnimation.HasLayerWeights = false;
+        }
+        this.BodyStateToAnimation.Animator = component1;
+      }
+      ((Renderer) componentInChildren).enabled = true;
+      int num = LayerMask.NameToLayer("Character");
+      if (component1 != null)
+        ((Component) component1).gameObject.layer = num;
+      ((Component) componentInChildren).gameObject.layer = num;
+      if (component1 != null)
+      {
+        Avatar avatar = component1.avatar;
+        component1.avatar = (Avatar) null;
+        component1.avatar = avatar;
+      }
+      if (this.TintColor.HasValue)
+      {
+        foreach (Material sharedMaterial in ((Renderer) componentInChildren).sharedMaterials)
+          sharedMaterial.SetColor("_ClanColor", this.TintColor.Value);
+      }
+      this.LastBakedSkinnedMeshRenderer = componentInChildren;
+      this.BodyStateToAnimation.SetInitialState();
+      FOWRenderers component4 = this.GetComponent<FOWRenderers>();
+      if (component4 != null)
+        component4.Rebuild();
+      ((Component) this).gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
+    }
+  }
+
+  /// <summary>
+  /// Stops any earlier reset coroutine so only the newest mesh is held in place.
+  /// </summary>
+  private void EnsureZeroPosAndRotationHack(GameObject result)
+  {
+    this.StopAllCoroutines();
+    this.StartCoroutine(this.CoEnsureZeroPos(result.transform, 5));
+  }
+
+  /// <summary>
+  /// Holds the mesh at local zero and identity rotation for the given frames, overriding any move
+  /// after parenting.
+  /// </summary>
+  private IEnumerator CoEnsureZeroPos(Transform t, int frames)
+  {
+    int i = 0;
+    while (i < frames)
+    {
+      if (t.localPosition.sqrMagnitude > float.Epsilon)
+        t.localPosition = Vector3.zero;
+      t.localRotation = Quaternion.identity;
+      yield return (object) new WaitForEndOfFrame();
+      int num = i + 1;
+      i = num;
+    }
+  }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Holds the image that one profile layer draws into.
+/// </summary>
+public class UnityUICustomizeCharacterProfileListItem : MonoBehaviour {
+	public Image ProfileImage;
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Tags an object with a label for UnityUIShowHide to toggle.
+/// </summary>
+public class UnityUIShowHideLabel : UKListedBehaviour<UnityUIShowHideLabel>
+{
+    public string Label;
+}

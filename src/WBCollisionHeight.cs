@@ -1,0 +1,12 @@
+using UnityEngine;
+using CollisionSample;
+using TalGameCommon.GeometryUtils.Kernels.TaskBasedCollisionKernel;
+using TalGameCommon;
+
+public class WBCollisionHeight : MonoBehaviour
+{
+    /// <summary>
+    /// Marks the collision as the low height variant.
+    /// </summary>
+    public bool IsLow;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using UKImageVectorization;
+
+public class WBPositionFromMapGeneratedArea : FromMapGenerated
+{
+    /// <summary>
+    /// Centers this object on the generated area.
+    /// </summary>
+    public override void MapGeneratorInitArea(Area area)
+    {
+        transform.position = area.Center;
+    }
+}

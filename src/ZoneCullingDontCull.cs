@@ -1,0 +1,10 @@
+using TalGameCommon.Data;
+using Library;
+using UnityEngine;
+using Artemis.Attributes;
+
+/// <summary>
+/// Has no behavior of its own here; it acts only as a marker component.
+/// </summary>
+public class ZoneCullingDontCull : MonoBehaviour {
+}
