@@ -191,14 +191,16 @@ namespace UnityEngine
 
         static IEnumerable<Type> RequiredComponents(Type componentType)
         {
-            foreach (var data in componentType.GetCustomAttributesData()) {
-                if (data.AttributeType.Name != "RequireComponentAttribute") {
-                    continue;
-                }
-                foreach (var arg in data.ConstructorArguments) {
-                    var type = arg.Value as Type;
-                    if (type != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) {
-                        yield return type;
+            for (Type t = componentType; t != null && t != typeof(Component); t = t.BaseType) {
+                foreach (var data in t.GetCustomAttributesData()) {
+                    if (data.AttributeType.Name != "RequireComponentAttribute") {
+                        continue;
+                    }
+                    foreach (var arg in data.ConstructorArguments) {
+                        var type = arg.Value as Type;
+                        if (type != null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) {
+                            yield return type;
+                        }
                     }
                 }
             }
