@@ -1,5 +1,5 @@
 using System;
-using TalGameCommon.Data.Map.Zone;
+using static TalGameCommon.Data.Map.Zone;
 using UnityEngine;
 
 [Serializable]

@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PrilaRiaCommon.Data;
+using TalGameCommon.Data;
 using UnityEngine;
 using Vectrosity;
 using log4net;

@@ -1,6 +1,5 @@
 using PrilaRia;
 using TalGameCommon.Data.Map;
-using TalGameCommon.ExtensionMethods;
 using UnityEngine;
 
 /// <summary>

@@ -28,7 +28,7 @@ public class AudioGroundScanner : MonoBehaviour
         {
             return;
         }
-        var pos2 = TalGameCommon.Data.Core.InGameUnits.UnityToInGame(transform.position);
+        var pos2 = InGameUnits.UnityToInGame(transform.position);
         var zone = PrilaRia.LoadingState.Instance.Map.GetZoneQuick(pos2);
         if (zone != null)
         {

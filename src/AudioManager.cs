@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using TalGameCommon.Data;
-using TalGameCommon.Math;
 using UnityEngine;
 using UnityEngine.Audio;
 

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using TalGameCommon.Messaging;
 using UnityEngine;
 using UnityEngine.Audio;
 

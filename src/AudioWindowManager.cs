@@ -1,6 +1,5 @@
 using ProtoBuf;
 using TalGameCommon.Utils;
-using Tals.UI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -33,8 +33,8 @@ public class AudioXY : UKMonoBehaviour
 			Vector3 s2 = Size / 2.0f;
 			// Maps the listener's offset within the box onto MinX..MaxX; with Size.x 10, MinX 0
 			// and MaxX 1, an offset of +2.5 gives 0.75.
-			CurrentX = TalGameCommon.Math.UKMathHelper.MapIntoRange( rel.x, -s2.x, s2.x, MinX, MaxX );
-			CurrentZ = TalGameCommon.Math.UKMathHelper.MapIntoRange( rel.z, -s2.z, s2.z, MinZ, MaxZ );
+			CurrentX = UKMathHelper.MapIntoRange( rel.x, -s2.x, s2.x, MinX, MaxX );
+			CurrentZ = UKMathHelper.MapIntoRange( rel.z, -s2.z, s2.z, MinZ, MaxZ );
 
 			if ( !string.IsNullOrEmpty( LabelX ) )
 			{

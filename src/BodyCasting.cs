@@ -1,7 +1,6 @@
 using UnityEngine;
 using TalGameCommon;
 using TalGameCommon.Data;
-using TalGameCommon.Network;
 using log4net;
 
 /// <summary>

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using TalGameCommon.Data;
 using TalGameCommon;
-using TalGameCommon.Network;
 using System;
 using System.Linq;
 using log4net;

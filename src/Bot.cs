@@ -255,7 +255,7 @@ public class Bot : MonoBehaviour
 
 		while (string.IsNullOrEmpty(CharId))
 		{
-			PrilaRia.Common.Api.ApiClusterSync.Character currentCharacter = null;
+			TalGame.Common.Api.ApiClusterSync.Character currentCharacter = null;
 			bool deleteAllChars = false;
 
 			log.InfoFormat("getting chars...");

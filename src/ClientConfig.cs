@@ -4,7 +4,6 @@ using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
 using UnityEngine.Serialization;
-using TalGameCommon.GalnoLix;
 
 public class ClientConfig : UKUnitySingletonManuallyCreated<ClientConfig>
 {

@@ -1,9 +1,6 @@
 using UnityEngine;
 using ExitGames.Client.Photon;
-using TalGameCommon.Cluster;
-using TalGameCommon.GalnoLix;
 using TalGame.Common.Api;
-using static TalGameCommon.Data.Server;
 using TalGameCommon.Utils;
 
 public class ClusterManager : MonoBehaviour

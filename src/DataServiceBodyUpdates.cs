@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TalGameCommon.GalnoLix;
 using TalGameCommon.Data;
 
 using PrilaRia;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TalGame.Common.Api;
-using TalGameCommon.Cluster;
 using TalGameCommon.Data;
 
 public class DataServiceChallenges : UKUnitySingletonManuallyCreated<DataServiceChallenges>

@@ -1,13 +1,9 @@
 using Promises;
 using System.Linq;
-using TalGameCommon.Cluster;
 using TalGameCommon.Data;
-using TalGameCommon.GalnoLix;
 
 using PrilaRia;
 using ExitGames.Client.Photon;
-using static TalGameCommon.Cluster.PayloadPropGameGroup;
-using static TalGameCommon.GalnoLix.BodyService;
 using TalGameCommon.Utils;
 
 /// <summary>

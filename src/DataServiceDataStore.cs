@@ -32,7 +32,7 @@ public class DataServiceDataStore : UKUnitySingletonManuallyCreated<DataServiceD
             .Done(delegate(OperationResponse r)
             {
                 // Any return code other than OK rejects.
-                if (!r.Returns(PrilaRia.Common.ReturnCode.OK))
+                if (!r.Returns(TalGame.Common.ReturnCode.OK))
                 {
                     d.Reject();
                     return;

@@ -2,7 +2,7 @@ using TalGameCommon.Data;
 using TalGameCommon.Data.Clan;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Common.Api.ApiFinderSync;
+using static TalGame.Common.Api.ApiFinderSync;
 using Promises;
 using ExitGames.Client.Photon;
 using System.Linq;
@@ -101,7 +101,7 @@ public static class DataServiceFinder
 				{
 					IsAllowedToSet = true,
 					IsDataAvailable = true,
-					ClanEntry = new PrilaRia.Common.Api.ApiFinderSync.ClanEntry
+					ClanEntry = new TalGame.Common.Api.ApiFinderSync.ClanEntry
 					{
 						Name = "my clan",
 						ClanId = 5

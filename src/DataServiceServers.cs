@@ -30,7 +30,7 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
   /// 12 hours in seconds.
   /// </summary>
   public int TimeoutServerDead = 60 * 60 * 12;
-  private CacheTimedPromise<string, List<PrilaRia.Common.Api.ApiServersSync.Server>> cache;
+  private CacheTimedPromise<string, List<TalGame.Common.Api.ApiServersSync.Server>> cache;
 
   private Dictionary<string, string> serverAppIdNameMap = new Dictionary<string, string>();
 
@@ -44,7 +44,7 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
     });
 
     apiServers = new ApiServers(ClientConfig.Instance.ServerListUrl, null);
-    cache = new CacheTimedPromise<string, List<PrilaRia.Common.Api.ApiServersSync.Server>>(
+    cache = new CacheTimedPromise<string, List<TalGame.Common.Api.ApiServersSync.Server>>(
       key => apiServers.GetServers(),
       TimeoutRequest
     );
@@ -60,7 +60,7 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
         || PrilaRia.Game.Instance.State != PrilaRia.GameState.InGame
       ) {
         cache.Get("servers")
-          .Done((List<PrilaRia.Common.Api.ApiServersSync.Server> servers) => {
+          .Done((List<TalGame.Common.Api.ApiServersSync.Server> servers) => {
             if (servers != null) {
               foreach(var server in servers) {
                 DataServicePing.Instance.GetPing(DataServicePing.GetIp(server.Address));
@@ -74,7 +74,7 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
     }
   }
 
-  List<Entry> ConvertAndExtendServers(List<PrilaRia.Common.Api.ApiServersSync.Server> l) {
+  List<Entry> ConvertAndExtendServers(List<TalGame.Common.Api.ApiServersSync.Server> l) {
     // Servers silent beyond TimeoutServerDead are dropped; those silent beyond
     // TimeoutServerInactive are kept but marked not alive.
     var list = l
@@ -138,7 +138,7 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
     }
 
     cache.Get("servers")
-      .Done((List<PrilaRia.Common.Api.ApiServersSync.Server> servers) => {
+      .Done((List<TalGame.Common.Api.ApiServersSync.Server> servers) => {
         if (servers == null) {
           d.Resolve(new List<DataServiceServers.Entry>());
           return;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using TalGameCommon;
 using TalGameCommon.Data;
-using TalGameCommon.Network;
-using TalGameCommon.World.PhysicalStates;
 using UnityEngine;
 
 /// <summary>
@@ -20,10 +18,10 @@ public class EffectLinkMananger : MonoBehaviour
             NotifyBodyChange(container.MostRecentBodyData);
         });
 
-        UKMessenger.AddListener<Data.Body>("ui.body.updateAll", gameObject, NotifyBodyChange);
+        UKMessenger.AddListener<Body>("ui.body.updateAll", gameObject, NotifyBodyChange);
     }
 
-    private void NotifyBodyChange(Data.Body body)
+    private void NotifyBodyChange(Body body)
     {
         // The asset lists are indexed in parallel with the id lists and must be at least as long.
         if (body.IncomingEntityIdLinks != null && body.IncomingEntityIdLinks.Count > 0)

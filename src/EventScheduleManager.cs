@@ -5,7 +5,6 @@ using System.Linq;
 using ExitGames.Client.Photon;
 using PrilaRia;
 using TalGameCommon.Data;
-using TalGameCommon.Network;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityUI;

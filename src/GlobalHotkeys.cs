@@ -2,7 +2,6 @@ using System.IO;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Artemis.Core;
 
 using System.Net.Sockets;
 using TalGameCommon;

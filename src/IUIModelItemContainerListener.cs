@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using PrilaRiaCommon.Data.Item;
+using TalGameCommon.Data.Item;
 
 /// <summary>
 /// Callback interface for an observer of an UIModelItemContainer

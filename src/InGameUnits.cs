@@ -13,14 +13,14 @@ public static class InGameUnits {
 	/// <summary>
 	/// Converts a server side position to Unity coords
 	/// </summary>
-	public static Vector3 InGameToUnity(TalGameCommon.Data.Core.Vec2 v, float missing = 0) {
+	public static Vector3 InGameToUnity(this TalGameCommon.Data.Core.Vec2 v, float missing = 0) {
         return new Vector3(v.X, missing, v.Y);
     }
 
     /// <summary>
     /// Converts a Unity position to the server interface position
     /// </summary>
-    public static TalGameCommon.Data.Core.Vec2 UnityToInGame(Vector3 v) {
+    public static TalGameCommon.Data.Core.Vec2 UnityToInGame(this Vector3 v) {
         return new TalGameCommon.Data.Core.Vec2(v.x, v.z);
     }
 	#endregion

@@ -172,7 +172,7 @@ public class InputManager : UKUnitySingletonManuallyCreated<InputManager>
 		BindCustom ();
 	}
 
-	public void BindToKey(Button button, UnityEngine.KeyCode keycode, bool ignoresModifiers, bool shiftModifier = false, bool altModifier = false, bool ctrlModifier = false)
+	public void BindToKey(Button button, UnityEngine.KeyCode keycode, bool ignoresModifiers = true, bool shiftModifier = false, bool altModifier = false, bool ctrlModifier = false)
 	{
 		// remove other bindings with our keycode
 		Unbind (button);

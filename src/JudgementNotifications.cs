@@ -1,6 +1,5 @@
 using UnityEngine;
 using TalGameCommon.Game.Helpers;
-using TalGameCommon.Game.Scripting;
 using TalGameCommon.Data.Scripting;
 using log4net;
 

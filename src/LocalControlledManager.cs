@@ -1,5 +1,4 @@
 using PrilaRia;
-using TalGameCommon.GameCommand;
 using UnityEngine;
 using log4net;
 using TalGameCommon.Data;

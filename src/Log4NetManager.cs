@@ -9,7 +9,7 @@ using log4net.Appender;
 using log4net.Core;
 using log4net.Layout;
 using log4net.Config;
-using PrilaRia.Common;
+using TalGame.Common;
 
 public class Log4NetManager : UKUnitySingletonPersistent<Log4NetManager> {
   private static readonly ILog log = LogManager.GetLogger(typeof(Log4NetManager));

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TalGameCommon.Data.Map.Zone;
+using static TalGameCommon.Data.Map.Zone;
 using UnityEngine;
 
 public class MapGeneratorStepBiomes : MapGeneratorStepOneLayer

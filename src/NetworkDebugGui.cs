@@ -173,7 +173,7 @@ public class NetworkDebugGui : MonoBehaviour
                 // The speed value is divided by 1024, unlike the 1000 used in TrafficStats, so the
                 // two k/s figures use different units.
                 GUILayout.Box(string.Format("TRFC {0}: sum {1:0.} count {2:0.} avg {3:0.0} max {4:0.} spd {5:0.00} k/s",
-                    (PrilaRia.Common.EventCode)it.a, it.b.Sum, it.b.Count, it.b.Avg, it.b.Max, it.c / 1024.0f));
+                    (TalGame.Common.EventCode)it.a, it.b.Sum, it.b.Count, it.b.Avg, it.b.Max, it.c / 1024.0f));
                 if (maxcount <= 0)
                     break;
             }

@@ -6,8 +6,6 @@ using Promises;
 using PrilaRia;
 using TalGame.Common;
 using TalGame.Common.Api;
-using TalGame.Common.Network;
-using TalGame.Common.Network.Frontend.Commands;
 using TalGameCommon.Utils;
 using UnityEngine;
 
@@ -50,10 +48,10 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
 
 
         // Runs every frame for the life of the object. A connection requested through NextConnect
-        // while a game connection was active is started here once Game reports NotConnected.
+        // while a game connection was active is started here once Game reports Disconnected.
         while (true)
         {
-            if (Game.Instance == null || Game.Instance.State == Game.ClientState.NotConnected)
+            if (Game.Instance == null || Game.Instance.State == GameState.Disconnected)
             {
                 if (!string.IsNullOrEmpty(nextServerAddress) && !string.IsNullOrEmpty(nextServerApplicationName))
                 {
@@ -342,12 +340,12 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
     {
         // The username is validated before the in-progress check, so a bad name reports an error
         // even while another request is running.
-        var accountNameValidator = PrilaRia.Common.Validators.DefaultValidators.AccountName;
+        var accountNameValidator = TalGame.Common.Validators.DefaultValidators.AccountName;
         try
         {
             accountNameValidator.Validate(username);
         }
-        catch (PrilaRia.Common.Validators.ValidatorException e)
+        catch (TalGame.Common.Validators.ValidatorException e)
         {
             UKMessenger.Broadcast<string>("session.register.error", e.Message);
             return;
@@ -410,7 +408,7 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
     /// </summary>
     public void NextConnect(string address, string appid)
     {
-        if (Game.Instance == null || Game.Instance.State == Game.ClientState.NotConnected)
+        if (Game.Instance == null || Game.Instance.State == GameState.Disconnected)
         {
             Connect(address, appid);
             return;

@@ -6,7 +6,6 @@ using PrilaRia;
 using TalGame.Common;
 using TalGame.Common.Api;
 using TalGameCommon.Data;
-using TalGameCommon.Data.Api;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;

@@ -29,22 +29,22 @@ public class PiwikTrackingConfigFromBuildInfo : MonoBehaviour
         PiwikConfig? activeConfig = null;
 
         // find an appropriate config
-        if (PrilaRia.Common.BuildInfo.IS_BUILD_SERVER == true &&
-            PrilaRia.Common.BuildInfo.IsLive())
+        if (TalGame.Common.BuildInfo.IS_BUILD_SERVER == true &&
+            TalGame.Common.BuildInfo.IsLive())
         {
             activeConfig = Configs
                 .Where(it => it.Name == "live")
                 .FirstOrDefault();
         }
-        else if (PrilaRia.Common.BuildInfo.IS_BUILD_SERVER == true &&
-            PrilaRia.Common.BuildInfo.IsStaging())
+        else if (TalGame.Common.BuildInfo.IS_BUILD_SERVER == true &&
+            TalGame.Common.BuildInfo.IsStaging())
         {
             activeConfig = Configs
                 .Where(it => it.Name == "staging")
                 .FirstOrDefault();
         }
-        else if (PrilaRia.Common.BuildInfo.IS_BUILD_SERVER == true &&
-            PrilaRia.Common.BuildInfo.IsLive() == false)
+        else if (TalGame.Common.BuildInfo.IS_BUILD_SERVER == true &&
+            TalGame.Common.BuildInfo.IsLive() == false)
         {
             activeConfig = Configs
                 .Where(it => it.Name == "dev")
@@ -110,7 +110,7 @@ public class PiwikTracking : UKUnitySingletonManuallyCreated<PiwikTracking> {
         // The first request marks a new visit; the version request then follows within the same
         // visit.
         _Track("/startup", "", isNewVisit: true);
-        _Track("/version/" + PrilaRia.Common.BuildInfo.ID, "");
+        _Track("/version/" + TalGame.Common.BuildInfo.ID, "");
     }
 
     /// <summary>

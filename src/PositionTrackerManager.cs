@@ -5,10 +5,8 @@ using log4net;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Map;
-using TalGameCommon.Data.Messages;
 using UKEventMask = System.Collections.Generic.List<UKMessenger.BroadcastMessage>;
 using UnityEngine.UI;
-using TalGameCommon.Tools;
 using TalGameCommon.Data.Clan;
 using PrilaRia;
 using ExitGames.Client.Photon;
@@ -78,7 +76,7 @@ public class PositionTrackerManager : MonoBehaviour
                             try {
                                 // A missing parameter or a failed deserialize is swallowed, so
                                 // names stay unset and markers keep whatever name lookup returns.
-                                var clanInfo = Data.Deserialize<ClanInfo>((response.Parameters[(byte)ParameterCode.ClanInfo] as byte[]));
+                                var clanInfo = Data.Deserialize<ClanInfo>((response.Parameters[(byte)TalGame.Common.ParameterCode.ClanInfo] as byte[]));
                                 if (clanInfo != null && clanInfo.Members != null) {
                                     foreach (var it in clanInfo.Members) {
                                         DataServiceEntityName.SetName(it.EntityId, it.Name);

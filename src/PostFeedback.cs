@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using PrilaRia.Common;
+using TalGame.Common;
 using UnityEngine;
 using log4net;
 using UnityEngine.Networking;

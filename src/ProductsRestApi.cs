@@ -2,8 +2,6 @@
 
 using System.Collections.Generic;
 using TalGame.Common.Api;
-using TalGame.Common.Utils;
-using TalGameCommon.Api.Common;
 using UnityEngine;
 
 /// <summary>

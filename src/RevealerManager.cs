@@ -1,9 +1,7 @@
 using UnityEngine;
 using log4net;
 using PrilaRia;
-using TalGameCommon.Data.Graphics;
 using TalGameCommon.Data.Core;
-using TalGameCommon.Data.Engine;
 
 /// <summary>
 /// This class has fields only and no behaviour of its own.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using PrilaRia;
-using TalGameCommon.Game.Scripting;
 using System.Collections.Generic;
 using TalGameCommon.Game.Helpers;
 using ExitGames.Client.Photon;

@@ -2,7 +2,6 @@ using log4net;
 using System.Linq;
 using TalGame.Common.Api;
 using TalGameCommon.Data;
-using TalGameCommon.Messages.Payloads.Commands;
 using TalGameCommon.Utils;
 using UnityEngine;
 

@@ -342,7 +342,7 @@ public class Translation : UKUnitySingletonManuallyCreated<Translation>
     private IEnumerator CoDownloadAndSaveLanguage(string file, string language)
     {
         var url = UKUnitySingletonManuallyCreated<ClientConfig>.Instance.UrlTranslations
-            .Replace("_BRANCH_", PrilaRia.Common.BuildInfo.BRANCH_OR_MASTER)
+            .Replace("_BRANCH_", TalGame.Common.BuildInfo.BRANCH_OR_MASTER)
             .Replace("_LANG_", language);
         Debug.LogFormat("download translation {0} from {1}", language, url);
         var req = new HTTPRequest(new Uri(url));

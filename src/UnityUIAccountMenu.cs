@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Artemis.Core;
-using Artemis.Synchronization;
-using Artemis.Witches;
-using Artemis.WorldGadgetStateFactory;
 using log4net;
 using Promises;
 using TalGame.Common;
 using TalGame.Common.Api;
-using TalGame.Common.Api.ApiChallenges;
-using TalGame.Common.Api.ApiClusterSync;
+using static TalGame.Common.Api.ApiChallenges;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using TalGame.Common.Api.ApiChallenges;
+using static TalGame.Common.Api.ApiChallenges;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using TalGame.Common.Audio;
 using UnityEngine;
 using UnityEngine.UI;
 

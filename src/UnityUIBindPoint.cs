@@ -1,4 +1,3 @@
-using TalGame.Common.Api.ApiClusterSync;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using TalGameCommon.Data;
-using TalGameCommon.Data.SkillDefinition;
+using static TalGameCommon.Data.SkillDefinition;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.UI;

@@ -29,9 +29,9 @@ public class UnityUIChallengesDraft : MonoBehaviour
     private float xpNew = 0f;
     private float xpMin = 0;
     private float xpMax = 0;
-    private List<PrilaRia.Common.Api.ApiChallenges.Reward> rewardsLocal;
-    private List<PrilaRia.Common.Api.ApiChallenges.LevelInfo> levelInfoLocal;
-    private List<PrilaRia.Common.Api.ApiChallenges.Challenge> lastChallenges;
+    private List<TalGame.Common.Api.ApiChallenges.Reward> rewardsLocal;
+    private List<TalGame.Common.Api.ApiChallenges.LevelInfo> levelInfoLocal;
+    private List<TalGame.Common.Api.ApiChallenges.Challenge> lastChallenges;
         
     private void Start()
     {
@@ -66,7 +66,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
                 xpMax = levelInfoLocal.FirstOrDefault((it) => { return it.Level == lvlOld + 1; }).Xp;
                 Statusbar.SetLevel(lvlOld);
                 // Request new rewards and refresh on done
-                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, (int)xpMin + 1, (int)xpMax).Done((List<PrilaRia.Common.Api.ApiChallenges.Reward> rewards) => {
+                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, (int)xpMin + 1, (int)xpMax).Done((List<TalGame.Common.Api.ApiChallenges.Reward> rewards) => {
                     rewardsLocal = rewards;
                     RefreshRewards(rewardsLocal, xpOld);
                 });
@@ -102,7 +102,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
     {
         if(BuyInfo != null) BuyInfo.SetActive(!UKUnitySingletonManuallyCreated<NewSession>.Instance.OwnsGame);
         // Request rewards and update view on success
-        UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.RequestRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((PrilaRia.Common.Api.ApiChallenges.RewardChanges changes) =>
+        UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.RequestRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((TalGame.Common.Api.ApiChallenges.RewardChanges changes) =>
         {
             if (changes.Rewards != null && changes.Rewards.Count > 0)
             {
@@ -112,7 +112,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
             // The fill-up must finish before listing so the list contains newly drawn challenges.
             UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.RequestFillup(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done(() =>
             {
-                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListActiveChallenges(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<PrilaRia.Common.Api.ApiChallenges.Challenge> challenges) =>
+                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListActiveChallenges(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<TalGame.Common.Api.ApiChallenges.Challenge> challenges) =>
                 {
                     lastChallenges = challenges;
                     RefreshChallenges(challenges);
@@ -120,10 +120,10 @@ public class UnityUIChallengesDraft : MonoBehaviour
             });
 
             // Request level progress and update on sucess
-            UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.GetStatus(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((PrilaRia.Common.Api.ApiChallenges.Status statusInfo) =>
+            UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.GetStatus(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((TalGame.Common.Api.ApiChallenges.Status statusInfo) =>
             {
                 // Request level info for statusbar
-                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.GetLevels(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<PrilaRia.Common.Api.ApiChallenges.LevelInfo> levelInfo) =>
+                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.GetLevels(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<TalGame.Common.Api.ApiChallenges.LevelInfo> levelInfo) =>
                 {
                     levelInfoLocal = levelInfo;
                     // The animation starts from the old level and XP reported by the reward claim,
@@ -134,7 +134,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
                     xpMin = levelInfo.FirstOrDefault((it) => { return it.Level == lvlOld; }).Xp;
                     xpMax = levelInfo.FirstOrDefault((it) => { return it.Level == lvlOld + 1; }).Xp;
                     // Request rewards and refresh on done
-                    UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, (int)xpMin + 1, (int)xpMax).Done((List<PrilaRia.Common.Api.ApiChallenges.Reward> rewards) => {
+                    UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListRewards(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, (int)xpMin + 1, (int)xpMax).Done((List<TalGame.Common.Api.ApiChallenges.Reward> rewards) => {
                         rewardsLocal = rewards;
                         RefreshRewards(rewardsLocal, xpOld);
                     });
@@ -151,7 +151,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
 
     }
 
-    public void RefreshChallenges(List<PrilaRia.Common.Api.ApiChallenges.Challenge> challenges)
+    public void RefreshChallenges(List<TalGame.Common.Api.ApiChallenges.Challenge> challenges)
     {
         List<UnityUIChallengeList.Entry> list = new List<UnityUIChallengeList.Entry>();
 
@@ -177,7 +177,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
                 IsBuy = true
             });
         }
-        foreach (PrilaRia.Common.Api.ApiChallenges.Challenge challange in challenges)
+        foreach (TalGame.Common.Api.ApiChallenges.Challenge challange in challenges)
         {
             // Locked challenges are skipped here, so the Locked flag set below is never true for
             // an added entry.
@@ -207,7 +207,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
         }
     }
 
-    public void RefreshRewards(List<PrilaRia.Common.Api.ApiChallenges.Reward> rewards, float xp)
+    public void RefreshRewards(List<TalGame.Common.Api.ApiChallenges.Reward> rewards, float xp)
     {
         List<UnityUIRewardList.Entry> list = new List<UnityUIRewardList.Entry>();
         List<UnityUIRewardIconList.Entry> listi = new List<UnityUIRewardIconList.Entry>();
@@ -215,7 +215,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
         int i = 0;
         // Rewards are sorted by unlock XP so the colours from IconColors follow unlock order; when
         // the colours run out, white is used.
-        foreach (PrilaRia.Common.Api.ApiChallenges.Reward reward in rewards.OrderBy((it) => { return it.UnlockXp; }))
+        foreach (TalGame.Common.Api.ApiChallenges.Reward reward in rewards.OrderBy((it) => { return it.UnlockXp; }))
         {
             Color entryColor = IconColors.Length > i ? IconColors[i] : Color.white;
             list.Add(new UnityUIRewardList.Entry
@@ -250,7 +250,7 @@ public class UnityUIChallengesDraft : MonoBehaviour
         // replacement challenge.
         UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.RequestRedraw(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, challengeId).Done(() => {
             UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.RequestFillup(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done(() => {
-                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListActiveChallenges(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<PrilaRia.Common.Api.ApiChallenges.Challenge> challenges) =>
+                UKUnitySingletonManuallyCreated<ChallengesRestApi>.Instance.ListActiveChallenges(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId).Done((List<TalGame.Common.Api.ApiChallenges.Challenge> challenges) =>
                 {
                     lastChallenges = challenges;
                     RefreshChallenges(challenges);

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PrilaRia.Common.Api;
+using TalGame.Common.Api;
 
 /// <summary>
 /// Table of the player's characters in one cluster, padded with free create slots and, for players
@@ -49,8 +49,8 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
     {
         get { return this.clusterId; }
     }
-    private PrilaRia.Common.Api.ApiCharCreation apiChar;
-    private PrilaRia.Common.Api.ApiCluster apiCluster;
+    private TalGame.Common.Api.ApiCharCreation apiChar;
+    private TalGame.Common.Api.ApiCluster apiCluster;
     private string clusterId;
     private UnityUIScreen screen;
     private List<Entry> lastCharacters = new List<Entry>();
@@ -67,8 +67,8 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
     {
         InvokeRepeating("Request", RequestTimeout, RequestTimeout);
         ClientConfig clientConfig = ClientConfig.Instance;
-        this.apiChar = new PrilaRia.Common.Api.ApiCharCreation(clientConfig.UrlApiCharCreation);
-        this.apiCluster = new PrilaRia.Common.Api.ApiCluster(clientConfig.UrlApiCluster, null);
+        this.apiChar = new TalGame.Common.Api.ApiCharCreation(clientConfig.UrlApiCharCreation);
+        this.apiCluster = new TalGame.Common.Api.ApiCluster(clientConfig.UrlApiCluster, null);
         this.OnRestart();
     }
 
@@ -127,7 +127,7 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
                                 deferred.Resolve(new DataServiceServers.Entry()
                                 {
                                     AppId = serverId,
-                                    Name = string.Format("{0} [{1}]", serverId, PrilaRiaCommon.Utils.Tr._("INGAME_UI.OFFLINE")),
+                                    Name = string.Format("{0} [{1}]", serverId, TalGameCommon.Utils.Tr._("INGAME_UI.OFFLINE")),
                                     ClusterId = this.clusterId,
                                     IsAlive = false,
                                     Ping = 99999,

@@ -2,8 +2,8 @@ using System;
 using PrilaRia;
 using UnityEngine;
 using UnityEngine.UI;
-using PrilaRia.Common.Api;
-using PrilaRiaCommon.Utils;
+using TalGame.Common.Api;
+using TalGameCommon.Utils;
 using Boomlagoon.JSON;
 
 /// <summary>

@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using PrilaRia.Common.Api;
-using PrilaRiaCommon.Utils;
+using TalGame.Common.Api;
+using TalGameCommon.Utils;
 
 /// <summary>
 /// Lists reachable servers of the session's cluster, excluding the tutorial group and optionally

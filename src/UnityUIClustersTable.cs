@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PrilaRia.Common.Api;
+using TalGame.Common.Api;
 
 /// <summary>
 /// Lists clusters, shown as seasons, that match the configured group and have at least one
@@ -21,7 +21,7 @@ public class UnityUIClustersTable : UnityUITable<UnityUIClustersTable.Entry>
     public float ErrorReRequestTimeout = 3.0f;
     public float RequestTimeout = 60;
 
-    private PrilaRia.Common.Api.ApiCluster api;
+    private TalGame.Common.Api.ApiCluster api;
     private UnityUIScreen screen;
     private bool isRequestAllowed
     {
@@ -101,7 +101,7 @@ public class UnityUIClustersTable : UnityUITable<UnityUIClustersTable.Entry>
         // Each row hosts its own characters table, which starts fetching once the cluster id is
         // set.
         UnityUIClusterCharactersTable component = contentEntry.GetComponentInChildren<UnityUIClusterCharactersTable>();
-        UnityUIHelper.SetTextFormat(component.TitelBar, "{0}: {1}", PrilaRiaCommon.Utils.Tr._("MENU.SEASON"), entry.Name);
+        UnityUIHelper.SetTextFormat(component.TitelBar, "{0}: {1}", TalGameCommon.Utils.Tr._("MENU.SEASON"), entry.Name);
         component.SetClusterId(entry.Id);
     }
 

@@ -18,9 +18,9 @@ public class UnityUICommandConsole : UKUnitySingletonManuallyCreated<UnityUIComm
         this.Panel.gameObject.SetActive(false);
         if (PrilaRia.Game.Instance != null)
         {
-            PrilaRia.Game.Instance.MessageBus.AddListener(PrilaRia.Common.EventCode.CommandOutput, this.gameObject, (ExitGames.Client.Photon.EventData ev) =>
+            PrilaRia.Game.Instance.MessageBus.AddListener(TalGame.Common.EventCode.CommandOutput, this.gameObject, (ExitGames.Client.Photon.EventData ev) =>
             {
-                var line = ev.Parameters[(byte)PrilaRia.Common.ParameterCode.CommandOutput] as string;
+                var line = ev.Parameters[(byte)TalGame.Common.ParameterCode.CommandOutput] as string;
                 AddLineToOutput(line);
             });
         }

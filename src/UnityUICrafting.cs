@@ -4,7 +4,6 @@ using PrilaRia;
 using TalGameCommon;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Item;
-using TalGameCommon.Message;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.UI;

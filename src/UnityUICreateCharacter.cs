@@ -1,6 +1,5 @@
 using log4net;
 using TalGame.Common.Api;
-using TalGame.Common.Character;
 using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.UI;

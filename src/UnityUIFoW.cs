@@ -1,4 +1,3 @@
-using TalGameCommon.Common;
 using TalGameCommon.Data;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using System.Collections;
 using PrilaRia;
-using TalGameCommon.Stuff;
 using TalGameCommon.Utils;
 using TMPro;
 using UnityEngine;

@@ -285,15 +285,15 @@ public class UnityUIGameInterface : UKUnitySingletonManuallyCreated<UnityUIGameI
 	private void RegisterChatListener() {
 		
 		if (UKUnitySingletonManuallyCreated<Game>.Instance != null) {
-			UKUnitySingletonManuallyCreated<Game>.Instance.MessageBus.AddListener(PrilaRia.Common.EventCode.Chat, gameObject, delegate(ExitGames.Client.Photon.EventData msg) {
+			UKUnitySingletonManuallyCreated<Game>.Instance.MessageBus.AddListener(TalGame.Common.EventCode.Chat, gameObject, delegate(ExitGames.Client.Photon.EventData msg) {
 				var chatMsg = new ChatMessage {
-					Nick =					msg.GetString(PrilaRia.Common.ParameterCode.Username, "???"),
-					ServerId =				msg.GetString(PrilaRia.Common.ParameterCode.ServerId),
-					ServerName =			msg.GetString(PrilaRia.Common.ParameterCode.ServerName),
-					Receiver =				msg.GetString(PrilaRia.Common.ParameterCode.ChatReceiver),
-					Text =					msg.GetString(PrilaRia.Common.ParameterCode.Message, "???"),
-					EntityId =				msg.GetInt(PrilaRia.Common.ParameterCode.EntityId), 
-					Type =					msg.Get(PrilaRia.Common.ParameterCode.ChatType, ChatMessageType.Global), 
+					Nick =					msg.GetString(TalGame.Common.ParameterCode.Username, "???"),
+					ServerId =				msg.GetString(TalGame.Common.ParameterCode.ServerId),
+					ServerName =			msg.GetString(TalGame.Common.ParameterCode.ServerName),
+					Receiver =				msg.GetString(TalGame.Common.ParameterCode.ChatReceiver),
+					Text =					msg.GetString(TalGame.Common.ParameterCode.Message, "???"),
+					EntityId =				msg.GetInt(TalGame.Common.ParameterCode.EntityId), 
+					Type =					msg.Get(TalGame.Common.ParameterCode.ChatType, ChatMessageType.Global), 
 				};
 				// A sender without a ServerId is compared as null, so it counts as same-server
 				// only if the session id is also null.

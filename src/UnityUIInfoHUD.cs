@@ -1,9 +1,7 @@
 using UnityEngine;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Scripting;
-using TalGameCommon.Visual;
 using PrilaRia;
-using Animation = TalGameCommon.Visual.Animation;
 
 public class UnityUIInfoHUD : MonoBehaviour
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Scripting;
-using TalGameCommon.Visual;
-using Animation = TalGameCommon.Visual.Animation;
 using PrilaRia;
 using UnityEngine.UI;
 using TalGameCommon.Utils;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TalGameCommon.Data.Item;
-using TalGameCommon.Data.Message;
 using PrilaRia;
 using TalGameCommon.Utils;
 

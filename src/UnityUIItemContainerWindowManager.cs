@@ -174,7 +174,7 @@ public class UnityUIItemContainerWindowManager : UKUnitySingletonManuallyCreated
 			}
 		}
 		// The dev tab is added after the snapshot's tabs, so it always comes last.
-		if (PrilaRia.Common.BuildInfo.IsDevOrElse()) {
+		if (TalGame.Common.BuildInfo.IsDevOrElse()) {
 			OpenAsTab(window, containerId, "DevContainer", "Dev");
 		}
 	}

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using PrilaRia;
 using System.Linq;
 using TalGameCommon.Data.Item;
-using TalGameCommon.Messages.Commands;
 
 /// <summary>
 /// Sends Command for the first listed item whose definition Provides matches.

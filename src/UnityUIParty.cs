@@ -12,7 +12,6 @@ using TalGameCommon;
 using SwordData = TalGameCommon.Data.SwordInfo;
 using UnityEngine.Serialization;
 
-using PhotonView = TalGameCommon.PhotonView;
 
 /// <summary>
 /// Party panel; polls the party every RefreshTimeout seconds and whenever a party chat message

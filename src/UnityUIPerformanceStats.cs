@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using TMPro;
 
 using TalGameCommon.Utils;
-using PhotonView = TalGameCommon.PhotonView;
 
 /// <summary>
 /// Performance line, refreshed every RefreshTimeout seconds and also sent as a feedback value.

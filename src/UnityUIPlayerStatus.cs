@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 using TalGameCommon.Utils;
-using TDP = TalGameCommon.UtilsDependency.Provider;
 
 public class UnityUIPlayerStatus : MonoBehaviour
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using PrilaRiaCommon.Utils;
+using TalGameCommon.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -64,8 +64,8 @@ public class UnityUIPopupOptions : UKUnitySingletonManuallyCreated<UnityUIPopupO
 			UnityEngine.Object.Destroy(item.gameObject);
 		}
 		this.id = id;
-		UnityUIHelper.SetText(Textbox, global::PrilaRiaCommon.Utils.Tr._(text));
-		UnityUIHelper.SetText(Title, global::PrilaRiaCommon.Utils.Tr._(title));
+		UnityUIHelper.SetText(Textbox, global::TalGameCommon.Utils.Tr._(text));
+		UnityUIHelper.SetText(Title, global::TalGameCommon.Utils.Tr._(title));
 		closeCall = close;
 		gameObject.SetActive(true);
 		foreach (UKTuple<string, Action> option in options)
@@ -86,7 +86,7 @@ public class UnityUIPopupOptions : UKUnitySingletonManuallyCreated<UnityUIPopupO
 				}
 				Close();
 			});
-			UnityUIHelper.SetText(obj.GetComponentInChildren<TextMeshProUGUI>(), global::PrilaRiaCommon.Utils.Tr._(option.a));
+			UnityUIHelper.SetText(obj.GetComponentInChildren<TextMeshProUGUI>(), global::TalGameCommon.Utils.Tr._(option.a));
 		}
 		if (window != null && properties != null)
 		{

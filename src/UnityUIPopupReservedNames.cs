@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using global::PrilaRiaCommon.Utils;
+using global::TalGameCommon.Utils;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,7 +70,7 @@ public class UnityUIPopupReservedNames : UKUnitySingletonManuallyCreated<UnityUI
 			select it.text), (string it) =>
 			!string.IsNullOrEmpty(it)).ToArray()).Fail(delegate
 			{
-				UKMessenger.Broadcast("popup.show", global::PrilaRiaCommon.Utils.Tr._("MENU.FAILED_TO_SET_RESERVED_NAMES"));
+				UKMessenger.Broadcast("popup.show", global::TalGameCommon.Utils.Tr._("MENU.FAILED_TO_SET_RESERVED_NAMES"));
 			});
 		}, delegate
         {
@@ -106,7 +106,7 @@ public class UnityUIPopupReservedNames : UKUnitySingletonManuallyCreated<UnityUI
 		}
 		// Fields are filled asynchronously after the popup is already visible, so they briefly
 		// show whatever they held before.
-		AccountRestApi.Instance.GetReservedNames(NewSession.Instance.SessionId).Done(delegate(PrilaRia.Common.Api.ApiAccount.ReservedNames data)
+		AccountRestApi.Instance.GetReservedNames(NewSession.Instance.SessionId).Done(delegate(TalGame.Common.Api.ApiAccount.ReservedNames data)
 		{
 			for (int j = 0; j < InputsChar.Count; j++)
 			{
@@ -120,7 +120,7 @@ public class UnityUIPopupReservedNames : UKUnitySingletonManuallyCreated<UnityUI
 			}
 		}).Fail(delegate
 		{
-			UKMessenger.Broadcast("popup.show", global::PrilaRiaCommon.Utils.Tr._("MENU.FAILED_TO_GET_RESERVED_NAMES"));
+			UKMessenger.Broadcast("popup.show", global::TalGameCommon.Utils.Tr._("MENU.FAILED_TO_GET_RESERVED_NAMES"));
 		});
 		UKMessenger.Broadcast("audio.play_sound", SoundOpen);
 	}

@@ -1,5 +1,5 @@
 using System;
-using PrilaRiaCommon.Utils;
+using TalGameCommon.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -95,8 +95,8 @@ public class UnityUIPopupText : UKUnitySingletonManuallyCreated<UnityUIPopupText
 	public void Open(string id, string title, string text, Action<string> submitCall, Action cancelCall, string initialText = "")
 	{
 		this.id = id;
-		UnityUIHelper.SetText(Title, global::PrilaRiaCommon.Utils.Tr._(title));
-		UnityUIHelper.SetText(Textbox, global::PrilaRiaCommon.Utils.Tr._(text));
+		UnityUIHelper.SetText(Title, global::TalGameCommon.Utils.Tr._(title));
+		UnityUIHelper.SetText(Textbox, global::TalGameCommon.Utils.Tr._(text));
 		gameObject.SetActive(true);
 		ButtonSubmit.onClick.RemoveAllListeners();
 		ButtonSubmit.onClick.AddListener(delegate

@@ -1,5 +1,5 @@
 using System;
-using PrilaRiaCommon.Utils;
+using TalGameCommon.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -49,8 +49,8 @@ public class UnityUIPopupYesNo : UKUnitySingletonManuallyCreated<UnityUIPopupYes
 	public void Open(string id, string title, string text, string yes, string no, Action yesCall, Action noCall)
 	{
 		this.id = id;
-		UnityUIHelper.SetText(Title, global::PrilaRiaCommon.Utils.Tr._(title));
-		UnityUIHelper.SetText(Textbox, global::PrilaRiaCommon.Utils.Tr._(text));
+		UnityUIHelper.SetText(Title, global::TalGameCommon.Utils.Tr._(title));
+		UnityUIHelper.SetText(Textbox, global::TalGameCommon.Utils.Tr._(text));
 		gameObject.SetActive(true);
 		ButtonYes.GetComponentInChildren<TextMeshProUGUI>().text = yes;
 		ButtonNo.GetComponentInChildren<TextMeshProUGUI>().text = no;

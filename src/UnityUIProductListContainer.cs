@@ -1,6 +1,6 @@
-using PrilaRia.Common.Api;
+using TalGame.Common.Api;
 using log4net;
-using PrilaRiaCommon.Utils;
+using TalGameCommon.Utils;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -27,23 +27,23 @@ public class UnityUIProductListContainer : MonoBehaviour
 		GameObject gameObject = Object.Instantiate(ListItem);
 		UnityUIProductListItem component = gameObject.GetComponent<UnityUIProductListItem>();
 		gameObject.transform.SetParent(base.transform);
-		UnityUIHelper.SetText(component.Name, global::PrilaRiaCommon.Utils.Tr._(product.Name));
-		UnityUIHelper.SetText(component.Description, global::PrilaRiaCommon.Utils.Tr._(product.Description));
+		UnityUIHelper.SetText(component.Name, global::TalGameCommon.Utils.Tr._(product.Name));
+		UnityUIHelper.SetText(component.Description, global::TalGameCommon.Utils.Tr._(product.Description));
 		UnityUIHelper.SetTextFormat(component.Amount, "{0:0}", product.Amount);
 		UKUnitySingletonManuallyCreated<UnityUISprites>.Instance.SetImageByUrlOrName(product.Sprite, component.Sprite);
 		// Trade status takes priority over active or inactive. Products that cannot be activated
 		// show "-".
 		if (product.IsInTrade)
 		{
-			UnityUIHelper.SetText(component.Status, global::PrilaRiaCommon.Utils.Tr._("MENU.POSTED_FOR_TRADE"));
+			UnityUIHelper.SetText(component.Status, global::TalGameCommon.Utils.Tr._("MENU.POSTED_FOR_TRADE"));
 		}
 		else if (product.IsPossibleToActive && product.IsActive)
 		{
-			UnityUIHelper.SetText(component.Status, global::PrilaRiaCommon.Utils.Tr._("MENU.ACTIVE"));
+			UnityUIHelper.SetText(component.Status, global::TalGameCommon.Utils.Tr._("MENU.ACTIVE"));
 		}
 		else if (product.IsPossibleToActive && !product.IsActive)
 		{
-			UnityUIHelper.SetText(component.Status, global::PrilaRiaCommon.Utils.Tr._("MENU.INACTIVE"));
+			UnityUIHelper.SetText(component.Status, global::TalGameCommon.Utils.Tr._("MENU.INACTIVE"));
 		}
 		else
 		{
@@ -59,12 +59,12 @@ public class UnityUIProductListContainer : MonoBehaviour
 		// The label and colours follow IsActive even when the button is disabled.
 		if (product.IsActive)
 		{
-			UnityUIHelper.SetText(component.ActionText, global::PrilaRiaCommon.Utils.Tr._("MENU.DISABLE"));
+			UnityUIHelper.SetText(component.ActionText, global::TalGameCommon.Utils.Tr._("MENU.DISABLE"));
 			component.Action.colors = StyleButtonDisable.colors;
 		}
 		else
 		{
-			UnityUIHelper.SetText(component.ActionText, global::PrilaRiaCommon.Utils.Tr._("MENU.ENABLE"));
+			UnityUIHelper.SetText(component.ActionText, global::TalGameCommon.Utils.Tr._("MENU.ENABLE"));
 			component.Action.colors = StyleButtonEnable.colors;
 		}
 	}

@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using PrilaRia.Common.Api;
+using TalGame.Common.Api;
 using Promises;
 using UnityEngine;
 

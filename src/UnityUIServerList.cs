@@ -74,7 +74,7 @@ public class UnityUIServerList : MonoBehaviour
 
     private static readonly ILog log = LogManager.GetLogger(typeof(UnityUIServerList));
 
-    private PrilaRia.Common.Api.ApiServers api;
+    private TalGame.Common.Api.ApiServers api;
 
     private List<ServerInfo> serverInfos = new List<ServerInfo>();
 
@@ -157,12 +157,12 @@ public class UnityUIServerList : MonoBehaviour
         }
 
         // Dev builds and builds not flagged as build server accept every branch.
-        if (PrilaRia.Common.BuildInfo.IsDev() || !PrilaRia.Common.BuildInfo.IS_BUILD_SERVER)
+        if (TalGame.Common.BuildInfo.IsDev() || !TalGame.Common.BuildInfo.IS_BUILD_SERVER)
         {
             return true;
         }
 
-        return PrilaRia.Common.BuildInfo.BRANCH == branch;
+        return TalGame.Common.BuildInfo.BRANCH == branch;
     }
 
     /// <summary>
@@ -173,7 +173,7 @@ public class UnityUIServerList : MonoBehaviour
     {
         while (true)
         {
-            if (UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance != null && UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.State == PrilaRia.Game.GameState.Disconnected)
+            if (UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance != null && UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.State == PrilaRia.GameState.Disconnected)
             {
                 api.GetServers().Done(delegate (List<ApiServersSync.Server> l)
                 {
@@ -258,7 +258,7 @@ public class UnityUIServerList : MonoBehaviour
                         }
                     }
 
-                    if (PrilaRia.Common.BuildInfo.IsDev())
+                    if (TalGame.Common.BuildInfo.IsDev())
                     {
                         // This local entry gets Ping 9999, but the ping loop below overwrites it
                         // whenever a ping service exists.
@@ -268,7 +268,7 @@ public class UnityUIServerList : MonoBehaviour
                             Name = "localhost (just for devs convenience)",
                             Branch = "master",
                             Group = "local",
-                            Version = PrilaRia.Common.BuildInfo.VERSION.ToString(),
+                            Version = TalGame.Common.BuildInfo.VERSION.ToString(),
                             AppId = "TalGame",
                             LastHeartbeat = TimeUtils.UnixTimestamp().ToString(),
                             Inactive = false,
@@ -315,7 +315,7 @@ public class UnityUIServerList : MonoBehaviour
         // Initialised before the API object is made, whose callbacks run through this thread
         // helper.
         UKUnityThread.Init();
-        api = new PrilaRia.Common.Api.ApiServers(UKUnitySingletonManuallyCreated<ClientConfig>.Instance.ServerListUrl, UKUnitySingletonManuallyCreated<ClientConfig>.Instance.ServerListApiKey);
+        api = new TalGame.Common.Api.ApiServers(UKUnitySingletonManuallyCreated<ClientConfig>.Instance.ServerListUrl, UKUnitySingletonManuallyCreated<ClientConfig>.Instance.ServerListApiKey);
         StartCoroutine(CoUpdateServerList());
     }
 
@@ -333,7 +333,7 @@ public class UnityUIServerList : MonoBehaviour
 
         // An unset "_BRANCH_" placeholder counts as master, so unconfigured builds show master
         // servers.
-        string text = ((PrilaRia.Common.BuildInfo.BRANCH == "_BRANCH_") ? "master" : PrilaRia.Common.BuildInfo.BRANCH);
+        string text = ((TalGame.Common.BuildInfo.BRANCH == "_BRANCH_") ? "master" : TalGame.Common.BuildInfo.BRANCH);
         return !info.Inactive && info.Branch == text;
     }
 

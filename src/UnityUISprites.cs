@@ -22,7 +22,7 @@ public class UnityUISprites : UKUnitySingletonManuallyCreated<UnityUISprites> {
 
     private void Start() {
         // Missing-sprite warnings are only printed in dev builds, and each name only once.
-        logMissingOnes = PrilaRia.Common.BuildInfo.IsDev();
+        logMissingOnes = TalGame.Common.BuildInfo.IsDev();
         foreach (var sprite in Sprites) {
             if (sprite == null) continue;
             // A later sprite with the same name overwrites an earlier one; null entries in the

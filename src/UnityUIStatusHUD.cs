@@ -1,11 +1,9 @@
 using LitJson;
-using TalGameCommon.Data.Persisted;
-using TalGameCommon.Data.Server.Services.InventoryServices.Constants;
+using TalGameCommon.Data;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using TalGameCommon.Data.Core;
-using TalGameCommon.Data.Server.Services.JobService.Constants;
 
 /// <summary>
 /// Floating name plate for one character: pulls values from DataCharacter each frame and positions

@@ -11,8 +11,6 @@ using System.IO;
 using U3D.KVO;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 using TalGameCommon.Game.Helpers;
 
 /// <summary>

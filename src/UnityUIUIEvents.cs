@@ -6,8 +6,6 @@ using UnityEngine.EventSystems;
 using TalGameCommon.Utils.Base;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 
 public class UnityUIUIEvents: MonoBehaviour {
     /// <summary>

@@ -9,8 +9,6 @@ using TMPro;
 using TalGameCommon.Utils.Base;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 
 public class UnityUIVersion: MonoBehaviour {
     public TextMeshProUGUI Label;
@@ -29,7 +27,7 @@ public class UnityUIVersion: MonoBehaviour {
         // LangVersion is a translation key; the label reads as the translated prefix, a space,
         // then the build version.
         string prefix = TalGameCommon.Utils.Tr._(LangVersion);
-        string version = PrilaRia.Common.BuildInfo.Version();
+        string version = TalGame.Common.BuildInfo.Version();
 
         UnityUIHelper.SetTextFormat(Label, "{0} {1}", prefix, version);
     }

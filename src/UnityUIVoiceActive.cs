@@ -4,8 +4,6 @@ using TMPro;
 using TalGameCommon.Utils;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 using UnityEngine.UI.Extensions;
 using UnityEngine;
 using TalGameCommon.Utils.Base;

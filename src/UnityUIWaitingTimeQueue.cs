@@ -3,10 +3,7 @@ using TMPro;
 using TalGameCommon.Data;
 using TalGameCommon.Utils;
 using TalGameCommon.Utils.Base;
-using TalGameCommon.Utils.Serialization.HandlerList;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 
 public class UnityUIWaitingTimeQueue: MonoBehaviour
 {

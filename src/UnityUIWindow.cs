@@ -10,8 +10,6 @@ using U3D.KVO;
 using TMPro;
 using PrilaRia;
 using TalGame.Common;
-using TalGame.Client;
-using TalGame.Client.UI;
 
 /// <summary>
 /// A movable window with a title, tabs and optional help; its size grows to fit the properties of

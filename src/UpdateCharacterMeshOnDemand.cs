@@ -28,8 +28,8 @@ public class UpdateCharacterMeshOnDemand : MonoBehaviour
     skinnedMeshBaker = GetComponent<SkinnedMeshBaker>();
   }
 
-  SelleMex.Data.Armor lastBakedArmor;
-  SelleMex.Data.Weapon lastBakedWeapon;
+  TalGameCommon.Data.Armor lastBakedArmor;
+  TalGameCommon.Data.Weapon lastBakedWeapon;
   string lastBakedOtherAssetOverride;
 
   public bool IsBakeNecessary
@@ -75,7 +75,7 @@ public class UpdateCharacterMeshOnDemand : MonoBehaviour
     skinnedMeshBaker.Bake(otherAsset);
   }
 
-  void TryToBake(SelleMex.Data.Armor armorAsset, SelleMex.Data.Weapon weaponAsset)
+  void TryToBake(TalGameCommon.Data.Armor armorAsset, TalGameCommon.Data.Weapon weaponAsset)
   {
     if (log.IsDebugEnabled) log.DebugFormat("requested bake: weapon={0} armor={1} parts={2}",
         weaponAsset.Name, armorAsset.Name, armorAsset.Parts.ContentToString());

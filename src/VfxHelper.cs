@@ -7,8 +7,6 @@ using Artemis;
 using Artemis.Attributes;
 using Combat;
 using UnityEngine.Audio;
-using TalGame.UI;
-using Data;
 using log4net;
 using TalGameCommon.Data;
 using UnityEngine.UI;

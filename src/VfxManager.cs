@@ -60,7 +60,7 @@ public class VfxManager : UKUnitySingletonManuallyCreated<VfxManager> {
 
 
         // Outside live builds every effect gets a VfxAlertIfNotDestroyed component.
-        if (!PrilaRia.Common.BuildInfo.IsLive()) {
+        if (!TalGame.Common.BuildInfo.IsLive()) {
             inst.AddComponent<VfxAlertIfNotDestroyed>();
         }
         return inst;
@@ -94,7 +94,7 @@ public class VfxManager : UKUnitySingletonManuallyCreated<VfxManager> {
         };
         inst.SendMessage("SetParameter", args, SendMessageOptions.DontRequireReceiver);
 
-        if (!PrilaRia.Common.BuildInfo.IsLive()) {
+        if (!TalGame.Common.BuildInfo.IsLive()) {
             inst.AddComponent<VfxAlertIfNotDestroyed>();
         }
         return inst;
@@ -114,7 +114,7 @@ public class VfxManager : UKUnitySingletonManuallyCreated<VfxManager> {
         }
         inst.SendMessage("SetParameter", param, SendMessageOptions.DontRequireReceiver);
 
-        if (!PrilaRia.Common.BuildInfo.IsLive()) {
+        if (!TalGame.Common.BuildInfo.IsLive()) {
             inst.AddComponent<VfxAlertIfNotDestroyed>();
         }
         return inst;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CollisionSample;
-using TalGameCommon.GeometryUtils.Kernels.TaskBasedCollisionKernel;
 using TalGameCommon;
 
 public class WBCollisionHeight : MonoBehaviour

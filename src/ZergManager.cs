@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using TalGameCommon.Data;
-using TalGameCommon.Data.AI;
 using TalGameCommon.Data.Core;
 using UnityEngine;
 

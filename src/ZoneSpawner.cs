@@ -3,13 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ProceduralToolkit;
-using SelleMex.Data;
-using SelleMex.Data.Core;
-using SelleMex.Data.Enums;
-using SelleMex.Data.Map;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Map;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
-using Vec2 = SelleMex.Data.Core.Vec2;
+using Vec2 = TalGameCommon.Data.Core.Vec2;
 using Color = UnityEngine.Color;
 using UKImageVectorization;
 

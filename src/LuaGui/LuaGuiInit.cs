@@ -35,6 +35,8 @@ namespace LuaGui
 			L = Lua.lua_open();
 			Lua.luaopen_base(L); 
 			Lua.luaL_openlibs(L);
+			// the error handler at stack slot 1 that every lua_pcall names: it hands the message back
+			Lua.lua_pushcfunction(L, a => 1);
 			// Appended so the default Lua search paths are still tried first.
 			SetLuaPackagePath(L, Application.streamingAssetsPath + "/gui/?.lua");
 
@@ -112,6 +114,7 @@ namespace LuaGui
 			Lua.lua_close (L);
 			L = Lua.lua_open ();
 			LuaGuiUtils.luaCode = new Hashtable ();
+			isLuaLoadFunctionCalled = false;
 			Start ();
 		}
 

@@ -51,8 +51,8 @@ namespace PrilaRia {
 
         public void SendLogin(Game game, string username, string password) {
             var parameters = new Dictionary<byte, object> {
-                {(byte) TalGameCommon.Data.ParameterCode.Username, username},
-                {(byte) TalGameCommon.Data.ParameterCode.Password, password}
+                {(byte) ParameterCode.Username, username},
+                {(byte) ParameterCode.Password, password}
             };
             // The Done callback only tracks and logs; the state change happens in
             // OnOperationReturn, so this callback must not switch states too.
@@ -67,7 +67,7 @@ namespace PrilaRia {
         /// </summary>
         public void SendLogin(Game game, string sessionId) {
             var parameters = new Dictionary<byte, object> {
-                {(byte) TalGameCommon.Data.ParameterCode.SessionId, sessionId},
+                {(byte) ParameterCode.SessionId, sessionId},
             };
             game.SendOperationWithResponse(OperationCode.SessionLogin, parameters).Done((response) => {
                 Tracking.Track("/login", "login");
@@ -81,10 +81,10 @@ namespace PrilaRia {
         /// </summary>
         public void SendSignup(Game game, string username, string password, string nickname, string key) {
             var parameters = new Dictionary<byte, object> {
-                {(byte) TalGameCommon.Data.ParameterCode.Username, username},
-                {(byte) TalGameCommon.Data.ParameterCode.Password, password},
-                {(byte) TalGameCommon.Data.ParameterCode.Nickname, nickname},
-                {(byte) TalGameCommon.Data.ParameterCode.RegistrationKey, key}
+                {(byte) ParameterCode.Username, username},
+                {(byte) ParameterCode.Password, password},
+                {(byte) ParameterCode.Nickname, nickname},
+                {(byte) ParameterCode.RegistrationKey, key}
             };
             game.SendOperationWithResponse(OperationCode.Signup, parameters).Done((response) =>
             {

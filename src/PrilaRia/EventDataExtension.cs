@@ -1,5 +1,5 @@
 using ExitGames.Client.Photon;
-using PrilaRia.Common;
+using TalGame.Common;
 
 namespace PrilaRia
 {

@@ -1,9 +1,9 @@
 using ExitGames.Client.Photon;
 using Promises;
-using PrilaRia.Common;
-using PrilaRiaCommon.Data;
-using PrilaRiaCommon.Data.Item;
-using PrilaRiaCommon.Data.Map;
+using TalGame.Common;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Item;
+using TalGameCommon.Data.Map;
 using UnityEngine;
 
 namespace PrilaRia

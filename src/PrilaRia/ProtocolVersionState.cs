@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using PrilaRia.Common;
+using TalGame.Common;
 
 namespace PrilaRia
 {

@@ -4,7 +4,7 @@ using ExitGames.Client.Photon;
 
 using log4net;
 using Promises;
-using PrilaRia.Common;
+using TalGame.Common;
 
 namespace PrilaRia
 {

@@ -1,6 +1,6 @@
 using ExitGames.Client.Photon;
 using PrilaRia;
-using PrilaRia.Common;
+using TalGame.Common;
 using UnityEngine;
 
 namespace PrilaRia

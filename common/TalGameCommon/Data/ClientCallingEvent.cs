@@ -1,0 +1,30 @@
+using ProtoBuf;
+using TalGameCommon.Data.Core;
+
+namespace TalGameCommon.Data
+{
+    /// <summary>
+    /// A call for attention at an entity or place, as the server passes it on.
+    /// </summary>
+    [ProtoContract]
+    public class ClientCallingEvent
+    {
+        [ProtoMember(1)]
+        public string Command;
+
+        /// <summary>
+        /// The entity that is called.
+        /// </summary>
+        [ProtoMember(2)]
+        public int EntityId;
+
+        [ProtoMember(3)]
+        public Vec2 Position;
+
+        /// <summary>
+        /// The entity that called.
+        /// </summary>
+        [ProtoMember(4)]
+        public int SenderEntityId;
+    }
+}

@@ -1,0 +1,1 @@
+../../Libs/Photon/Protocol.cs

@@ -1,0 +1,33 @@
+// Stand-in for the game's servers, not a rebuild of them: one console program on 127.0.0.1 that
+// answers the client's REST calls (Rest/) and its game operations (Game/) from the request's
+// values and an in-memory state.
+using System;
+using System.Threading;
+
+namespace Server
+{
+    public static class Program
+    {
+        /// <summary>usage: Server [--rest http://127.0.0.1:5080/] [--game 5055]</summary>
+        public static int Main(string[] args)
+        {
+            string restPrefix = "http://127.0.0.1:5080/";
+            int gamePort = 5055;
+            for (int i = 0; i + 1 < args.Length; i += 2) {
+                if (args[i] == "--rest") {
+                    restPrefix = args[i + 1];
+                } else if (args[i] == "--game") {
+                    gamePort = int.Parse(args[i + 1]);
+                }
+            }
+            using (var rest = RestServer.Start(restPrefix, "127.0.0.1:" + gamePort))
+            using (var game = GameServer.Start(gamePort)) {
+                Console.WriteLine("REST on " + restPrefix + ", game server on 127.0.0.1:" + gamePort + "; Ctrl+C stops");
+                var stop = new ManualResetEvent(false);
+                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+                stop.WaitOne();
+            }
+            return 0;
+        }
+    }
+}
