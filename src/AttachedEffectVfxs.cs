@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using TalGameCommon.Data;
 using UnityEngine;
-using Vectrosity;
 using log4net;
 using DarkTonic.MasterAudio;
 

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using TalGameCommon.Data.Core;
-using UKImageVectorization;
-using UKImageVectorization.Operations;
+using static UKImageVectorization;
 using UnityEngine;
 using Random = System.Random;
 

@@ -1,4 +1,3 @@
-using UKUnityDatabind;
 using UnityEngine;
 
 public class GameTime : UKUnitySingletonManuallyCreated<GameTime> {

@@ -7,8 +7,7 @@ using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Map;
 using UnityEngine;
-using UKImageVectorization;
-using UKImageVectorization.Operations;
+using static UKImageVectorization;
 
 [RequireComponent(typeof(GraphTool))]
 public class GraphFromMapGeneratedNodes : FromMapGenerated

@@ -9,7 +9,6 @@ using System;
 using PrilaRia;
 using UnityEngine.SceneManagement;
 
-using Murmur;
 
 using Promises;
 using UnityEngine.UI;

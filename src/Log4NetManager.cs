@@ -3,7 +3,6 @@ using System.Linq;
 using System;
 using System.Net;
 using System.Net.Sockets;
-using Artemis.Interface;
 using log4net;
 using log4net.Appender;
 using log4net.Core;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Artemis.System;
 using System.Linq;
 
 /// <summary>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using FarseerPhysics.Common.PolygonManipulation;
-using FarseerPhysics.Factories;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Map;

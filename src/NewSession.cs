@@ -321,7 +321,7 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
                 var pr = session.PromGetBasicData();
                 pr
                     .Done(() => {
-                        session.StartCoroutine(session.CoWaitAndBroadcastAndStopBeingInProgress(AfterLoginWaitingTime, "session.login.ok"));
+                        session.StartCoroutine(session.CoWaitAndBroadcastAndStopBeingInProgress(AfterLoginWaitingTime, "session.register.ok"));
                     })
                     .Fail(() => {
                         session.isInProgress = false;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using Plugins.ObbeBex.MaxFramework;
 using PrilaRia;
 using TalGame.Common;
 using TalGame.Common.Api;

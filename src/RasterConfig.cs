@@ -1,5 +1,5 @@
 using UnityEngine;
-using UKImageVectorization;
+using static UKImageVectorization;
 
 /// <summary>
 /// Attaches a vectorization raster configuration to a scene object.

@@ -16,7 +16,7 @@ public class SkinnedMeshDebug : MonoBehaviour
     {
       Gizmos.color = Color.magenta;
       Gizmos.DrawSphere(((Component) bone).transform.position, 0.025f);
-      Gizmos.DrawLine(((Component) bone).transform.position, ((Component) ((Component) bone).transform.parent).position);
+      Gizmos.DrawLine(((Component) bone).transform.position, ((Component) ((Component) bone).transform.parent).transform.position);
     }
   }
 }

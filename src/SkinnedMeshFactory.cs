@@ -1,12 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SelleMex;
-using Artemis_Mono;
 using log4net;
-using PrivaVik.AssetManagement;
 using System;
-using SelleMex.Physics2d;
-using SelleMex.Talent;
 using System.Linq;
 using System.Text;
 

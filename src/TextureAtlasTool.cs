@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using EasyRectPack;
 
 /// <summary>
 /// Holds settings only: atlas Size, Padding, Name and source Textures.

@@ -257,4 +257,31 @@ public static class UKExtensions
             sprite.color = color;
         }
     }
+
+    /// <summary>
+    /// The name of the terrain's splat texture that weighs most at worldPos (the splat map cell
+    /// under it, clamped to the terrain), each layer's weight first passed through
+    /// weight(texture, splatWeight); null for a terrain without splat layers.
+    /// </summary>
+    public static string GetTerrainMainTextureAt(this Terrain terrain, Vector3 worldPos, System.Func<Texture2D, float, float> weight)
+    {
+        TerrainData data = terrain.terrainData;
+        SplatPrototype[] layers = data.splatPrototypes;
+        Vector3 local = worldPos - terrain.transform.position;
+        int x = Mathf.Clamp((int)(local.x / data.size.x * data.alphamapWidth), 0, data.alphamapWidth - 1);
+        int y = Mathf.Clamp((int)(local.z / data.size.z * data.alphamapHeight), 0, data.alphamapHeight - 1);
+        float[,,] weights = data.GetAlphamaps(x, y, 1, 1);
+        string best = null;
+        float bestWeight = float.MinValue;
+        for (int i = 0; i < layers.Length; i++)
+        {
+            float w = weight(layers[i].texture, weights[0, 0, i]);
+            if (w > bestWeight)
+            {
+                bestWeight = w;
+                best = layers[i].texture != null ? layers[i].texture.name : null;
+            }
+        }
+        return best;
+    }
 }

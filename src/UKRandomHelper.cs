@@ -34,4 +34,19 @@ public static class UKRandomHelper
         }
         return sb.ToString();
     }
+
+    /// <summary>
+    /// Puts the elements in a random order in place (Fisher-Yates), e.g. to draw them one by one
+    /// without repeats.
+    /// </summary>
+    public static void Shuffle<T>(this IList<T> list)
+    {
+        for (int i = list.Count - 1; i > 0; i--)
+        {
+            int j = UnityEngine.Random.Range(0, i + 1);
+            T tmp = list[i];
+            list[i] = list[j];
+            list[j] = tmp;
+        }
+    }
 }

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using Artemis.Interface;
 using ExitGames.Client.Photon;
 using PrilaRia;
 using TalGameCommon.Data;

@@ -196,7 +196,7 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
             }
         }
 
-        this.List = entries;
+        this.List.set = entries;
     }
 
     protected override void SetContent(int idx, Entry entry, GameObject contentEntry)

@@ -66,7 +66,7 @@ public class UnityUIClusterServersTable : UnityUITable<DataServiceServers.Entry>
             return;
         }
 
-        DataServiceServers.Instance.GetServersByCluster(NewSession.Instance.ClusterId, isReachable: true, isAlive: false)
+        DataServiceServers.Instance.GetServersByCluster(NewSession.Instance.ClusterId, true, false)
             .Done((servers) =>
             {
                 var content = (from it in servers
@@ -89,7 +89,7 @@ public class UnityUIClusterServersTable : UnityUITable<DataServiceServers.Entry>
                     DataServicePing.Instance.GetPing(DataServicePing.GetIp(it.Address));
                 }
 
-                this.List = content;
+                this.List.set = content;
             })
             .Fail(() =>
             {

@@ -72,10 +72,10 @@ public class UnityUIClustersTable : UnityUITable<UnityUIClustersTable.Entry>
                 // fetch hosts, if we have one
                 Promises.Deferred.Map(
                     from it in clusters where string.IsNullOrEmpty(filterGroup) || filterGroup == it.Group select it,
-                    (it) => DataServiceServers.Instance.GetServersByCluster(it.Id, isReachable: true, isAlive: false))
+                    (it) => DataServiceServers.Instance.GetServersByCluster(it.Id, true, false))
                     .Done((map) => {
                         // Filter out clusters without host
-                        this.List = (from it in map where it.Value.Count > 0 select new UnityUIClustersTable.Entry()
+                        this.List.set = (from it in map where it.Value.Count > 0 select new UnityUIClustersTable.Entry()
                         {
                             Id = it.Key.Id,
                             Name = it.Key.Name,

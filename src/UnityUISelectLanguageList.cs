@@ -46,7 +46,7 @@ public class UnityUISelectLanguageList : UnityUITable<UnityUISelectLanguageList.
             }
         }
 
-        List = list;
+        List.set = list;
     }
 
     protected override void SetContent(int idx, Entry entry, GameObject contentEntry)

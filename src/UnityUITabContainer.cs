@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using UnityEngine.UI.Extensions;
 using UnityEngine.UI;
 
 public class UnityUITabContainer : MonoBehaviour

@@ -6,7 +6,6 @@ using TalGameCommon.Utils;
 using System.Security.Cryptography;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using U3D.KVO;
 using TMPro;
 using PrilaRia;
 using TalGame.Common;

@@ -1,10 +1,7 @@
 using UnityEngine;
 using log4net;
-using PrivaVik.Engine.Mecro;
 using System.Linq;
 using System.Collections.Generic;
-using Artemis_Mono;
-using SelleMex;
 
 /// <summary>
 /// Rebakes the character only when equipment or the override changes, and at most when the factory

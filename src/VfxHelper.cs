@@ -3,8 +3,6 @@ using PrilaRia;
 using UnityEngine;
 
 using Art;
-using Artemis;
-using Artemis.Attributes;
 using Combat;
 using UnityEngine.Audio;
 using log4net;

@@ -1,4 +1,3 @@
-using Artemis.Attributes;
 using log4net;
 using TalGameCommon.Data;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CollisionSample;
 using TalGameCommon;
 
 public class WBCollisionHeight : MonoBehaviour

@@ -1,5 +1,5 @@
 using UnityEngine;
-using UKImageVectorization;
+using static UKImageVectorization;
 
 public class WBPositionFromMapGeneratedArea : FromMapGenerated
 {

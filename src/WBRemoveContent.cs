@@ -1,6 +1,6 @@
 using System.Linq;
 using UnityEngine;
-using UKImageVectorization;
+using static UKImageVectorization;
 
 [RequireComponent(typeof(Polygon2DCollider))]
 public class WBRemoveContent : FromMapGenerated

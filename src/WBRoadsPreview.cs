@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UKImageVectorization;
+using static UKImageVectorization;
 using TalGameCommon.Data.Map;
 using System.Linq;
 using TalGameCommon.Data.Core;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UKImageVectorization;
+using static UKImageVectorization;
 using System.Linq;
 using System;
 using TalGameCommon.Data.Map;

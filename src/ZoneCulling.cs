@@ -4,11 +4,8 @@ using System.Collections.Generic;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using UnityEngine.SceneManagement;
-using Artemis;
-using Library;
 using System.Linq;
 using UnityEngine;
-using Artemis.Attributes;
 
 /// <summary>
 /// Shows only map zones near ViewFocus, rechecking in slices of ZonesPerFrame per frame, nearest

@@ -1,7 +1,5 @@
 using TalGameCommon.Data;
-using Library;
 using UnityEngine;
-using Artemis.Attributes;
 
 /// <summary>
 /// Has no behavior of its own here; it acts only as a marker component.

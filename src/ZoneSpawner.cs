@@ -10,7 +10,7 @@ using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Vec2 = TalGameCommon.Data.Core.Vec2;
 using Color = UnityEngine.Color;
-using UKImageVectorization;
+using static UKImageVectorization;
 
 [RequireComponent(typeof (MapZone))]
 public class ZoneSpawner : MonoBehaviour

@@ -109,7 +109,8 @@ namespace KopiLua
 		}
 
 		/// <summary>
-		/// Opens the base library; luaL_openlibs of Lua 5.4 opens it too, so both may be called.
+		/// Opens the base library, which KeraLua opens only together with the other standard ones
+		/// (as luaL_openlibs does, so the callers' luaL_openlibs after it changes nothing).
 		/// </summary>
 		public static int luaopen_base(lua_State L)
 		{

@@ -5,7 +5,7 @@
 #include <stdio.h>
 #include <stddef.h>
 
-#define MOVIE_SECONDS 10.0f
+#define MOVIE_SECONDS 5.0f
 #define MOVIE_WIDTH 1920
 #define MOVIE_HEIGHT 1080
 

@@ -317,8 +317,9 @@ namespace Server
         }
 
         /// <summary>
-        /// Puts the character's body into the world: the answer, then the time, the bodies already
-        /// there, the assignment of the own body and its core. The others see the new body spawn.
+        /// Puts the character's body into the world and binds the character to this server's
+        /// application: the answer, then the time, the bodies already there, the assignment of the
+        /// own body and its core. The others see the new body spawn.
         /// </summary>
         private void OnLoadingFinished(byte code, Dictionary<byte, object> request)
         {
@@ -333,6 +334,8 @@ namespace Server
                 return;
             }
             var world = server.World;
+            // the character is now bound to this server (the cluster lists it as its server)
+            character.CurrentServerId = ApplicationName;
             long uniqueId;
             var own = world.SpawnPlayer(character.Name, out uniqueId);
             Respond(code, request, 0, null, null);

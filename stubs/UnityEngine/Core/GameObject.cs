@@ -112,8 +112,22 @@ namespace UnityEngine
                     return false;
                 }
                 var parent = transformComponent.parent;
-                return parent == null || parent.gameObject.activeInHierarchy;
+                return parent == null ? !isPrefab : parent.gameObject.activeInHierarchy;
             }
+        }
+
+        bool isPrefab;
+
+        /// <summary>
+        /// Stand-in control: makes a built object a prefab asset, as the engine keeps prefabs: outside
+        /// every scene, never awake or updated, found by no search; Instantiate makes live copies.
+        /// </summary>
+        public static GameObject MakePrefab(GameObject root)
+        {
+            root.transform.SetParent(null, false);
+            root.isPrefab = true;
+            root.MoveToScene(Scene.DontDestroyOnLoadScene);
+            return root;
         }
 
         public void SetActive(bool value)

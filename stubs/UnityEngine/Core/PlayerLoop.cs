@@ -1,5 +1,5 @@
 // Stand-in for the engine's frame loop, which only the start (stubs/Player) and tests drive:
-// Step(deltaTime) runs one frame (Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate,
+// Step(deltaTime) runs one frame (Start, FixedUpdate, Update, work posted to the main thread, Invoke, coroutines, LateUpdate,
 // end-of-frame coroutines, deferred Destroy) and advances Time; Run loops until Application.Quit.
 using System;
 using System.Collections;
@@ -54,6 +54,18 @@ namespace UnityEngine
         /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds.</summary>
         public static void Step(float deltaTime)
         {
+            // during the frame the engine's context is the thread's (UnitySynchronizationContext)
+            var outerContext = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(UnitySynchronizationContext.Instance);
+            try {
+                StepFrame(deltaTime);
+            } finally {
+                SynchronizationContext.SetSynchronizationContext(outerContext);
+            }
+        }
+
+        static void StepFrame(float deltaTime)
+        {
             Time.Advance(deltaTime);
             Input.NextFrame();
             if (BeforeFrame != null) {
@@ -77,6 +89,7 @@ namespace UnityEngine
                 CallAll("FixedUpdate");
             }
             CallAll("Update");
+            UnitySynchronizationContext.Instance.ExecuteTasks();
             RunInvokes();
             ResumeCoroutines(false);
             CallAll("LateUpdate");
@@ -339,6 +352,7 @@ namespace UnityEngine
                 frameStartActions.Clear();
             }
             fixedAccumulator = 0f;
+            UnitySynchronizationContext.Instance.Clear();
             Time.Reset();
             Application.QuitRequested = false;
             SceneManager.Reset();

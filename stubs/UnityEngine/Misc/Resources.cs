@@ -108,8 +108,8 @@ namespace UnityEngine
                 return null;
             }
             if (type == typeof(GameObject)) {
-                // stands for a prefab: an empty object (the engine keeps prefabs out of the scenes; this one sits in the current scene)
-                return new GameObject(name);
+                // stands for a prefab: an empty object kept out of the scenes, as the engine keeps prefabs
+                return GameObject.MakePrefab(new GameObject(name));
             }
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract) {
                 var so = ScriptableObject.CreateInstance(type);
@@ -117,7 +117,7 @@ namespace UnityEngine
                 return so;
             }
             if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) {
-                return new GameObject(name).AddComponent(type);
+                return GameObject.MakePrefab(new GameObject(name)).AddComponent(type);
             }
             if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract) {
                 var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
