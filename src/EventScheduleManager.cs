@@ -1,4 +1,3 @@
-using Tal.TalGame;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +6,6 @@ using PrilaRia;
 using TalGameCommon.Data;
 using TalGameCommon.Utils;
 using UnityEngine;
-using UnityUI;
 using static TalGameCommon.Utils.Tr;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using ExitGames.Client.Photon;
-using Photon;
 using Tal;
 using UnityEngine;
 using UnityUI;

@@ -346,8 +346,8 @@ public class InputReader : UKUnitySingletonManuallyCreated<InputReader>
 		{
 			TargetPreview.TargetPreviewMode mode =
 					skillCastStatus.CalculateRemainingCooldown(UKUnitySingletonManuallyCreated<Game>.Instance.GameTimeLocalExtrapolated) > 0 ?
-					TargetPreview.TargetPreviewMode.COOLDOWN :
-					TargetPreview.TargetPreviewMode.READY;
+					TargetPreview.TargetPreviewMode.AIMING_WHILE_ON_COOLDOWN :
+					TargetPreview.TargetPreviewMode.AIMING;
 
             // In the casting state the preview shows CASTING regardless of the cooldown.
             TargetPreview.TargetPreviewMode mode2 = this.mode == ModeType.CASTING ? TargetPreview.TargetPreviewMode.CASTING : mode;

@@ -455,7 +455,7 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
             Tr._("MENU.CANCEL"),
             () => {
                 Buy();
-            });
+            }, null);
     }
 
     /// <seealso cref="UKMessenger.AddListener(string,UnityEngine.GameObject,UKCallback)"/>

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UKCommuncation;
-using UKCommuncation.DataStores;
 using UnityEngine;
 
 public class SetMouseCursor : UKUnitySingletonManuallyCreated<SetMouseCursor> {

@@ -241,6 +241,24 @@ public static class UKExtensions
     }
 
     /// <summary>
+    /// The items in brackets, separated by commas, e.g. "[head, torso]" (or "null"), for logs and
+    /// keys made of a list's contents.
+    /// </summary>
+    public static string ContentToString<T>(this IEnumerable<T> items)
+    {
+        if (items == null)
+        {
+            return "null";
+        }
+        var texts = new List<string>();
+        foreach (var item in items)
+        {
+            texts.Add(item == null ? "null" : item.ToString());
+        }
+        return "[" + string.Join(", ", texts.ToArray()) + "]";
+    }
+
+    /// <summary>
     /// Sets the sprite's colour unless it is already within epsilon of it (compared as RGBA
     /// vectors), like UnityUIHelper.SetColor.
     /// </summary>
@@ -255,6 +273,17 @@ public static class UKExtensions
         if (Vector4.Distance(a, b) > epsilon)
         {
             sprite.color = color;
+        }
+    }
+
+    /// <summary>
+    /// Calls action for each element in order, e.g. to add each triangle of a list to a mesh.
+    /// </summary>
+    public static void Foreach<T>(this IEnumerable<T> items, System.Action<T> action)
+    {
+        foreach (T item in items)
+        {
+            action(item);
         }
     }
 

@@ -36,6 +36,14 @@ public static class UKMathHelper
     }
 
     /// <summary>
+    /// Maps a game time (double) onto a float range, e.g. the elapsed fraction 0..1 of a cast.
+    /// </summary>
+    public static float MapIntoRange(this double v, double fromMin, double fromMax, float toMin, float toMax)
+    {
+        return (float)MapIntoRange(v, fromMin, fromMax, (double)toMin, (double)toMax);
+    }
+
+    /// <summary>
     /// Moves current towards target by at most maxDelta, without overshooting.
     /// </summary>
     public static double MoveTowards(double current, double target, double maxDelta)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using TalGameCommon.Utils;
-using UnityUtils;
 
 /// <summary>
 /// Invitation banner; hidden until SetInvite is called and hidden again after an answer.

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UnityUtils;
 using TalGameCommon.Utils;
 using TalGameCommon.Data.Clan;
 using PrilaRia;

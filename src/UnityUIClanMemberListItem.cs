@@ -1,4 +1,3 @@
-using UnityUtils;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

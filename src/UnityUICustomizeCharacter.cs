@@ -92,7 +92,7 @@ public class UnityUICustomizeCharacter : MonoBehaviour {
 						}
 
 						container.SelectionList._debugList = l;
-						container.SelectionList.List = l;
+						container.SelectionList.List.set = l;
 
 						// An empty group hides both its title and its list. Nothing here shows
 						// them again once hidden.

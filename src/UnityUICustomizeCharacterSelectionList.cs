@@ -8,7 +8,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using static Promises.UnityEnumeratorPromiseExtensions;
 using static Promises.PromisesExtensions;
-using static renvelia.limdor.AsyncExtensions;
 using TalGameCommon;
 using TalGameCommon.Utils;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using PrilaRia;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using TalGameCommon.Data.Item;

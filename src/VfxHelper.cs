@@ -2,8 +2,6 @@ using System.Collections;
 using PrilaRia;
 using UnityEngine;
 
-using Art;
-using Combat;
 using UnityEngine.Audio;
 using log4net;
 using TalGameCommon.Data;

@@ -18,7 +18,7 @@ namespace PrilaRia
             return defaultValue;
         }
 
-        public static int GetInt(this EventData ev, ParameterCode code, int defaultValue)
+        public static int GetInt(this EventData ev, ParameterCode code, int defaultValue = 0)
         {
             object val;
             // Unboxing needs an exact boxed int, so a byte or long throws. The same holds for
@@ -32,7 +32,7 @@ namespace PrilaRia
             return ev.Parameters.TryGetValue((byte) code, out val) ? (float) val : defaultValue;
         }
 
-        public static string GetString(this EventData ev, ParameterCode code, string defaultValue)
+        public static string GetString(this EventData ev, ParameterCode code, string defaultValue = null)
         {
             object val;
             return ev.Parameters.TryGetValue((byte) code, out val) ? (string) val : defaultValue;

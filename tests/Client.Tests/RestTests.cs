@@ -19,7 +19,7 @@ namespace Client.Tests
     /// Api clients the menus create in place), against the REST stand-in started in-process.
     /// </summary>
     [Collection("engine")]
-    public class RestTests : IDisposable
+    public partial class RestTests : IDisposable
     {
         const string Password = "secret1";
 
@@ -58,6 +58,7 @@ namespace Client.Tests
             {
                 Environment.SetEnvironmentVariable(service.Key, prefix != null ? prefix + service.Value : null);
             }
+            Environment.SetEnvironmentVariable("CLUSTER_GROUP", prefix != null ? "local" : null);  // the stand-in's cluster
         }
 
         static T Make<T>() where T : Component
@@ -165,7 +166,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J05_MailCountsOnceItsLinkWasFollowed()
+        public async System.Threading.Tasks.Task J05_MailCountsOnceItsLinkWasFollowed()
         {
             Scene();
             var session = SignedUp("alice");
@@ -177,7 +178,7 @@ namespace Client.Tests
 
             using (var http = new HttpClient())
             {
-                http.GetStringAsync(state.Outbox.Single().Text).Wait();
+                await http.GetStringAsync(state.Outbox.Single().Text);  // the player follows the mailed link
             }
             Assert.True(Await(EmailRestApi.Instance.HasEmail(session)));
         }

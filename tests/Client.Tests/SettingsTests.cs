@@ -148,7 +148,9 @@ namespace Client.Tests
             string announced = null;
             UKMessenger.AddListener<string>("translation.language", translation.gameObject, lang => announced = lang);
             translation.DontDownload = false;
-            translation.LoadLanguage("fr", false);  // what the language list's Select calls
+            var row = new GameObject("LanguageRow").AddComponent<UnityUISelectLanguageListItem>();
+            row.Entry = new UnityUISelectLanguageList.Entry { Id = "fr", Name = "fr" };
+            row.Select();
             StepUntil(() => announced == "fr");
             Assert.Equal("Oui (serveur)", Tr._("INGAME_UI.YES"));
             Assert.Equal("Season", Tr._("MENU.SEASON"));

@@ -439,7 +439,7 @@ namespace ExitGames.Client.Photon
                 BinaryReader body;
                 while (Protocol.ReadFrame(conn.Stream, out type, out body))
                 {
-                    Interlocked.Add(ref bytesIn, body.BaseStream.Length + 4);
+                    Interlocked.Add(ref bytesIn, body.BaseStream.Length + 5);
                     var item = new Incoming { Connection = conn, Type = type };
                     switch (type)
                     {

@@ -1,6 +1,6 @@
 // Stand-in for the Photon client SDK's wire protocol, not a copy of it: a small binary protocol
 // over TCP, spoken by the PhotonPeer stand-in (stubs/Libs/Photon) and the game-server stand-in
-// (stubs/Server/Game/Protocol.cs is a symbolic link to this file, so both compile the same source).
+// (stubs/Server/Server.csproj compiles this same file).
 //
 // A frame is: int32 length of the rest (little-endian), one MessageType byte, the body.
 // Bodies:

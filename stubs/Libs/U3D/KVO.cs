@@ -84,6 +84,11 @@ namespace U3D.KVO
             get { return items; }
         }
 
+        public int Count
+        {
+            get { return items.Count; }
+        }
+
         /// <summary>
         /// Calls observer with the old and the new list on each change, for as long as owner
         /// lives.

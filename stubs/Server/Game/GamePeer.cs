@@ -99,15 +99,6 @@ namespace Server
             }
         }
 
-        /// <summary>
-        /// Tells the client why it is disconnected, then closes the connection.
-        /// </summary>
-        internal void Disconnect(DisconnectReason reason)
-        {
-            Send(Protocol.Frame(MessageType.Disconnect, w => w.Write((byte)reason)));
-            Close();
-        }
-
         public void SendEvent(EventCode code, Dictionary<byte, object> parameters)
         {
             Send(Protocol.Frame(MessageType.Event, w =>

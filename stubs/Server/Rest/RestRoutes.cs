@@ -183,7 +183,7 @@ namespace Server
             if (is_("GET products token")) return state.Read(session, a => a.MarketplaceToken);
             if (is_("DELETE products token"))
             {
-                state.Change(state.Read(session, a => a.Name), a => a.MarketplaceToken = "");
+                state.Read(session, a => a.MarketplaceToken = "");
                 return NoContent;
             }
             if (is_("GET products connected")) return state.Read(session, a => a.IsMarketplaceConnected);

@@ -17,7 +17,16 @@ namespace UnityEngine
         public static readonly List<string> OpenedUrls = new List<string>();
 
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
-        public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "client-persistent");
+        static string persistentPath = Path.Combine(Path.GetTempPath(), "client-persistent");
+
+        /// <summary>A folder that exists, as the engine guarantees.</summary>
+        public static string persistentDataPath {
+            get {
+                Directory.CreateDirectory(persistentPath);
+                return persistentPath;
+            }
+            set { persistentPath = value; }
+        }
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data", "StreamingAssets");
         public static string productName { get; set; } = "Client";
         public static string companyName { get; set; } = "Company";

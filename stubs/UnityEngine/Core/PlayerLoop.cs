@@ -86,7 +86,9 @@ namespace UnityEngine
             while (fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f && fixedSteps < 5) {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 ++fixedSteps;
+                Time.InFixedStep = true;
                 CallAll("FixedUpdate");
+                Time.InFixedStep = false;
             }
             CallAll("Update");
             UnitySynchronizationContext.Instance.ExecuteTasks();
@@ -364,7 +366,15 @@ namespace UnityEngine
         static readonly Stopwatch clock = Stopwatch.StartNew();
 
         public static float time { get; private set; }
-        public static float deltaTime { get; private set; }
+        static float frameDeltaTime;
+
+        /// <summary>Inside FixedUpdate the engine answers the fixed step.</summary>
+        internal static bool InFixedStep;
+
+        public static float deltaTime {
+            get { return InFixedStep ? fixedDeltaTime : frameDeltaTime; }
+            private set { frameDeltaTime = value; }
+        }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }

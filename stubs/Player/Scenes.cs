@@ -1,0 +1,323 @@
+// Part of the start (stubs/Player): the scenes the client loads, which are not written, made as
+// builders (SceneManager.RegisterBuilder) holding the objects the code looks up and the field
+// values a scene would give them. "Bootstrap" is the first scene; it loads Menu
+// (Bootstrap.SceneToLoad), the menu loads "parallax", Loader loads World and IngameUI, and
+// UnityUILoader loads "unityUI".
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using static Player.SceneObjects;
+
+namespace Player
+{
+    public static class Scenes
+    {
+        public const string First = "Bootstrap";
+
+        /// <summary>
+        /// The menu's screens (with their CanvasGroup) and popups, for the console to report.
+        /// </summary>
+        public static readonly List<CanvasGroup> Screens = new List<CanvasGroup>();
+        public static readonly List<GameObject> Popups = new List<GameObject>();
+
+        public static void Register()
+        {
+            SceneManager.RegisterBuilder(First, Bootstrap);
+            SceneManager.RegisterBuilder("Menu", Menu);
+            SceneManager.RegisterBuilder("parallax", () => Obj("Parallax"));
+            SceneManager.RegisterBuilder("World", World);
+            SceneManager.RegisterBuilder("IngameUI", IngameUI);
+            SceneManager.RegisterBuilder("unityUI", WindowsUI);
+        }
+
+        private static void Bootstrap()
+        {
+            var splash = Obj("BootstrapSplash");
+            var boot = Script(Obj("Bootstrap"), "Bootstrap");
+            Set(boot, "RunInBackground", true);
+            Set(boot, "FpsLimit", 60);
+            Set(boot, "SceneToLoad", "Menu");
+            Set(boot, "DestroyAfterLoading", new[] { splash });
+            Script(Obj("Log4NetManager"), "Log4NetManager");
+            Script(Obj("Tracking"), "Tracking");
+        }
+
+        /// <summary>
+        /// The singletons of the start and the out-of-game menu. ClientConfig comes first: the
+        /// others read its settings in their Start.
+        /// </summary>
+        private static void Menu()
+        {
+            Script(Obj("ClientConfig"), "ClientConfig");
+            var services = Obj("Services");
+            var singletons = new Dictionary<string, Component>();
+            foreach (var name in new[] {
+                "PrilaRia.GameListener", "PrilaRia.Game", "Session", "NewSession", "InvokeManager",
+                "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
+                "DataServicePing", "DataServiceServers", "DataServiceCustomizations", "DataServiceChallenges", "DataServiceMoveItem",
+                "GlobalBalancing", "Items", "Skills", "Translation", "UnityUISprites", "UnityUITemplates",
+                "AudioSetup", "AudioManager", "AudioController", "InputManager", "InputMode", "GlobalHotkeys",
+                "UnityUIScreenManager", "UnityUILoader", "BotCheck" })
+            {
+                singletons[name] = Script(Obj(name, services.transform), name);
+            }
+            // the language loads at start; the --dork flag turns that off
+            Set(singletons["Translation"], "IsDorkDork", false);
+            var loader = Script(Obj("Loader", services.transform), "Loader");
+            Set(loader, "WorldScene", "World");
+            Set(loader, "UiScene", "IngameUI");
+
+            Obj("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
+            var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
+            var fader = Script(Obj("AudioMixerSnapshotFader", services.transform), "AudioMixerSnapshotFader");
+            Set(fader, "Mixer", mixer);
+            Set(fader, "FadeTime", 0.5f);
+            Set(fader, "DefaultSnapshot", mixer.FindSnapshot("Menu"));
+
+            var canvas = Obj("MenuCanvas");
+            canvas.AddComponent<Canvas>();
+            var ui = canvas.transform;
+
+            var navigation = Obj("AccountMenu", ui);
+            var accountMenu = Script(navigation, "UnityUIAccountMenu");
+            foreach (var text in new[] { "Name", "Title", "CharacterCount", "FameCount", "UnlockCount", "ChallengesCount", "CustomizeCount" })
+            {
+                Set(accountMenu, text, Label(text, navigation.transform));
+            }
+            Set(accountMenu, "Profile", Obj("Profile", navigation.transform).AddComponent<Image>());
+            Set(accountMenu, "Character", TriggerBtn("Characters", navigation.transform, "CLICK_MAIN_CHAR"));
+            Set(accountMenu, "Challenge", TriggerBtn("Challenges", navigation.transform, "CLICK_MAIN_CHALLENGES"));
+            Set(accountMenu, "Customize", TriggerBtn("Customize", navigation.transform, "CLICK_MAIN_CUSTOMIZE"));
+            Set(accountMenu, "ChallengesBadge", Obj("ChallengesBadge", navigation.transform));
+            Set(accountMenu, "CustomizeBadge", Obj("CustomizeBadge", navigation.transform));
+
+            var screens = new[] {
+                MenuScreen("SPLASH", ui), MenuScreen("LOGIN", ui), MenuScreen("REGISTER", ui), MenuScreen("LOGIN_STEAM", ui),
+                MenuScreen("MAILCHECK", ui), MenuScreen("MAIN_CHAR", ui), MenuScreen("MAIN_CHALLENGE", ui), MenuScreen("MAIN_CUSTOMIZE", ui),
+                MenuScreen("CHAR_CREATION", ui), MenuScreen("SERVERLIST", ui), MenuScreen("CONNECTING", ui), MenuScreen("LOADING", ui),
+                MenuScreen("RECONNECTING", ui)
+            };
+            Script(screens[0].gameObject, "UnityUIScreenSplash");
+            Login(screens[1].transform);
+            Register(screens[2].transform);
+            MailCheck(screens[4].transform);
+            Characters(screens[5].transform);
+            Set(accountMenu, "CustomizeCharacter", Script(screens[7].gameObject, "UnityUICustomizeCharacter"));
+            CharacterCreation(screens[8].transform);
+            ServerList(screens[9].transform);
+            TriggerBtn("Cancel", screens[12].transform, "CANCEL");
+            foreach (var s in screens)
+            {
+                TriggerBtn("Quit", s.transform, "QUIT");
+            }
+
+            var menu = Script(Obj("OutOfGameMenu"), "OutOfGameMenu");
+            Set(menu, "Screens", System.Array.ConvertAll(screens, s => s.gameObject.GetComponent("UnityUIScreen")));
+            Set(menu, "MainNavigation", accountMenu);
+            Set(menu, "MixerSnapshotMenu", mixer.FindSnapshot("Menu"));
+            Set(menu, "MixerSnapshotIngame", mixer.FindSnapshot("Ingame"));
+
+            var popup = Obj("Popup", ui);
+            popup.AddComponent<CanvasGroup>();
+            Window(popup);
+            var popupScript = Set(Set(Script(popup, "UnityUIPopup"), "Textbox", Label("Text", popup.transform)), "Message", "popup.show");
+            OnClick(Btn("Close", popup.transform), popupScript, "ClosePopup");
+            if (popupScript != null)
+            {
+                Popups.Add(popup);
+            }
+            var yesNo = Obj("PopupYesNo", ui);
+            Window(yesNo);
+            var yesNoScript = Script(yesNo, "UnityUIPopupYesNo");
+            Set(yesNoScript, "Title", Label("Title", yesNo.transform));
+            Set(yesNoScript, "Textbox", Label("Text", yesNo.transform));
+            Set(yesNoScript, "ButtonYes", Btn("Yes", yesNo.transform));
+            Set(yesNoScript, "ButtonNo", Btn("No", yesNo.transform));
+            if (yesNoScript != null)
+            {
+                Popups.Add(yesNo);
+            }
+        }
+
+        /// <summary>
+        /// The window a popup sizes and places (UnityUIWindow and its UnityUIProperties).
+        /// </summary>
+        private static void Window(GameObject go)
+        {
+            var window = Script(go, "UnityUIWindow");
+            Set(window, "WindowRect", go.GetComponent<RectTransform>());
+            Set(window, "Title", Label("WindowTitle", go.transform));
+            Set(window, "Properties", Script(go, "UnityUIProperties"));
+        }
+
+        /// <summary>
+        /// A UnityUIScreen shown in the menu state of that name.
+        /// </summary>
+        private static CanvasGroup MenuScreen(string state, Transform ui)
+        {
+            var go = Obj("Screen" + state, ui);
+            var group = go.AddComponent<CanvasGroup>();
+            if (Set(Set(Script(go, "UnityUIScreen"), "State", state), "canvas", group) != null)
+            {
+                Screens.Add(group);
+            }
+            return group;
+        }
+
+        private static void Login(Transform screen)
+        {
+            var login = Script(Btn("Login", screen).gameObject, "UnityUISessionLogin");
+            var username = Field("Username", screen);
+            Set(login, "Username", username);
+            Set(login, "Password", Field("Password", screen));
+            Set(Script(Btn("ResetPassword", screen).gameObject, "UnityUISessionResetPassword"), "Username", username);
+            TriggerBtn("Register", screen, "SHOW_REGISTER");
+        }
+
+        private static void Register(Transform screen)
+        {
+            var register = Script(screen.gameObject, "UnityUISessionRegister");
+            Set(register, "Register", Btn("Register", screen));
+            foreach (var field in new[] { "Username", "Password", "PasswordAgain", "Key" })
+            {
+                Set(register, field, Field(field, screen));
+            }
+            TriggerBtn("Cancel", screen, "CANCEL");
+        }
+
+        private static void MailCheck(Transform screen)
+        {
+            var check = Script(screen.gameObject, "UnityUIMailCheck");
+            Set(check, "InputMail0", Field("Mail", screen));
+            Set(check, "InputMail1", Field("MailAgain", screen));
+            Set(check, "ToggleNewsletterAlpha", Obj("NewsletterAlpha", screen).AddComponent<Toggle>());
+            Set(check, "ToggleNewsletterAll", Obj("NewsletterAll", screen).AddComponent<Toggle>());
+            Set(check, "Panel", Obj("NoMailPanel", screen));
+            OnClick(Btn("Send", screen), check, "SendVerification");
+            TriggerBtn("Cancel", screen, "CANCEL");
+        }
+
+        /// <summary>
+        /// The seasons table: a row per cluster holding its characters table, a slot per
+        /// character, free slot or slot to buy.
+        /// </summary>
+        private static void Characters(Transform screen)
+        {
+            var slot = Obj("Character");
+            slot.AddComponent<RectTransform>();
+            var character = Script(slot, "UnityUIClusterCharacter");
+            Set(character, "TextName", Label("Name", slot.transform));
+            Set(character, "TextServer", Label("Server", slot.transform));
+            var panelCharacter = Obj("PanelCharacter", slot.transform);
+            var panelEmpty = Obj("PanelEmpty", slot.transform);
+            var panelBuy = Obj("PanelBuy", slot.transform);
+            Set(character, "PanelCharacter", panelCharacter);
+            Set(character, "PanelCharacterNotification", Obj("PanelNotification", slot.transform));
+            Set(character, "PanelEmpty", panelEmpty);
+            Set(character, "PanelBuy", panelBuy);
+            Set(character, "Notification", Obj("Notification", slot.transform).AddComponent<Toggle>());
+            var play = Btn("Play", panelCharacter.transform);
+            var queue = Btn("Queue", panelCharacter.transform);
+            Set(character, "ButtonPlay", play);
+            Set(character, "ButtonQueue", queue);
+            OnClick(play, character, "Join");
+            OnClick(queue, character, "Join");
+            OnClick(Btn("Delete", panelCharacter.transform), character, "Delete");
+            OnClick(Btn("Create", panelEmpty.transform), character, "Create");
+            Btn("Buy", panelBuy.transform);
+
+            var row = Obj("Cluster");
+            row.AddComponent<RectTransform>();
+            var characters = Script(row, "UnityUIClusterCharactersTable");
+            Set(characters, "TitelBar", Label("Title", row.transform));
+            Set(characters, "ContentRect", Obj("Content", row.transform).GetComponent<RectTransform>());
+            Set(characters, "ContentTemplate", GameObject.MakePrefab(slot));
+
+            var clusters = Script(screen.gameObject, "UnityUIClustersTable");
+            Set(clusters, "ContentRect", Obj("Content", screen).GetComponent<RectTransform>());
+            Set(clusters, "ContentTemplate", GameObject.MakePrefab(row));
+        }
+
+        private static void CharacterCreation(Transform screen)
+        {
+            var create = Script(screen.gameObject, "UnityUICreateCharacter");
+            Set(create, "InputFields", new[] { Field("CharacterName", screen) });
+            OnClick(Btn("Create", screen), create, "CreateCharacter");
+            TriggerBtn("Cancel", screen, "CANCEL");
+        }
+
+        /// <summary>
+        /// The chosen server (at first the best one) with its Join button, and the cluster's
+        /// servers to choose from (a row's Choose makes it the chosen one).
+        /// </summary>
+        private static void ServerList(Transform screen)
+        {
+            var view = Obj("Server", screen);
+            var chosen = Script(view, "UnityUIClusterServer");
+            ServerFields(chosen, view.transform, "Join", "Queue");
+            OnClick(view.transform.Find("Join").GetComponent<Button>(), chosen, "Join");
+            OnClick(view.transform.Find("Queue").GetComponent<Button>(), chosen, "Join");
+            Set(chosen, "ServerList", Obj("ServerListPanel", view.transform));
+
+            var row = Obj("ServerRow");
+            row.AddComponent<RectTransform>();
+            ServerFields(Script(row, "UnityUIClusterServer"), row.transform, "Choose", "ChooseQueue");
+            var table = Script(Obj("Table", view.transform), "UnityUIClusterServersTable");
+            Set(table, "BestServer", chosen);
+            Set(table, "ContentRect", Obj("Content", view.transform).GetComponent<RectTransform>());
+            Set(table, "ContentTemplate", GameObject.MakePrefab(row));
+            TriggerBtn("Back", screen, "CANCEL");
+        }
+
+        private static void ServerFields(Component server, Transform go, string join, string queue)
+        {
+            Set(server, "TextName", Label("Name", go));
+            Set(server, "TextPing", Label("Ping", go));
+            Set(server, "TextPrimeTime", Label("PrimeTime", go));
+            Set(server, "ButtonJoin", Btn(join, go));
+            Set(server, "ButtonQueue", Btn(queue, go));
+        }
+
+        /// <summary>
+        /// The world: InGameRoot (the loader waits for it), the map spawner and the managers of the
+        /// bodies, entities and events in it. Their fields keep the scene's defaults.
+        /// </summary>
+        private static void World()
+        {
+            Script(Obj("InGameRoot"), "InGameRoot");
+            foreach (var name in new[] {
+                "MapSpawner", "MapCurrent", "GameTime", "BodyManager", "StaticManager", "ProjectileManager",
+                "LocalControlledManager", "LocalControlled", "InputReader", "GameEventManager", "InteractionManager",
+                "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
+                "EventScheduleManager", "RaycastToEntity", "DevTools", "DataServiceClans", "DataServiceDataStore",
+                "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
+            {
+                Script(Obj(name), name);
+            }
+        }
+
+        /// <summary>
+        /// The in-game interface: the window managers, chat and console; its Logout button takes
+        /// the player back to the menu (QUIT).
+        /// </summary>
+        private static void IngameUI()
+        {
+            var canvas = Obj("IngameCanvas");
+            canvas.AddComponent<Canvas>();
+            foreach (var name in new[] {
+                "UnityUIWindowManager", "GeneralWindowManager", "ItemContainerManager", "UnityUIItemContainerWindowManager",
+                "UnityUIGameInterface", "UnityUIChat", "UnityUICommandConsole" })
+            {
+                Script(Obj(name, canvas.transform), name);
+            }
+            TriggerBtn("Logout", canvas.transform, "QUIT");
+        }
+
+        private static void WindowsUI()
+        {
+            Obj("WindowsCanvas").AddComponent<Canvas>();
+        }
+    }
+}

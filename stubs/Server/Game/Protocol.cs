@@ -1,1 +1,0 @@
-../../Libs/Photon/Protocol.cs

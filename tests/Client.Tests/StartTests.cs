@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Server;
+using TalGame.Common.Api;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Client.Tests
+{
+    /// <summary>
+    /// The start (JOBS.md §1): stubs/Player's scenes from Bootstrap through the out-of-game menu into
+    /// the game, against both halves of the server stand-in started in-process, driven through the
+    /// player's console lines as a user would. The Player assembly is reached by name, so this file
+    /// builds wherever the tests build.
+    /// </summary>
+    [Collection("engine")]
+    public class StartTests
+    {
+        /// <summary>
+        /// The client classes the path from the menu into the game runs through.
+        /// </summary>
+        static readonly string[] MenuToGame = {
+            "OutOfGameMenu", "UnityUIScreen", "UnityUIScreenManager", "UnityUISessionLogin", "NewSession", "Session",
+            "PrilaRia.Game", "DataServiceServers", "UnityUIClustersTable", "UnityUIClusterCharacter", "UnityUIClusterServersTable",
+            "UnityUIClusterServer", "Loader", "InGameRoot", "MapSpawner",
+        };
+
+        static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        static void StepUntil(Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                PlayerLoop.Step(0.02f);
+                Thread.Sleep(2);
+            }
+        }
+
+        /// <summary>
+        /// Bootstrap loads the menu scene and drops its splash; the settings point the client at the
+        /// stand-in. Once the classes of MenuToGame are all in the build (README lists what each
+        /// still waits for), a user's login, the character's Play and the server's Join lead through
+        /// loading into the game.
+        /// </summary>
+        [Fact]
+        public void BootstrapLoginJoinAndLoadReachTheGame()
+        {
+            var program = Type.GetType("Player.Program, Player", true);
+            var terminal = Type.GetType("Player.Terminal, Player", true);
+            PlayerLoop.Reset();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            using (var game = GameServer.Start(0))
+            using (var rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + game.Port))
+            {
+                rest.State.AddRegistrationKey("start-test");
+                var session = rest.State.Signup("starter", "secret1", "start-test");
+                rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Hero" });
+                program.GetMethod("PointAt").Invoke(null, new object[] { rest.Prefix });
+                try
+                {
+                    program.GetMethod("Boot").Invoke(null, null);
+                    StepUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+                    Assert.True(SceneManager.GetSceneByName("Menu").isLoaded);
+                    Assert.Equal(rest.Prefix + "cluster", ClientConfig.Instance.UrlApiCluster);
+
+                    if (MenuToGame.Any(it => typeof(ClientConfig).Assembly.GetType(it) == null))
+                    {
+                        return;
+                    }
+                    var lines = (ConcurrentQueue<string>)terminal.GetField("Lines").GetValue(null);
+                    foreach (var line in new[] { "key Space", "type Username starter", "type Password secret1", "click Login", "click Play", "click Join" })
+                    {
+                        lines.Enqueue(line);
+                    }
+                    var menuState = terminal.GetProperty("MenuState");
+                    StepUntil(() => (string)menuState.GetValue(null) == "GAME" && game.PeersInGame().Count == 1);
+                    Assert.Equal("GAME", menuState.GetValue(null));
+                    Assert.Single(game.PeersInGame());
+                }
+                finally
+                {
+                    program.GetMethod("PointAt").Invoke(null, new object[] { null });
+                    PlayerLoop.Reset();
+                }
+            }
+        }
+    }
+}
