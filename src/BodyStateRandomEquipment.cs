@@ -1,5 +1,4 @@
 using System.Collections;
-using UKDatastructures;
 using TalGameCommon.Data;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using UKDatastructures;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -77,7 +77,7 @@ public class Bot : MonoBehaviour
 		});
 
 		UKUnitySingletonManuallyCreated<Game>.Instance.MessageBus.AddListener(
-			LocalEventCode.Chat,
+			EventCode.Chat,
 			gameObject,
 			delegate(ExitGames.Client.Photon.EventData msg)
 		{

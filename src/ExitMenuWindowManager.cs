@@ -1,7 +1,5 @@
 using ExitGames.Client.Photon;
-using Tal;
 using UnityEngine;
-using UnityUI;
 using static TalGameCommon.Utils.Tr;
 
 /// <summary>

@@ -1,3 +1,4 @@
+using PrilaRia;
 using UnityEngine;
 using TalGameCommon.Game.Helpers;
 using TalGameCommon.Data.Scripting;

@@ -36,9 +36,9 @@ public class LinkVfxToChar : MonoBehaviour {
         {
             foreach (var body in m_BodyParts)
             {
-                // A part of type None follows the entity itself, never a bone, and never with
+                // A part of type BODY follows the entity itself, never a bone, and never with
                 // rotateOnce.
-                if (body.m_BodyPartType == BodyParts.BodyPartType.None)
+                if (body.m_BodyPartType == BodyParts.BodyPartType.BODY)
                     VfxHelper.LinkToEntity(body.m_Vfx, param, m_bPosition, m_bRotation, false);
                 else
                     VfxHelper.LinkToBodyPart(body.m_Vfx, param, body.m_BodyPartType, m_bPosition, m_bRotation);

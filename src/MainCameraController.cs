@@ -1,5 +1,3 @@
-using UKCommuncation;
-using UKCommuncation.DataStores;
 using UnityEngine;
 
 public class MainCameraController : UKUnitySingletonManuallyCreated<MainCameraController> {

@@ -1,4 +1,3 @@
-using Magicolo;
 using TalGameCommon.Data;
 using UnityEngine;
 

@@ -1,10 +1,6 @@
 using System.Collections.Generic;
-using UKDatastructures;
-using UKOscillators;
-using UKUI;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 
 /// <summary>
 /// Tints the overlay graphics from a gradient as the thirst deadline nears. The tint pulses all the
@@ -43,7 +39,7 @@ public class OverlayCameraThirst : MonoBehaviour
             }
 
             var time = UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance != null
-                ? UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
+                ? (float)UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
                 : Time.time;
             SetTime(time);
         }
@@ -52,7 +48,7 @@ public class OverlayCameraThirst : MonoBehaviour
     private bool IsBlinking()
     {
         var time = UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance != null
-            ? UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
+            ? (float)UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
             : Time.time;
         // Minutes are rounded up, so 61 seconds left counts as 2 minutes; a time past the deadline
         // is clamped to 0, which keeps the tint blinking.

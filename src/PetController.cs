@@ -72,7 +72,7 @@ public class PetController : MonoBehaviour {
                     );
 
                     // try to find a config for the given pet prefab
-                    var petPrefabconfig = Pet.GetComponentInChildren<PetConfigOverridew>();
+                    var petPrefabconfig = Pet.GetComponentInChildren<PetConfigOverride>();
                     // A per-prefab override wins only when it carries a config; otherwise the
                     // shared default applies.
                     activeConfig = petPrefabconfig != null && petPrefabconfig.Config != null ? petPrefabconfig.Config : DefaultConfig;

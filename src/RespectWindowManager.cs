@@ -77,13 +77,13 @@ public class RespectWindowManager : UKUnitySingletonManuallyCreated<RespectWindo
 		// Any previous window is closed first, so there is never more than one respect window.
 		this.CloseRespect();
 
-		var window = UnityUIWindowManager.Instance.CreateWindow(title: Tr._(this.LangRespect), help: Tr._(this.LangHelp), windowStyle: "WindowDefault", cmdId: "respect");
+		var window = UnityUIWindowManager.Instance.CreateWindow(title: Tr._(this.LangRespect), subtitle: null, help: Tr._(this.LangHelp), tmplWindow: "WindowDefault", content: null, id: "respect");
 
 		var tabContainer = window.Tabs;
 
 		var dnTemplate = Instantiate(UnityUITemplates.Instance.GetByName("RespectDonation")) as GameObject;
 		var uiprops = dnTemplate.GetComponent<UnityUIProperties>();
-		tabContainer.AddTab("tab_respect_donation", Tr._(this.LangRespectDonation), dnTemplate, setIsContentVisibleOnClick: true);
+		tabContainer.AddTab("tab_respect_donation", Tr._(this.LangRespectDonation), dnTemplate, isActive: true);
 
 		var erTemplate = Instantiate(UnityUITemplates.Instance.GetByName("RespectEarned")) as GameObject;
 		tabContainer.AddTab("tab_respect_earned", Tr._(this.LangRespectEarned), erTemplate);

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using TalGameCommon.Data.Map;
-using UKCommuncation;
-using UKCommuncation.DataStores;
 using UnityEngine;
 
 [ExecuteInEditMode]

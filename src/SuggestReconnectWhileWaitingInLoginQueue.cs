@@ -34,7 +34,7 @@ public class SuggestReconnectWhileWaitingInLoginQueue : MonoBehaviour
         var clusterId = UKUnitySingletonManuallyCreated<NewSession>.Instance.ClusterId;
         var currentServerId = UKUnitySingletonManuallyCreated<NewSession>.Instance.ServerId;
         var charId = UKUnitySingletonManuallyCreated<NewSession>.Instance.ClusterCharacterId;
-        UKUnitySingletonManuallyCreated<DataServiceServers>.Instance.GetServersByCluster(clusterId)
+        UKUnitySingletonManuallyCreated<DataServiceServers>.Instance.GetServersByCluster(clusterId, false, false)
             .Done(servers =>
             {
                 apiCluster.GetCharacters(UKUnitySingletonManuallyCreated<NewSession>.Instance.SessionId, clusterId)

@@ -126,7 +126,7 @@ public class SurvivalNotifications : MonoBehaviour
             if (bodyState != null)
             {
                 var time = UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance != null
-                    ? UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
+                    ? (float)UKUnitySingletonManuallyCreated<PrilaRia.Game>.Instance.GameTimeLocalExtrapolated
                     : Time.time;
                 var m = Mathf.CeilToInt((bodyState.ThirstUntilGameTime - time) / 60);
                 return Mathf.Max(0, m);

@@ -24,7 +24,7 @@ public class Tracking : UKUnitySingletonPersistent<Tracking> {
     /// <summary>
     /// The static entry points do nothing when no instance exists or tracking is disabled.
     /// </summary>
-    public static void Track(string relativeUrl, string actionName) {
+    public static void Track(string relativeUrl, string actionName = "") {
 		if (Instance != null && !Instance.IsTrackingDisabled) {
             Instance._Track(relativeUrl, actionName);
         }

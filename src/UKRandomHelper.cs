@@ -12,7 +12,7 @@ public static class UKRandomHelper
     /// <summary>
     /// One element chosen uniformly; default(T) for an empty sequence.
     /// </summary>
-    public static T PickRandom<T>(IEnumerable<T> items)
+    public static T PickRandom<T>(this IEnumerable<T> items)
     {
         IList<T> list = items as IList<T> ?? items.ToList();
         if (list.Count == 0)

@@ -1,4 +1,3 @@
-using DataModelUI;
 using UnityEngine;
 using UnityEngine.UI;
 

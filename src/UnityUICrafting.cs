@@ -116,7 +116,7 @@ public class UnityUICrafting : UnityUIItemContainer
         // Zero means no blueprint has been selected yet, so there is nothing to list.
         if (itemBlueprintDefinitionId > 0)
         {
-            ItemDefinition readable = Items.Instance.GetDefinitionById(itemBlueprintDefinitionId);
+            ItemDefinition readable = UKUnitySingletonManuallyCreated<Items>.Instance.GetDefinitionById(itemBlueprintDefinitionId);
 
             if (readable.Costs != null)
             {
@@ -125,7 +125,7 @@ public class UnityUICrafting : UnityUIItemContainer
                 foreach (var kvp in readable.Costs)
                 {
                     ItemDefinition itemDef =
-                        Items.Instance.FindItemDefinitionByReadableId(kvp.Key);
+                        UKUnitySingletonManuallyCreated<Items>.Instance.FindItemDefinitionByReadableId(kvp.Key);
 
                     // Counts are looked up by the definition id as a string, matching how the
                     // contributions list keys its items.
@@ -166,7 +166,7 @@ public class UnityUICrafting : UnityUIItemContainer
 
         itemBlueprintDefinitionId = itemDefinitionId;
 
-        ItemDefinition itemBlueprintDefinition = Items.Instance.GetDefinitionById(itemDefinitionId);
+        ItemDefinition itemBlueprintDefinition = UKUnitySingletonManuallyCreated<Items>.Instance.GetDefinitionById(itemDefinitionId);
 
         recipe = GlobalBalancing.Instance.ItemRecipes.FindById(itemBlueprintDefinition.LinkedRecipeId);
 
@@ -252,11 +252,11 @@ public class UnityUICrafting : UnityUIItemContainer
                 {
                     if (costs.ContainsKey(part.CostsItemDefinitionId))
                     {
-                        ItemDefinition itemBlueprint = Items.Instance.GetDefinitionById(itemBlueprintDefinitionId);
+                        ItemDefinition itemBlueprint = UKUnitySingletonManuallyCreated<Items>.Instance.GetDefinitionById(itemBlueprintDefinitionId);
                         // The blueprint's Provides names the crafted item, whose empty base stats
                         // for its weapon or armor type are the baseline the shown values are
                         // measured against.
-                        ItemDefinition itemInstance = Items.Instance.GetDefinitionByIniFileId(itemBlueprint.Provides);
+                        ItemDefinition itemInstance = UKUnitySingletonManuallyCreated<Items>.Instance.GetDefinitionByIniFileId(itemBlueprint.Provides);
 
                         CharacterStatsChanges ready = null;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Assets.Scripts.UI.HUD;
 using TalGameCommon;
 using Game = PrilaRia;
 

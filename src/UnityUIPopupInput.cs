@@ -92,7 +92,7 @@ public class UnityUIPopupInput : UKUnitySingletonManuallyCreated<UnityUIPopupInp
 	//         text - text, should be long
 	//         submitCall - callback to the submit button (arg0 = text from input field)
 	//         cancelCall - callback to the cancel button
-	public void Open(string id, string title, string text, System.Action<string> submitCall, System.Action cancelCall)
+	public void Open(string id, string title, string text, System.Action<string> submitCall, System.Action cancelCall = null)
 	{
 		this.id = id;
 		

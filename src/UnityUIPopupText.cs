@@ -92,7 +92,7 @@ public class UnityUIPopupText : UKUnitySingletonManuallyCreated<UnityUIPopupText
 		return id;
 	}
 
-	public void Open(string id, string title, string text, Action<string> submitCall, Action cancelCall, string initialText = "")
+	public void Open(string id, string title, string text, Action<string> submitCall, Action cancelCall = null, string initialText = "")
 	{
 		this.id = id;
 		UnityUIHelper.SetText(Title, global::TalGameCommon.Utils.Tr._(title));

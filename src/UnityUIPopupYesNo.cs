@@ -46,7 +46,7 @@ public class UnityUIPopupYesNo : UKUnitySingletonManuallyCreated<UnityUIPopupYes
 	/// <summary>
 	/// Reopening replaces the listeners and the id without calling the previous callbacks.
 	/// </summary>
-	public void Open(string id, string title, string text, string yes, string no, Action yesCall, Action noCall)
+	public void Open(string id, string title, string text, string yes, string no, Action yesCall, Action noCall = null)
 	{
 		this.id = id;
 		UnityUIHelper.SetText(Title, global::TalGameCommon.Utils.Tr._(title));

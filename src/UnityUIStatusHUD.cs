@@ -1,4 +1,3 @@
-using LitJson;
 using TalGameCommon.Data;
 using UnityEngine;
 using TMPro;
@@ -39,7 +38,7 @@ public class UnityUIStatusHUD : UKMonoBehaviour
 
 	public Color nameColor = new Color(1f, 1f, 1f, 1f);
 	UnityUIDataCharacter.DataCharacterType lastType = UnityUIDataCharacter.DataCharacterType.Self;
-	UnityUIDataCharacter.DataCharacterAlliance lastAlliance = UnityUIDataCharacter.DataCharacterAlliance.Neutral;
+	UnityUIDataCharacter.DataCharacterAlliance lastAlliance = UnityUIDataCharacter.DataCharacterAlliance.None;
 	bool lastKO = false;
 	string lastClanName = "";
 	public float WorldOffsetHead = 2.5f;

@@ -4,7 +4,6 @@ using TMPro;
 using TalGameCommon.Utils;
 using PrilaRia;
 using TalGame.Common;
-using UnityEngine.UI.Extensions;
 using UnityEngine;
 using TalGameCommon.Utils.Base;
 

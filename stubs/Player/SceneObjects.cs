@@ -50,7 +50,11 @@ namespace Player
                 return null;
             }
             var component = go.AddComponent(type);
-            FillSerializedDefaults(component);
+            foreach (var added in go.GetComponents<Component>())
+            {
+                // with the scripts its [RequireComponent] brought
+                FillSerializedDefaults(added);
+            }
             return component;
         }
 

@@ -58,19 +58,20 @@ namespace Player
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
                 "DataServicePing", "DataServiceServers", "DataServiceCustomizations", "DataServiceChallenges", "DataServiceMoveItem",
                 "GlobalBalancing", "Items", "Skills", "Translation", "UnityUISprites", "UnityUITemplates",
-                "AudioSetup", "AudioManager", "AudioController", "InputManager", "InputMode", "GlobalHotkeys",
+                "AudioSetup", "AudioManager", "AudioController", "InputMode", "GlobalHotkeys",
                 "UnityUIScreenManager", "UnityUILoader", "BotCheck" })
             {
                 singletons[name] = Script(Obj(name, services.transform), name);
             }
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
+            var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
+            Set(singletons["AudioManager"], "Mixer", mixer);
             var loader = Script(Obj("Loader", services.transform), "Loader");
             Set(loader, "WorldScene", "World");
             Set(loader, "UiScene", "IngameUI");
 
             Obj("MasterAudio").AddComponent<DarkTonic.MasterAudio.MasterAudio>();
-            var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
             var fader = Script(Obj("AudioMixerSnapshotFader", services.transform), "AudioMixerSnapshotFader");
             Set(fader, "Mixer", mixer);
             Set(fader, "FadeTime", 0.5f);
@@ -281,15 +282,26 @@ namespace Player
         }
 
         /// <summary>
-        /// The world: InGameRoot (the loader waits for it), the map spawner and the managers of the
-        /// bodies, entities and events in it. Their fields keep the scene's defaults.
+        /// The world: InGameRoot (the loader waits for it), the map spawner (off until the loader
+        /// hands it the map and turns it on), the fog of war and the managers of the bodies,
+        /// entities and events in it. Their fields keep the scene's defaults.
         /// </summary>
         private static void World()
         {
             Script(Obj("InGameRoot"), "InGameRoot");
+            var spawner = Script(Obj("MapSpawner"), "MapSpawner") as Behaviour;
+            if (spawner != null)
+            {
+                spawner.enabled = false;
+            }
+            Obj("FOWSystem").AddComponent<FOWSystem>();
+            // the control of the player's body, with the LocalControlled and InputReader it requires
+            // and the world cursor that reads
+            var local = Script(Obj("LocalControlledManager"), "LocalControlledManager");
+            Set(local != null ? local.gameObject.GetComponent("InputReader") : null, "Cursor", Obj("Cursor"));
             foreach (var name in new[] {
-                "MapSpawner", "MapCurrent", "GameTime", "BodyManager", "StaticManager", "ProjectileManager",
-                "LocalControlledManager", "LocalControlled", "InputReader", "GameEventManager", "InteractionManager",
+                "MapCurrent", "GameTime", "BodyManager", "StaticManager", "ProjectileManager",
+                "GameEventManager", "InteractionManager",
                 "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
                 "EventScheduleManager", "RaycastToEntity", "DevTools", "DataServiceClans", "DataServiceDataStore",
                 "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
@@ -299,16 +311,14 @@ namespace Player
         }
 
         /// <summary>
-        /// The in-game interface: the window managers, chat and console; its Logout button takes
-        /// the player back to the menu (QUIT).
+        /// The in-game interface: the window managers; its Logout button takes the player back to
+        /// the menu (QUIT).
         /// </summary>
         private static void IngameUI()
         {
             var canvas = Obj("IngameCanvas");
             canvas.AddComponent<Canvas>();
-            foreach (var name in new[] {
-                "UnityUIWindowManager", "GeneralWindowManager", "ItemContainerManager", "UnityUIItemContainerWindowManager",
-                "UnityUIGameInterface", "UnityUIChat", "UnityUICommandConsole" })
+            foreach (var name in new[] { "UnityUIWindowManager", "GeneralWindowManager", "ItemContainerManager", "UnityUIItemContainerWindowManager" })
             {
                 Script(Obj(name, canvas.transform), name);
             }

@@ -97,6 +97,15 @@ namespace U3D.KVO
         {
             observers.Add(owner, observer);
         }
+
+        /// <summary>
+        /// Calls observer with the old and the new list on each change, for as long as the list
+        /// lives.
+        /// </summary>
+        public void RegisterObserver(Action<ReadOnlyCollection<T>, ReadOnlyCollection<T>> observer)
+        {
+            observers.Add(null, observer);
+        }
     }
 
     public class ListObserving<T> : ReadOnlyListObserving<T>

@@ -1,8 +1,9 @@
 // Part of the game-server stand-in (not the game's server): one client connection. It answers the
 // client's operations from their values, the shared session registry (Sessions) and the World:
 // protocol version, session login, list and select character, server info, map info and map,
-// static balancing, loading finished (which puts the player's body into the world) and body
-// movement. Operations it does not serve are answered with an error.
+// static balancing, loading finished (which puts the player's body into the world), body
+// movement and the skill casts (SkillCasts). Operations it does not serve are answered with an
+// error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -217,6 +218,15 @@ namespace Server
                 case OperationCode.BodyMove:
                     OnBodyMove(request);
                     break;
+                case OperationCode.SkillRequestCastStart:
+                    if (IsInGame) SkillCasts.OnCastStart(server, body, request);
+                    break;
+                case OperationCode.SkillRequestCastCancel:
+                    if (IsInGame) SkillCasts.OnCastCancel(server, body, request);
+                    break;
+                case OperationCode.SkillRequestCastToggle:
+                    if (IsInGame) SkillCasts.OnCastToggle(server, body, request);
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;
@@ -377,7 +387,7 @@ namespace Server
             {
                 return;
             }
-            var ack = new InputAck { SeqNr = movement.SeqNr, Position = core.Position, IsUnableToMove = core.IsUnableToMove };
+            var ack = new InputAck { SeqNr = movement.SeqNr, Position = core.Position, IsUnableToMove = core.IsUnableToMove, CanCastBits = SkillCasts.CanCastBits(server.World, body), IsToggledBits = SkillCasts.IsToggledBits(body) };
             SendEvent(EventCode.InputAck, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, ack.Encode() } });
             byte[] encoded = core.Encode();
             foreach (var peer in server.PeersInGame())

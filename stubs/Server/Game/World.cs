@@ -102,6 +102,9 @@ namespace Server
                     CurrentMaxSpeed = PlayerMaxSpeed,
                     BaseMaxSpeed = PlayerMaxSpeed,
                     WeightMax = 100f,
+                    SkillBelt = SkillCasts.NewSkillBelt(),
+                    Armor = new Armor { Name = "armor_cloth", Type = ArmorType.cloth, Parts = new List<string>() },
+                    Weapon = new Weapon { Name = "weapon_staff", Type = WeaponType.staff },
                 };
                 body.LookAt = body.Position + new Vec2(1f, 0f);
                 bodies[id] = body;
@@ -213,7 +216,7 @@ namespace Server
         }
 
         /// <summary>
-        /// The balancing, two skills and three items.
+        /// The balancing, the two skills of SkillCasts and three items.
         /// </summary>
         private static StaticBalancingContainer CreateStaticBalancingContainer()
         {
@@ -227,14 +230,7 @@ namespace Server
                     CooldownSpeedFactor = 1f,
                     RunSpeedFactor = 1f,
                 },
-                SkillDefinitions = new SkillDefinitions
-                {
-                    Definitions = new[]
-                    {
-                        new SkillDefinition { Id = 1, IniFileId = "skill_slash", Name = "Slash", Description = "A quick blow." },
-                        new SkillDefinition { Id = 2, IniFileId = "skill_sprint", Name = "Sprint", Description = "Run faster for a while." },
-                    }
-                },
+                SkillDefinitions = new SkillDefinitions { Definitions = SkillCasts.Definitions() },
                 ItemDefinitions = new ItemDefinitions
                 {
                     Definitions = new[]

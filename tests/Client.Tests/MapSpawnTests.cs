@@ -1,0 +1,70 @@
+// Pending: compiles once src/MapSpawner.cs and src/MapCurrent.cs are in the build (they wait for Loader and
+// LocalControlled, which wait for Game); then rename to MapSpawnTests.cs. Passed on a scratch copy with
+// placeholders for Loader (ProgressSub), LocalControlled and GameEventManager (NotifyEvent).
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using TalGameCommon.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Client.Tests
+{
+    /// <summary>J18, building the world from map data: MapSpawner loads the map file J19 made.</summary>
+    [Collection("engine")]
+    public class MapSpawnTests
+    {
+        [Fact]
+        public void MapSpawnerBuildsTheZonesGroundsAndCollidersFromTheTestMapFile()
+        {
+            string dataPath = Application.dataPath;
+            Application.dataPath = MapTests.NewFolder();
+            try {
+                var g = MapTests.NewGenerator();
+                g.Generate();
+                string file = Path.Combine(Application.dataPath, "generated.map");
+                File.WriteAllBytes(file, g.Export().Serialize());
+
+                PlayerLoop.Reset();
+                new GameObject("ClientConfig").AddComponent<ClientConfig>();
+                new GameObject("GlobalBalancing").AddComponent<GlobalBalancing>().Balancing = new Balancing { FarseerStaticCollisionCellsPerWorldUnit = 1f };
+                new GameObject("MapCurrent").AddComponent<MapCurrent>();
+                new GameObject("FOWSystem").AddComponent<FOWSystem>();
+                var water = new GameObject("PondWater");
+                water.AddComponent<Polygon2DCollider>();
+                new GameObject("InGamePrefabDb").AddComponent<InGamePrefabDb>().Prefabs = new List<GameObject> { GameObject.MakePrefab(water) };
+                var go = new GameObject("MapSpawner");
+                go.SetActive(false);
+                var spawner = go.AddComponent<MapSpawner>();
+                spawner.TestMapFile = file;
+                spawner.ZoneSpawnerConfig = new ZoneSpawner.Config {
+                    ZoneGroundSegments = 4, ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat")), SplattedTextures = new List<Texture2D>(),
+                    CollisionLowHeight = 1, CollisionHighHeight = 4, LayerGround = new SingleUnityLayer(), LayerColliders = new SingleUnityLayer() };
+                go.SetActive(true);
+                for (int i = 0; i < 20; i++) {
+                    PlayerLoop.Step(0.02f);
+                }
+
+                var zones = go.GetComponent<ZoneCulling>().Zones;
+                Assert.Equal(4, zones.Count);
+                var lakeZone = zones[2].transform;
+                Assert.Equal(new Vector3(16, 0, 48), lakeZone.position);
+                // the splat ground: the shared plane of 4 x 4 quads from the zone's corner, weighing grass and sand
+                var ground = lakeZone.Find("ground/ground");
+                Assert.Equal(new Vector3(0, 0, 32), ground.position);
+                Assert.Equal(32, ground.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 3);
+                Assert.Equal(2f, ground.GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_SplatCount"));
+                // the pond: a low collider mesh of its outline, its water polygon, and low cells in the grid
+                var pond = lakeZone.Find("colliders").GetComponentsInChildren<MeshCollider>().Single(c => !c.convex);
+                Assert.Equal(1f, pond.sharedMesh.bounds.size.y);
+                Assert.True(lakeZone.Find("PondWater(Clone)").GetComponent<Polygon2DCollider>().HullInLocalSpace.Count > 3);
+                var grid = MapCurrent.Instance.GridCollision;
+                Assert.Equal((byte)1, grid.GetCell(16, 48).a);
+                Assert.Equal((byte)0, grid.GetCell(48, 48).a);
+                Assert.Equal(2, MapCurrent.Instance.GetGroundTypeAt(new Vector3(48, 0, 48)).GroundId);
+            } finally {
+                Application.dataPath = dataPath;
+            }
+        }
+    }
+}
