@@ -36,13 +36,16 @@ namespace Player
             {
                 PointAt(args[rest + 1]);
             }
-            if (!log4net.LogManager.GetRepository(typeof(Program).Assembly).Configured)
-            {
-                var layout = new log4net.Layout.PatternLayout("%-5level %logger{1} - %message%newline");
-                log4net.Config.BasicConfigurator.Configure(log4net.LogManager.GetRepository(typeof(Program).Assembly),
-                    new log4net.Appender.ConsoleAppender { Layout = layout, Threshold = log4net.Core.Level.Info });
-            }
             Boot();
+            // the first scene loads; its Log4NetManager sets up the log, or the log goes to the console
+            PlayerLoop.Step(1f / 60f);
+            var repository = log4net.LogManager.GetRepository(typeof(Program).Assembly);
+            if (!repository.Configured)
+            {
+                log4net.Config.BasicConfigurator.Configure(repository, new log4net.Appender.ConsoleAppender {
+                    Layout = new log4net.Layout.PatternLayout("%-5level %logger{1} - %message%newline"),
+                    Threshold = log4net.Core.Level.Info });
+            }
             var input = new Thread(() =>
             {
                 string line;

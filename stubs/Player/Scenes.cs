@@ -63,6 +63,11 @@ namespace Player
             {
                 singletons[name] = Script(Obj(name, services.transform), name);
             }
+            if (singletons["InputMode"] != null)
+            {
+                // binds the keys of the InputManager that InputMode brought
+                Script(singletons["InputMode"].gameObject, "InputConfigReader");
+            }
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");

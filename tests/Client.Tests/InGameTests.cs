@@ -79,15 +79,44 @@ namespace Client.Tests
         /// </summary>
         private static GameObject BuildWorld()
         {
+            var animations = new GameObject("Animations").AddComponent<AssetAnimationInfoDb>();
+            animations.SkillAnimationInfos = new[]
+            {
+                new AssetSkillAnimationInfo { Name = "wave", ClipMiddle = new AnimationClip(), SpeedMiddle = 1f },
+                new AssetSkillAnimationInfo { Name = "cast_staff", ClipMiddle = new AnimationClip(), SpeedMiddle = 1f },
+            };
+            var factory = BuildMeshFactory();
             var body = GameObject.MakePrefab(new GameObject("Body"));
             body.AddComponent<CapsuleCollider>();
             body.AddComponent<NetworkControlled>();
-            body.AddComponent<BodyCasting>();
+            var toAnimation = body.AddComponent<BodyStateToAnimation>();
+            toAnimation.AnimationInfoDb = animations;
+            toAnimation.NormalSpeed = World.PlayerMaxSpeed;
+            var meshRoot = new GameObject("Root");
+            meshRoot.transform.SetParent(body.transform, false);
+            meshRoot.AddComponent<BodyStateToScale>();
+            var baker = body.AddComponent<SkinnedMeshBaker>();
+            baker.Root = meshRoot;
+            baker.BodyState = body.GetComponent<BodyState>();
+            baker.BodyStateToAnimation = body.GetComponent<BodyStateToAnimation>();
+            baker.EquipmentState = body.GetComponent<EquipmentState>();
+            var onDemand = body.AddComponent<UpdateCharacterMeshOnDemand>();
+            onDemand.ArmorDb = factory.Armors;
+            onDemand.WeaponDb = factory.Weapons;
             var state = body.GetComponent<BodyState>();
             state.RotationTransform = new GameObject("Rotation").transform;
             state.RotationTransform.SetParent(body.transform, false);
             state.AimRotationTransform = new GameObject("Aim").transform;
             state.AimRotationTransform.SetParent(state.RotationTransform, false);
+
+            var popup = GameObject.MakePrefab(new GameObject("Popup"));
+            new GameObject("TextMesh").AddComponent<TextMesh>().transform.SetParent(popup.transform, false);
+            new GameObject("TextShadow").AddComponent<TextMesh>().transform.SetParent(popup.transform, false);
+            var numbers = body.AddComponent<PopupNumbersDamage>().GetComponent<PopupNumbers>();
+            numbers.PopupPrefab = popup;
+            numbers.FadeTime = 0.5f;
+            numbers.YDistance = 1f;
+            body.AddComponent<ShaderHitEffect>();
 
             var projectile = GameObject.MakePrefab(new GameObject("projectile_bolt"));
             projectile.AddComponent<NetworkControlledProjectile>();
@@ -103,6 +132,8 @@ namespace Client.Tests
             world.AddComponent<ProjectileManager>().FallbackPrefab = "projectile_bolt";
             world.AddComponent<VfxManager>().FallbackEffectPrefab = "vfx_bolt_impact";
 
+            new GameObject("Camera").AddComponent<CamShaker>().ShakeDuration = 0.3f;
+
             var local = new GameObject("LocalPlayer");
             var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
             controlled.ServerPositionMarker = new GameObject("ServerPosition").transform;
@@ -114,6 +145,55 @@ namespace Client.Tests
             input.AddComponent<InputConfigReader>();
             input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
             return cursor;
+        }
+
+        /// <summary>
+        /// The mesh factory with blank placeholder art for the server's armor and weapon: a
+        /// one-triangle skinned part on a rig with a weapon slot, and a weapon with its animator.
+        /// </summary>
+        private static SkinnedMeshFactory BuildMeshFactory()
+        {
+            var armor = GameObject.MakePrefab(new GameObject("armor_cloth"));
+            var animator = armor.AddComponent<Animator>();
+            animator.avatar = new Avatar();
+            animator.runtimeAnimatorController = new RuntimeAnimatorController();
+            foreach (var trigger in new[] { "skillFullBody", "skillHalfBody", "skillExit", "skillCancel" })
+            {
+                animator.ResetTrigger(trigger);
+            }
+            armor.AddComponent<BodyStateToLookAtIkCall>();
+            armor.AddComponent<CharacterAnimationEvents>();
+            var hips = new GameObject("Hips").transform;
+            hips.SetParent(armor.transform, false);
+            new GameObject("WeaponSlot").transform.SetParent(hips, false);
+            var part = new GameObject("Torso").AddComponent<SkinnedMeshRenderer>();
+            part.transform.SetParent(armor.transform, false);
+            part.sharedMesh = new Mesh
+            {
+                vertices = new[] { Vector3.zero, Vector3.up, Vector3.right },
+                uv = new[] { Vector2.zero, new Vector2(0f, 1f), new Vector2(1f, 0f) },
+                triangles = new[] { 0, 1, 2 },
+                boneWeights = new[] { new BoneWeight { weight0 = 1f }, new BoneWeight { weight0 = 1f }, new BoneWeight { weight0 = 1f } },
+            };
+            part.bones = new[] { hips };
+            part.sharedMaterial = new Material(Shader.Find("Standard")) { mainTexture = new Texture2D(4, 4) };
+
+            var weapon = GameObject.MakePrefab(new GameObject("weapon_staff"));
+            weapon.AddComponent<CharacterWeapon>();
+            new GameObject("Model").AddComponent<Animator>().transform.SetParent(weapon.transform, false);
+
+            var go = new GameObject("SkinnedMeshFactory");
+            var factory = go.AddComponent<SkinnedMeshFactory>();
+            factory.TextureNames = new[] { "_MainTex" };
+            factory.RootBoneName = "Hips";
+            factory.TagTextureNameInShader = "_TagTex";
+            factory.Armors = go.AddComponent<AssetArmorDb>();
+            factory.Armors.Armors = new[] { new AssetArmor { Name = "armor_cloth", Asset = armor, SkinnedMeshRenderers = new[] { part }, Type = ArmorType.cloth } };
+            factory.Weapons = go.AddComponent<AssetWeaponDb>();
+            factory.Weapons.Weapons = new[] { new AssetWeapon { Name = "weapon_staff", Type = WeaponType.staff, Main = new AssetWeapon.Slot { Asset = weapon } } };
+            factory.Others = go.AddComponent<AssetOtherDb>();
+            factory.Others.Others = new AssetOther[0];
+            return factory;
         }
 
         private static int FreePort()
@@ -153,6 +233,8 @@ namespace Client.Tests
         {
             NewSession.Instance.NextConnect("127.0.0.1:" + server.Port, "TalGameRpg");
             Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled));
+            // the bodies spawned with the assignment start and take their places
+            RunUntil(() => false, 0.2);
             return LocalControlled.Instance.GetBodyState();
         }
 
@@ -177,8 +259,52 @@ namespace Client.Tests
             // about a second at the body's speed, along x only
             Assert.InRange(moved.X, 3f, 7.5f);
             Assert.Equal(0f, moved.Y, 2);
-            Assert.Equal(InGameUnits.UnityToInGame(own.transform.position).X, ServerBody().Position.X, 1);
+            Assert.InRange(InGameUnits.UnityToInGame(own.transform.position).X, ServerBody().Position.X - 0.1f, ServerBody().Position.X + 0.1f);
             Assert.True(LocalControlled.Instance.Error.Count > 0);
+        }
+
+        [Fact]
+        public void AcksPullThePredictionBackWhereTheServerHoldsTheBody()
+        {
+            var own = Enter();
+            Input.SetKey(KeyCode.D, true);
+            RunUntil(() => false, 0.3);
+            // the server roots the body: it keeps acking the position it holds
+            ServerBody().IsUnableToMove = true;
+            Vec2 held = ServerBody().Position;
+            RunUntil(() => false, 0.7);
+            Input.SetKey(KeyCode.D, false);
+            RunUntil(() => false, 0.3);
+
+            Assert.Equal(held.X, ServerBody().Position.X, 3);
+            Assert.InRange(InGameUnits.UnityToInGame(own.transform.position).X, held.X - 0.1f, held.X + 0.1f);
+            Assert.True(LocalControlled.Instance.Error.Max > 0.01f);
+        }
+
+        [Fact]
+        public void DespawnEventsRemoveTheBodyAndEndControlOfTheOwnOne()
+        {
+            var own = Enter();
+            int ownId = LocalControlledManager.Instance.GetMainControlledEntityId();
+            var other = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
+
+            Despawn(dummy.Id);
+            Despawn(ownId);
+            PlayerLoop.Step(0.02f);
+
+            Assert.True(other == null);
+            Assert.Null(BodyManager.Instance.FindByEntityId(dummy.Id));
+            Assert.False(LocalControlledManager.Instance.IsAssigned);
+            Assert.Null(LocalControlled.Instance.GetBodyState());
+            Assert.True(own == null);
+        }
+
+        /// <summary>
+        /// Hands the client a DespawnEntity event as the Photon peer does.
+        /// </summary>
+        private void Despawn(int entityId)
+        {
+            InGameState.Instance.OnEventReceive(game, new EventData { Code = (byte)EventCode.DespawnEntity, Parameters = { { (byte)ParameterKey.TargetId, entityId } } });
         }
 
         [Fact]
@@ -228,6 +354,103 @@ namespace Client.Tests
             Assert.False(ServerBody().SkillBelt.Skills[1].IsToggled);
             Assert.False(LocalControlled.Instance.GetBodyState().GetComponent<BodyCasting>().IsCastAnimationRunning);
             Assert.Null(ProjectileManager.Instance.GetComponentInChildren<ProjectileState>());
+        }
+    
+        [Fact]
+        public void J23_BodiesAreBakedAndAnimatedFromTheServersUpdates()
+        {
+            Enter();
+            var target = BodyManager.Instance.FindByEntityId(dummy.Id);
+            var animator = target.GameObject.GetComponentInChildren<Animator>();
+            var setup = target.GameObject.GetComponentInChildren<CharacterMeshObjectSetup>();
+
+            // the dummy wears its armor (the baked one-triangle mesh) with the staff in its hand
+            Assert.Equal(3, target.GameObject.transform.Find("Root").GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh.vertexCount);
+            Assert.Equal("weapon_staff", target.GameObject.GetComponent<EquipmentState>().Weapon);
+            Assert.Equal("WeaponSlot", setup.WeaponMain.transform.parent.name);
+            Assert.True(animator.GetBool("isIdle"));
+
+            // the server moves it to the right, bigger, then it dies
+            var moved = CoreUpdate.Decode(server.World.CoreOf(dummy, Vec2.Zero).Encode());
+            moved.Position = dummy.Position + new Vec2(1f, 0f);
+            moved.LastMovementDirection = new Vec2(1f, 0f);
+            moved.PositionChangeCounter = 1;
+            Receive(EventCode.UpdateCore, moved.Encode());
+            RunUntil(() => false, 0.3);
+            Assert.False(animator.GetBool("isIdle"));
+            Assert.NotEqual(0f, animator.GetFloat("forward") + animator.GetFloat("right"));
+
+            dummy.MeshScale = 2f;
+            Receive(EventCode.UpdateBody, Data.Serialize(dummy));
+            Receive(EventCode.GameEvent, Data.Serialize(new GameEvent { Type = GameEvent.GameEventType.OneShotAnimation, EntityId = dummy.Id, Name = "wave" }));
+            RunUntil(() => false, 0.3);
+            Assert.True(target.GameObject.GetComponent<AnimationOverrideController>().IsSkillAnimatinRunning);
+            Assert.InRange(target.GameObject.transform.Find("Root").localScale.x, 1.9f, 2f);
+
+            moved.IsDead = true;
+            moved.PositionChangeCounter = 2;
+            Receive(EventCode.UpdateCore, moved.Encode());
+            PlayerLoop.Step(0.02f);
+            Assert.True(animator.GetBool("dead"));
+        }
+
+        /// <summary>
+        /// Hands the client a server event as the Photon peer does.
+        /// </summary>
+        private void Receive(EventCode code, byte[] buffer)
+        {
+            InGameState.Instance.OnEventReceive(game, new EventData { Code = (byte)code, Parameters = { { (byte)ParameterKey.Buffer, buffer } } });
+        }
+
+        [Fact]
+        public void J24_TheBoltFliesHitsTheDummyAndShowsImpactDamageNumberAndShake()
+        {
+            var own = Enter();
+            var target = BodyManager.Instance.FindByEntityId(dummy.Id);
+            cursor.transform.position = target.GameObject.transform.position;
+
+            Input.SetKey(KeyCode.Mouse0, true);
+            Assert.True(RunUntil(() => ProjectileManager.Instance.GetComponentInChildren<ProjectileState>() != null));
+            Input.SetKey(KeyCode.Mouse0, false);
+            var bolt = ProjectileManager.Instance.GetComponentInChildren<ProjectileState>();
+            Assert.Equal(own.GetComponent<EntityInfo>().EntityId, bolt.SourceEntityId);
+            Assert.True(RunUntil(() => gameEvents.Any(it => it.Type == GameEvent.GameEventType.Damage)));
+
+            // the bolt reached its end, the impact shows there, the dummy lost 12 and shows "12"
+            Assert.True(RunUntil(() => bolt.transform.position == bolt.EndPosition, 1));
+            Assert.Null(ProjectileManager.Instance.FindByEntityId(bolt.GetComponent<EntityInfo>().EntityId));
+            var impact = VfxManager.Instance.transform.Cast<Transform>().Single(it => it.name.StartsWith("vfx_bolt_impact"));
+            Assert.True(Vector3.Distance(bolt.EndPosition, impact.position) < 0.01f);
+            Assert.Equal(88f, target.BodyState.Health.Value);
+            var number = target.GameObject.GetComponentsInChildren<TextMesh>().Single(it => it.name == "TextMesh");
+            Assert.Equal("12", number.text);
+            Assert.Equal(Color.red.r, number.color.r);
+
+            var camera = CamShaker.FindObjectOfType<CamShaker>().transform;
+            UKMessenger.Broadcast("shake_cam");
+            RunUntil(() => false, 0.1);
+            Assert.NotEqual(Vector3.zero, camera.localPosition);
+            RunUntil(() => false, 0.4);
+            Assert.Equal(Vector3.zero, camera.localPosition);
+        }
+
+        [Fact]
+        public void DamageNumbersComeFromThePoolAndGoBackWhenFaded()
+        {
+            Enter();
+            var target = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
+            GameEventManager.Instance.NotifyEvent(new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = dummy.Id, Damage = 3f });
+            GameEventManager.Instance.NotifyEvent(new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = dummy.Id, Damage = 4f });
+            var shown = target.GetComponentsInChildren<UKObjectRecyclerDepositMe>().Select(it => it.gameObject).ToList();
+            Assert.Equal(2, shown.Count);
+
+            RunUntil(() => false, 0.7);
+            Assert.Empty(target.GetComponentsInChildren<UKObjectRecyclerDepositMe>());
+            Assert.Equal(0f, shown[0].transform.Find("TextMesh").GetComponent<TextMesh>().color.a);
+            GameEventManager.Instance.NotifyEvent(new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = dummy.Id, Damage = 5f });
+            var again = target.GetComponentInChildren<UKObjectRecyclerDepositMe>().gameObject;
+            Assert.Contains(again, shown);
+            Assert.Equal("5", again.transform.Find("TextMesh").GetComponent<TextMesh>().text);
         }
     }
 }

@@ -7,6 +7,9 @@ using System.Text;
 using System.Threading;
 using TalGameCommon.Utils;
 using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.UI;
+using TMPro;
 using Xunit;
 
 namespace Client.Tests
@@ -175,5 +178,127 @@ namespace Client.Tests
             PlayerLoop.Step(0.02f);
             Assert.Equal(700f, scale.rect.sizeDelta.x);
         }
+    
+        /// <summary>The audio settings as the scenes hold them: AudioManager on its mixer, the settings panel with its widgets (sliders in percent).</summary>
+        static UnityUIAudio CreateAudioSettings(AudioMixer mixer)
+        {
+            var manager = new GameObject("AudioManager").AddComponent<AudioManager>();
+            manager.Mixer = mixer;
+            manager.MixerVolumeRangeCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            var panel = new GameObject("AudioSettings");
+            var ui = new GameObject("Audio").AddComponent<UnityUIAudio>();
+            ui.transform.SetParent(panel.transform);
+            foreach (var field in typeof(UnityUIAudio).GetFields())
+            {
+                if (field.FieldType == typeof(Slider))
+                {
+                    var slider = new GameObject(field.Name, typeof(RectTransform)).AddComponent<Slider>();
+                    slider.maxValue = 100f;
+                    field.SetValue(ui, slider);
+                }
+                else if (field.FieldType == typeof(Toggle) || field.FieldType == typeof(TextMeshProUGUI))
+                {
+                    field.SetValue(ui, new GameObject(field.Name, typeof(RectTransform)).AddComponent(field.FieldType));
+                }
+            }
+            return ui;
+        }
+
+        static float Db(AudioMixer mixer, string parameter)
+        {
+            float db;
+            Assert.True(mixer.GetFloat(parameter, out db));
+            return db;
+        }
+
+        [Fact]
+        public void J44_MusicVolumeGoesToTheMixerIsSavedAndComesBackAfterRestart()
+        {
+            FreshEngine();
+            var mixer = Resources.Load<AudioMixer>("Mixer");
+            var ui = CreateAudioSettings(mixer);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(-10f, Db(mixer, "musicVol"), 3);
+
+            ui.MusicVolumeSlider.value = 40f;
+            Assert.Equal(-80f + 0.352f * 70f, Db(mixer, "musicVol"), 3);   // the ease curve at 0.4 is 0.352
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "storage", "audio.config")));
+
+            Restart();
+            mixer = Resources.Load<AudioMixer>("MixerAfterRestart");
+            ui = CreateAudioSettings(mixer);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(-80f + 0.352f * 70f, Db(mixer, "musicVol"), 3);
+            Assert.Equal(40f, ui.MusicVolumeSlider.value, 3);
+        }
+
+        [Fact]
+        public void J44_MasterScalesAChannelBeforeTheCurveAndAMutedChannelIsSilent()
+        {
+            FreshEngine();
+            var mixer = Resources.Load<AudioMixer>("Mixer");
+            CreateAudioSettings(mixer);
+            AudioManager.Instance.ApplyVolumeConfig(new AudioWindowManager.AudioConfig
+            {
+                master = 0.5f, music = 0.5f, sound = 1f, isOff_sound = true, ambience = 1f, combat = 1f, voice = 1f,
+            });
+            // 0.5 * 0.5 = 0.25 on the ease curve gives 0.15625, not the 0.5 of an unscaled channel
+            Assert.Equal(-80f + 0.15625f * 70f, Db(mixer, "musicVol"), 3);
+            Assert.Equal(-80f, Db(mixer, "sfxVol"), 3);
+        }
+
+        /// <summary>The input object of the first scene (InputConfigReader binds defaults, then the stored config).</summary>
+        static void CreateInput()
+        {
+            new GameObject("Input").AddComponent<InputConfigReader>();
+        }
+
+        /// <summary>The controls window with one row (start, abort, label, mouse capture) per key.</summary>
+        static UnityUIControls CreateControls(params InputManager.Button[] keys)
+        {
+            var window = new GameObject("ControlsWindow");
+            var controls = new GameObject("Controls").AddComponent<UnityUIControls>();
+            controls.transform.SetParent(window.transform);
+            foreach (var key in keys)
+            {
+                var link = new GameObject(key.ToString()).AddComponent<UnityUIControlsButtonLink>();
+                link.transform.SetParent(controls.transform);
+                link.Controls = controls;
+                link.Key = key;
+                link.Button = new GameObject("Start").AddComponent<Button>();
+                link.ButtonAbort = new GameObject("Abort").AddComponent<Button>();
+                link.Active = new GameObject("Capture").AddComponent<Button>();
+                link.Text = new GameObject("Label").AddComponent<TextMeshProUGUI>();
+            }
+            return controls;
+        }
+
+        [Fact]
+        public void J45_RebindIsSavedFreesTheKeyFromItsOtherActionAndComesBackAfterRestart()
+        {
+            FreshEngine();
+            Input.ResetAll();
+            CreateInput();
+            var controls = CreateControls(InputManager.Button.USE, InputManager.Button.OPEN_JUDGEMENT);
+            PlayerLoop.Step(0.02f);
+            bool changed = false;
+            UKMessenger.AddListener("keybindings.changed", controls.gameObject, () => changed = true);
+
+            controls.GetComponentInChildren<UnityUIControlsButtonLink>().Button.onClick.Invoke();   // USE's row
+            Input.SetKey(KeyCode.G, true);   // G is OPEN_JUDGEMENT's default key
+            PlayerLoop.Step(0.02f);
+            Input.SetKey(KeyCode.G, false);
+            PlayerLoop.Step(0.02f);
+            Assert.True(changed);
+            Assert.Equal(KeyCode.G, InputManager.Instance.GetKeyCode(InputManager.Button.USE));
+            Assert.Equal(KeyCode.None, InputManager.Instance.GetKeyCode(InputManager.Button.OPEN_JUDGEMENT));
+
+            Restart();
+            CreateInput();
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(KeyCode.G, InputManager.Instance.GetKeyCode(InputManager.Button.USE));
+            Assert.Equal(KeyCode.None, InputManager.Instance.GetKeyCode(InputManager.Button.OPEN_JUDGEMENT));
+        }
+
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -22,15 +21,6 @@ namespace Client.Tests
     [Collection("engine")]
     public class StartTests
     {
-        /// <summary>
-        /// The client classes the path from the menu into the game runs through.
-        /// </summary>
-        static readonly string[] MenuToGame = {
-            "OutOfGameMenu", "UnityUIScreen", "UnityUIScreenManager", "UnityUISessionLogin", "NewSession", "Session",
-            "PrilaRia.Game", "DataServiceServers", "UnityUIClustersTable", "UnityUIClusterCharacter", "UnityUIClusterServersTable",
-            "UnityUIClusterServer", "Loader", "InGameRoot", "MapSpawner",
-        };
-
         static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -51,9 +41,8 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// Bootstrap loads the menu scene and drops its splash; the settings point the client at the
-        /// stand-in. Once the classes of MenuToGame are all in the build (README lists what each
-        /// still waits for), a user's login, the character's Play and the server's Join lead through
+        /// Bootstrap loads the menu scene and drops its splash, the settings point the client at the
+        /// stand-in, and a user's login, the character's Play and the server's Join lead through
         /// loading into the game.
         /// </summary>
         [Fact]
@@ -77,10 +66,6 @@ namespace Client.Tests
                     Assert.True(SceneManager.GetSceneByName("Menu").isLoaded);
                     Assert.Equal(rest.Prefix + "cluster", ClientConfig.Instance.UrlApiCluster);
 
-                    if (MenuToGame.Any(it => typeof(ClientConfig).Assembly.GetType(it) == null))
-                    {
-                        return;
-                    }
                     var lines = (ConcurrentQueue<string>)terminal.GetField("Lines").GetValue(null);
                     foreach (var line in new[] { "key Space", "type Username starter", "type Password secret1", "click Login", "click Play", "click Join" })
                     {

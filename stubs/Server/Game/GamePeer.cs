@@ -227,6 +227,14 @@ namespace Server
                 case OperationCode.SkillRequestCastToggle:
                     if (IsInGame) SkillCasts.OnCastToggle(server, body, request);
                     break;
+                case OperationCode.SkillSetBar:
+                    string refusal = IsInGame ? SkillCasts.SetBar(server.World, body, request) : "not in the world";
+                    Respond(code, request, refusal == null ? (short)0 : ReturnRefused, refusal, null);
+                    if (refusal == null)
+                    {
+                        SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
+                    }
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;

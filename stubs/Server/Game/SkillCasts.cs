@@ -1,5 +1,6 @@
 // Part of the game-server stand-in (not the game's server): the skills of the players' bodies. It
-// answers the cast operations (start, cancel, toggle) from their values and the body's skill bar,
+// answers the cast operations (start, cancel, toggle) and the skill bar setup from their values and
+// the body's skill bar,
 // and tells every player in the world what follows as the client's events: the start and end of a
 // cast, a projectile flying to the cast's target, the damage where it lands and an effect there, and
 // the heal of a channelled skill while it is switched on. The stand-in knows two skills: Bolt (a cast
@@ -241,6 +242,44 @@ namespace Server
                 {
                     ScheduleMend(server, body, slot);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Puts the skills of the setup (Buffer, a SkillBarSetup) on the body's skill bar in its
+        /// order, with their spent points. Null when done, else why it is refused: every skill must
+        /// be known to the body, and no cast or channel may run.
+        /// </summary>
+        public static string SetBar(World world, Body body, Dictionary<byte, object> request)
+        {
+            object buffer;
+            if (!request.TryGetValue((byte)ParameterKey.Buffer, out buffer) || !(buffer is byte[]))
+            {
+                return "no skill bar setup";
+            }
+            var setup = Data.Deserialize<SkillBarSetup>((byte[])buffer);
+            lock (sync)
+            {
+                var belt = body.SkillBelt;
+                double now = world.GameTime;
+                if (belt.Skills.Any(it => it.IsToggled || (it.CastStartGameTime <= now && now < it.CastUntilGameTime)))
+                {
+                    return "a skill is in use";
+                }
+                var ids = setup.SkillDefinitionIdSlots ?? new List<int>();
+                if (ids.Count > belt.MaxActiveSkillSlots || ids.Any(id => id != 0 && !belt.KnownSkillDefIdLevelMap.ContainsKey(id)))
+                {
+                    return "the setup holds skills the body does not know";
+                }
+                var old = belt.Skills;
+                belt.Skills = ids.Select((id, i) =>
+                {
+                    var kept = old.FirstOrDefault(it => it.Id == id && id != 0);
+                    var slot = kept ?? new SkillCastStatus { Id = id };
+                    slot.SkillPointsSpent = setup.SkillPointsSlots != null && i < setup.SkillPointsSlots.Count ? setup.SkillPointsSlots[i] : 0;
+                    return slot;
+                }).ToList();
+                return null;
             }
         }
 
