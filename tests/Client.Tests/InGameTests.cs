@@ -12,7 +12,9 @@ using TalGame.Common;
 using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Skill;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Client.Tests
@@ -117,6 +119,11 @@ namespace Client.Tests
             numbers.FadeTime = 0.5f;
             numbers.YDistance = 1f;
             body.AddComponent<ShaderHitEffect>();
+            var burning = GameObject.MakePrefab(new GameObject("vfx_status_burning"));
+            burning.AddComponent<StatusVfxManager>().m_arEnableOnDestroy = new Behaviour[0];
+            var effects = new GameObject("EffectVfxDb").AddComponent<EffectVfxDb>();
+            effects.Entries = new[] { new EffectVfxDb.EffectVfxDbEntry { Effect = EffectType.MAG_DOT_ABS, Prefab = burning, DestroyMessage = "DestroyStatusVfx", PlayOutroEffect = false } };
+            body.AddComponent<AttachedEffectVfxs>().EffectVfxDb = effects;
 
             var projectile = GameObject.MakePrefab(new GameObject("projectile_bolt"));
             projectile.AddComponent<NetworkControlledProjectile>();
@@ -140,6 +147,8 @@ namespace Client.Tests
             controlled.LocalPositionMarker = new GameObject("LocalPosition").transform;
             var cursor = new GameObject("Cursor");
             local.GetComponent<InputReader>().Cursor = cursor;
+
+            BuildWindows();
 
             var input = new GameObject("Input");
             input.AddComponent<InputConfigReader>();
@@ -194,6 +203,51 @@ namespace Client.Tests
             factory.Others = go.AddComponent<AssetOtherDb>();
             factory.Others.Others = new AssetOther[0];
             return factory;
+        }
+
+        /// <summary>
+        /// The window manager with its templates: the default window and the skills window, whose
+        /// skill details show a skill each.
+        /// </summary>
+        private static void BuildWindows()
+        {
+            var window = GameObject.MakePrefab(new GameObject("WindowDefault", typeof(RectTransform)));
+            var win = window.AddComponent<UnityUIWindow>();
+            win.Properties = window.AddComponent<UnityUIProperties>();
+            window.AddComponent<Resizeable>();
+            win.Title = window.AddComponent<TMPro.TextMeshProUGUI>();
+            win.WindowRect = window.GetComponent<RectTransform>();
+            foreach (var part in new[] { "Content", "HelpRect" })
+            {
+                var rect = new GameObject(part, typeof(RectTransform)).GetComponent<RectTransform>();
+                rect.SetParent(window.transform, false);
+                typeof(UnityUIWindow).GetField(part).SetValue(win, rect);
+            }
+
+            var detail = GameObject.MakePrefab(new GameObject("SkillDetails", typeof(RectTransform)));
+            var details = detail.AddComponent<UnityUISkillDetails>();
+            details.Icon = detail.AddComponent<Image>();
+            details.SkillIcon = detail.AddComponent<UnityUISkillIcon>();
+            details.SkillIcon.Sprite = details.Icon;
+            foreach (var field in new[] { "Title", "Description", "SkillPoints", "EnergyCost", "CastTime", "Cooldown" })
+            {
+                var text = new GameObject(field, typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
+                text.transform.SetParent(detail.transform, false);
+                typeof(UnityUISkillDetails).GetField(field).SetValue(details, text);
+            }
+            var skills = GameObject.MakePrefab(new GameObject("Skills", typeof(RectTransform)));
+            skills.AddComponent<UnityUIProperties>();
+            var list = skills.AddComponent<UnityUISkills>();
+            list.PanelSkillDetails = skills.GetComponent<RectTransform>();
+            list.SkillDetailsTemplate = detail;
+
+            var ui = new GameObject("IngameCanvas", typeof(RectTransform));
+            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, skills };
+            ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
+            var manager = ui.AddComponent<UnityUIWindowManager>();
+            manager.WindowContainer = ui.transform;
+            manager.Scaler = ui.AddComponent<CanvasScaler>();
+            ui.AddComponent<SkillsWindowManager>();
         }
 
         private static int FreePort()
@@ -357,6 +411,25 @@ namespace Client.Tests
         }
     
         [Fact]
+        public void J22_SkillsKeyShowsTheSkillsAndANewBarSetupIsApplied()
+        {
+            Enter();
+            Input.SetKey(KeyCode.K, true);
+            Assert.True(RunUntil(() => SkillsWindowManager.Instance.IsSkillsOpen));
+            Input.SetKey(KeyCode.K, false);
+            var shown = UnityUIWindowManager.Instance.GetComponentsInChildren<UnityUISkillDetails>();
+            Assert.Equal(new[] { "Bolt", "Mend" }, shown.Select(it => it.Title.text));
+            Assert.Equal("0.5s", shown[0].CastTime.text);
+
+            // the loadout's Apply: Mend first, then Bolt
+            var setup = new SkillBarSetup { Weapon = WeaponType.staff, Armor = ArmorType.cloth, SkillDefinitionIdSlots = { SkillCasts.MendId, SkillCasts.BoltId }, SkillPointsSlots = { 0, 0 } };
+            bool applied = false;
+            InGameState.Instance.DeferredSendSetSkillBarSetup(game, setup, 0).Done(it => applied = true);
+            Assert.True(RunUntil(() => applied && LocalControlled.Instance.GetBodyState().SkillsStatus[0].Id == SkillCasts.MendId));
+            Assert.Equal(SkillCasts.BoltId, ServerBody().SkillBelt.Skills[1].Id);
+        }
+
+        [Fact]
         public void J23_BodiesAreBakedAndAnimatedFromTheServersUpdates()
         {
             Enter();
@@ -432,6 +505,28 @@ namespace Client.Tests
             Assert.NotEqual(Vector3.zero, camera.localPosition);
             RunUntil(() => false, 0.4);
             Assert.Equal(Vector3.zero, camera.localPosition);
+        }
+
+        [Fact]
+        public void AnEffectAddedTwiceShowsOnceUntilRemovedTwice()
+        {
+            Enter();
+            var target = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
+            Func<int> shown = () => target.GetComponentsInChildren<StatusVfxManager>().Length;
+            var burn = new GameEvent { Type = GameEvent.GameEventType.AddEffect, EntityId = dummy.Id, Effect = EffectType.MAG_DOT_ABS, Count = 2 };
+
+            GameEventManager.Instance.NotifyEvent(burn);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(1, shown());
+            burn.Type = GameEvent.GameEventType.RemoveEffect;
+            burn.Count = 1;
+            GameEventManager.Instance.NotifyEvent(burn);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(1, shown());
+            GameEventManager.Instance.NotifyEvent(burn);
+            PlayerLoop.Step(0.02f);
+            Assert.Equal(0, shown());
+            Assert.Empty(target.GetComponent<BodyState>().ActiveEffects);
         }
 
         [Fact]
