@@ -301,11 +301,19 @@ namespace Player
             }
             Obj("FOWSystem").AddComponent<FOWSystem>();
             // the control of the player's body, with the LocalControlled and InputReader it requires
-            // and the world cursor that reads
-            var local = Script(Obj("LocalControlledManager"), "LocalControlledManager");
-            Set(local != null ? local.gameObject.GetComponent("InputReader") : null, "Cursor", Obj("Cursor"));
+            // on the same object, the markers of its server and local positions and the world
+            // cursor the reader aims at
+            var local = Script(Obj("LocalPlayer"), "LocalControlledManager");
+            if (local != null)
+            {
+                var controlled = local.gameObject.GetComponent("LocalControlled");
+                Set(controlled, "ServerPositionMarker", Obj("ServerPosition").transform);
+                Set(controlled, "LocalPositionMarker", Obj("LocalPosition").transform);
+                Set(local.gameObject.GetComponent("InputReader"), "Cursor", Obj("Cursor"));
+            }
+            Set(Script(Obj("BodyManager"), "BodyManager"), "Prefab", Body());
             foreach (var name in new[] {
-                "MapCurrent", "GameTime", "BodyManager", "StaticManager", "ProjectileManager",
+                "MapCurrent", "GameTime", "StaticManager", "ProjectileManager",
                 "GameEventManager", "InteractionManager",
                 "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
                 "EventScheduleManager", "RaycastToEntity", "DevTools", "DataServiceClans", "DataServiceDataStore",
@@ -313,6 +321,30 @@ namespace Player
             {
                 Script(Obj(name), name);
             }
+        }
+
+        /// <summary>
+        /// The body BodyManager spawns for each body in the world: its state with the rotation and
+        /// aim transforms, its network control, and the animation of its state (with an empty
+        /// animation db; the art is left out).
+        /// </summary>
+        private static GameObject Body()
+        {
+            var body = GameObject.MakePrefab(Obj("Body"));
+            body.AddComponent<CapsuleCollider>();
+            Script(body, "NetworkControlled");
+            var toAnimation = Script(body, "BodyStateToAnimation");
+            Set(toAnimation, "AnimationInfoDb", Script(Obj("Animations"), "AssetAnimationInfoDb"));
+            // the run animation plays at normal speed at the top speed of a player (6 per second)
+            Set(toAnimation, "NormalSpeed", 6f);
+            var state = body.GetComponent("BodyState");
+            if (state != null)
+            {
+                var rotation = Obj("Rotation", body.transform).transform;
+                Set(state, "RotationTransform", rotation);
+                Set(state, "AimRotationTransform", Obj("Aim", rotation).transform);
+            }
+            return body;
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -43,7 +44,7 @@ namespace Client.Tests
         /// <summary>
         /// Bootstrap loads the menu scene and drops its splash, the settings point the client at the
         /// stand-in, and a user's login, the character's Play and the server's Join lead through
-        /// loading into the game.
+        /// loading into the game, where the player's body spawns under its control.
         /// </summary>
         [Fact]
         public void BootstrapLoginJoinAndLoadReachTheGame()
@@ -75,6 +76,18 @@ namespace Client.Tests
                     StepUntil(() => (string)menuState.GetValue(null) == "GAME" && game.PeersInGame().Count == 1);
                     Assert.Equal("GAME", menuState.GetValue(null));
                     Assert.Single(game.PeersInGame());
+
+                    StepUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null);
+                    int own = LocalControlledManager.Instance.GetMainControlledEntityId();
+                    Assert.NotNull(BodyManager.Instance.FindByEntityId(own));
+                    Assert.Contains(game.World.Bodies(), it => it.Id == own);
+
+                    // holding D walks the body on the server too
+                    float startX = game.World.Bodies().Single(it => it.Id == own).Position.X;
+                    Input.SetKey(KeyCode.D, true);
+                    StepUntil(() => game.World.Bodies().Single(it => it.Id == own).Position.X > startX + 2f);
+                    Input.SetKey(KeyCode.D, false);
+                    Assert.True(game.World.Bodies().Single(it => it.Id == own).Position.X > startX + 2f);
                 }
                 finally
                 {

@@ -229,6 +229,10 @@ namespace Server
                     AbilitySpeedFactor = 1f,
                     CooldownSpeedFactor = 1f,
                     RunSpeedFactor = 1f,
+                    FarseerStaticCollisionCellsPerWorldUnit = 1f,
+                    FarseerStaticCollisionGridSmooth = true,
+                    FarseerStaticCollisionBoxFactor = 1f,
+                    FarseerStaticCollisionMaxResolveSteps = 8,
                 },
                 SkillDefinitions = new SkillDefinitions { Definitions = SkillCasts.Definitions() },
                 ItemDefinitions = new ItemDefinitions
