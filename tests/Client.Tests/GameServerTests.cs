@@ -96,7 +96,7 @@ namespace Client.Tests
         /// Runs frames until condition holds, each as long as the real time it took, since the
         /// client mixes game time (WaitForSeconds) and real time (the peer's service rate).
         /// </summary>
-        private static bool RunUntil(Func<bool> condition, double seconds = 10)
+        internal static bool RunUntil(Func<bool> condition, double seconds = 10)
         {
             var clock = Stopwatch.StartNew();
             double last = 0;

@@ -16,6 +16,7 @@ using TalGameCommon.Data.Skill;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Client.Tests.GameServerTests;
 
 namespace Client.Tests
 {
@@ -257,27 +258,6 @@ namespace Client.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return port;
-        }
-
-        /// <summary>
-        /// Runs frames until condition holds, each as long as the real time it took.
-        /// </summary>
-        private static bool RunUntil(Func<bool> condition, double seconds = 10)
-        {
-            var clock = Stopwatch.StartNew();
-            double last = 0;
-            while (!condition())
-            {
-                if (clock.Elapsed.TotalSeconds > seconds)
-                {
-                    return false;
-                }
-                Thread.Sleep(2);
-                double now = clock.Elapsed.TotalSeconds;
-                PlayerLoop.Step((float)(now - last));
-                last = now;
-            }
-            return true;
         }
 
         /// <summary>
