@@ -75,7 +75,7 @@ namespace Client.Tests
             PlayerLoop.Reset();
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -251,15 +251,6 @@ namespace Client.Tests
             ui.AddComponent<SkillsWindowManager>();
         }
 
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// Joins as the character list does and waits until the own body is controlled.
         /// </summary>

@@ -51,15 +51,6 @@ namespace Client.Tests
             }
         }
 
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         /// <summary>The language setup of the first scene: ClientConfig and Translation, loading at start.</summary>
         static Translation CreateTranslation(int port)
         {
@@ -118,7 +109,7 @@ namespace Client.Tests
         {
             FreshEngine();
             Application.streamingAssetsPath = ShippedStreamingAssets();
-            int port = FreePort();
+            int port = GameServerTests.FreePort();
             var server = new HttpListener();
             server.Prefixes.Add("http://127.0.0.1:" + port + "/");
             server.Start();

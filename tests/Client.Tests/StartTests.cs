@@ -22,15 +22,6 @@ namespace Client.Tests
     [Collection("engine")]
     public class StartTests
     {
-        static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         static void StepUntil(Func<bool> condition)
         {
             var until = DateTime.UtcNow.AddSeconds(30);
@@ -54,7 +45,7 @@ namespace Client.Tests
             PlayerLoop.Reset();
             Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             using (var game = GameServer.Start(0))
-            using (var rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + game.Port))
+            using (var rest = RestServer.Start("http://127.0.0.1:" + GameServerTests.FreePort() + "/", "127.0.0.1:" + game.Port))
             {
                 rest.State.AddRegistrationKey("start-test");
                 var session = rest.State.Signup("starter", "secret1", "start-test");
