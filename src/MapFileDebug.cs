@@ -75,7 +75,7 @@ public class MapFileDebug : MonoBehaviour
                     var wb2 = go2.AddComponent<WBPath>();
                     wb2.Name = path.Name;
                     wb2.Type = path.Type;
-                    var tool = go2.AddComponent<PathTool>();
+                    var tool = go2.GetComponent<PathTool>();
                     // Points are stored relative to the object's x/z position, with world z mapped
                     // to the 2D y axis; a child at the origin stores them unchanged.
                     Vector2 pos = new Vector2(go2.transform.position.x, go2.transform.position.z);
@@ -124,7 +124,7 @@ public class MapFileDebug : MonoBehaviour
                     var wb2 = go2.AddComponent<WBArea>();
                     wb2.Name = area.Name;
                     wb2.Type = area.Type;
-                    var tool = go2.AddComponent<Polygon2DCollider>();
+                    var tool = go2.GetComponent<Polygon2DCollider>();
                     Vector2 pos = new Vector2(go2.transform.position.x, go2.transform.position.z);
                     tool.HullInLocalSpace = area.Points.Select(it => it.ToVector2() - pos).ToList();
                 }

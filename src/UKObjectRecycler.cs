@@ -9,8 +9,9 @@ using UnityEngine;
 ///
 /// GetObject hands out an inactive pooled copy of the prefab, or a new one when the pool is empty,
 /// activated and detached from any parent; it keeps the transform it had. Every object handed out
-/// carries a UKObjectRecyclerDepositMe that remembers its pool. DepositObject takes an object back:
-/// it is deactivated (its OnDisable runs) and, unless told otherwise, moved under the recycler so
+/// carries a UKObjectRecyclerDepositMe that remembers its pool; a pooled copy gets the message
+/// OnRestart. DepositObject takes an object back: it gets the message OnDeposit, is deactivated (its
+/// OnDisable runs) and, unless told otherwise, moved under the recycler so
 /// destroying its former parent does not destroy it. An object that did not come from a recycler
 /// cannot be reused and is destroyed instead. Pools are keyed by the prefab's name unless the
 /// caller gives a key.
@@ -82,11 +83,17 @@ public class UKObjectRecycler : MonoBehaviour
         {
             depositMe = go.AddComponent<UKObjectRecyclerDepositMe>();
         }
+        // a pooled copy starts over: its Start ran only the first time
+        bool restarting = depositMe.IsDeposited;
         depositMe.Key = key;
         depositMe.Recycler = this;
         depositMe.IsDeposited = false;
         go.transform.SetParent(null);
         go.SetActive(true);
+        if (restarting)
+        {
+            go.SendMessage("OnRestart", SendMessageOptions.DontRequireReceiver);
+        }
         return go;
     }
 
@@ -147,6 +154,7 @@ public class UKObjectRecycler : MonoBehaviour
         depositMe.Recycler = this;
         depositMe.IsDeposited = true;
 
+        go.SendMessage("OnDeposit", SendMessageOptions.DontRequireReceiver);
         go.SetActive(false);
         if (moveToRecycler)
         {

@@ -5,6 +5,7 @@ using System.Threading;
 using DarkTonic.MasterAudio;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Map;
 using TalGameCommon.Game.Data;
 using TalGameCommon.Game.Helpers;
 using UnityEngine;
@@ -212,6 +213,176 @@ namespace Client.Tests
             Assert.DoesNotContain("camelcase", po);
             Assert.DoesNotContain("not shown", po);
             Assert.DoesNotContain("editor text", po);
+        }
+
+        [Fact]
+        public void FootstepTestSpawnerKeepsTheNewestFootstepsAndLetsTheRestFade()
+        {
+            PlayerLoop.Reset();
+            UnityEngine.Random.InitState(4);
+            new GameObject("MapCurrent").AddComponent<MapCurrent>();
+            var feet = new List<GameObject>();
+            foreach (var name in new[] { "left", "right" }) {
+                var foot = GameObject.MakePrefab(new GameObject(name));
+                foot.AddComponent<FootstepDestroyer>().FadeIn = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f));
+                feet.Add(foot);
+            }
+            var manager = new GameObject("FootstepManager").AddComponent<FootstepManager>();
+            manager.MaxSpawnedFootsteps = 3;
+            manager.PairOfFootsList = new List<FootstepManager.PairOfFoots> {
+                new FootstepManager.PairOfFoots { Name = "default", PrefabsLeft = new List<GameObject> { feet[0] }, PrefabsRight = new List<GameObject> { feet[1] } } };
+            var spawner = new GameObject("FootstepTestSpawner").AddComponent<FootstepTestSpawner>();
+            spawner.Distance = 1f;
+            spawner.Duration = 2f;
+            PlayerLoop.Step(0.1f);
+
+            // a step each frame, right foot first: the queue drops the oldest beyond three
+            for (int i = 1; i <= 6; ++i) {
+                spawner.transform.position = new Vector3(1.5f * i, 0f, 0f);
+                PlayerLoop.Step(0.1f);
+                Assert.Equal(Math.Min(i, 3), FootstepDestroyer.Instances.Count);
+            }
+            var live = FootstepDestroyer.Instances.ConvertAll(it => it.name + " " + Mathf.RoundToInt(it.transform.position.x / 1.5f));
+            live.Sort();
+            Assert.Equal(new List<string> { "left(Clone) 4", "left(Clone) 6", "right(Clone) 5" }, live);
+
+            // standing still, reused and new footsteps alike fade out after their duration
+            for (int i = 0; i < 25; ++i) {
+                PlayerLoop.Step(0.1f);
+            }
+            Assert.Empty(FootstepDestroyer.Instances);
+            // faded ones have left the queue: two new steps evict nothing
+            for (int i = 7; i <= 8; ++i) {
+                spawner.transform.position = new Vector3(1.5f * i, 0f, 0f);
+                PlayerLoop.Step(0.1f);
+            }
+            Assert.Equal(2, FootstepDestroyer.Instances.Count);
+        }
+
+        [Fact]
+        public void RandomInputStateWandersTheBodyThatLocalTestControllerMovesInsideItsCircle()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            UnityEngine.Random.InitState(5);
+            var body = new GameObject("Body");
+            body.SetActive(false);
+            body.transform.position = new Vector3(10f, 0f, 10f);
+            var state = body.AddComponent<BodyState>();
+            state.CurrentMaxSpeed = 3f;
+            body.AddComponent<InputState>();
+            var wander = body.AddComponent<RandomInputState>();
+            wander.Center = new Vector3(10f, 0f, 10f);
+            wander.Radius = 5f;
+            wander.IdleTime = 1f;
+            var focus = new GameObject("Focus");
+            focus.SetActive(false);
+            focus.transform.SetParent(body.transform, false);
+            var center = focus.AddComponent<CenterBetweenObjAndMouse>();
+            center.obj = body;
+            center.cursor = new GameObject("Cursor");
+            focus.SetActive(true);
+            body.SetActive(true);
+            var input = new GameObject("Input");
+            input.AddComponent<InputConfigReader>();
+            input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
+            new GameObject("LocalTestController").AddComponent<LocalTestController>();
+
+            int arrivals = 0;
+            bool moving = false;
+            for (int i = 0; i < 400; ++i) {
+                PlayerLoop.Step(0.05f);
+                Assert.True(InputMode.Instance.IsInGameMoveEnabled);
+                Assert.InRange(Vector3.Distance(body.transform.position, wander.Center), 0f, 5.2f);
+                if (moving && state.Movement == Vector3.zero) {
+                    ++arrivals;
+                }
+                moving = state.Movement != Vector3.zero;
+            }
+            // twenty seconds at 3 units per second, idling up to a second at each target
+            Assert.InRange(arrivals, 3, 40);
+        }
+
+        [Fact]
+        public void WallToolChainsItsPartsConnectorToConnectorAlongThePath()
+        {
+            PlayerLoop.Reset();
+            var parts = new List<GameObject>();
+            foreach (var name in new[] { "wall_a", "wall_b" }) {
+                var part = GameObject.MakePrefab(new GameObject(name));
+                foreach (var side in new[] { Vector3.left, Vector3.right }) {
+                    var connector = part.CreateChild("connector").AddComponent<WallToolConnector>();
+                    connector.transform.localPosition = side;
+                    connector.Normal = side;
+                }
+                parts.Add(part);
+            }
+            var go = new GameObject("WallTool");
+            go.SetActive(false);
+            go.AddComponent<PathTool>().Points = new List<Vector2> { new Vector2(0f, 0f), new Vector2(10f, 0f) };
+            var wall = go.AddComponent<WallTool>();
+            wall.Parts = parts;
+            wall.Fit = 0.5f;
+            wall.Limit = 20;
+            wall.GoalThreshold = 0.5f;
+            wall.DistThreshold = 2f;
+            wall.FailThreshold = 3f;
+            go.SetActive(true);
+            PlayerLoop.Step(0.1f);
+
+            // parts 2 long, from the first path point until the open end reaches the last
+            var placed = new List<float>();
+            foreach (Transform child in go.transform) {
+                placed.Add(child.localPosition.x);
+                Assert.Equal(0f, child.localPosition.z, 3);
+            }
+            Assert.Equal(new List<float> { 1f, 3f, 5f, 7f, 9f }, placed.ConvertAll(x => (float)Math.Round(x, 3)));
+        }
+
+        [Fact]
+        public void GraphToolExportsItsPathsAsAGraphAndImportsItBack()
+        {
+            PlayerLoop.Reset();
+            var tool = new GameObject("GraphTool").AddComponent<GraphTool>();
+            tool.gameObject.CreateChild("a").AddComponent<PathTool>().Points = new List<Vector2> { new Vector2(0f, 0f), new Vector2(3f, 4f), new Vector2(3f, 10f) };
+            tool.gameObject.CreateChild("b").AddComponent<PathTool>().Points = new List<Vector2> { new Vector2(3f, 12f), new Vector2(20f, 12f) };
+            tool.AddMissingConnectionPoints();
+
+            // (3, 10) and (3, 12) lie within the default radius 5: one vertex joins the paths
+            var graph = tool.Export();
+            Assert.Equal(3, graph.Vertices.Count);
+            Assert.Equal(new[] { 0, 1, 11f }, new[] { graph.Edges[0].SrcVertexIdx, graph.Edges[0].DstVertexIdx, graph.Edges[0].Length });
+            Assert.Equal(new[] { 1, 2, 17f }, new[] { graph.Edges[1].SrcVertexIdx, graph.Edges[1].DstVertexIdx, graph.Edges[1].Length });
+
+            var copy = new GameObject("GraphTool").AddComponent<GraphTool>();
+            copy.Import(graph);
+            Assert.Equal(3, copy.ConnectionPoints.Count);
+            Assert.Equal(2, copy.ConnectionPoints[1].Paths.Count);
+        }
+
+        [Fact]
+        public void MapFileDebugFillsThePathAndAreaToolsItsMarkersBring()
+        {
+            PlayerLoop.Reset();
+            var map = new Map {
+                Version = 1,
+                Paths = new List<MapPath> { new MapPath { Name = "road", Points = new List<Vec2> { new Vec2(0f, 0f), new Vec2(5f, 0f) } } },
+                Areas = new List<MapArea> { new MapArea { Name = "lake", Points = new List<Vec2> { new Vec2(0f, 0f), new Vec2(4f, 0f), new Vec2(0f, 4f) } } },
+                Zones = new List<Zone>(),
+            };
+            var debug = new GameObject("MapFileDebug").AddComponent<MapFileDebug>();
+            debug.ZoneGroundSegments = 1;
+            debug.ZoneSizeWorld = 32f;
+            debug.Load(map);
+            debug.Load(map);
+
+            Assert.Equal(5, debug.Root.transform.childCount);
+            var road = debug.Root.transform.Find("paths/road");
+            Assert.Single(road.GetComponents<PathTool>());
+            Assert.Equal(new Vector2(5f, 0f), road.GetComponent<PathTool>().Points[1]);
+            var lake = debug.Root.transform.Find("areas/lake");
+            Assert.Single(lake.GetComponents<Polygon2DCollider>());
+            Assert.Equal(3, lake.GetComponent<Polygon2DCollider>().HullInLocalSpace.Count);
         }
     }
 }
