@@ -4,10 +4,11 @@ using TalGameCommon.Data.Core;
 namespace TalGameCommon.Data
 {
     /// <summary>
-    /// A call for attention at an entity or place, as the server passes it on.
+    /// A call for attention at an entity or place, as the server passes it on. A value, as
+    /// DataServiceClientCalling keeps and clears it in place (a default one calls no entity).
     /// </summary>
     [ProtoContract]
-    public class ClientCallingEvent
+    public struct ClientCallingEvent
     {
         [ProtoMember(1)]
         public string Command;

@@ -235,6 +235,17 @@ namespace Server
                         SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
                     }
                     break;
+                case OperationCode.ClientCalling:
+                    server.Events.OnClientCalling(body, request);
+                    break;
+                case OperationCode.DataStoreGet:
+                    var value = server.Events.DataStoreGet(request);
+                    Respond(code, request, value != null ? (short)0 : ReturnRefused, value != null ? null : "no such value", value != null ? new Dictionary<byte, object> { { KeyPayload, Data.Serialize(value) } } : null);
+                    break;
+                case OperationCode.PopupAnswer:
+                    string popupRefusal = IsInGame ? server.Events.OnPopupAnswer(character.Name, request) : "not in the world";
+                    if (popupRefusal != null) log.InfoFormat("popup answer refused: {0}", popupRefusal);
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;

@@ -31,6 +31,11 @@ namespace Server
         public readonly World World = new World();
 
         /// <summary>
+        /// The world's happenings the tests trigger (markers, pings, popups, ...).
+        /// </summary>
+        public readonly WorldEvents Events;
+
+        /// <summary>
         /// The port the server listens on (the one asked for, or the one the system chose for 0).
         /// </summary>
         public int Port { get; private set; }
@@ -40,6 +45,7 @@ namespace Server
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            Events = new WorldEvents(this);
             acceptThread = new Thread(Accept) { IsBackground = true, Name = "GameServer accept" };
             timeThread = new Thread(SendTime) { IsBackground = true, Name = "GameServer time" };
         }

@@ -1,0 +1,434 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PrilaRia;
+using Server;
+using TalGame.EventManagement;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Map;
+using TalGameCommon.Data.Scripting;
+using TalGameCommon.Data.Statistics;
+using TalGameCommon.Structures;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Client.Tests.GameServerTests;
+
+namespace Client.Tests
+{
+    /// <summary>
+    /// In game (JOBS.md J36-J43): the first commit's components for the map markers, calls,
+    /// zergs, event schedule and storm, opportunities, statistics, server popups and commands, AFK
+    /// and the exit menu, built as the scenes hold them and joined to the game-server stand-in on a
+    /// loopback port, whose WorldEvents send what these jobs react to. The world holds one more
+    /// player's body ("Dummy").
+    /// </summary>
+    [Collection("engine")]
+    public class WorldEventTests : IDisposable
+    {
+        private readonly GameServer server;
+        private readonly RestServer rest;
+        private readonly Game game;
+        private readonly Body dummy;
+        private readonly GameObject root;
+        private readonly GameObject cursor;
+        private readonly List<string> messages = new List<string>();
+
+        public WorldEventTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
+            var account = Sessions.Open("account-" + Guid.NewGuid().ToString("N"), "alice");
+            var character = Sessions.AddCharacter(account.AccountId, "Alice");
+            long uniqueId;
+            dummy = server.World.SpawnPlayer("Dummy", out uniqueId);
+
+            root = new GameObject("Bootstrap");
+            var config = root.AddComponent<ClientConfig>();
+            config.ServerListUrl = rest.Prefix + "servers";
+            config.UrlApiLeaderboard = rest.Prefix + "leaderboard";
+            root.AddComponent<DataServicePing>();
+            root.AddComponent<DataServiceServers>();
+            root.AddComponent<GameListener>();
+            game = root.AddComponent<Game>();
+            root.AddComponent<Session>();
+            root.AddComponent<NewSession>();
+            root.AddComponent<InvokeManager>();
+            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
+            root.AddComponent<GlobalBalancing>();
+            root.AddComponent<Items>();
+            root.AddComponent<Skills>();
+            cursor = BuildWorld();
+            foreach (var key in new[] { "popup.show", "audio.play_music", "ev.system_msg" })
+            {
+                string name = key;
+                UKMessenger.AddListener<string>(name, root, it => messages.Add(name + ": " + it));
+            }
+            UKMessenger.AddListener("gameserver.disconnected", root, () => messages.Add("gameserver.disconnected"));
+            PlayerLoop.Step(1f / 60f);
+
+            NewSession.Instance.SessionId = account.Id;
+            NewSession.Instance.ClusterCharacterId = character.Id;
+        }
+
+        public void Dispose()
+        {
+            game.Disconnect();
+            server.Dispose();
+            rest.Dispose();
+            PlayerLoop.Reset();
+            Input.ResetAll();
+        }
+
+        /// <summary>
+        /// The world, input and window objects as the scenes hold them; the art is blank.
+        /// Returns the world cursor (which RaycastToEntity sits on).
+        /// </summary>
+        private static GameObject BuildWorld()
+        {
+            var body = GameObject.MakePrefab(new GameObject("Body"));
+            body.AddComponent<CapsuleCollider>();
+            body.AddComponent<NetworkControlled>();
+            var toAnimation = body.AddComponent<BodyStateToAnimation>();
+            toAnimation.AnimationInfoDb = new GameObject("Animations").AddComponent<AssetAnimationInfoDb>();
+            toAnimation.NormalSpeed = World.PlayerMaxSpeed;
+            var state = body.GetComponent<BodyState>();
+            state.RotationTransform = new GameObject("Rotation").transform;
+            state.RotationTransform.SetParent(body.transform, false);
+            state.AimRotationTransform = new GameObject("Aim").transform;
+            state.AimRotationTransform.SetParent(state.RotationTransform, false);
+
+            var world = new GameObject("World");
+            world.AddComponent<GameTime>();
+            world.AddComponent<BodyManager>().Prefab = body;
+            world.AddComponent<GameEventManager>();
+            world.AddComponent<ZergManager>();
+            world.AddComponent<EventScheduleManager>();
+            world.AddComponent<DataServiceDataStore>();
+            world.AddComponent<DataServiceClientCalling>();
+            world.AddComponent<DataServiceStatistics>();
+            world.AddComponent<SandStorm>().Timeout = 0.2f;
+            world.AddComponent<AfkManager>().AfkDisconnectTime = 0.5f;
+            world.AddComponent<OpportunitiesEvents>().TimeoutMarker = 0.2f;
+
+            var local = new GameObject("LocalPlayer");
+            var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
+            controlled.ServerPositionMarker = new GameObject("ServerPosition").transform;
+            controlled.LocalPositionMarker = new GameObject("LocalPosition").transform;
+            var cursor = new GameObject("Cursor");
+            local.GetComponent<InputReader>().Cursor = cursor;
+            cursor.AddComponent<RaycastToEntity>();
+
+            BuildWindows();
+
+            var input = new GameObject("Input");
+            input.AddComponent<InputConfigReader>();
+            input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
+            return cursor;
+        }
+
+        /// <summary>
+        /// The window manager with the default window (with its tab container) and the contents
+        /// these jobs open, and the options popup with its button template.
+        /// </summary>
+        private static void BuildWindows()
+        {
+            var window = GameObject.MakePrefab(new GameObject("WindowDefault", typeof(RectTransform)));
+            var win = window.AddComponent<UnityUIWindow>();
+            win.Properties = window.AddComponent<UnityUIProperties>();
+            window.AddComponent<Resizeable>();
+            win.Title = window.AddComponent<TextMeshProUGUI>();
+            win.WindowRect = window.GetComponent<RectTransform>();
+            foreach (var part in new[] { "Content", "HelpRect" })
+            {
+                var rect = new GameObject(part, typeof(RectTransform)).GetComponent<RectTransform>();
+                rect.SetParent(window.transform, false);
+                typeof(UnityUIWindow).GetField(part).SetValue(win, rect);
+            }
+            var tabs = new GameObject("Tabs", typeof(RectTransform)).AddComponent<UnityUITabContainer>();
+            tabs.transform.SetParent(window.transform, false);
+            tabs.TabBar = new GameObject("TabBar", typeof(RectTransform)).transform;
+            tabs.TabBar.SetParent(tabs.transform, false);
+            tabs.TabContainer = new GameObject("TabContent", typeof(RectTransform)).transform;
+            tabs.TabContainer.SetParent(tabs.transform, false);
+            tabs.Group = tabs.gameObject.AddComponent<ToggleGroup>();
+            var tab = GameObject.MakePrefab(new GameObject("Tab", typeof(RectTransform)));
+            var tabScript = tab.AddComponent<UnityUITab>();
+            tabScript.Label = tab.AddComponent<TextMeshProUGUI>();
+            tabScript.CheckButton = tab.AddComponent<Toggle>();
+            tabs.TabTemplate = tab;
+            win.Tabs = tabs;
+
+            var schedule = Content("EventSchedule");
+            schedule.AddComponent<UnityUIEventSchedule>();
+            var exit = Content("ExitMenuSettings");
+            var exitMenu = exit.AddComponent<UnityUIExitMenuSettings>();
+            exitMenu.Controls = exit.AddComponent<Button>();
+            exitMenu.Audio = new GameObject("Audio").AddComponent<Button>();
+            exitMenu.Quit = new GameObject("Quit").AddComponent<Button>();
+
+            var ui = new GameObject("IngameCanvas", typeof(RectTransform));
+            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, exit };
+            ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
+            var manager = ui.AddComponent<UnityUIWindowManager>();
+            manager.WindowContainer = ui.transform;
+            manager.Scaler = ui.AddComponent<CanvasScaler>();
+            ui.AddComponent<ExitMenuWindowManager>();
+
+            var popup = new GameObject("PopupOptions", typeof(RectTransform));
+            popup.transform.SetParent(ui.transform, false);
+            var options = popup.AddComponent<UnityUIPopupOptions>();
+            options.Textbox = popup.AddComponent<TextMeshProUGUI>();
+            options.Title = new GameObject("Title").AddComponent<TextMeshProUGUI>();
+            options.AreaButtons = new GameObject("Buttons", typeof(RectTransform));
+            options.AreaButtons.transform.SetParent(popup.transform, false);
+            var button = GameObject.MakePrefab(new GameObject("Option", typeof(RectTransform)));
+            button.AddComponent<Button>();
+            button.AddComponent<TextMeshProUGUI>();
+            options.ButtonTemplate = button;
+        }
+
+        private static GameObject Content(string name)
+        {
+            var content = GameObject.MakePrefab(new GameObject(name, typeof(RectTransform)));
+            content.AddComponent<UnityUIProperties>();
+            return content;
+        }
+
+        /// <summary>
+        /// Joins as the character list does and waits until the own body is controlled.
+        /// </summary>
+        private BodyState Enter()
+        {
+            NewSession.Instance.NextConnect("127.0.0.1:" + server.Port, "TalGameRpg");
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled));
+            RunUntil(() => false, 0.2);
+            return LocalControlled.Instance.GetBodyState();
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            RunUntil(() => false, 0.05);
+            Input.SetKey(key, false);
+            RunUntil(() => false, 0.05);
+        }
+
+        [Fact]
+        public void J37_CallTargetMarksTheCalledEntityForEveryone()
+        {
+            Enter();
+            var target = BodyManager.Instance.FindByEntityId(dummy.Id).BodyState;
+            cursor.transform.position = target.transform.position;
+
+            Press(KeyCode.T);
+
+            Assert.True(RunUntil(() => DataServiceClientCalling.Instance.IsCalled(dummy.Id)));
+            Assert.False(DataServiceClientCalling.Instance.IsCalled(LocalControlledManager.Instance.GetMainControlledEntityId()));
+        }
+
+        [Fact]
+        public void J36_MarkersAndPingsReachTheMarkerHud()
+        {
+            var hud = new GameObject("MarkerHUD").AddComponent<UnityUIMarkerHUD>();
+            hud.ValidMarkerImage = "icon-map-camp";
+            hud.Player = hud.gameObject.AddComponent<UnityUIDataCharacter>();
+            var pings = new List<Vector3>();
+            UKMessenger.AddListener<Vector3, float>("map.ping", root, (position, duration) => pings.Add(position));
+            Enter();
+
+            server.Events.CreateMarker(new MapMarker { Id = 1, Position = new Vec2(10f, 20f), Image = "icon-map-camp", Text = "Camp" });
+            server.Events.CreateMarker(new MapMarker { Id = 2, Position = new Vec2(30f, 40f), Image = "icon-map-tree" });
+            server.Events.Ping(new Vec2(50f, 60f), 2f);
+            Assert.True(RunUntil(() => hud.MarkerCount == 1 && pings.Count == 1));
+            Assert.Equal(new[] { new Vec2(10f, 20f) }, hud.EnumMarkerPositions());
+            Assert.Equal(InGameUnits.InGameToUnity(new Vec2(50f, 60f)), pings[0]);
+
+            server.Events.UpdateMarker(new MapMarker { Id = 1, Position = new Vec2(11f, 21f), Image = "icon-map-camp" });
+            Assert.True(RunUntil(() => hud.EnumMarkerPositions().First() == new Vec2(11f, 21f)));
+            server.Events.DestroyMarker(1);
+            Assert.True(RunUntil(() => hud.MarkerCount == 0));
+        }
+
+        [Fact]
+        public void J38_AZergNotificationIsKeptUntilItsTimeout()
+        {
+            var created = new List<float>();
+            UKMessenger.AddListener<ZergInfo, float>("zerg.create", root, (zerg, duration) => created.Add(duration));
+            Enter();
+
+            server.Events.NotifyZerg(new ZergInfo { Position = new Vec2(100f, 120f), ThreatLevel = 3 });
+
+            Assert.True(RunUntil(() => ZergManager.Instance.MarkerCount == 1));
+            Assert.Equal(new Vec2(100f, 120f), ZergManager.Instance.EnumMarkerPositions().Single());
+            Assert.Equal(3, ZergManager.Instance.Zergs[0].ThreatLevel);
+            // the server's balancing sets no detection timeout: the alert lasts 0 + 1 seconds
+            Assert.Equal(new[] { 1f }, created);
+            Assert.True(RunUntil(() => ZergManager.Instance.MarkerCount == 0, 3));
+        }
+
+        [Fact]
+        public void J39_TheScheduleKeyOpensTheServersEventSchedule()
+        {
+            Enter();
+            int now = GameTime.Instance.ServerUnixTimestamp;
+            server.Events.SendEventSchedule(new EventSchedule { Events = new List<EventScheduled>
+            {
+                new EventScheduled { Id = "fight", Type = "settlement", Timestamp = now + 3600, TextShort = "Settlement fight" },
+                new EventScheduled { Id = "over", Type = "settlement", Timestamp = now - 60 },
+            } });
+            server.Events.AddOneShotEvent(new EventScheduled { Id = "end", Type = "end", Timestamp = now + 7200 });
+            Assert.True(RunUntil(() => EventScheduleManager.Instance.GetData().Events.Count == 2));
+
+            Press(KeyCode.H);
+
+            Assert.True(EventScheduleManager.Instance.IsEventScheduleOpen);
+            Assert.Equal(new[] { "fight", "end" }, EventScheduleManager.Instance.GetData().Events.Select(it => it.Id));
+            server.Events.RemoveOneShotEvent("end");
+            Assert.True(RunUntil(() => EventScheduleManager.Instance.GetData().Events.Count == 1));
+        }
+
+        [Fact]
+        public void TheScheduleMovesOnToTheNextEventOnceOneHasPassed()
+        {
+            Enter();
+            int now = GameTime.Instance.ServerUnixTimestamp;
+            server.Events.SendEventSchedule(new EventSchedule { Events = new List<EventScheduled>
+            {
+                new EventScheduled { Id = "later", Timestamp = now + 600 },
+                new EventScheduled { Id = "soon", Timestamp = now + 1 },
+            } });
+            Assert.True(RunUntil(() => EventScheduleManager.Instance.smallestTimestamp == now + 1));
+
+            Assert.True(RunUntil(() => EventScheduleManager.Instance.smallestTimestamp == now + 600, 4));
+            Assert.Equal(new[] { "later" }, EventScheduleManager.Instance.GetData().Events.Select(it => it.Id));
+        }
+
+        [Fact]
+        public void TheStormsSafeAreaShrinksFromTheDataStoreValuesOverTime()
+        {
+            Enter();
+            double start = server.World.GameTime;
+            var values = new Dictionary<string, Value>
+            {
+                { "is_storm_active", Value.Boolean(true) },
+                { "storm.duration", new Value { Type = Value.ValueType.Float, FloatValue = 100 } },
+                { "storm.start_time", new Value { Type = Value.ValueType.Float, FloatValue = start } },
+                { "storm.safe_area_max.left", new Value { Type = Value.ValueType.Integer, IntegerValue = 0 } },
+                { "storm.safe_area_max.top", new Value { Type = Value.ValueType.Integer, IntegerValue = 0 } },
+                { "storm.safe_area_max.right", new Value { Type = Value.ValueType.Integer, IntegerValue = 256 } },
+                { "storm.safe_area_max.bottom", new Value { Type = Value.ValueType.Integer, IntegerValue = 256 } },
+                { "storm.safe_area_min.left", new Value { Type = Value.ValueType.Integer, IntegerValue = 100 } },
+                { "storm.safe_area_min.top", new Value { Type = Value.ValueType.Integer, IntegerValue = 120 } },
+                { "storm.safe_area_min.right", new Value { Type = Value.ValueType.Integer, IntegerValue = 140 } },
+                { "storm.safe_area_min.bottom", new Value { Type = Value.ValueType.Integer, IntegerValue = 160 } },
+            };
+            foreach (var it in values)
+            {
+                server.Events.SetDataStoreValue("global", "world_end." + it.Key, it.Value);
+            }
+
+            var storm = SandStorm.Instance;
+            Assert.True(RunUntil(() => storm.IsStormActive && storm.SafeArea.MinRect.Bottom == 160f && storm.SafeArea.MaxRect.Right == 256f));
+            Assert.Equal(new Rect2(0f, 0f, 256f, 256f), storm.SafeArea.CalculateAt(start - 1));
+            Assert.Equal(new Rect2(50f, 60f, 198f, 208f), storm.SafeArea.CalculateAt(start + 50));
+            Assert.Equal(new Rect2(100f, 120f, 140f, 160f), storm.SafeArea.CalculateAt(start + 500));
+            // now, a moment after the start, the area has begun to shrink
+            Rect2 current = storm.SafeArea.CalculateAt(game.GameTimeLocalExtrapolated);
+            Assert.InRange(current.Left, 0.001f, 10f);
+        }
+
+        [Fact]
+        public void J40_OpportunitiesAreTrackedSolvedByTheServerAndShownNearTheirMarker()
+        {
+            var events = UnityEngine.Object.FindObjectOfType<OpportunitiesEvents>();
+            var changes = new List<UnityUIDataOpportunities>();
+            UKMessenger.AddListener<UnityUIDataOpportunities>("ui.opportunities.changed", root, it => changes.Add(it));
+            var own = Enter();
+            events.LocalPlayer = own.gameObject;
+            var manager = OpportunitiesManager.Instance;
+
+            manager.Track("opt_study_map");
+            manager.Track("opt_chat_local");
+            manager.UnTrack("opt_chat_local");
+            server.Events.SolveOpportunity("opt_study_map");
+            Assert.True(RunUntil(() => manager.GetData().Completed.Count == 1));
+            Assert.Empty(manager.GetData().Tracked);
+            Assert.Equal(new[] { "opt_chat_local" }, manager.GetData().Other.Select(it => it.Id));
+            Assert.Equal(4, changes.Count);
+
+            // a marker showing an opportunity near the player brings its text up, once it is not solved
+            server.Events.CreateMarker(new MapMarker { Id = 7, Position = InGameUnits.UnityToInGame(own.transform.position), Image = "icon-map-camp", OpportunityShowed = "opt_chat_local" });
+            Assert.True(RunUntil(() => messages.Contains("ev.system_msg: opt_chat_local"), 3));
+        }
+
+        [Fact]
+        public void J41_StatisticsPagesComeFromTheLeaderboard()
+        {
+            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
+            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
+            Enter();
+            StatisticsList page = null;
+
+            DataServiceStatistics.Instance.RequestStatistics("Respect", root, it => page = it);
+
+            Assert.True(RunUntil(() => page != null));
+            Assert.Equal(new[] { "1 Gold Clan 90", "2 Iron Clan 40" }, page.Entries.Select(it => it.Rank + " " + it.Text + " " + it.Score));
+            Assert.Null(page.Self);
+        }
+
+        [Fact]
+        public void J42_AServerPopupIsAnsweredAndAdminCommandsRun()
+        {
+            Enter();
+            var popup = UnityUIPopupOptions.Instance;
+            server.Events.ShowPopup(new Popup { Id = "vote", Title = "Vote", Text = "Stay or go?", Options = { "Stay", "Go" }, Source = PopupSource.Script });
+
+            Assert.True(RunUntil(() => popup.GetOpenId() == "vote"));
+            RunUntil(() => false, 0.1);
+            var buttons = popup.AreaButtons.GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "Stay", "Go" }, buttons.Select(it => it.GetComponent<TextMeshProUGUI>().text));
+            buttons[1].onClick.Invoke();
+            Assert.True(RunUntil(() => server.Events.PopupAnswers().Count == 1));
+            var answer = server.Events.PopupAnswers().Single();
+            Assert.Equal(new object[] { "Alice", "vote", 2, PopupSource.Script }, new object[] { answer.CharacterName, answer.PopupId, answer.Option, answer.Source });
+            Assert.Null(popup.GetOpenId());
+
+            server.Events.SendClientCommand("music", "theme_storm");
+            server.Events.SendClientCommand("popup", "Server", "restarts");
+            server.Events.SendClientCommand("disconnect");
+            Assert.True(RunUntil(() => messages.Contains("gameserver.disconnected")));
+            Assert.Equal(new[] { "audio.play_music: theme_storm", "popup.show: Server restarts" }, messages.Where(it => !it.StartsWith("gameserver")).Take(2));
+        }
+
+        [Fact]
+        public void J43_EscapeOpensTheExitMenuAndItsButtonsCloseIt()
+        {
+            Enter();
+
+            Press(KeyCode.Escape);
+
+            Assert.True(ExitMenuWindowManager.Instance.IsExitMenuOpen);
+            var menu = UnityEngine.Object.FindObjectOfType<UnityUIExitMenuSettings>();
+            menu.Controls.onClick.Invoke();
+            Assert.False(ExitMenuWindowManager.Instance.IsExitMenuOpen);
+        }
+
+        [Fact]
+        public void AnIdlePlayerIsDisconnectedOnlyDuringTheTutorial()
+        {
+            Enter();
+            RunUntil(() => false, 1.2);
+            Assert.Equal(GameState.InGame, game.State);
+
+            server.Events.SendClientCustom("tutorial_start");
+
+            Assert.True(RunUntil(() => messages.Contains("gameserver.disconnected"), 3));
+            Assert.False(Session.Instance.AutomaticallyConnectIntoTheGame);
+        }
+    }
+}
