@@ -171,13 +171,33 @@ namespace Client.Tests
             exitMenu.Audio = new GameObject("Audio").AddComponent<Button>();
             exitMenu.Quit = new GameObject("Quit").AddComponent<Button>();
 
+            var row = GameObject.MakePrefab(new GameObject("StatisticRow", typeof(RectTransform)));
+            var item = row.AddComponent<UnityUIClanStatisticListItem>();
+            item.Rank = Label("Rank", row.transform);
+            item.Name = Label("Name", row.transform);
+            item.Score = Label("Score", row.transform);
+            item.Backgrounds = new[] { row.AddComponent<Image>() };
+            var statistic = Content("ClanStatistic").AddComponent<UnityUIClanStatistic>();
+            foreach (var field in new[] { "Title", "ClanTitle", "OwnRank", "OwnName", "OwnScore", "LastUpdateTime" })
+            {
+                typeof(UnityUIClanStatistic).GetField(field).SetValue(statistic, Label(field, statistic.transform));
+            }
+            statistic.ContainerClanStatistic = new GameObject("List", typeof(RectTransform)).AddComponent<UnityUIClanStatisticList>();
+            statistic.ContainerClanStatistic.transform.SetParent(statistic.transform, false);
+            statistic.ContainerClanStatistic.ContentRect = statistic.ContainerClanStatistic.GetComponent<RectTransform>();
+            statistic.ContainerClanStatistic.ContentTemplate = row;
+
             var ui = new GameObject("IngameCanvas", typeof(RectTransform));
-            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, exit };
+            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, exit, statistic.gameObject };
             ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
             var manager = ui.AddComponent<UnityUIWindowManager>();
             manager.WindowContainer = ui.transform;
             manager.Scaler = ui.AddComponent<CanvasScaler>();
             ui.AddComponent<ExitMenuWindowManager>();
+            ui.AddComponent<StatisticsWindowManager>().Tabs = new List<StatisticsWindowManager.Tab>
+            {
+                new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "Respect", TabKey = "respect", PageKey = "Respect", IsActive = true },
+            };
 
             var popup = new GameObject("PopupOptions", typeof(RectTransform));
             popup.transform.SetParent(ui.transform, false);
@@ -190,6 +210,13 @@ namespace Client.Tests
             button.AddComponent<Button>();
             button.AddComponent<TextMeshProUGUI>();
             options.ButtonTemplate = button;
+        }
+
+        private static TextMeshProUGUI Label(string name, Transform parent)
+        {
+            var label = new GameObject(name, typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
+            label.transform.SetParent(parent, false);
+            return label;
         }
 
         private static GameObject Content(string name)
@@ -367,18 +394,21 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J41_StatisticsPagesComeFromTheLeaderboard()
+        public void J41_TheStatisticsKeyShowsTheLeaderboardPage()
         {
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
             Enter();
-            StatisticsList page = null;
 
-            DataServiceStatistics.Instance.RequestStatistics("Respect", root, it => page = it);
+            Press(KeyCode.L);
 
-            Assert.True(RunUntil(() => page != null));
-            Assert.Equal(new[] { "1 Gold Clan 90", "2 Iron Clan 40" }, page.Entries.Select(it => it.Rank + " " + it.Text + " " + it.Score));
-            Assert.Null(page.Self);
+            Assert.True(StatisticsWindowManager.Instance.IsStatisticsOpen);
+            var page = StatisticsWindowManager.Instance.Tabs[0].Content;
+            Assert.True(RunUntil(() => page.ContainerClanStatistic.List.get.Count == 2));
+            var rows = page.ContainerClanStatistic.ContentRect.GetComponentsInChildren<UnityUIClanStatisticListItem>();
+            Assert.Equal(new[] { "#1 Gold Clan 90", "#2 Iron Clan 40" }, rows.Select(it => it.Rank.text + " " + it.Name.text + " " + it.Score.text));
+            // the player has no clan: no own row
+            Assert.Equal("no clan", page.OwnName.text);
         }
 
         [Fact]
