@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using log4net;
-using TalGameCommon.Utils;
 using UnityEngine;
 
 /// <summary>
@@ -13,7 +12,8 @@ using UnityEngine;
 /// <para>
 /// An opportunity is solved by the server (GameEventManager, NotifyOpportunitySolved) or by the
 /// client itself (Msg "opportunity.solve"); Msg "opportunity.show" puts the text of an opportunity
-/// or a reminder on screen, unless that opportunity is completed.
+/// or a reminder on screen as a system message (its translation key, which the chat translates),
+/// unless that opportunity is completed.
 /// </para>
 /// </summary>
 public class OpportunitiesManager : UKUnitySingletonManuallyCreated<OpportunitiesManager>
@@ -119,7 +119,7 @@ public class OpportunitiesManager : UKUnitySingletonManuallyCreated<Opportunitie
 		{
 			return;
 		}
-		UKMessenger.Broadcast("ev.system_msg", Tr._(id));
+		UKMessenger.Broadcast("ev.system_msg", id);
 	}
 
 	private void Changed()

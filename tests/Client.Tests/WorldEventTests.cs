@@ -114,6 +114,8 @@ namespace Client.Tests
             world.AddComponent<SandStorm>().Timeout = 0.2f;
             world.AddComponent<AfkManager>().AfkDisconnectTime = 0.5f;
             world.AddComponent<OpportunitiesEvents>().TimeoutMarker = 0.2f;
+            world.AddComponent<PositionTrackerManager>();
+            world.AddComponent<DataServiceBodyUpdates>();
 
             var local = new GameObject("LocalPlayer");
             var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
@@ -165,6 +167,9 @@ namespace Client.Tests
 
             var schedule = Content("EventSchedule");
             schedule.AddComponent<UnityUIEventSchedule>();
+            // the list's own filling needs the whole game interface; the window holds it switched off
+            var opportunity = Content("Opportunity");
+            opportunity.AddComponent<UnityUIOpportunity>().enabled = false;
             var exit = Content("ExitMenuSettings");
             var exitMenu = exit.AddComponent<UnityUIExitMenuSettings>();
             exitMenu.Controls = exit.AddComponent<Button>();
@@ -187,13 +192,21 @@ namespace Client.Tests
             statistic.ContainerClanStatistic.ContentRect = statistic.ContainerClanStatistic.GetComponent<RectTransform>();
             statistic.ContainerClanStatistic.ContentTemplate = row;
 
+            var stats = Content("Stats").AddComponent<UnityUIStats>();
+            foreach (var field in new[] { "HealthNumber", "EnergyNumber", "RunSpeedNumber" })
+            {
+                typeof(UnityUIStats).GetField(field).SetValue(stats, Label(field, stats.transform));
+            }
+
             var ui = new GameObject("IngameCanvas", typeof(RectTransform));
-            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, exit, statistic.gameObject };
+            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, opportunity, exit, statistic.gameObject, stats.gameObject };
             ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
             var manager = ui.AddComponent<UnityUIWindowManager>();
             manager.WindowContainer = ui.transform;
             manager.Scaler = ui.AddComponent<CanvasScaler>();
             ui.AddComponent<ExitMenuWindowManager>();
+            ui.AddComponent<StatsWindowManager>();
+            ui.AddComponent<OpportunityWindowManager>();
             ui.AddComponent<StatisticsWindowManager>().Tabs = new List<StatisticsWindowManager.Tab>
             {
                 new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "Respect", TabKey = "respect", PageKey = "Respect", IsActive = true },
@@ -279,6 +292,12 @@ namespace Client.Tests
             Assert.True(RunUntil(() => hud.EnumMarkerPositions().First() == new Vec2(11f, 21f)));
             server.Events.DestroyMarker(1);
             Assert.True(RunUntil(() => hud.MarkerCount == 0));
+
+            // a party member's position becomes a party marker
+            hud.ValidMarkerImage = "icon-minimap-party";
+            server.Events.TrackPosition(dummy.Id, new Vec2(70f, 80f), 5, 0);
+            Assert.True(RunUntil(() => hud.MarkerCount == 1));
+            Assert.Equal(new Vec2(70f, 80f), hud.EnumMarkerPositions().Single());
         }
 
         [Fact]
@@ -388,13 +407,18 @@ namespace Client.Tests
             Assert.Equal(new[] { "opt_chat_local" }, manager.GetData().Other.Select(it => it.Id));
             Assert.Equal(4, changes.Count);
 
+            Press(KeyCode.O);
+            Assert.True(OpportunityWindowManager.Instance.IsOpportunityOpen);
+            Press(KeyCode.O);
+            Assert.False(OpportunityWindowManager.Instance.IsOpportunityOpen);
+
             // a marker showing an opportunity near the player brings its text up, once it is not solved
             server.Events.CreateMarker(new MapMarker { Id = 7, Position = InGameUnits.UnityToInGame(own.transform.position), Image = "icon-map-camp", OpportunityShowed = "opt_chat_local" });
             Assert.True(RunUntil(() => messages.Contains("ev.system_msg: opt_chat_local"), 3));
         }
 
         [Fact]
-        public void J41_TheStatisticsKeyShowsTheLeaderboardPage()
+        public void J41_TheStatisticsKeyShowsTheLeaderboardAndTheStatsKeyTheCharacter()
         {
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
@@ -409,6 +433,50 @@ namespace Client.Tests
             Assert.Equal(new[] { "#1 Gold Clan 90", "#2 Iron Clan 40" }, rows.Select(it => it.Rank.text + " " + it.Name.text + " " + it.Score.text));
             // the player has no clan: no own row
             Assert.Equal("no clan", page.OwnName.text);
+
+            Press(KeyCode.C);
+
+            Assert.True(StatsWindowManager.Instance.IsLocalCharacterOpen);
+            var stats = UnityEngine.Object.FindObjectOfType<UnityUIStats>();
+            Assert.Equal(new[] { "100", "100", "600" }, new[] { stats.HealthNumber.text, stats.EnergyNumber.text, stats.RunSpeedNumber.text });
+        }
+
+        [Fact]
+        public void TheLeaderboardAndLobbyRebuildTheirRowsFromTheirModels()
+        {
+            var leaderboard = new GameObject("Leaderboard").AddComponent<LeaderboardController>();
+            leaderboard.model = leaderboard.gameObject.AddComponent<LeaderboardModel>();
+            leaderboard.leaderboardContainer = new GameObject("Rows", typeof(RectTransform)).GetComponent<RectTransform>();
+            var row = GameObject.MakePrefab(new GameObject("Row")).AddComponent<LeaderboardRow>();
+            row.positionText = new GameObject("Position").AddComponent<Text>();
+            row.nameText = new GameObject("Name").AddComponent<Text>();
+            row.scoreText = new GameObject("Score").AddComponent<Text>();
+            row.background = row.gameObject.AddComponent<Image>();
+            foreach (var text in new Component[] { row.positionText, row.nameText, row.scoreText })
+            {
+                text.transform.SetParent(row.transform, false);
+            }
+            leaderboard.rowPrefab = row;
+            var lobby = new GameObject("Lobby").AddComponent<LobbyController>();
+            lobby.model = lobby.gameObject.AddComponent<LobbyModel>();
+            lobby.lobbyContainer = new GameObject("Rooms", typeof(RectTransform)).GetComponent<RectTransform>();
+            var room = GameObject.MakePrefab(new GameObject("Room")).AddComponent<LobbyRoom>();
+            room.positionText = room.gameObject.AddComponent<Text>();
+            room.nameText = new GameObject("Name").AddComponent<Text>();
+            room.playersText = new GameObject("Players").AddComponent<Text>();
+            room.nameText.transform.SetParent(room.transform, false);
+            room.playersText.transform.SetParent(room.transform, false);
+            lobby.roomPrefab = room;
+            PlayerLoop.Step(0.02f);
+
+            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Ann", score = 9 }, new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 7 } };
+            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 12 } };
+            lobby.model.lobby.Set = new[] { new LobbyModel.Room { name = "Arena", players = 3, maxPlayers = 8 } };
+
+            var rows = leaderboard.leaderboardContainer.GetComponentsInChildren<LeaderboardRow>();
+            Assert.Equal(new[] { "1 Bob 12" }, rows.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.scoreText.text));
+            var rooms = lobby.lobbyContainer.GetComponentsInChildren<LobbyRoom>();
+            Assert.Equal(new[] { "1 Arena 3/8" }, rooms.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.playersText.text));
         }
 
         [Fact]

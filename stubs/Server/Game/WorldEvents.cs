@@ -1,5 +1,5 @@
 // Part of the game-server stand-in (not the game's server): the world's happenings that the game's
-// server sends on triggers of its own (its map markers, pings, zerg detection, event schedule, storm,
+// server sends on triggers of its own (its map markers, pings, party and clan positions, zerg detection, event schedule, storm,
 // popups, admin commands, opportunities). The stand-in has none of those triggers: its methods here
 // are the plainest trigger, called by the tests. It also answers the operations these happenings
 // lead to: a client's call of a target (passed on to every player in the world), a data-store read
@@ -86,6 +86,14 @@ namespace Server
         public void Ping(Vec2 position, float duration)
         {
             SendGameEvent(new GameEvent { Type = GameEvent.GameEventType.Ping, Position = position, Duration = duration });
+        }
+
+        /// <summary>
+        /// Where a member of the player's party (partyId above 0) or clan is, for their minimap.
+        /// </summary>
+        public void TrackPosition(int entityId, Vec2 position, int partyId, int clanId)
+        {
+            SendGameEvent(new GameEvent { Type = GameEvent.GameEventType.VisualGuideMinimapUpdate, EntityId = entityId, Position = position, IsInParty = partyId > 0, PartyId = partyId, ClanId = clanId });
         }
 
         public void NotifyZerg(ZergInfo zerg)
