@@ -322,8 +322,9 @@ namespace Player
                 Script(Obj(name), name);
             }
             // the world's events: the storm, the AFK watch in the tutorial, the opportunities (with
-            // their manager), the leaderboard pages and the clan and party members' positions
-            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager" })
+            // their manager), the leaderboard pages, the clan and party members' positions and the
+            // session's stats
+            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats" })
             {
                 Script(Obj(name), name);
             }

@@ -116,6 +116,7 @@ namespace Client.Tests
             world.AddComponent<OpportunitiesEvents>().TimeoutMarker = 0.2f;
             world.AddComponent<PositionTrackerManager>();
             world.AddComponent<DataServiceBodyUpdates>();
+            world.AddComponent<SessionStats>();
 
             var local = new GameObject("LocalPlayer");
             var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
@@ -129,6 +130,7 @@ namespace Client.Tests
 
             var input = new GameObject("Input");
             input.AddComponent<InputConfigReader>();
+            input.AddComponent<GlobalHotkeys>();
             input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
             return cursor;
         }
@@ -258,12 +260,52 @@ namespace Client.Tests
             RunUntil(() => false, 0.05);
         }
 
+        /// <summary>
+        /// The fog of war as the interface feeds it: the map's bounds and the player's body.
+        /// </summary>
+        private static UnityUIFoW FogOfWar(Transform player)
+        {
+            var go = new GameObject("FoW");
+            go.SetActive(false);
+            var fow = go.AddComponent<UnityUIFoW>();
+            fow.Global = go.AddComponent<UnityUIDataGlobal>();
+            fow.Player = go.AddComponent<UnityUIDataCharacter>();
+            fow.Player.InGameCharacterTransform = player;
+            fow.FoWMinimapImage = go.AddComponent<RawImage>();
+            fow.FoWWorldmapImage = new GameObject("WorldmapFoW").AddComponent<RawImage>();
+            go.SetActive(true);
+            return fow;
+        }
+
+        [Fact]
+        public void TheExploredAreaIsSavedPerCharacterAndComesBack()
+        {
+            var own = Enter();
+            string key = NewSession.Instance.UniqueServerCharacterId();
+            Assert.StartsWith("sc_TalGameRpg_", key);
+            Vector3 here = own.transform.position;
+            Rect bounds = InGameUnits.InGameToUnity(server.World.Map.Bounds);
+
+            var fow = FogOfWar(own.transform);
+            Assert.True(RunUntil(() => fow.HasFogByPosition(here.x, here.z)));
+            Assert.False(fow.HasFogByPosition(bounds.xMin, bounds.yMin));
+            UnityEngine.Object.Destroy(fow.gameObject);
+
+            // the next session's map starts from the saved area, the player elsewhere
+            var again = FogOfWar(null);
+            RunUntil(() => false, 0.1);
+            Assert.True(again.HasFogByPosition(here.x, here.z));
+            Assert.False(again.HasFogByPosition(bounds.xMin, bounds.yMin));
+        }
+
         [Fact]
         public void J37_CallTargetMarksTheCalledEntityForEveryone()
         {
             Enter();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id).BodyState;
             cursor.transform.position = target.transform.position;
+            // entering the game cleared the calls: nobody is called yet
+            Assert.False(DataServiceClientCalling.Instance.IsCalled(dummy.Id));
 
             Press(KeyCode.T);
 
@@ -480,6 +522,20 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void SessionStatsAreSavedForTheCharacterWhenThePlayerLeaves()
+        {
+            Enter();
+
+            Press(KeyCode.F7);
+
+            Assert.True(RunUntil(() => game.State == GameState.Disconnected));
+            var saved = Data.Deserialize<SessionStats.StatsContainer>(Storage.Instance.LoadBinary("sessionstats"));
+            var own = saved.Stats.Single(it => it.ClusterCharacterId == NewSession.Instance.ClusterCharacterId);
+            Assert.Equal(NewSession.Instance.ClusterId, own.ClusterId);
+            Assert.Equal(0, own.Death);
+        }
+
+        [Fact]
         public void J42_AServerPopupIsAnsweredAndAdminCommandsRun()
         {
             Enter();
@@ -496,11 +552,12 @@ namespace Client.Tests
             Assert.Equal(new object[] { "Alice", "vote", 2, PopupSource.Script }, new object[] { answer.CharacterName, answer.PopupId, answer.Option, answer.Source });
             Assert.Null(popup.GetOpenId());
 
+            server.Events.ShowMessageBox("Welcome");
             server.Events.SendClientCommand("music", "theme_storm");
             server.Events.SendClientCommand("popup", "Server", "restarts");
             server.Events.SendClientCommand("disconnect");
             Assert.True(RunUntil(() => messages.Contains("gameserver.disconnected")));
-            Assert.Equal(new[] { "audio.play_music: theme_storm", "popup.show: Server restarts" }, messages.Where(it => !it.StartsWith("gameserver")).Take(2));
+            Assert.Equal(new[] { "popup.show: Welcome", "audio.play_music: theme_storm", "popup.show: Server restarts" }, messages.Where(it => !it.StartsWith("gameserver")).Take(3));
         }
 
         [Fact]

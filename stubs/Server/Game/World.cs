@@ -207,6 +207,7 @@ namespace Server
                 Version = 1,
                 ExportInfo = "server stand-in",
                 Bounds = bounds,
+                MinimapSprite = "minimap_stand_in",
                 Zones = new List<Zone> { zone },
                 Paths = new List<MapPath>(),
                 Areas = new List<MapArea>(),
