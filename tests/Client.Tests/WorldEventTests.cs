@@ -343,20 +343,35 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J38_AZergNotificationIsKeptUntilItsTimeout()
+        public void J38_AZergNotificationPointsTheHudAtItUntilItsTimeout()
         {
             var created = new List<float>();
             UKMessenger.AddListener<ZergInfo, float>("zerg.create", root, (zerg, duration) => created.Add(duration));
-            Enter();
+            var own = Enter();
+            var hud = new GameObject("ZergHUD").AddComponent<UnityUIMarkerHUD>();
+            hud.UseZergProvider = true;
+            hud.Player = hud.gameObject.AddComponent<UnityUIDataCharacter>();
+            hud.Player.InGameCharacterTransform = own.transform;
+            var arrow = GameObject.MakePrefab(new GameObject("ZergArrow", typeof(RectTransform)));
+            var marker = arrow.AddComponent<UnityUIZergMarker>();
+            marker.Arrow = arrow.AddComponent<Image>();
+            marker.Icon = new GameObject("Icon").AddComponent<Image>();
+            marker.Icon.transform.SetParent(arrow.transform, false);
+            marker.Canvas = arrow.AddComponent<CanvasGroup>();
+            marker.ColorGradient = new Gradient();
+            hud.MarkerPrefab = arrow;
+            Vec2 zergAt = InGameUnits.UnityToInGame(own.transform.position) + new Vec2(40f, 0f);
 
-            server.Events.NotifyZerg(new ZergInfo { Position = new Vec2(100f, 120f), ThreatLevel = 3 });
+            server.Events.NotifyZerg(new ZergInfo { Position = zergAt, ThreatLevel = 3 });
 
-            Assert.True(RunUntil(() => ZergManager.Instance.MarkerCount == 1));
-            Assert.Equal(new Vec2(100f, 120f), ZergManager.Instance.EnumMarkerPositions().Single());
+            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 1));
+            Assert.Equal(zergAt, ZergManager.Instance.EnumMarkerPositions().Single());
             Assert.Equal(3, ZergManager.Instance.Zergs[0].ThreatLevel);
+            Assert.Equal(1f, hud.GetComponentInChildren<UnityUIZergMarker>().Canvas.alpha);
             // the server's balancing sets no detection timeout: the alert lasts 0 + 1 seconds
             Assert.Equal(new[] { 1f }, created);
             Assert.True(RunUntil(() => ZergManager.Instance.MarkerCount == 0, 3));
+            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 0));
         }
 
         [Fact]
