@@ -239,8 +239,8 @@ namespace Server
                     server.Events.OnClientCalling(body, request);
                     break;
                 case OperationCode.DataStoreGet:
-                    var value = server.Events.DataStoreGet(request);
-                    Respond(code, request, value != null ? (short)0 : ReturnRefused, value != null ? null : "no such value", value != null ? new Dictionary<byte, object> { { KeyPayload, Data.Serialize(value) } } : null);
+                    var storeValue = server.Events.DataStoreGet(request);
+                    Respond(code, request, storeValue != null ? (short)0 : ReturnRefused, storeValue != null ? null : "no such value", storeValue != null ? new Dictionary<byte, object> { { KeyPayload, Data.Serialize(storeValue) } } : null);
                     break;
                 case OperationCode.PopupAnswer:
                     string popupRefusal = IsInGame ? server.Events.OnPopupAnswer(character.Name, request) : "not in the world";
