@@ -321,20 +321,7 @@ namespace Player
             {
                 Script(Obj(name), name);
             }
-            // the world's events: the storm, the AFK watch in the tutorial, the opportunities (with
-            // their manager), the leaderboard pages, the clan and party members' positions and the
-            // session's stats
-            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats" })
-            {
-                Script(Obj(name), name);
-            }
-            // the entity picker sits on the world cursor: CALL_TARGET calls what is under it
-            var cursor = GameObject.Find("Cursor");
-            var picker = GameObject.Find("RaycastToEntity");
-            if (cursor != null && picker != null)
-            {
-                picker.transform.SetParent(cursor.transform, false);
-            }
+            WorldEventScenes.World();
         }
 
         /// <summary>
@@ -362,8 +349,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The in-game interface: the window managers and the server's options popup; its Logout
-        /// button takes the player back to the menu (QUIT).
+        /// The in-game interface: the window managers; its Logout button takes the player back to
+        /// the menu (QUIT).
         /// </summary>
         private static void IngameUI()
         {
@@ -374,17 +361,7 @@ namespace Player
                 Script(Obj(name, canvas.transform), name);
             }
             TriggerBtn("Logout", canvas.transform, "QUIT");
-            // the server's popups with options: a button per option, made from the Option template
-            var options = Obj("PopupOptions", canvas.transform);
-            var optionsScript = Script(options, "UnityUIPopupOptions");
-            Set(optionsScript, "Title", Label("Title", options.transform));
-            Set(optionsScript, "Textbox", Label("Text", options.transform));
-            Set(optionsScript, "AreaButtons", Obj("Options", options.transform));
-            Set(optionsScript, "ButtonTemplate", GameObject.MakePrefab(Btn("Option", null).gameObject));
-            if (optionsScript != null)
-            {
-                Popups.Add(options);
-            }
+            WorldEventScenes.IngameUI(canvas.transform);
         }
 
         private static void WindowsUI()
