@@ -321,6 +321,7 @@ namespace Player
             {
                 Script(Obj(name), name);
             }
+            WorldEventScenes.World();
         }
 
         /// <summary>
@@ -360,6 +361,7 @@ namespace Player
                 Script(Obj(name, canvas.transform), name);
             }
             TriggerBtn("Logout", canvas.transform, "QUIT");
+            WorldEventScenes.IngameUI(canvas.transform);
         }
 
         private static void WindowsUI()
