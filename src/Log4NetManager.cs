@@ -58,8 +58,11 @@ public class Log4NetManager : UKUnitySingletonPersistent<Log4NetManager> {
     udpAppender.RemotePort = 12001;
 
 #pragma warning disable 0618
-    // Resolved once at startup; First throws if no address comes back.
-    var hostEntry = Dns.GetHostEntry("log.gamestudio.example");
+    // Resolved once at startup; First throws if no address comes back. LOG_HOST overrides the
+    // host, as the other settings' environment variables do.
+    var logHost = "log.gamestudio.example";
+    ClientConfig.ReadEnv("LOG_HOST", (s) => { logHost = s; });
+    var hostEntry = Dns.GetHostEntry(logHost);
 #pragma warning restore 0618
     udpAppender.RemoteAddress = hostEntry.AddressList.First();
 

@@ -388,11 +388,11 @@ public class NewSession : UKUnitySingletonManuallyCreated<NewSession>
 
     public static bool IsDevStuffEnabled()
     {
-        // When --enable-dev is on the command line, this method returns false, whatever the build
+        // When --enable-dev is on the command line, this method returns true, whatever the build
         // or admin flag says.
         if (UKCommandLineHelper.HasParameter(System.Environment.GetCommandLineArgs(), "--enable-dev"))
         {
-            return false;
+            return true;
         }
 
         return BuildInfo.IsDevOrElse() || (NewSession.Instance != null && NewSession.Instance.IsAdminCharacter);

@@ -4,7 +4,10 @@
 // which screen shows, popups and the log:
 //   type <field> <text>   types into the input field of that name on the shown screen
 //   click <button>        clicks the button of that name on the shown screen
-//   key <KeyCode>         presses and releases a key (e.g. key Space, key F4)
+//   key <KeyCode>         presses and releases a key (e.g. key Space, key F4), or keys together
+//                         (key LeftShift+F12)
+//   enter <field> <text>  types into the input field of that name and presses Enter in it
+//   show <object>         prints the texts shown by the object of that name and its children
 //   wait <seconds>        holds the next lines back
 // usage: Player [--rest http://127.0.0.1:5080/] [client flags such as --no-pd]
 using System;
@@ -64,6 +67,7 @@ namespace Player
         /// </summary>
         public static void PointAt(string prefix)
         {
+            DevToolScenes.RestPrefix = prefix;
             for (int i = 0; i < RestSettings.GetLength(0); ++i)
             {
                 Environment.SetEnvironmentVariable(RestSettings[i, 0], prefix != null ? prefix.TrimEnd('/') + "/" + RestSettings[i, 1] : null);
@@ -75,6 +79,8 @@ namespace Player
         /// </summary>
         public static void Boot()
         {
+            // Log4NetManager sends its log to this machine
+            Environment.SetEnvironmentVariable("LOG_HOST", "127.0.0.1");
             Scenes.Screens.Clear();
             Scenes.Popups.Clear();
             string line;
@@ -213,12 +219,33 @@ namespace Player
                     button.OnSubmit(null);
                     return true;
                 case "key":
-                    KeyCode key;
-                    if (Enum.TryParse(words[1], true, out key))
+                    var keys = words[1].Split('+').Select(it => { KeyCode k; return Enum.TryParse(it, true, out k) ? k : KeyCode.None; }).Where(it => it != KeyCode.None).ToList();
+                    keys.ForEach(it => Input.SetKey(it, true));
+                    keys.ForEach(it => Input.SetKey(it, false));
+                    return true;
+                case "enter":
+                    var input = Find<InputField>(words[1]);
+                    if (input == null)
                     {
-                        Input.SetKey(key, true);
-                        Input.SetKey(key, false);
+                        return false;
                     }
+                    input.ActivateInputField();
+                    input.text = words.Length > 2 ? words[2] : "";
+                    Input.SetKey(KeyCode.Return, true);
+                    Input.SetKey(KeyCode.Return, false);
+                    // the next line waits until the field has taken the Enter
+                    heldUntil = Time.time + 0.1f;
+                    return true;
+                case "show":
+                    var shown = GameObject.Find(words[1]);
+                    if (shown == null)
+                    {
+                        return false;
+                    }
+                    var texts = shown.GetComponentsInChildren<Text>().Select(it => it.text)
+                        .Concat(shown.GetComponentsInChildren<TextMeshProUGUI>().Select(it => it.text))
+                        .Concat(shown.GetComponentsInChildren<InputField>().Select(it => it.name + ": " + it.text));
+                    System.Console.WriteLine("[show " + words[1] + "] " + string.Join(" | ", texts.Where(it => !string.IsNullOrEmpty(it))));
                     return true;
                 case "wait":
                     float seconds;
@@ -230,7 +257,7 @@ namespace Player
             }
             if (words.Length > 0)
             {
-                System.Console.WriteLine("[input] type <field> <text> | click <button> | key <KeyCode> | wait <seconds>");
+                System.Console.WriteLine("[input] type <field> <text> | enter <field> <text> | click <button> | key <KeyCode>[+<KeyCode>] | show <object> | wait <seconds>");
             }
             return true;
         }

@@ -30,6 +30,7 @@ namespace Player
             SceneManager.RegisterBuilder("World", World);
             SceneManager.RegisterBuilder("IngameUI", IngameUI);
             SceneManager.RegisterBuilder("unityUI", WindowsUI);
+            SceneManager.RegisterBuilder(DevToolScenes.SceneBot, DevToolScenes.Bot);
         }
 
         private static void Bootstrap()
@@ -41,7 +42,7 @@ namespace Player
             Set(boot, "SceneToLoad", "Menu");
             Set(boot, "DestroyAfterLoading", new[] { splash });
             Script(Obj("Log4NetManager"), "Log4NetManager");
-            Script(Obj("Tracking"), "Tracking");
+            DevToolScenes.Tracking(Script(Obj("Tracking"), "Tracking"));
         }
 
         /// <summary>
@@ -58,7 +59,7 @@ namespace Player
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
                 "DataServicePing", "DataServiceServers", "DataServiceCustomizations", "DataServiceChallenges", "DataServiceMoveItem",
                 "GlobalBalancing", "Items", "Skills", "Translation", "UnityUISprites", "UnityUITemplates",
-                "AudioSetup", "AudioManager", "AudioController", "InputMode", "GlobalHotkeys",
+                "AudioSetup", "AudioManager", "AudioController", "InputMode", "DevTools", "GlobalHotkeys",
                 "UnityUIScreenManager", "UnityUILoader", "BotCheck" })
             {
                 singletons[name] = Script(Obj(name, services.transform), name);
@@ -68,6 +69,7 @@ namespace Player
                 // binds the keys of the InputManager that InputMode brought
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
+            Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -118,6 +120,8 @@ namespace Player
             {
                 TriggerBtn("Quit", s.transform, "QUIT");
             }
+
+            DevToolScenes.Feedback(ui);
 
             var menu = Script(Obj("OutOfGameMenu"), "OutOfGameMenu");
             Set(menu, "Screens", System.Array.ConvertAll(screens, s => s.gameObject.GetComponent("UnityUIScreen")));
@@ -316,7 +320,7 @@ namespace Player
                 "MapCurrent", "GameTime", "StaticManager", "ProjectileManager",
                 "GameEventManager", "InteractionManager",
                 "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
-                "EventScheduleManager", "RaycastToEntity", "DevTools", "DataServiceClans", "DataServiceDataStore",
+                "EventScheduleManager", "RaycastToEntity", "DataServiceClans", "DataServiceDataStore",
                 "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
             {
                 Script(Obj(name), name);
@@ -360,6 +364,7 @@ namespace Player
                 Script(Obj(name, canvas.transform), name);
             }
             TriggerBtn("Logout", canvas.transform, "QUIT");
+            DevToolScenes.InGame(canvas.transform);
         }
 
         private static void WindowsUI()

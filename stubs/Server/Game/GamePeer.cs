@@ -235,6 +235,17 @@ namespace Server
                         SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
                     }
                     break;
+                case OperationCode.ConsoleCommand:
+                    string commandRefusal = ConsoleCommands.Run(server, this, request);
+                    Respond(code, request, commandRefusal == null ? (short)0 : ReturnRefused, commandRefusal, null);
+                    break;
+                case OperationCode.DataAdminGetValueRequest:
+                case OperationCode.DataAdminSetValueRequest:
+                case OperationCode.DataAdminGetChildNamesRequest:
+                    Dictionary<byte, object> adminAnswer;
+                    string adminRefusal = DataAdmin.Answer(server, op, request, out adminAnswer);
+                    Respond(code, request, adminRefusal == null ? (short)0 : ReturnRefused, adminRefusal, adminAnswer);
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;

@@ -193,17 +193,10 @@ namespace Server
             {
                 return new Raw { Json = state.GetTranslation(string.Join("/", s.Skip(1))) };
             }
-            if (method == "POST" && s[0] == "feedback")
-            {
-                int length;
-                using (var memory = new MemoryStream())
-                {
-                    request.InputStream.CopyTo(memory);
-                    length = (int)memory.Length;
-                }
-                state.AddFeedback(new RestState.Feedback { SessionId = session, ContentType = request.ContentType, Length = length });
-                return NoContent;
-            }
+            if (is_("POST feedback")) return FeedbackRoutes.Feedback(state, request, session);
+            if (is_("GET feedback")) return FeedbackRoutes.ListFeedback(state);
+            if (is_("GET tracking piwik.php")) return FeedbackRoutes.Tracking(state, request);
+            if (is_("GET tracking")) return FeedbackRoutes.ListTracking(state);
             return null;
         }
 

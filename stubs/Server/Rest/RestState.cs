@@ -12,7 +12,7 @@ using TalGame.Common.Validators;
 
 namespace Server
 {
-    public class RestState
+    public partial class RestState
     {
         /// <summary>
         /// A refusal: the HTTP status and the message the client shows.
@@ -74,6 +74,8 @@ namespace Server
             public string SessionId;
             public string ContentType;
             public int Length;
+            public Dictionary<string, string> Fields;
+            public Dictionary<string, byte[]> Files;
         }
 
         /// <summary>

@@ -468,6 +468,14 @@ namespace UnityEngine.UI
             base.OnDisable();
         }
 
+        /// <summary>Enter (Return or keypad Enter) ends the edit of a focused single-line field, in the frame the key goes down.</summary>
+        void Update()
+        {
+            if (focused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter))) {
+                DeactivateInputField();
+            }
+        }
+
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) {

@@ -1,0 +1,291 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using Player;
+using Server;
+using TalGame.Common;
+using TalGame.Common.Api;
+using TalGameCommon.Data;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using static Client.Tests.GameServerTests;
+
+namespace Client.Tests
+{
+    /// <summary>
+    /// Developer and support tools (JOBS.md J49-J53): stubs/Player's scenes against both halves of
+    /// the server stand-in, driven through the player's console lines (keys, typing, clicks) as a
+    /// user would; the bot is started as BotCheck does with -bot.
+    /// </summary>
+    [Collection("engine")]
+    public class DevToolTests : IDisposable
+    {
+        private const string Key = "dev-tools-test";
+
+        private readonly GameServer game;
+        private readonly RestServer rest;
+
+        public DevToolTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            game = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + game.Port);
+            rest.State.AddRegistrationKey(Key);
+            Player.Program.PointAt(rest.Prefix);
+        }
+
+        public void Dispose()
+        {
+            Player.Program.PointAt(null);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            game.Dispose();
+            rest.Dispose();
+        }
+
+        /// <summary>
+        /// Boots the start and joins the game as "tester" with the character Hero; returns the
+        /// body on the server.
+        /// </summary>
+        private Body EnterGame()
+        {
+            var session = rest.State.Signup("tester", "secret1", Key);
+            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Hero" });
+            Player.Program.Boot();
+            Enter("key Space", "type Username tester", "type Password secret1", "click Login", "click Play", "click Join");
+            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null));
+            return game.World.Bodies().Single(it => it.Name == "Hero");
+        }
+
+        /// <summary>
+        /// Gives the lines to the player's console and runs until it has carried them out.
+        /// </summary>
+        private static void Enter(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Terminal.Lines.Enqueue(line);
+            }
+            Assert.True(RunUntil(() => Terminal.Lines.IsEmpty));
+            RunUntil(() => false, 0.3);
+        }
+
+        private static string ConsoleOutput
+        {
+            get { return UnityUICommandConsole.Instance.CommandOutput.text; }
+        }
+
+        /// <summary>
+        /// Shift+CONSOLE opens the console; a command goes to the server, which runs it and sends
+        /// back its output.
+        /// </summary>
+        [Fact]
+        public void ConsoleRunsACommandOnTheServerAndShowsItsOutput()
+        {
+            var hero = EnterGame();
+            Enter("key LeftShift+F12", "enter CommandInput teleport 40 50");
+
+            Assert.True(RunUntil(() => ConsoleOutput.Contains("teleported to 40 50")));
+            Assert.Equal("> teleport 40 50\nteleported to 40 50\n", ConsoleOutput);
+            Assert.Equal(40f, hero.Position.X);
+            Assert.Equal(50f, hero.Position.Y);
+        }
+
+        /// <summary>
+        /// "." repeats the last command (empty before any command, which the server refuses), "c"
+        /// clears the output, "_x" clears it and sends x.
+        /// </summary>
+        [Fact]
+        public void ConsoleRepeatsClearsAndClearsBeforeSending()
+        {
+            var hero = EnterGame();
+            Enter("key LeftShift+F12", "enter CommandInput .");
+            Assert.True(RunUntil(() => ConsoleOutput.Contains("failed horribly")));
+            Assert.Equal(">\nempty command\ncommand  failed horribly\n", ConsoleOutput);
+
+            Enter("enter CommandInput admin_speed 8");
+            Assert.True(RunUntil(() => ConsoleOutput.EndsWith("speed 8\n")));
+            Enter("enter CommandInput c");
+            Assert.Equal("", ConsoleOutput);
+            Enter("enter CommandInput _cmd spec_on", "enter CommandInput .");
+            Assert.True(RunUntil(() => ConsoleOutput.Split('\n').Length == 5));
+            Assert.Equal("> cmd spec_on\nspectator on\n> cmd spec_on\nspectator on\n", ConsoleOutput);
+            Assert.Equal(8f, hero.CurrentMaxSpeed);
+            Assert.True(hero.IsSpectator);
+        }
+
+        /// <summary>
+        /// OPEN_DATA_ADMIN shows the browser; it lists the server's data under a path, fetches the
+        /// values and writes one back.
+        /// </summary>
+        [Fact]
+        public void DataAdminBrowsesTheServersDataAndSetsAValue()
+        {
+            var hero = EnterGame();
+            Enter("key F9", "type InputFieldRoot /EntityWorld/Entities/Entity{" + hero.Id + "}", "click Go");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Length > 10));
+            Enter("click GetAll");
+
+            var name = UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Single(it => it.Name.text == "Name");
+            Assert.Equal("/EntityWorld/Entities/Entity{" + hero.Id + "}/Name", name.Path);
+            Assert.True(RunUntil(() => name.Value.text == "Hero"));
+            name.Value.text = "Neo";
+            name.SetValue.onClick.Invoke();
+            Assert.True(RunUntil(() => hero.Name == "Neo"));
+        }
+
+        /// <summary>
+        /// TOGGLE_DEVTOOLS shows the registered toggles and commands; a command goes to the server,
+        /// a toggle changes the client. TOGGLE_PING shows the performance line.
+        /// </summary>
+        [Fact]
+        public void DevToolsRunServerCommandsAndLocalToggles()
+        {
+            var hero = EnterGame();
+            Enter("key F6");
+            var rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
+            Assert.Contains(rows, it => it.text == "skip tutorial");
+
+            rows.Single(it => it.text == "spectator on").GetComponentInParent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => hero.IsSpectator && LocalControlled.Instance.GetBodyState().IsSpectator));
+            rows.Single(it => it.text == "debug").GetComponentInParent<Toggle>().isOn = false;
+            Assert.False(UKDebug.IsDebugVisible);
+
+            Enter("key F11");
+            Assert.True(RunUntil(() => GameObject.Find("StatsText") != null && GameObject.Find("StatsText").GetComponent<Text>().text.Contains(" fps | ")));
+        }
+
+        /// <summary>
+        /// BUG_REPORT takes a screenshot and opens the form; Send posts the message with the
+        /// screenshot, the gzipped log and the session to the feedback service.
+        /// </summary>
+        [Fact]
+        public void BugReportPostsScreenshotLogAndSession()
+        {
+            // the engine's log where the client looks for it first
+            var log = Path.Combine("~", ".config", "unity3d", Application.companyName, Application.productName, "Player.log");
+            Directory.CreateDirectory(Path.GetDirectoryName(log));
+            File.WriteAllText(log, "player log line");
+            try
+            {
+                EnterGame();
+                Enter("key F3", "type Message The bolt misses", "type EMail tester@example.com", "click Send");
+                Assert.True(RunUntil(() => rest.State.ReceivedFeedbacks().Count == 1));
+            }
+            finally
+            {
+                File.Delete(log);
+            }
+
+            var feedback = rest.State.ReceivedFeedbacks()[0];
+            Assert.Equal(NewSession.Instance.SessionId, feedback.SessionId);
+            Assert.Equal("The bolt misses", feedback.Fields["subject"]);
+            Assert.Equal("tester@example.com", feedback.Fields["email"]);
+            Assert.Contains("account name: tester", feedback.Fields["body"]);
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, feedback.Files["screenshot"].Take(4));
+            using (var gzip = new GZipStream(new MemoryStream(feedback.Files["log"]), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gzip, Encoding.UTF8))
+            {
+                Assert.Equal("player log line", reader.ReadToEnd());
+            }
+            Assert.True(RunUntil(() => Scenes.Popups[0].activeInHierarchy));
+        }
+
+        /// <summary>
+        /// The first quit is held back for the score popup (tracked once); a chosen score is
+        /// tracked and the client quits.
+        /// </summary>
+        [Fact]
+        public void QuitAsksForTheNetPromoterScoreAndTracksIt()
+        {
+            // the tracking object of the first scene, which wakes with its fields set
+            var trackingGo = new GameObject("Tracking");
+            trackingGo.SetActive(false);
+            DevToolScenes.Tracking(trackingGo.AddComponent<Tracking>());
+            trackingGo.SetActive(true);
+            var popup = new GameObject("NetPromoterScore").AddComponent<NetPromoterScorePopup>();
+            popup.Canvas = new GameObject("Canvas");
+            popup.Canvas.SetActive(false);
+            var score = new GameObject("Score7").AddComponent<Toggle>();
+            score.transform.SetParent(popup.transform, false);
+            var label = new GameObject("Label").AddComponent<Text>();
+            label.text = "7";
+            label.transform.SetParent(score.transform, false);
+            RunUntil(() => false, 0.2);
+
+            Application.Quit();
+            Assert.True(popup.Canvas.activeSelf);
+            Assert.False(Application.QuitRequested);
+            score.isOn = true;
+            popup.SendAndQuit();
+            Assert.True(RunUntil(() => Application.QuitRequested));
+            Assert.True(RunUntil(() => rest.State.ReceivedTrackingCalls().Any(it => it.Values["url"].EndsWith("/net_promoter_score/7"))));
+            Assert.Single(rest.State.ReceivedTrackingCalls(), it => it.Values["url"].EndsWith("/net_promoter_score/displayed"));
+        }
+
+        /// <summary>
+        /// Starts the bot as BotCheck does with -bot, with an account of its own (the key, user and
+        /// password its command line would give), and runs until its body is in the world.
+        /// </summary>
+        private Bot StartBot()
+        {
+            Scenes.Register();
+            var check = new GameObject("BotCheck").AddComponent<BotCheck>();
+            check.IgnoreBotCmdFlag = true;
+            check.SceneBot = DevToolScenes.SceneBot;
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<Bot>() != null));
+            var bot = UnityEngine.Object.FindObjectOfType<Bot>();
+            bot.Key = Key;
+            bot.Username = "robot";
+            bot.Password = "secret1";
+            Assert.True(RunUntil(() => game.PeersInGame().Count == 1 && LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null, 60));
+            return bot;
+        }
+
+        /// <summary>
+        /// The bot signs up and logs in, creates its character on the cluster, joins the server
+        /// headless (the map is not spawned) and plays: its body moves.
+        /// </summary>
+        [Fact]
+        public void BotSignsUpCreatesACharacterAndPlaysHeadless()
+        {
+            var bot = StartBot();
+            Assert.NotNull(rest.State.FindAccount("robot"));
+            var body = game.World.Bodies().Single();
+            Assert.Equal(bot.CharName, body.Name);
+            Assert.StartsWith("bot", body.Name);
+            Assert.True(ClientConfig.Instance.IsHeadless);
+            Assert.False(UnityEngine.Object.FindObjectOfType<MapSpawner>().enabled);
+
+            var start = body.Position;
+            Assert.True(RunUntil(() => body.Position.DistTo(start) > 1f));
+        }
+
+        /// <summary>
+        /// "!bots ..." chat lines switch casting and using on and off and run admin commands; other
+        /// lines are not commands.
+        /// </summary>
+        [Fact]
+        public void BotTakesBotsChatCommands()
+        {
+            var bot = StartBot();
+            var peer = game.PeersInGame().Single();
+            Action<string> say = text => peer.SendEvent(EventCode.Chat, new System.Collections.Generic.Dictionary<byte, object> { { (byte)ParameterCode.UserMessage, text } });
+
+            say("cast on");
+            say("!bots use on");
+            say("!bots cast on");
+            Assert.True(RunUntil(() => bot.DoCast && bot.DoUse));
+            say("!bots cast off");
+            Assert.True(RunUntil(() => !bot.DoCast));
+            say("!bots adm teleport 20 30");
+            Assert.True(RunUntil(() => peer.Body.Position.X == 20f && peer.Body.Position.Y == 30f));
+        }
+    }
+}
