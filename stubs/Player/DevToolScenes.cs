@@ -1,8 +1,8 @@
 // Part of the start (stubs/Player): the developer and support tools as the scenes hold them, with
 // the field values their scripts need: the tracking sinks under Tracking (Bootstrap), the feedback
-// form (Menu), the command console, dev tools panel, performance line, network debug overlay and
-// data admin browser (IngameUI), and the scene "Bot" that BotCheck loads with -bot: the services
-// the bot drives and the Bot itself.
+// form (Menu), the command console, dev tools panel, performance line, network debug overlay, bug
+// report hint and data admin browser (IngameUI), and the scene "Bot" that BotCheck loads with
+// -bot: the services the bot drives and the Bot itself.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -107,6 +107,8 @@ namespace Player
             Set(stats, "Text", Txt("StatsText", statsPanel.transform));
             Set(stats, "NetworkDebugGui", debugGui);
             statsPanel.SetActive(false);
+
+            Set(Script(Obj("BugReportHint", canvas), "UnityUIBugReport"), "Text", Label("Text", canvas.Find("BugReportHint")));
 
             DataAdmin(canvas);
         }

@@ -175,6 +175,7 @@ namespace Client.Tests
             try
             {
                 EnterGame();
+                Assert.Equal("Press <color=#55AEDA>[F3]</color> to report a bug", GameObject.Find("BugReportHint").GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
                 Enter("key F3", "type Message The bolt misses", "type EMail tester@example.com", "click Send");
                 Assert.True(RunUntil(() => rest.State.ReceivedFeedbacks().Count == 1));
             }
@@ -280,8 +281,12 @@ namespace Client.Tests
 
             say("cast on");
             say("!bots use on");
+            Assert.True(RunUntil(() => bot.DoUse));
+            Assert.False(bot.DoCast);
             say("!bots cast on");
-            Assert.True(RunUntil(() => bot.DoCast && bot.DoUse));
+            Assert.True(RunUntil(() => bot.DoCast));
+            // casting, it starts its skills on the server
+            Assert.True(RunUntil(() => peer.Body.Energy.ValueAbsolute < 100f));
             say("!bots cast off");
             Assert.True(RunUntil(() => !bot.DoCast));
             say("!bots adm teleport 20 30");
