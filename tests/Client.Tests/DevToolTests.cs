@@ -142,12 +142,18 @@ namespace Client.Tests
 
         /// <summary>
         /// TOGGLE_DEVTOOLS shows the registered toggles and commands; a command goes to the server,
-        /// a toggle changes the client. TOGGLE_PING shows the performance line.
+        /// a toggle changes the client. TOGGLE_PING shows the performance line; the events are
+        /// counted by their code.
         /// </summary>
         [Fact]
         public void DevToolsRunServerCommandsAndLocalToggles()
         {
             var hero = EnterGame();
+            // an object a scene ties to a toggle of its own
+            var marker = new GameObject("Marker");
+            var enabler = new GameObject("MarkerToggle").AddComponent<DevToolsToggleEnabler>();
+            enabler.ToggleName = "marker";
+            enabler.GameObjects = new System.Collections.Generic.List<GameObject> { marker };
             Enter("key F6");
             var rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
             Assert.Contains(rows, it => it.text == "skip tutorial");
@@ -156,9 +162,13 @@ namespace Client.Tests
             Assert.True(RunUntil(() => hero.IsSpectator && LocalControlled.Instance.GetBodyState().IsSpectator));
             rows.Single(it => it.text == "debug").GetComponentInParent<Toggle>().isOn = false;
             Assert.False(UKDebug.IsDebugVisible);
+            Assert.False(marker.activeSelf);
+            rows.Single(it => it.text == "marker").GetComponentInParent<Toggle>().isOn = true;
+            Assert.True(marker.activeSelf);
 
             Enter("key F11");
             Assert.True(RunUntil(() => GameObject.Find("StatsText") != null && GameObject.Find("StatsText").GetComponent<Text>().text.Contains(" fps | ")));
+            Assert.Contains(PrilaRia.Game.Instance.TrafficStatistics.EnumPacketStats(), it => (EventCode)it.a == EventCode.UpdateBody);
         }
 
         /// <summary>

@@ -2,9 +2,10 @@
 // written by the DataAdminGetValueRequest, DataAdminSetValueRequest and
 // DataAdminGetChildNamesRequest operations (the path under ParameterKey.DataPath). The tree is the
 // world's own in-memory data: "/EntityWorld/Entities/Entity{id}" is the body of that entity, and
-// below it each public field, list item ("[i]") and dictionary entry by its key. A node's value is
-// the text of a number, text, flag or enum and null for anything else; only those can be set, and
-// setting a value of a body sends the changed body to the players in the world.
+// below it each public field and property, list item ("[i]") and dictionary entry by its key. A
+// node's value is the text of a number, text, flag or enum and null for anything else; only those
+// can be set (not inside a value such as a Vec2, nor a property without a setter), and setting a
+// value of a body sends the changed body to the players in the world.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,7 +136,7 @@ namespace Server
             {
                 return dictionary.Keys.Cast<object>().Select(key => Convert.ToString(key, CultureInfo.InvariantCulture));
             }
-            return Fields(value).Where(f => f.GetValue(value) != null).Select(f => f.Name);
+            return Members(value).Where(m => m.GetValue(value) != null).Select(m => m.Name);
         }
 
         private static Node Child(object value, string name)
@@ -156,13 +157,14 @@ namespace Server
                 var key = dictionary.Keys.Cast<object>().FirstOrDefault(k => Convert.ToString(k, CultureInfo.InvariantCulture) == name);
                 return key == null ? null : new Node { Value = dictionary[key], Set = text => SetIn(dictionary[key], text, v => dictionary[key] = v) };
             }
-            var field = Fields(value).FirstOrDefault(f => f.Name == name);
+            var field = Members(value).FirstOrDefault(m => m.Name == name);
             if (field == null)
             {
                 return null;
             }
-            // a field of a value (a Vec2) is a copy's: it is shown, not set
-            if (value.GetType().IsValueType)
+            // a member of a value (a Vec2) is a copy's, and a property without a setter is read
+            // only: both are shown, not set
+            if (value.GetType().IsValueType || !field.CanWrite)
             {
                 return new Node { Value = field.GetValue(value) };
             }
@@ -200,9 +202,23 @@ namespace Server
             return IsLeaf(value) ? Convert.ToString(value, CultureInfo.InvariantCulture) : null;
         }
 
-        private static IEnumerable<FieldInfo> Fields(object value)
+        /// <summary>
+        /// The public fields and readable properties (without index) of the value.
+        /// </summary>
+        private static IEnumerable<Member> Members(object value)
         {
-            return value.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public);
+            var type = value.GetType();
+            return type.GetFields(BindingFlags.Instance | BindingFlags.Public).Select(f => new Member { Name = f.Name, GetValue = f.GetValue, SetValue = f.SetValue, CanWrite = true })
+                .Concat(type.GetProperties(BindingFlags.Instance | BindingFlags.Public).Where(p => p.CanRead && p.GetIndexParameters().Length == 0)
+                    .Select(p => new Member { Name = p.Name, GetValue = p.GetValue, SetValue = p.SetValue, CanWrite = p.CanWrite }));
+        }
+
+        private class Member
+        {
+            public string Name;
+            public Func<object, object> GetValue;
+            public Action<object, object> SetValue;
+            public bool CanWrite;
         }
     }
 }
