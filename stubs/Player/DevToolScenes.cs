@@ -107,6 +107,9 @@ namespace Player
             Set(stats, "Text", Txt("StatsText", statsPanel.transform));
             Set(stats, "NetworkDebugGui", debugGui);
             statsPanel.SetActive(false);
+            // Alt+3 (showhide.toggle.3) shows and hides what is labelled debug
+            Script(Obj("ShowHide"), "UnityUIShowHide");
+            Set(Script(statsGo, "UnityUIShowHideLabel"), "Label", "debug");
 
             Set(Script(Obj("BugReportHint", canvas), "UnityUIBugReport"), "Text", Label("Text", canvas.Find("BugReportHint")));
 

@@ -143,7 +143,7 @@ namespace Client.Tests
         /// <summary>
         /// TOGGLE_DEVTOOLS shows the registered toggles and commands; a command goes to the server,
         /// a toggle changes the client. TOGGLE_PING shows the performance line; the events are
-        /// counted by their code.
+        /// counted by their code. Alt+3 hides what is labelled debug.
         /// </summary>
         [Fact]
         public void DevToolsRunServerCommandsAndLocalToggles()
@@ -169,6 +169,8 @@ namespace Client.Tests
             Enter("key F11");
             Assert.True(RunUntil(() => GameObject.Find("StatsText") != null && GameObject.Find("StatsText").GetComponent<Text>().text.Contains(" fps | ")));
             Assert.Contains(PrilaRia.Game.Instance.TrafficStatistics.EnumPacketStats(), it => (EventCode)it.a == EventCode.UpdateBody);
+            Enter("key LeftAlt+Alpha3");
+            Assert.Null(GameObject.Find("StatsText"));
         }
 
         /// <summary>
