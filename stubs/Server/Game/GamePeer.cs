@@ -246,6 +246,17 @@ namespace Server
                     string popupRefusal = IsInGame ? server.Events.OnPopupAnswer(character.Name, request) : "not in the world";
                     if (popupRefusal != null) log.InfoFormat("popup answer refused: {0}", popupRefusal);
                     break;
+                case OperationCode.ConsoleCommand:
+                    string commandRefusal = ConsoleCommands.Run(server, this, request);
+                    Respond(code, request, commandRefusal == null ? (short)0 : ReturnRefused, commandRefusal, null);
+                    break;
+                case OperationCode.DataAdminGetValueRequest:
+                case OperationCode.DataAdminSetValueRequest:
+                case OperationCode.DataAdminGetChildNamesRequest:
+                    Dictionary<byte, object> adminAnswer;
+                    string adminRefusal = DataAdmin.Answer(server, op, request, out adminAnswer);
+                    Respond(code, request, adminRefusal == null ? (short)0 : ReturnRefused, adminRefusal, adminAnswer);
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;
