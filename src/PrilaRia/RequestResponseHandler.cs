@@ -101,7 +101,7 @@ namespace PrilaRia
                 {
                     try
                     {
-                        result.Reject();
+                        result.Reject(r);
                     }
                     catch (Exception e)
                     {

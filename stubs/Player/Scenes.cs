@@ -68,6 +68,7 @@ namespace Player
                 // binds the keys of the InputManager that InputMode brought
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
+            ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -316,11 +317,12 @@ namespace Player
                 "MapCurrent", "GameTime", "StaticManager", "ProjectileManager",
                 "GameEventManager", "InteractionManager",
                 "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
-                "EventScheduleManager", "RaycastToEntity", "DevTools", "DataServiceClans", "DataServiceDataStore",
+                "EventScheduleManager", "DevTools", "DataServiceClans", "DataServiceDataStore",
                 "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
             {
                 Script(Obj(name), name);
             }
+            ItemScenes.World(local != null ? local.transform : null);
         }
 
         /// <summary>
@@ -359,6 +361,7 @@ namespace Player
             {
                 Script(Obj(name, canvas.transform), name);
             }
+            ItemScenes.IngameUI(canvas.transform);
             TriggerBtn("Logout", canvas.transform, "QUIT");
         }
 

@@ -139,7 +139,7 @@ namespace Client.Tests
             Assert.Equal(server.World.Map.Bounds, LoadingState.Instance.Map.Bounds);
             Assert.Single(LoadingState.Instance.Map.Zones);
             Assert.Equal(server.World.MapInfo.BinaryHash, LoadingState.Instance.MapInfo.BinaryHash);
-            Assert.Equal(new[] { "Wood", "Stone", "Sword" }, Items.Instance.ItemDefinitions.Definitions.Select(it => it.Name));
+            Assert.Equal(server.World.StaticBalancingContainer.ItemDefinitions.Definitions.Select(it => it.Name), Items.Instance.ItemDefinitions.Definitions.Select(it => it.Name));
             Assert.Equal(2, Skills.Instance.SkillDefinitions.Definitions.Length);
             Assert.Same(LoadingState.Instance.StaticBalancingContainer, GlobalBalancing.Instance.StaticBalancingContainer);
             Assert.True(Session.Instance.AutomaticallyConnectIntoTheGame);

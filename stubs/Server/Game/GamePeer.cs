@@ -2,7 +2,7 @@
 // client's operations from their values, the shared session registry (Sessions) and the World:
 // protocol version, session login, list and select character, server info, map info and map,
 // static balancing, loading finished (which puts the player's body into the world), body
-// movement and the skill casts (SkillCasts). Operations it does not serve are answered with an
+// movement, the skill casts (SkillCasts) and the items (ItemContainers). Operations it does not serve are answered with an
 // error.
 using System;
 using System.Collections.Generic;
@@ -235,6 +235,20 @@ namespace Server
                         SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
                     }
                     break;
+                case OperationCode.OpenItemContainer:
+                case OperationCode.CloseItemContainer:
+                case OperationCode.MoveItem:
+                case OperationCode.CraftWithRecipe:
+                    Dictionary<byte, object> answer = null;
+                    string itemRefusal = IsInGame ? ItemContainers.OnRequest(server, this, op, request, out answer) : "not in the world";
+                    Respond(code, request, itemRefusal == null ? (short)0 : ReturnRefused, itemRefusal, answer);
+                    break;
+                case OperationCode.UseEntity:
+                case OperationCode.RequestInteractionInfo:
+                case OperationCode.EntityCommand:
+                case OperationCode.ItemCommand:
+                    if (IsInGame) ItemContainers.OnCommand(server, this, op, request);
+                    break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
                     break;
@@ -347,6 +361,7 @@ namespace Server
             character.CurrentServerId = ApplicationName;
             long uniqueId;
             var own = world.SpawnPlayer(character.Name, out uniqueId);
+            world.Items.Join(own);
             Respond(code, request, 0, null, null);
 
             // GameTime.SetTime reads these as: game time, game time to server time delta, tick,
@@ -370,6 +385,7 @@ namespace Server
             });
             SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, world.CoreOf(own, Vec2.Zero).Encode() } });
             body = own;
+            world.Items.SendStatics(this);
 
             byte[] spawn = Data.Serialize(own);
             foreach (var peer in server.PeersInGame().Where(it => it != this))

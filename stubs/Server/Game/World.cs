@@ -47,6 +47,10 @@ namespace Server
         public readonly MapInfo MapInfo;
         public readonly ServerInfo ServerInfo;
         public readonly StaticBalancingContainer StaticBalancingContainer;
+        /// <summary>
+        /// The item containers and the statics the players use.
+        /// </summary>
+        public readonly ItemContainers Items = new ItemContainers();
 
         public World()
         {
@@ -216,7 +220,7 @@ namespace Server
         }
 
         /// <summary>
-        /// The balancing, the two skills of SkillCasts and three items.
+        /// The balancing, the two skills of SkillCasts and the items of ItemContainers.
         /// </summary>
         private static StaticBalancingContainer CreateStaticBalancingContainer()
         {
@@ -235,15 +239,9 @@ namespace Server
                     FarseerStaticCollisionMaxResolveSteps = 8,
                 },
                 SkillDefinitions = new SkillDefinitions { Definitions = SkillCasts.Definitions() },
-                ItemDefinitions = new ItemDefinitions
-                {
-                    Definitions = new[]
-                    {
-                        new ItemDefinition { Id = 1, IniFileId = "item_wood", Name = "Wood", Type = "resource", Weight = 1f, IsStackable = true },
-                        new ItemDefinition { Id = 2, IniFileId = "item_stone", Name = "Stone", Type = "resource", Weight = 2f, IsStackable = true },
-                        new ItemDefinition { Id = 3, IniFileId = "item_sword", Name = "Sword", Type = "weapon", Weight = 3f, IsEquipmentWeapon = true },
-                    }
-                },
+                ItemDefinitions = new ItemDefinitions { Definitions = ItemContainers.Definitions() },
+                ItemRecipes = new ItemRecipes { Recipes = ItemContainers.Recipes() },
+                EmptyCharacterStats = ItemContainers.EmptyStats(),
             };
         }
     }

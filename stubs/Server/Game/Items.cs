@@ -1,0 +1,593 @@
+// Part of the game-server stand-in (not the game's server): the item containers of the world and
+// the things a player uses. Each player who enters gets an inventory and an equipment container and,
+// beside the place the body entered, three statics of their own: a workbench (its container is a
+// crafting window holding a blueprint and a little material), a construction site and a siege tent.
+// It answers use entity, interaction info, entity command, open and close container, move item, item
+// command and craft with recipe from their values and these containers, and tells the players that
+// look into a container what changed in it (the client's container events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using log4net;
+using TalGame.Common;
+using TalGame.EventManagement;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Item;
+using TalGameCommon.Data.Opportunities;
+
+namespace Server
+{
+    public class ItemContainers
+    {
+        private static readonly ILog log = LogManager.GetLogger(typeof(ItemContainers));
+
+        public const int WoodId = 1;
+        public const int StoneId = 2;
+        public const int SwordId = 3;
+        public const int SwordBlueprintId = 4;
+        public const int RamId = 5;
+        public const int SelectTimeId = 6;
+        public const int SiegeTentFeatureId = 7;
+        public const int WallBlueprintId = 8;
+        public const int SwordRecipeId = 1;
+
+        /// <summary>
+        /// Weight the inventory holds.
+        /// </summary>
+        public const float InventoryWeight = 18f;
+
+        /// <summary>
+        /// How far (in world units) a body reaches the statics it uses.
+        /// </summary>
+        public const float Reach = 3f;
+
+        /// <summary>
+        /// One container: its window as the snapshot tells it, its items and the players looking
+        /// into it.
+        /// </summary>
+        public class Container
+        {
+            public ItemContainerSnapshot Snapshot;
+            /// <summary>
+            /// The body whose inventory or equipment it is, 0 for a static's container.
+            /// </summary>
+            public int OwnerId;
+            public readonly HashSet<GamePeer> Viewers = new HashSet<GamePeer>();
+
+            public List<Item> List
+            {
+                get { return Snapshot.Items; }
+            }
+        }
+
+        /// <summary>
+        /// A static the players use, with what using it does and its container.
+        /// </summary>
+        public class Usable
+        {
+            public Static Static;
+            public InteractionType Interaction;
+            public Container Container;
+        }
+
+        private readonly object sync = new object();
+        private readonly Dictionary<int, Container> containers = new Dictionary<int, Container>();
+        private readonly Dictionary<int, Usable> usables = new Dictionary<int, Usable>();
+        private readonly Dictionary<int, Vec2> entered = new Dictionary<int, Vec2>();
+        private int nextContainerId = 1;
+        private int nextItemId = 1;
+        private int nextStaticId = 100000;
+
+        /// <summary>
+        /// The item definitions of the balancing.
+        /// </summary>
+        public static ItemDefinition[] Definitions()
+        {
+            return new[]
+            {
+                new ItemDefinition { Id = WoodId, IniFileId = "item_wood", Name = "Wood", Asset = "item_wood", Type = "resource", Weight = 1f, IsStackable = true },
+                new ItemDefinition { Id = StoneId, IniFileId = "item_stone", Name = "Stone", Asset = "item_stone", Type = "resource", Weight = 2f, IsStackable = true },
+                new ItemDefinition
+                {
+                    Id = SwordId, IniFileId = "item_sword", Name = "Sword", Asset = "item_sword", Type = "weapon", Weight = 3f,
+                    IsEquipmentWeapon = true, EquipmentWeapon = WeaponType.staff, ContextMenuCommands = new List<string> { "drop" },
+                    ContextCommandPopups = new List<ItemDefinition.ContextCommandPopup> { new ItemDefinition.ContextCommandPopup { Command = "drop", Type = ItemDefinition.ContextCommandPopupType.YesNo, Title = "Drop", Description = "Drop the sword?" } },
+                },
+                new ItemDefinition
+                {
+                    Id = SwordBlueprintId, IniFileId = "blueprint_sword", Name = "Sword blueprint", Asset = "blueprint", Type = "blueprint", Weight = 0f,
+                    Provides = "item_sword", LinkedRecipeId = SwordRecipeId, Costs = new Dictionary<string, int> { { "item_wood", 2 } },
+                },
+                new ItemDefinition { Id = RamId, IniFileId = "siege_ram", Name = "Ram", Type = "siege", Weight = 5f },
+                new ItemDefinition { Id = SelectTimeId, IniFileId = "feature-select-time", Name = "Select time", Type = "feature" },
+                new ItemDefinition { Id = SiegeTentFeatureId, IniFileId = "feature-siege-tent", Name = "Siege tent", Type = "feature" },
+                new ItemDefinition { Id = WallBlueprintId, IniFileId = "blueprint_wall", Name = "Wall blueprint", Type = "blueprint", Provides = "wall", Costs = new Dictionary<string, int> { { "item_stone", 4 } } },
+            };
+        }
+
+        /// <summary>
+        /// The sword's recipe: its health costs stone, its run speed costs wood.
+        /// </summary>
+        public static ItemRecipe[] Recipes()
+        {
+            return new[]
+            {
+                new ItemRecipe
+                {
+                    Id = SwordRecipeId,
+                    Parts = new List<ItemRecipe.VariablePart>
+                    {
+                        new ItemRecipe.VariablePart { Name = "health_max", BaseValue = 10f, ValueRange = 5f, CostsItemDefinitionId = StoneId, BaseCosts = 2f, CostsRange = 2f },
+                        new ItemRecipe.VariablePart { Name = "run_speed", BaseValue = 0f, ValueRange = 0.1f, CostsItemDefinitionId = WoodId, BaseCosts = 1f, CostsRange = 1f },
+                    },
+                },
+            };
+        }
+
+        /// <summary>
+        /// The stats of a staff without crafted changes (the sword is a staff-class weapon).
+        /// </summary>
+        public static EmptyCharacterStats EmptyStats()
+        {
+            return new EmptyCharacterStats
+            {
+                Weapons = new List<EmptyCharacterStats.WeaponStats> { new EmptyCharacterStats.WeaponStats { Weapon = WeaponType.staff, Stats = new CharacterStatsChanges { HealthMax = 10f } } },
+                Armors = new List<EmptyCharacterStats.ArmorStats>(),
+            };
+        }
+
+        private static ItemDefinition Definition(int id)
+        {
+            return Definitions().FirstOrDefault(it => it.Id == id);
+        }
+
+        private static float Weight(Item item)
+        {
+            var definition = Definition(item.DefinitionId);
+            return definition == null ? 0f : definition.IsStackable ? item.Stacks * definition.Weight : definition.Weight;
+        }
+
+        /// <summary>
+        /// Gives the entering body its inventory and equipment and puts its statics beside it.
+        /// </summary>
+        public void Join(Body body)
+        {
+            lock (sync)
+            {
+                entered[body.Id] = body.Position;
+                body.InventoryContainerId = NewContainer(body.Id, 0, ItemContainerType.Default, "Inventory", InventoryWeight,
+                    NewItem(WoodId, 5), NewItem(StoneId, 4), NewItem(SwordId, 1)).Snapshot.Id;
+                body.EquipmentContainerId = NewContainer(body.Id, 0, ItemContainerType.Equipment, "Equipment", 0f).Snapshot.Id;
+                AddUsable(body.Position + new Vec2(0f, 1.5f), "workbench", InteractionType.Craft, ItemContainerType.Default, "Workbench", "Crafting",
+                    NewItem(SwordBlueprintId, 1), NewItem(WoodId, 3), NewItem(StoneId, 1));
+                AddUsable(body.Position + new Vec2(0f, -6f), "construction_site", InteractionType.Use, ItemContainerType.Construction, "Construction site", null,
+                    NewItem(WallBlueprintId, 1), NewItem(StoneId, 2));
+                AddUsable(body.Position + new Vec2(0f, -10f), "siege_tent", InteractionType.Open, ItemContainerType.Siege, "Siege tent", null,
+                    NewItem(RamId, 1), NewItem(SelectTimeId, 1), NewItem(SiegeTentFeatureId, 1), NewItem(WoodId, 1));
+            }
+        }
+
+        /// <summary>
+        /// Tells the peer of the statics in the world.
+        /// </summary>
+        public void SendStatics(GamePeer peer)
+        {
+            List<Static> statics;
+            lock (sync)
+            {
+                statics = usables.Values.Select(it => it.Static).ToList();
+            }
+            foreach (var aStatic in statics)
+            {
+                peer.SendEvent(EventCode.InstanceStatic, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(aStatic) } });
+            }
+        }
+
+        public Container Find(int containerId)
+        {
+            lock (sync)
+            {
+                Container container;
+                containers.TryGetValue(containerId, out container);
+                return container;
+            }
+        }
+
+        public Usable FindUsable(int entityId)
+        {
+            lock (sync)
+            {
+                Usable usable;
+                usables.TryGetValue(entityId, out usable);
+                return usable;
+            }
+        }
+
+        private Container NewContainer(int ownerId, int entityId, ItemContainerType type, string title, float maxWeight, params Item[] items)
+        {
+            var container = new Container
+            {
+                OwnerId = ownerId,
+                Snapshot = new ItemContainerSnapshot { Id = nextContainerId++, EntityId = entityId, Type = type, Title = title, MaxCapacityWeight = maxWeight, Items = items.ToList() },
+            };
+            containers[container.Snapshot.Id] = container;
+            return container;
+        }
+
+        private void AddUsable(Vec2 position, string asset, InteractionType interaction, ItemContainerType type, string title, string template, params Item[] items)
+        {
+            int id = nextStaticId++;
+            var container = NewContainer(0, id, type, title, 0f, items);
+            container.Snapshot.TemplateOverride = template;
+            usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = position, Radius = 0.5f }, Interaction = interaction, Container = container };
+        }
+
+        private Item NewItem(int definitionId, int stacks)
+        {
+            return new Item { Id = nextItemId++, DefinitionId = definitionId, Stacks = stacks };
+        }
+
+        /// <summary>
+        /// Answers the operations that expect an answer: open and close container, move item and
+        /// craft with recipe. Returns why it refused, or null with the answer's parameters.
+        /// </summary>
+        public static string OnRequest(GameServer server, GamePeer peer, OperationCode op, Dictionary<byte, object> request, out Dictionary<byte, object> answer)
+        {
+            var items = server.World.Items;
+            answer = null;
+            switch (op)
+            {
+                case OperationCode.OpenItemContainer:
+                    return items.Open(peer, Int(request, ParameterKey.ItemContainerId));
+                case OperationCode.CloseItemContainer:
+                    var closed = items.Find(Int(request, ParameterKey.ItemContainerId));
+                    if (closed != null)
+                    {
+                        lock (items.sync)
+                        {
+                            closed.Viewers.Remove(peer);
+                        }
+                    }
+                    return null;
+                case OperationCode.MoveItem:
+                    string refusal = items.Move(server, peer, Int(request, ParameterKey.ItemId), Int(request, ParameterKey.ItemContainerId),
+                        Int(request, ParameterKey.ItemContainerIdDestination), Int(request, ParameterKey.ItemIdDestination));
+                    if (refusal == null)
+                    {
+                        answer = new Dictionary<byte, object> { { 127, Data.Serialize(new MoveItemResult { Result = MoveItemResult.ResultType.OK }) } };
+                    }
+                    return refusal;
+                case OperationCode.CraftWithRecipe:
+                    object buffer, name;
+                    request.TryGetValue((byte)ParameterKey.Buffer, out buffer);
+                    request.TryGetValue((byte)ParameterKey.Name, out name);
+                    var sliders = buffer is byte[] ? Data.Deserialize<Dictionary<string, float>>((byte[])buffer) : null;
+                    return items.Craft(server, peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemDefinitionId), sliders, name as string);
+            }
+            return "operation " + op + " is not served";
+        }
+
+        /// <summary>
+        /// Serves the operations sent without an answer: use entity, interaction info, entity
+        /// command and item command.
+        /// </summary>
+        public static void OnCommand(GameServer server, GamePeer peer, OperationCode op, Dictionary<byte, object> request)
+        {
+            var items = server.World.Items;
+            int target = Int(request, ParameterKey.TargetId);
+            object command, parameter;
+            request.TryGetValue((byte)ParameterKey.ItemCommand, out command);
+            request.TryGetValue((byte)ParameterKey.ItemParameter, out parameter);
+            switch (op)
+            {
+                case OperationCode.RequestInteractionInfo:
+                    peer.SendEvent(EventCode.Interaction, new Dictionary<byte, object>
+                    {
+                        { (byte)ParameterKey.TargetId, target },
+                        { (byte)ParameterKey.InteractionType, (int)items.InteractionOf(server, peer, target) },
+                    });
+                    break;
+                case OperationCode.UseEntity:
+                    items.Use(peer, target);
+                    break;
+                case OperationCode.EntityCommand:
+                    items.EntityCommand(server, peer, target, command as string);
+                    break;
+                case OperationCode.ItemCommand:
+                    items.ItemCommand(server, peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
+                    break;
+            }
+        }
+
+        private static int Int(Dictionary<byte, object> request, ParameterKey key)
+        {
+            object value;
+            return request.TryGetValue((byte)key, out value) && value is int ? (int)value : 0;
+        }
+
+        /// <summary>
+        /// A static tells what using it does; the own body cannot be interacted with, other bodies
+        /// can be selected, unknown entities not at all.
+        /// </summary>
+        private InteractionType InteractionOf(GameServer server, GamePeer peer, int entityId)
+        {
+            var usable = FindUsable(entityId);
+            if (usable != null)
+            {
+                return usable.Interaction;
+            }
+            if (entityId != peer.Body.Id && server.World.Bodies().Any(it => it.Id == entityId))
+            {
+                return InteractionType.Selection;
+            }
+            return InteractionType.NOTHING;
+        }
+
+        /// <summary>
+        /// Using a static in reach opens its container for the player.
+        /// </summary>
+        private void Use(GamePeer peer, int entityId)
+        {
+            var usable = FindUsable(entityId);
+            if (usable == null)
+            {
+                log.InfoFormat("use of {0} by {1}: nothing to use", entityId, peer.Body.Id);
+                return;
+            }
+            if ((usable.Static.Position - peer.Body.Position).Length > Reach)
+            {
+                log.InfoFormat("use of {0} by {1}: out of reach", entityId, peer.Body.Id);
+                return;
+            }
+            SendOpen(peer, usable.Container);
+        }
+
+        /// <summary>
+        /// The player looks into the container: its own ones, or a static's it has used.
+        /// </summary>
+        private string Open(GamePeer peer, int containerId)
+        {
+            var container = Find(containerId);
+            if (container == null || !IsAccessible(peer, container))
+            {
+                return "no such container";
+            }
+            SendOpen(peer, container);
+            return null;
+        }
+
+        private bool IsAccessible(GamePeer peer, Container container)
+        {
+            lock (sync)
+            {
+                return container.OwnerId == peer.Body.Id || container.Viewers.Contains(peer);
+            }
+        }
+
+        private void SendOpen(GamePeer peer, Container container)
+        {
+            byte[] snapshot;
+            lock (sync)
+            {
+                container.Viewers.Add(peer);
+                snapshot = Data.Serialize(container.Snapshot);
+            }
+            peer.SendEvent(EventCode.OpenItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, snapshot } });
+        }
+
+        /// <summary>
+        /// Moves the item from its container to another, onto a stack of the same kind there if
+        /// there is one. Refused: containers the player cannot reach, items not there, and a
+        /// destination whose weight limit the item would pass.
+        /// </summary>
+        private string Move(GameServer server, GamePeer peer, int itemId, int sourceId, int destinationId, int destinationItemId)
+        {
+            var source = Find(sourceId);
+            var destination = Find(destinationId);
+            if (source == null || destination == null || !IsAccessible(peer, source) || !IsAccessible(peer, destination))
+            {
+                return "no such container";
+            }
+            var changes = new List<Action>();
+            lock (sync)
+            {
+                var item = source.List.FirstOrDefault(it => it.Id == itemId);
+                if (item == null)
+                {
+                    return "the item is not there";
+                }
+                if (source == destination)
+                {
+                    return null;
+                }
+                float max = destination.Snapshot.MaxCapacityWeight;
+                if (max > 0f && destination.List.Sum(Weight) + Weight(item) > max)
+                {
+                    return string.Format("{0} is full", destination.Snapshot.Title);
+                }
+                var definition = Definition(item.DefinitionId);
+                var stack = definition != null && definition.IsStackable
+                    ? destination.List.FirstOrDefault(it => it.DefinitionId == item.DefinitionId && (destinationItemId == 0 || it.Id == destinationItemId)) ?? destination.List.FirstOrDefault(it => it.DefinitionId == item.DefinitionId)
+                    : null;
+                source.List.Remove(item);
+                changes.Add(() => SendRemoved(source, item.Id));
+                if (stack != null)
+                {
+                    stack.Stacks += item.Stacks;
+                    changes.Add(() => SendUpdated(destination, stack));
+                }
+                else
+                {
+                    destination.List.Add(item);
+                    changes.Add(() => SendAdded(destination, item));
+                }
+            }
+            changes.ForEach(it => it());
+            return null;
+        }
+
+        /// <summary>
+        /// "drop" throws the item away; other commands are not known.
+        /// </summary>
+        private void ItemCommand(GameServer server, GamePeer peer, int containerId, int itemId, string command)
+        {
+            var container = Find(containerId);
+            if (command != "drop" || container == null || !IsAccessible(peer, container))
+            {
+                log.InfoFormat("item command {0} on {1} in {2} refused", command, itemId, containerId);
+                return;
+            }
+            bool removed;
+            lock (sync)
+            {
+                removed = container.List.RemoveAll(it => it.Id == itemId) > 0;
+            }
+            if (removed)
+            {
+                SendRemoved(container, itemId);
+            }
+        }
+
+        /// <summary>
+        /// "loot-all" on a static the player looks into moves all its items to the inventory (as far
+        /// as the weight allows); "unstuck" on the own body puts it back where it entered.
+        /// </summary>
+        private void EntityCommand(GameServer server, GamePeer peer, int entityId, string command)
+        {
+            var body = peer.Body;
+            if (command == "unstuck" && entityId == body.Id)
+            {
+                lock (sync)
+                {
+                    body.Position = entered[body.Id];
+                    body.PositionChangeCounter++;
+                }
+                byte[] core = server.World.CoreOf(body, Vec2.Zero).Encode();
+                foreach (var other in server.PeersInGame())
+                {
+                    other.SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, core } });
+                }
+                return;
+            }
+            var usable = FindUsable(entityId);
+            if (command == "loot-all" && usable != null && IsAccessible(peer, usable.Container))
+            {
+                List<int> ids;
+                lock (sync)
+                {
+                    ids = usable.Container.List.Select(it => it.Id).ToList();
+                }
+                foreach (int id in ids)
+                {
+                    Move(server, peer, id, usable.Container.Snapshot.Id, body.InventoryContainerId, 0);
+                }
+                return;
+            }
+            log.InfoFormat("entity command {0} on {1} by {2} refused", command, entityId, body.Id);
+        }
+
+        /// <summary>
+        /// Crafts what the blueprint in the container provides: the blueprint's fixed costs and
+        /// the recipe's costs at the slider positions are taken from the container, and the new
+        /// item with the stats of the sliders, its name and maker goes into it.
+        /// </summary>
+        private string Craft(GameServer server, GamePeer peer, int containerId, int blueprintId, Dictionary<string, float> sliders, string name)
+        {
+            var container = Find(containerId);
+            if (container == null || !IsAccessible(peer, container))
+            {
+                return "no such container";
+            }
+            var blueprint = Definition(blueprintId);
+            var recipe = blueprint != null ? Recipes().FirstOrDefault(it => it.Id == blueprint.LinkedRecipeId) : null;
+            var product = blueprint != null ? Definitions().FirstOrDefault(it => it.IniFileId == blueprint.Provides) : null;
+            if (recipe == null || product == null)
+            {
+                return "nothing to craft with that";
+            }
+            var costs = recipe.CalculateCosts(sliders);
+            foreach (var fixedCost in blueprint.Costs ?? new Dictionary<string, int>())
+            {
+                var resource = Definitions().First(it => it.IniFileId == fixedCost.Key);
+                int sum;
+                costs.TryGetValue(resource.Id, out sum);
+                costs[resource.Id] = sum + fixedCost.Value;
+            }
+            var changes = new List<Action>();
+            lock (sync)
+            {
+                if (!container.List.Any(it => it.DefinitionId == blueprintId))
+                {
+                    return "the blueprint is not there";
+                }
+                foreach (var cost in costs.Where(it => it.Value > 0))
+                {
+                    int held = container.List.Where(it => it.DefinitionId == cost.Key).Sum(it => it.Stacks);
+                    if (held < cost.Value)
+                    {
+                        return string.Format("not enough {0}: {1} needed, {2} there", Definition(cost.Key).Name, cost.Value, held);
+                    }
+                }
+                foreach (var cost in costs.Where(it => it.Value > 0))
+                {
+                    int left = cost.Value;
+                    foreach (var stack in container.List.Where(it => it.DefinitionId == cost.Key).ToList())
+                    {
+                        int taken = Math.Min(left, stack.Stacks);
+                        stack.Stacks -= taken;
+                        left -= taken;
+                        if (stack.Stacks == 0)
+                        {
+                            container.List.Remove(stack);
+                            changes.Add(() => SendRemoved(container, stack.Id));
+                        }
+                        else
+                        {
+                            changes.Add(() => SendUpdated(container, stack));
+                        }
+                    }
+                }
+                var values = recipe.CalculateValues(sliders);
+                var crafted = NewItem(product.Id, 1);
+                crafted.NameItem = name;
+                crafted.NameCreator = peer.Body.Name;
+                crafted.CraftedWithRecipeId = recipe.Id;
+                crafted.StatsHpChange = values.Get("health_max");
+                crafted.StatsSpeedChange = values.Get("run_speed");
+                container.List.Add(crafted);
+                changes.Add(() => SendAdded(container, crafted));
+            }
+            changes.ForEach(it => it());
+            return null;
+        }
+
+        private void SendAdded(Container container, Item item)
+        {
+            Send(container, EventCode.AddItemToItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(item) }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
+        }
+
+        private void SendUpdated(Container container, Item item)
+        {
+            Send(container, EventCode.UpdateItem, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(item) }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
+        }
+
+        private void SendRemoved(Container container, int itemId)
+        {
+            Send(container, EventCode.RemoveItemFromItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.ItemId, itemId }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
+        }
+
+        private void Send(Container container, EventCode code, Dictionary<byte, object> parameters)
+        {
+            List<GamePeer> viewers;
+            lock (sync)
+            {
+                viewers = container.Viewers.ToList();
+            }
+            foreach (var viewer in viewers)
+            {
+                viewer.SendEvent(code, parameters);
+            }
+        }
+    }
+}

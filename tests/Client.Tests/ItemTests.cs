@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Server;
+using TalGame.Common.Api;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Scripting;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+using static Client.Tests.GameServerTests;
+
+namespace Client.Tests
+{
+    /// <summary>
+    /// Using entities, items, crafting, construction and siege (JOBS.md J25-J28): stubs/Player's
+    /// scenes started as a user does (login, Play, Join) against the game-server stand-in, then
+    /// driven through the player's console lines, keys and the item windows. The server puts a
+    /// workbench beside the entering body, a construction site 6 and a siege tent 10 to the south.
+    /// </summary>
+    [Collection("engine")]
+    public class ItemTests : IDisposable
+    {
+        private readonly GameServer server;
+        private readonly RestServer rest;
+        private readonly ConcurrentQueue<string> lines = Player.Terminal.Lines;
+        private readonly Body own;
+
+        public ItemTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
+            rest.State.AddRegistrationKey("item-test");
+            var session = rest.State.Signup("smith", "secret1", "item-test");
+            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Smith" });
+            Player.Program.PointAt(rest.Prefix);
+            Player.Program.Boot();
+            RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+            Say("key Space", "type Username smith", "type Password secret1", "click Login", "click Play", "click Join");
+            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+            own = server.World.Bodies().Single();
+        }
+
+        public void Dispose()
+        {
+            Player.Program.PointAt(null);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
+        }
+
+        private void Say(params string[] said)
+        {
+            foreach (var line in said)
+            {
+                lines.Enqueue(line);
+            }
+        }
+
+        private T Window<T>() where T : Component
+        {
+            return UnityUIWindowManager.Instance.GetComponentsInChildren<T>().FirstOrDefault() ?? UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(it => it.GetComponentInParent<UnityUIWindow>() != null);
+        }
+
+        private static string[] Shown(UnityUIItemList list)
+        {
+            return list.PanelContent.GetComponentsInChildren<UnityUIItem>().Select(it => it.LabelName.text + " " + it.Item.Stacks).OrderBy(it => it).ToArray();
+        }
+
+        private UnityUIItemList Inventory()
+        {
+            return UnityEngine.Object.FindObjectsOfType<UnityUIItemList>().FirstOrDefault(it => it.ItemContainerId == own.InventoryContainerId && it.PanelContent.transform.childCount > 0);
+        }
+
+        private UnityUICrafting OpenWorkbench()
+        {
+            Say("key Space");
+            Assert.True(RunUntil(() => Window<UnityUICrafting>() != null && Window<UnityUICrafting>().Contributions.Items.Count() == 2));
+            return Window<UnityUICrafting>();
+        }
+
+        private ItemContainers.Usable Usable(string asset)
+        {
+            return server.World.Items.FindUsable(EntityInfo.Instances.Select(it => it.EntityId).Single(it => server.World.Items.FindUsable(it) != null && server.World.Items.FindUsable(it).Static.Asset == asset));
+        }
+
+        [Fact]
+        public void J25_TheWorkbenchInReachShowsTheCraftCursorAndUseOpensItAndUnstuckIsConfirmed()
+        {
+            var workbench = Usable("workbench");
+            Assert.True(RunUntil(() => RaycastToEntity.Instance.CurrentEntityInfo != null && SetMouseCursorPrio.Instance.OverrideCursor == "cursor_craft"));
+            Assert.Equal(workbench.Static.Id, RaycastToEntity.Instance.CurrentEntityInfo.EntityId);
+
+            var crafting = OpenWorkbench();
+            Assert.Equal(workbench.Container.Snapshot.Id, crafting.ItemContainerId);
+            Assert.True(UnityUILocalPlayersWindows.Instance.IsInventoryOpen);
+
+            // the body's command asks first; Yes sends it and the server puts the body back
+            var entered = own.Position;
+            own.Position = entered + new Vec2(3f, 0f);
+            var command = new GameObject("Unstuck").AddComponent<UnityUIEntityContextCommand>();
+            command.Command = "unstuck";
+            command.HasAdditionalConfirmPopup = true;
+            command.Execute();
+            Assert.Equal(entered + new Vec2(3f, 0f), own.Position);
+            Say("click Yes");
+            Assert.True(RunUntil(() => own.Position == entered));
+        }
+
+        [Fact]
+        public void J26_InventoryKeyShowsTheItemsADropMovesOneAndItsDropCommandThrowsItAway()
+        {
+            Say("key I");
+            Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
+            Assert.Equal(new[] { "Stone 4", "Sword 1", "Wood 5" }, Shown(Inventory()));
+
+            // the sword dragged onto the workbench's material
+            var crafting = OpenWorkbench();
+            var sword = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword");
+            crafting.Contributions.GetComponent<UnityUIDropArea>().OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = sword.gameObject });
+            Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 3 && Inventory().Items.Count() == 2));
+            Assert.False(DataServiceMoveItem.Instance.IsItemQueued(sword.Item.Id));
+
+            // its context menu's drop asks first
+            var moved = crafting.Contributions.PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword");
+            moved.GetComponent<UnityUIContextable>().OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Right });
+            UnityUIContextMenuManager.Instance.menu.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
+            Say("click Yes");
+            Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 2));
+            Assert.DoesNotContain(Usable("workbench").Container.List, it => it.DefinitionId == ItemContainers.SwordId);
+        }
+
+        [Fact]
+        public void J27_ACraftShortOfStoneEndsInTheErrorPopupAndWithTheInventorysStoneItCrafts()
+        {
+            var crafting = OpenWorkbench();
+            Say("click Select", "click Craft");
+            Assert.True(RunUntil(() => UnityUIPopup.Instance.Textbox.text.Contains("not enough Stone: 2 needed, 1 there")));
+
+            Say("click PutAll");
+            Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_stone") == 5));
+            Say("click Craft");
+            Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_sword") == 2));
+            var made = Usable("workbench").Container.List.Single(it => it.CraftedWithRecipeId == ItemContainers.SwordRecipeId);
+            Assert.Equal("Smith", made.NameCreator);
+            Assert.Equal(10f, made.StatsHpChange);
+            Assert.Equal(new[] { 3, 5 }, new[] { "item_stone", "item_wood" }.Select(crafting.GetItemCountByDefinitionId));
+        }
+
+        [Fact]
+        public void J28_ConstructionAndSiegeWindowsSplitTheirItemsAndTheTentShowsItsPhase()
+        {
+            // south to the construction site, then on to the siege tent
+            Input.SetKey(KeyCode.S, true);
+            Assert.True(RunUntil(() => RaycastToEntity.Instance.CurrentEntityInfo != null && RaycastToEntity.Instance.CurrentEntityInfo.EntityId == Usable("construction_site").Static.Id));
+            Input.SetKey(KeyCode.S, false);
+            Say("key Space");
+            Assert.True(RunUntil(() => Window<UnityUIConstruction>() != null && Window<UnityUIConstruction>().Blueprints.IsRefreshed));
+            var construction = Window<UnityUIConstruction>();
+            Assert.Equal(new[] { "Stone 2" }, Shown(construction.Contributions));
+            Assert.Equal(new[] { "Wall blueprint 1" }, Shown(construction.Blueprints));
+
+            Input.SetKey(KeyCode.S, true);
+            Assert.True(RunUntil(() => RaycastToEntity.Instance.CurrentEntityInfo != null && RaycastToEntity.Instance.CurrentEntityInfo.EntityId == Usable("siege_tent").Static.Id));
+            Input.SetKey(KeyCode.S, false);
+            Say("key Space");
+            Assert.True(RunUntil(() => Window<UnityUISiege>() != null && Window<UnityUISiege>().FeaturesPlace.PanelContent.transform.childCount == 1));
+            var siege = Window<UnityUISiege>();
+            Assert.Equal(new[] { "Ram 1" }, Shown(siege.Contributions));
+            Assert.Equal(new[] { "Select time 1" }, Shown(siege.FeaturesTime));
+            Assert.Equal(new[] { "Siege tent 1" }, Shown(siege.FeaturesPlace));
+
+            // the tent's info text, as the game interface hands it to the info panel: the countdown
+            var data = new GameObject("infotext").AddComponent<UnityUIDataInfoText>();
+            var hud = new GameObject("hud").AddComponent<UnityUIInfoHUD>();
+            hud.DataObject = data;
+            hud.Recycler = UKObjectRecycler.Instance;
+            data.Template = "SiegeTent";
+            Assert.True(RunUntil(() => hud.GetComponentInChildren<UnityUISiegeTentHUD>() != null));
+            RunUntil(() => false, 0.1);
+            int now = GameTime.Instance.ServerUnixTimestamp;
+            data.KeyValueMap = new Dictionary<string, Value>
+            {
+                { "phase", new Value { Type = Value.ValueType.Integer, IntegerValue = 3 } },
+                { "closeTime", new Value { Type = Value.ValueType.Integer, IntegerValue = now + 150 } },
+                { "durationLimit", new Value { Type = Value.ValueType.Float, FloatValue = 600 } },
+            };
+            data.FrameLastChange = Time.frameCount + 1;
+            Assert.True(RunUntil(() => hud.GetComponentInChildren<UnityUISiegeTentHUD>().TimeText.text != ""));
+            var tent = hud.GetComponentInChildren<UnityUISiegeTentHUD>();
+            Assert.True(tent.TimePanel.activeSelf);
+            Assert.False(tent.NextEventPanel.activeSelf);
+            Assert.StartsWith("2:", tent.TimeText.text);
+        }
+
+        [Fact]
+        public void TheCostPreviewFollowsTheSlidersAndMarksWhatTheMaterialDoesNotCover()
+        {
+            var crafting = OpenWorkbench();
+            Say("click Select");
+            Assert.True(RunUntil(() => crafting.PanelCrafting.activeSelf));
+            RunUntil(() => false, 0.1);
+            var health = crafting.GetComponentsInChildren<UnityUICraftingSliderLink>().Single(it => it.Name == "health_max");
+            var speed = crafting.GetComponentsInChildren<UnityUICraftingSliderLink>().Single(it => it.Name == "run_speed");
+            // at the middle: 2 stone (1 there) and 1 wood (3 there)
+            Assert.Equal("<color=#ff0000>2</color>", health.TextCosts.text);
+            Assert.Equal("1", speed.TextCosts.text);
+
+            health.SliderAttribute.value = -10f;
+            speed.SliderAttribute.value = 10f;
+            Assert.Equal("0", health.TextCosts.text);
+            Assert.Equal("2", speed.TextCosts.text);
+            Assert.Equal("0", crafting.TextTotal.text);
+        }
+
+        [Fact]
+        public void ADropOntoTheFullInventoryIsRefusedWithThePopupAndTheItemStays()
+        {
+            Say("key I");
+            var crafting = OpenWorkbench();
+            Assert.True(RunUntil(() => Inventory() != null));
+            var wood = crafting.Contributions.PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Wood");
+            Inventory().GetComponent<UnityUIDropArea>().OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = wood.gameObject });
+            Assert.True(DataServiceMoveItem.Instance.IsItemQueued(wood.Item.Id));
+
+            Assert.True(RunUntil(() => UnityUIPopup.Instance.Textbox.text.Contains("Inventory is full")));
+            Assert.False(DataServiceMoveItem.Instance.IsItemQueued(wood.Item.Id));
+            Assert.Equal(new[] { "Stone 1", "Wood 3" }, Shown(crafting.Contributions));
+            Assert.Equal(3, Inventory().Items.Count());
+        }
+    }
+}
