@@ -161,7 +161,7 @@ namespace Player
         }
 
         /// <summary>
-        /// The window the item windows' contents sit in.
+        /// The window the item windows' contents sit in, with a tab each.
         /// </summary>
         private static GameObject Window()
         {
@@ -172,8 +172,22 @@ namespace Player
             Script(window, "Resizeable");
             Set(win, "Title", Label("Title", window.transform));
             Set(win, "WindowRect", window.GetComponent<RectTransform>());
-            Set(win, "Content", Obj("Content", window.transform).GetComponent<RectTransform>());
+            var content = Obj("Content", window.transform).GetComponent<RectTransform>();
+            Set(win, "Content", content);
             Set(win, "HelpRect", Obj("HelpRect", window.transform).GetComponent<RectTransform>());
+            // the tabs: a toggle each in the bar, their contents in the window's content
+            var tabs = Script(window, "UnityUITabContainer");
+            var bar = Obj("TabBar", window.transform);
+            Set(tabs, "TabBar", bar.transform);
+            Set(tabs, "TabContainer", content);
+            Set(tabs, "Group", bar.AddComponent<ToggleGroup>());
+            var tab = Obj("Tab");
+            tab.AddComponent<RectTransform>();
+            var tabScript = Script(tab, "UnityUITab");
+            Set(tabScript, "Label", Label("Label", tab.transform));
+            Set(tabScript, "CheckButton", tab.AddComponent<Toggle>());
+            Set(tabs, "TabTemplate", GameObject.MakePrefab(tab));
+            Set(win, "Tabs", tabs);
             return GameObject.MakePrefab(window);
         }
 

@@ -64,9 +64,9 @@ namespace Client.Tests
             }
         }
 
-        private T Window<T>() where T : Component
+        private static T Window<T>() where T : Component
         {
-            return UnityUIWindowManager.Instance.GetComponentsInChildren<T>().FirstOrDefault() ?? UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(it => it.GetComponentInParent<UnityUIWindow>() != null);
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(it => it.GetComponentInParent<UnityUIWindow>() != null);
         }
 
         private static string[] Shown(UnityUIItemList list)
@@ -76,7 +76,7 @@ namespace Client.Tests
 
         private UnityUIItemList Inventory()
         {
-            return UnityEngine.Object.FindObjectsOfType<UnityUIItemList>().FirstOrDefault(it => it.ItemContainerId == own.InventoryContainerId && it.PanelContent.transform.childCount > 0);
+            return UnityEngine.Object.FindObjectsOfType<UnityUIItemList>().FirstOrDefault(it => it.ItemContainerId == own.InventoryContainerId && it.GetComponentInParent<UnityUIWindow>() != null);
         }
 
         private UnityUICrafting OpenWorkbench()
@@ -88,7 +88,7 @@ namespace Client.Tests
 
         private ItemContainers.Usable Usable(string asset)
         {
-            return server.World.Items.FindUsable(EntityInfo.Instances.Select(it => it.EntityId).Single(it => server.World.Items.FindUsable(it) != null && server.World.Items.FindUsable(it).Static.Asset == asset));
+            return EntityInfo.Instances.Select(it => server.World.Items.FindUsable(it.EntityId)).First(it => it != null && it.Static.Asset == asset);
         }
 
         [Fact]

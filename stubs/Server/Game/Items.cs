@@ -251,7 +251,7 @@ namespace Server
                     }
                     return null;
                 case OperationCode.MoveItem:
-                    string refusal = items.Move(server, peer, Int(request, ParameterKey.ItemId), Int(request, ParameterKey.ItemContainerId),
+                    string refusal = items.Move(peer, Int(request, ParameterKey.ItemId), Int(request, ParameterKey.ItemContainerId),
                         Int(request, ParameterKey.ItemContainerIdDestination), Int(request, ParameterKey.ItemIdDestination));
                     if (refusal == null)
                     {
@@ -263,7 +263,7 @@ namespace Server
                     request.TryGetValue((byte)ParameterKey.Buffer, out buffer);
                     request.TryGetValue((byte)ParameterKey.Name, out name);
                     var sliders = buffer is byte[] ? Data.Deserialize<Dictionary<string, float>>((byte[])buffer) : null;
-                    return items.Craft(server, peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemDefinitionId), sliders, name as string);
+                    return items.Craft(peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemDefinitionId), sliders, name as string);
             }
             return "operation " + op + " is not served";
         }
@@ -276,9 +276,8 @@ namespace Server
         {
             var items = server.World.Items;
             int target = Int(request, ParameterKey.TargetId);
-            object command, parameter;
+            object command;
             request.TryGetValue((byte)ParameterKey.ItemCommand, out command);
-            request.TryGetValue((byte)ParameterKey.ItemParameter, out parameter);
             switch (op)
             {
                 case OperationCode.RequestInteractionInfo:
@@ -295,7 +294,7 @@ namespace Server
                     items.EntityCommand(server, peer, target, command as string);
                     break;
                 case OperationCode.ItemCommand:
-                    items.ItemCommand(server, peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
+                    items.ItemCommand(peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
                     break;
             }
         }
@@ -381,7 +380,7 @@ namespace Server
         /// there is one. Refused: containers the player cannot reach, items not there, and a
         /// destination whose weight limit the item would pass.
         /// </summary>
-        private string Move(GameServer server, GamePeer peer, int itemId, int sourceId, int destinationId, int destinationItemId)
+        private string Move(GamePeer peer, int itemId, int sourceId, int destinationId, int destinationItemId)
         {
             var source = Find(sourceId);
             var destination = Find(destinationId);
@@ -430,7 +429,7 @@ namespace Server
         /// <summary>
         /// "drop" throws the item away; other commands are not known.
         /// </summary>
-        private void ItemCommand(GameServer server, GamePeer peer, int containerId, int itemId, string command)
+        private void ItemCommand(GamePeer peer, int containerId, int itemId, string command)
         {
             var container = Find(containerId);
             if (command != "drop" || container == null || !IsAccessible(peer, container))
@@ -480,7 +479,7 @@ namespace Server
                 }
                 foreach (int id in ids)
                 {
-                    Move(server, peer, id, usable.Container.Snapshot.Id, body.InventoryContainerId, 0);
+                    Move(peer, id, usable.Container.Snapshot.Id, body.InventoryContainerId, 0);
                 }
                 return;
             }
@@ -492,7 +491,7 @@ namespace Server
         /// the recipe's costs at the slider positions are taken from the container, and the new
         /// item with the stats of the sliders, its name and maker goes into it.
         /// </summary>
-        private string Craft(GameServer server, GamePeer peer, int containerId, int blueprintId, Dictionary<string, float> sliders, string name)
+        private string Craft(GamePeer peer, int containerId, int blueprintId, Dictionary<string, float> sliders, string name)
         {
             var container = Find(containerId);
             if (container == null || !IsAccessible(peer, container))
