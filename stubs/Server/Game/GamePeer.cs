@@ -385,7 +385,7 @@ namespace Server
             });
             SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, world.CoreOf(own, Vec2.Zero).Encode() } });
             body = own;
-            world.Items.SendStatics(this);
+            world.Items.SendStatics(server, this);
 
             byte[] spawn = Data.Serialize(own);
             foreach (var peer in server.PeersInGame().Where(it => it != this))

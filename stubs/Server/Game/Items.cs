@@ -67,6 +67,10 @@ namespace Server
         public class Usable
         {
             public Static Static;
+            /// <summary>
+            /// The body whose entering placed it.
+            /// </summary>
+            public int PlacedFor;
             public InteractionType Interaction;
             public Container Container;
         }
@@ -159,28 +163,33 @@ namespace Server
                 body.InventoryContainerId = NewContainer(body.Id, 0, ItemContainerType.Default, "Inventory", InventoryWeight,
                     NewItem(WoodId, 5), NewItem(StoneId, 4), NewItem(SwordId, 1)).Snapshot.Id;
                 body.EquipmentContainerId = NewContainer(body.Id, 0, ItemContainerType.Equipment, "Equipment", 0f).Snapshot.Id;
-                AddUsable(body.Position + new Vec2(0f, 1.5f), "workbench", InteractionType.Craft, ItemContainerType.Default, "Workbench", "Crafting",
+                AddUsable(body, new Vec2(0f, 1.5f), "workbench", InteractionType.Craft, ItemContainerType.Default, "Workbench", "Crafting",
                     NewItem(SwordBlueprintId, 1), NewItem(WoodId, 3), NewItem(StoneId, 1));
-                AddUsable(body.Position + new Vec2(0f, -6f), "construction_site", InteractionType.Use, ItemContainerType.Construction, "Construction site", null,
+                AddUsable(body, new Vec2(0f, -6f), "construction_site", InteractionType.Use, ItemContainerType.Construction, "Construction site", null,
                     NewItem(WallBlueprintId, 1), NewItem(StoneId, 2));
-                AddUsable(body.Position + new Vec2(0f, -10f), "siege_tent", InteractionType.Open, ItemContainerType.Siege, "Siege tent", null,
+                AddUsable(body, new Vec2(0f, -10f), "siege_tent", InteractionType.Open, ItemContainerType.Siege, "Siege tent", null,
                     NewItem(RamId, 1), NewItem(SelectTimeId, 1), NewItem(SiegeTentFeatureId, 1), NewItem(WoodId, 1));
             }
         }
 
         /// <summary>
-        /// Tells the peer of the statics in the world.
+        /// Tells the entered peer of the statics in the world, and the others of those placed for
+        /// it.
         /// </summary>
-        public void SendStatics(GamePeer peer)
+        public void SendStatics(GameServer server, GamePeer peer)
         {
-            List<Static> statics;
+            List<Usable> placed;
             lock (sync)
             {
-                statics = usables.Values.Select(it => it.Static).ToList();
+                placed = usables.Values.ToList();
             }
-            foreach (var aStatic in statics)
+            foreach (var usable in placed)
             {
-                peer.SendEvent(EventCode.InstanceStatic, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(aStatic) } });
+                var parameters = new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(usable.Static) } };
+                foreach (var to in usable.PlacedFor == peer.Body.Id ? server.PeersInGame() : new List<GamePeer> { peer })
+                {
+                    to.SendEvent(EventCode.InstanceStatic, parameters);
+                }
             }
         }
 
@@ -215,12 +224,12 @@ namespace Server
             return container;
         }
 
-        private void AddUsable(Vec2 position, string asset, InteractionType interaction, ItemContainerType type, string title, string template, params Item[] items)
+        private void AddUsable(Body body, Vec2 offset, string asset, InteractionType interaction, ItemContainerType type, string title, string template, params Item[] items)
         {
             int id = nextStaticId++;
             var container = NewContainer(0, id, type, title, 0f, items);
             container.Snapshot.TemplateOverride = template;
-            usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = position, Radius = 0.5f }, Interaction = interaction, Container = container };
+            usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = body.Position + offset, Radius = 0.5f }, PlacedFor = body.Id, Interaction = interaction, Container = container };
         }
 
         private Item NewItem(int definitionId, int stacks)
@@ -406,8 +415,9 @@ namespace Server
                     return string.Format("{0} is full", destination.Snapshot.Title);
                 }
                 var definition = Definition(item.DefinitionId);
+                // the stack it was dropped onto, else any of its kind
                 var stack = definition != null && definition.IsStackable
-                    ? destination.List.FirstOrDefault(it => it.DefinitionId == item.DefinitionId && (destinationItemId == 0 || it.Id == destinationItemId)) ?? destination.List.FirstOrDefault(it => it.DefinitionId == item.DefinitionId)
+                    ? destination.List.Where(it => it.DefinitionId == item.DefinitionId).OrderBy(it => it.Id == destinationItemId ? 0 : 1).FirstOrDefault()
                     : null;
                 source.List.Remove(item);
                 changes.Add(() => SendRemoved(source, item.Id));
