@@ -76,8 +76,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The window manager's canvas, the local player's windows (inventory, equipment) and the
-        /// context menu of items.
+        /// The window manager's canvas, the local player's windows (inventory, equipment), the
+        /// body's Unstuck button and the context menu of items.
         /// </summary>
         public static void IngameUI(Transform canvas)
         {
@@ -91,6 +91,16 @@ namespace Player
             var windows = Script(Obj("UnityUILocalPlayersWindows", canvas), "UnityUILocalPlayersWindows");
             Set(windows, "LangYourInventory", "INGAME_UI.INVENTORY");
             Set(windows, "LangYourEquipment", "INGAME_UI.EQUIPMENT");
+            // the body's command that puts it back where it entered, asked first
+            var unstuck = Btn("Unstuck", canvas);
+            var command = Script(unstuck.gameObject, "UnityUIEntityContextCommand");
+            Set(command, "Command", "unstuck");
+            Set(command, "HasAdditionalConfirmPopup", true);
+            Set(command, "AdditionalConfirmPopupTitle", "INGAME_UI.UNSTUCK");
+            Set(command, "AdditionalConfirmPopupText", "INGAME_UI.UNSTUCK_TEXT");
+            Set(command, "AdditionalConfirmPopupYes", "INGAME_UI.YES");
+            Set(command, "AdditionalConfirmPopupNo", "INGAME_UI.NO");
+            OnClick(unstuck, command, "Execute");
             var menuManager = Script(Obj("UnityUIContextMenuManager", canvas), "UnityUIContextMenuManager");
             var blocker = Obj("RayBlocker", canvas).AddComponent<CanvasGroup>();
             var menuGo = Obj("ContextMenu", canvas);

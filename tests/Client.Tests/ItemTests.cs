@@ -105,10 +105,8 @@ namespace Client.Tests
             // the body's command asks first; Yes sends it and the server puts the body back
             var entered = own.Position;
             own.Position = entered + new Vec2(3f, 0f);
-            var command = new GameObject("Unstuck").AddComponent<UnityUIEntityContextCommand>();
-            command.Command = "unstuck";
-            command.HasAdditionalConfirmPopup = true;
-            command.Execute();
+            Say("click Unstuck");
+            Assert.True(RunUntil(() => UnityUIPopupYesNo.Instance.gameObject.activeSelf));
             Assert.Equal(entered + new Vec2(3f, 0f), own.Position);
             Say("click Yes");
             Assert.True(RunUntil(() => own.Position == entered));

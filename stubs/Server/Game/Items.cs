@@ -459,41 +459,23 @@ namespace Server
         }
 
         /// <summary>
-        /// "loot-all" on a static the player looks into moves all its items to the inventory (as far
-        /// as the weight allows); "unstuck" on the own body puts it back where it entered.
+        /// "unstuck" on the own body puts it back where it entered; other commands are not known.
         /// </summary>
         private void EntityCommand(GameServer server, GamePeer peer, int entityId, string command)
         {
             var body = peer.Body;
-            if (command == "unstuck" && entityId == body.Id)
+            if (command != "unstuck" || entityId != body.Id)
             {
-                lock (sync)
-                {
-                    body.Position = entered[body.Id];
-                    body.PositionChangeCounter++;
-                }
-                byte[] core = server.World.CoreOf(body, Vec2.Zero).Encode();
-                foreach (var other in server.PeersInGame())
-                {
-                    other.SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, core } });
-                }
+                log.InfoFormat("entity command {0} on {1} by {2} refused", command, entityId, body.Id);
                 return;
             }
-            var usable = FindUsable(entityId);
-            if (command == "loot-all" && usable != null && IsAccessible(peer, usable.Container))
+            body.Position = entered[body.Id];
+            body.PositionChangeCounter++;
+            byte[] core = server.World.CoreOf(body, Vec2.Zero).Encode();
+            foreach (var other in server.PeersInGame())
             {
-                List<int> ids;
-                lock (sync)
-                {
-                    ids = usable.Container.List.Select(it => it.Id).ToList();
-                }
-                foreach (int id in ids)
-                {
-                    Move(peer, id, usable.Container.Snapshot.Id, body.InventoryContainerId, 0);
-                }
-                return;
+                other.SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, core } });
             }
-            log.InfoFormat("entity command {0} on {1} by {2} refused", command, entityId, body.Id);
         }
 
         /// <summary>
