@@ -2,8 +2,8 @@
 // client's operations from their values, the shared session registry (Sessions) and the World:
 // protocol version, session login, list and select character, server info, map info and map,
 // static balancing, loading finished (which puts the player's body into the world), body
-// movement, the skill casts (SkillCasts) and the items (ItemContainers). Operations it does not serve are answered with an
-// error.
+// movement, the skill casts (SkillCasts) and the items (ItemContainers). Operations it does not
+// serve are answered with an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
