@@ -70,6 +70,7 @@ namespace Player
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
             Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
+            ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -320,12 +321,13 @@ namespace Player
                 "MapCurrent", "GameTime", "StaticManager", "ProjectileManager",
                 "GameEventManager", "InteractionManager",
                 "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
-                "EventScheduleManager", "RaycastToEntity", "DataServiceClans", "DataServiceDataStore",
+                "EventScheduleManager", "DataServiceClans", "DataServiceDataStore",
                 "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
             {
                 Script(Obj(name), name);
             }
             WorldEventScenes.World();
+            ItemScenes.World(local != null ? local.transform : null);
         }
 
         /// <summary>
@@ -364,6 +366,7 @@ namespace Player
             {
                 Script(Obj(name, canvas.transform), name);
             }
+            ItemScenes.IngameUI(canvas.transform);
             TriggerBtn("Logout", canvas.transform, "QUIT");
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
