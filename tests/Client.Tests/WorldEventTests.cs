@@ -208,6 +208,8 @@ namespace Client.Tests
             manager.Scaler = ui.AddComponent<CanvasScaler>();
             ui.AddComponent<ExitMenuWindowManager>();
             ui.AddComponent<StatsWindowManager>();
+            ui.AddComponent<ItemContainerManager>();
+            ui.AddComponent<UnityUIItemContainerWindowManager>();
             ui.AddComponent<OpportunityWindowManager>();
             ui.AddComponent<StatisticsWindowManager>().Tabs = new List<StatisticsWindowManager.Tab>
             {
