@@ -77,7 +77,8 @@ namespace Player
 
         /// <summary>
         /// The window manager's canvas, the local player's windows (inventory, equipment), the
-        /// body's Unstuck button and the context menu of items.
+        /// body's Unstuck button, the context menu of items, the progress of item moves and the
+        /// text popup the crafting window's rename asks with.
         /// </summary>
         public static void IngameUI(Transform canvas)
         {
@@ -115,6 +116,22 @@ namespace Player
             Set(menuManager, "rayBlocker", blocker);
             Set(menuManager, "menu", menu);
             menuGo.SetActive(false);
+            var progress = Script(Obj("ItemMoveProgress", canvas), "UnityUIItemMoveProgress");
+            var progressPanel = Obj("Panel", progress.transform);
+            Set(progress, "Panel", progressPanel);
+            Set(progress, "Slider", Obj("Slider", progressPanel.transform).AddComponent<Slider>());
+            Set(progress, "ImageItem", Obj("Item", progressPanel.transform).AddComponent<Image>());
+            Set(progress, "TextStacks", Obj("Stacks", progressPanel.transform).AddComponent<Text>());
+            Set(progress, "TextPercent", Obj("Percent", progressPanel.transform).AddComponent<Text>());
+            if (Object.FindObjectOfType(typeof(UnityUIPopupText)) == null)
+            {
+                var popupText = Script(Obj("PopupText", canvas), "UnityUIPopupText");
+                Set(popupText, "Title", Label("Title", popupText.transform));
+                Set(popupText, "Textbox", Label("Text", popupText.transform));
+                Set(popupText, "InputValue", Field("PopupInput", popupText.transform));
+                Set(popupText, "ButtonSubmit", Btn("Submit", popupText.transform));
+                Set(popupText, "ButtonCancel", Btn("Cancel", popupText.transform));
+            }
         }
 
         /// <summary>
@@ -256,7 +273,8 @@ namespace Player
 
         /// <summary>
         /// The crafting window: the contributed material, the blueprints to choose from, and the
-        /// chosen recipe with a slider per stat, its costs and the Craft button.
+        /// chosen recipe with a slider per stat, its costs, the Craft button and Rename (the
+        /// crafted item's name).
         /// </summary>
         private static GameObject Crafting(GameObject item, GameObject blueprint)
         {
@@ -302,6 +320,7 @@ namespace Player
             Set(costs, "ContentRect", Obj("Costs", content.transform).GetComponent<RectTransform>());
             Set(costs, "ContentTemplate", GameObject.MakePrefab(row));
             OnClick(Btn("Craft", panel.transform), crafting, "Craft");
+            OnClick(Btn("Rename", panel.transform), crafting, "Rename");
             return GameObject.MakePrefab(content);
         }
 

@@ -144,9 +144,13 @@ namespace Client.Tests
 
             Say("click PutAll");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_stone") == 5));
+            // named in the rename popup
+            Say("click Rename", "type PopupInput Edge", "click Submit");
+            Assert.True(RunUntil(() => crafting.TextCraftingDescription.text == "\"Edge\""));
             Say("click Craft");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_sword") == 2));
             var made = Usable("workbench").Container.List.Single(it => it.CraftedWithRecipeId == ItemContainers.SwordRecipeId);
+            Assert.Equal("Edge", made.NameItem);
             Assert.Equal("Smith", made.NameCreator);
             Assert.Equal(10f, made.StatsHpChange);
             Assert.Equal(new[] { 3, 5 }, new[] { "item_stone", "item_wood" }.Select(crafting.GetItemCountByDefinitionId));
@@ -196,6 +200,47 @@ namespace Client.Tests
             Assert.True(tent.TimePanel.activeSelf);
             Assert.False(tent.NextEventPanel.activeSelf);
             Assert.StartsWith("2:", tent.TimeText.text);
+        }
+
+        [Fact]
+        public void ADoubleClickEquipsTheSwordWithProgressTheServerSendsTheStaffBackAndTheBodyWieldsTheSword()
+        {
+            Say("key I");
+            Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
+            int staff = server.World.Items.Find(own.EquipmentContainerId).List.Single().Id;
+            var click = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword").GetComponent<UnityUIItemMoveOnClick>();
+            RunUntil(() => false, 0.6);
+            click.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            click.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            var progress = UnityEngine.Object.FindObjectOfType<UnityUIItemMoveProgress>();
+            Assert.True(RunUntil(() => progress.Panel.activeSelf));
+            Assert.Equal("1", progress.TextStacks.text);
+
+            // the staff's move, asked for on the server's command, waits for the sword's
+            Assert.True(RunUntil(() => DataServiceMoveItem.Instance.IsItemQueued(staff)));
+            Assert.True(RunUntil(() => Inventory().Items.Count() == 3 && !DataServiceMoveItem.Instance.IsItemQueued(staff)));
+            Assert.Equal(new[] { "Staff 1", "Stone 4", "Wood 5" }, Shown(Inventory()));
+            Assert.Equal(ItemContainers.SwordId, server.World.Items.Find(own.EquipmentContainerId).List.Single().DefinitionId);
+            Assert.Equal("item_sword", LocalControlled.Instance.GetBodyState().Weapon.Name);
+        }
+
+        [Fact]
+        public void AWaitingMoveWhoseItemIsGoneFailsAndTheMovesWaitingBehindItAreDroppedOnBothSides()
+        {
+            Say("key I");
+            var crafting = OpenWorkbench();
+            Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
+            var items = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>();
+            var wood = items.Single(it => it.LabelName.text == "Wood");
+            var stone = items.Single(it => it.LabelName.text == "Stone");
+            var drop = crafting.Contributions.GetComponent<UnityUIDropArea>();
+            foreach (var dragged in new[] { wood, wood, stone })
+            {
+                drop.OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = dragged.gameObject });
+            }
+            Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_wood") == 8 && !DataServiceMoveItem.Instance.IsItemQueued(stone.Item.Id)));
+            RunUntil(() => false, 1);
+            Assert.Equal(new[] { "Stone 4", "Sword 1" }, Shown(Inventory()));
         }
 
         [Fact]

@@ -4,7 +4,11 @@
 // crafting window holding a blueprint and a little material), a construction site and a siege tent.
 // It answers use entity, interaction info, entity command, open and close container, move item, item
 // command and craft with recipe from their values and these containers, and tells the players that
-// look into a container what changed in it (the client's container events).
+// look into a container what changed in it (the client's container events). A move takes time by
+// the item's weight; a player's moves run one after another, those asked for meanwhile wait (the
+// container is busy), and the mover is told each move's start, progress and end (game events). The
+// equipment takes weapons and armor, one of each kind (the one there is sent back to the inventory
+// with a move command), and the body wields and wears what it holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -30,6 +34,7 @@ namespace Server
         public const int SelectTimeId = 6;
         public const int SiegeTentFeatureId = 7;
         public const int WallBlueprintId = 8;
+        public const int StaffId = 9;
         public const int SwordRecipeId = 1;
 
         /// <summary>
@@ -41,6 +46,11 @@ namespace Server
         /// How far (in world units) a body reaches the statics it uses.
         /// </summary>
         public const float Reach = 3f;
+
+        /// <summary>
+        /// Seconds a move takes per weight unit of the moved item.
+        /// </summary>
+        public const double MoveSecondsPerWeight = 0.1;
 
         /// <summary>
         /// One container: its window as the snapshot tells it, its items and the players looking
@@ -75,10 +85,27 @@ namespace Server
             public Container Container;
         }
 
+        /// <summary>
+        /// A move a player asked for.
+        /// </summary>
+        public class PendingMove
+        {
+            public int ItemId;
+            public int SourceId;
+            public int DestinationId;
+            public int DestinationItemId;
+        }
+
         private readonly object sync = new object();
         private readonly Dictionary<int, Container> containers = new Dictionary<int, Container>();
         private readonly Dictionary<int, Usable> usables = new Dictionary<int, Usable>();
         private readonly Dictionary<int, Vec2> entered = new Dictionary<int, Vec2>();
+        private readonly Dictionary<int, Weapon> bareWeapon = new Dictionary<int, Weapon>();
+        private readonly Dictionary<int, Armor> bareArmor = new Dictionary<int, Armor>();
+        /// <summary>
+        /// Each player's moves: the running one first, then those waiting.
+        /// </summary>
+        private readonly Dictionary<GamePeer, Queue<PendingMove>> moves = new Dictionary<GamePeer, Queue<PendingMove>>();
         private int nextContainerId = 1;
         private int nextItemId = 1;
         private int nextStaticId = 100000;
@@ -107,6 +134,7 @@ namespace Server
                 new ItemDefinition { Id = SelectTimeId, IniFileId = "feature-select-time", Name = "Select time", Type = "feature" },
                 new ItemDefinition { Id = SiegeTentFeatureId, IniFileId = "feature-siege-tent", Name = "Siege tent", Type = "feature" },
                 new ItemDefinition { Id = WallBlueprintId, IniFileId = "blueprint_wall", Name = "Wall blueprint", Type = "blueprint", Provides = "wall", Costs = new Dictionary<string, int> { { "item_stone", 4 } } },
+                new ItemDefinition { Id = StaffId, IniFileId = "weapon_staff", Name = "Staff", Asset = "weapon_staff", Type = "weapon", Weight = 3f, IsEquipmentWeapon = true, EquipmentWeapon = WeaponType.staff },
             };
         }
 
@@ -153,16 +181,19 @@ namespace Server
         }
 
         /// <summary>
-        /// Gives the entering body its inventory and equipment and puts its statics beside it.
+        /// Gives the entering body its inventory and equipment (the staff it wields) and puts its
+        /// statics beside it.
         /// </summary>
         public void Join(Body body)
         {
             lock (sync)
             {
                 entered[body.Id] = body.Position;
+                bareWeapon[body.Id] = body.Weapon;
+                bareArmor[body.Id] = body.Armor;
                 body.InventoryContainerId = NewContainer(body.Id, 0, ItemContainerType.Default, "Inventory", InventoryWeight,
                     NewItem(WoodId, 5), NewItem(StoneId, 4), NewItem(SwordId, 1)).Snapshot.Id;
-                body.EquipmentContainerId = NewContainer(body.Id, 0, ItemContainerType.Equipment, "Equipment", 0f).Snapshot.Id;
+                body.EquipmentContainerId = NewContainer(body.Id, 0, ItemContainerType.Equipment, "Equipment", 0f, NewItem(StaffId, 1)).Snapshot.Id;
                 AddUsable(body, new Vec2(0f, 1.5f), "workbench", InteractionType.Craft, ItemContainerType.Default, "Workbench", "Crafting",
                     NewItem(SwordBlueprintId, 1), NewItem(WoodId, 3), NewItem(StoneId, 1));
                 AddUsable(body, new Vec2(0f, -6f), "construction_site", InteractionType.Use, ItemContainerType.Construction, "Construction site", null,
@@ -260,11 +291,16 @@ namespace Server
                     }
                     return null;
                 case OperationCode.MoveItem:
-                    string refusal = items.Move(peer, Int(request, ParameterKey.ItemId), Int(request, ParameterKey.ItemContainerId),
-                        Int(request, ParameterKey.ItemContainerIdDestination), Int(request, ParameterKey.ItemIdDestination));
+                    bool waits;
+                    string refusal = items.Move(server, peer, new PendingMove
+                    {
+                        ItemId = Int(request, ParameterKey.ItemId), SourceId = Int(request, ParameterKey.ItemContainerId),
+                        DestinationId = Int(request, ParameterKey.ItemContainerIdDestination), DestinationItemId = Int(request, ParameterKey.ItemIdDestination),
+                    }, out waits);
                     if (refusal == null)
                     {
-                        answer = new Dictionary<byte, object> { { 127, Data.Serialize(new MoveItemResult { Result = MoveItemResult.ResultType.OK }) } };
+                        var result = waits ? MoveItemResult.ResultType.ERROR_CONTAINER_IS_BUSY : MoveItemResult.ResultType.OK;
+                        answer = new Dictionary<byte, object> { { 127, Data.Serialize(new MoveItemResult { Result = result }) } };
                     }
                     return refusal;
                 case OperationCode.CraftWithRecipe:
@@ -385,55 +421,225 @@ namespace Server
         }
 
         /// <summary>
-        /// Moves the item from its container to another, onto a stack of the same kind there if
-        /// there is one. Refused: containers the player cannot reach, items not there, and a
-        /// destination whose weight limit the item would pass.
+        /// Takes the player's move: refused at once for containers the player cannot reach and
+        /// items not there; started when the player moves nothing else (refused if it cannot be
+        /// done now), else it waits (waits is set) until the moves before it are done.
         /// </summary>
-        private string Move(GamePeer peer, int itemId, int sourceId, int destinationId, int destinationItemId)
+        private string Move(GameServer server, GamePeer peer, PendingMove move, out bool waits)
         {
-            var source = Find(sourceId);
-            var destination = Find(destinationId);
+            waits = false;
+            lock (sync)
+            {
+                Item item;
+                string refusal = Check(peer, move, false, out item);
+                if (refusal != null || move.SourceId == move.DestinationId)
+                {
+                    return refusal;
+                }
+                Queue<PendingMove> queue;
+                if (!moves.TryGetValue(peer, out queue))
+                {
+                    moves[peer] = queue = new Queue<PendingMove>();
+                }
+                queue.Enqueue(move);
+                waits = queue.Count > 1;
+                if (!waits)
+                {
+                    refusal = Start(server, peer, move);
+                    if (refusal != null)
+                    {
+                        queue.Clear();
+                    }
+                }
+                return refusal;
+            }
+        }
+
+        /// <summary>
+        /// Why the move cannot be done: a container the player cannot reach, the item not there,
+        /// and with the item's destination: not equipment for the equipment, or a destination whose
+        /// weight limit the item would pass.
+        /// </summary>
+        private string Check(GamePeer peer, PendingMove move, bool withDestination, out Item item)
+        {
+            item = null;
+            var source = Find(move.SourceId);
+            var destination = Find(move.DestinationId);
             if (source == null || destination == null || !IsAccessible(peer, source) || !IsAccessible(peer, destination))
             {
                 return "no such container";
             }
-            var changes = new List<Action>();
             lock (sync)
             {
-                var item = source.List.FirstOrDefault(it => it.Id == itemId);
+                item = source.List.FirstOrDefault(it => it.Id == move.ItemId);
                 if (item == null)
                 {
                     return "the item is not there";
                 }
-                if (source == destination)
+                if (!withDestination)
                 {
                     return null;
+                }
+                var definition = Definition(item.DefinitionId);
+                if (destination.Snapshot.Type == ItemContainerType.Equipment && (definition == null || !(definition.IsEquipmentWeapon || definition.IsEquipmentArmor)))
+                {
+                    return string.Format("{0} cannot be equipped", definition == null ? "the item" : definition.Name);
                 }
                 float max = destination.Snapshot.MaxCapacityWeight;
                 if (max > 0f && destination.List.Sum(Weight) + Weight(item) > max)
                 {
                     return string.Format("{0} is full", destination.Snapshot.Title);
                 }
-                var definition = Definition(item.DefinitionId);
-                // the stack it was dropped onto, else any of its kind
-                var stack = definition != null && definition.IsStackable
-                    ? destination.List.Where(it => it.DefinitionId == item.DefinitionId).OrderBy(it => it.Id == destinationItemId ? 0 : 1).FirstOrDefault()
-                    : null;
-                source.List.Remove(item);
-                changes.Add(() => SendRemoved(source, item.Id));
-                if (stack != null)
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Starts the player's move if it can be done now: tells the mover that the item leaves
+        /// and until when it travels, sends the weapon or armor of the item's kind already in the
+        /// equipment back to the inventory (a move command the client asks for), and finishes the
+        /// move when its time is up.
+        /// </summary>
+        private string Start(GameServer server, GamePeer peer, PendingMove move)
+        {
+            lock (sync)
+            {
+                Item item;
+                string refusal = Check(peer, move, true, out item);
+                if (refusal != null)
                 {
-                    stack.Stacks += item.Stacks;
-                    changes.Add(() => SendUpdated(destination, stack));
+                    return refusal;
+                }
+                double seconds = Weight(item) * MoveSecondsPerWeight;
+                SendGameEvent(peer, new GameEvent { Type = GameEvent.GameEventType.CONTAINER_MOVE_ITEM_SRC, EntityId = peer.Body.Id, ItemId = item.Id });
+                SendGameEvent(peer, new GameEvent { Type = GameEvent.GameEventType.MoveItem, EntityId = peer.Body.Id, UntilTime = server.World.GameTime + seconds, ItemDefinitionId = item.DefinitionId, Count = item.Stacks });
+                var destination = Find(move.DestinationId);
+                if (destination.Snapshot.Type == ItemContainerType.Equipment)
+                {
+                    bool isWeapon = Definition(item.DefinitionId).IsEquipmentWeapon;
+                    var worn = destination.List.FirstOrDefault(it => Definition(it.DefinitionId).IsEquipmentWeapon == isWeapon);
+                    if (worn != null)
+                    {
+                        var command = new ItemMoveCommand { SrcContainerId = destination.Snapshot.Id, SrcItemId = worn.Id, DstContainerId = peer.Body.InventoryContainerId };
+                        peer.SendEvent(EventCode.ItemMoveCommand, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(command) } });
+                    }
+                }
+                System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(seconds)).ContinueWith(t =>
+                {
+                    try
+                    {
+                        Finish(server, peer, move);
+                    }
+                    catch (Exception e)
+                    {
+                        log.Error("finishing a move failed", e);
+                    }
+                });
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Ends the player's running move: the item goes over if it still can (else the move fails
+        /// and the player's waiting moves are dropped), the mover is told, and the next waiting move
+        /// starts.
+        /// </summary>
+        private void Finish(GameServer server, GamePeer peer, PendingMove move)
+        {
+            lock (sync)
+            {
+                var queue = moves[peer];
+                queue.Dequeue();
+                Item item;
+                string refusal = Check(peer, move, true, out item);
+                if (refusal == null)
+                {
+                    Apply(server, peer, move, item);
                 }
                 else
                 {
-                    destination.List.Add(item);
-                    changes.Add(() => SendAdded(destination, item));
+                    log.InfoFormat("move of {0} by {1} failed: {2}", move.ItemId, peer.Body.Id, refusal);
+                    queue.Clear();
+                }
+                Completed(peer, refusal == null ? item.Stacks : 0);
+                while (queue.Count > 0)
+                {
+                    refusal = Start(server, peer, queue.Peek());
+                    if (refusal == null)
+                    {
+                        break;
+                    }
+                    log.InfoFormat("move of {0} by {1} failed: {2}", queue.Peek().ItemId, peer.Body.Id, refusal);
+                    queue.Clear();
+                    Completed(peer, 0);
                 }
             }
-            changes.ForEach(it => it());
-            return null;
+        }
+
+        /// <summary>
+        /// Tells the mover the running move ended: with the stacks that arrived, or 0 when it
+        /// failed (the client then drops all its waiting moves).
+        /// </summary>
+        private void Completed(GamePeer peer, int arrived)
+        {
+            SendGameEvent(peer, new GameEvent { Type = GameEvent.GameEventType.MoveItemCompleted, EntityId = peer.Body.Id, Bool = arrived > 0 });
+            SendGameEvent(peer, new GameEvent { Type = GameEvent.GameEventType.CONTAINER_MOVE_ITEM_DST, EntityId = peer.Body.Id, Count = arrived });
+        }
+
+        /// <summary>
+        /// Moves the item from its container to the other, onto a stack of the same kind there if
+        /// there is one, and dresses the body when its equipment changed.
+        /// </summary>
+        private void Apply(GameServer server, GamePeer peer, PendingMove move, Item item)
+        {
+            var source = Find(move.SourceId);
+            var destination = Find(move.DestinationId);
+            var definition = Definition(item.DefinitionId);
+            // the stack it was dropped onto, else any of its kind
+            var stack = definition != null && definition.IsStackable
+                ? destination.List.Where(it => it.DefinitionId == item.DefinitionId).OrderBy(it => it.Id == move.DestinationItemId ? 0 : 1).FirstOrDefault()
+                : null;
+            source.List.Remove(item);
+            SendRemoved(source, item.Id);
+            if (stack != null)
+            {
+                stack.Stacks += item.Stacks;
+                SendUpdated(destination, stack);
+            }
+            else
+            {
+                destination.List.Add(item);
+                SendAdded(destination, item);
+            }
+            var equipment = new[] { source, destination }.FirstOrDefault(it => it.Snapshot.Type == ItemContainerType.Equipment);
+            if (equipment != null)
+            {
+                Dress(server, peer.Body, equipment);
+            }
+        }
+
+        /// <summary>
+        /// The body wields the last weapon and wears the last armor its equipment holds, without
+        /// one what it entered with; the players see the changed body.
+        /// </summary>
+        private void Dress(GameServer server, Body body, Container equipment)
+        {
+            var worn = equipment.List.Select(it => Definition(it.DefinitionId)).ToList();
+            var weapon = worn.LastOrDefault(it => it.IsEquipmentWeapon);
+            var armor = worn.LastOrDefault(it => it.IsEquipmentArmor);
+            var wields = weapon != null ? new Weapon { Name = weapon.Asset, Type = weapon.EquipmentWeapon } : bareWeapon[body.Id];
+            var wears = armor != null ? new Armor { Name = armor.Asset, Type = armor.EquipmentArmor, Parts = new List<string>() } : bareArmor[body.Id];
+            if (wields.Equals(body.Weapon) && wears.Equals(body.Armor))
+            {
+                return;
+            }
+            body.Weapon = wields;
+            body.Armor = wears;
+            byte[] encoded = Data.Serialize(body);
+            foreach (var other in server.PeersInGame())
+            {
+                other.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
+            }
         }
 
         /// <summary>
@@ -566,6 +772,11 @@ namespace Server
         private void SendRemoved(Container container, int itemId)
         {
             Send(container, EventCode.RemoveItemFromItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.ItemId, itemId }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
+        }
+
+        private static void SendGameEvent(GamePeer peer, GameEvent gameEvent)
+        {
+            peer.SendEvent(EventCode.GameEvent, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(gameEvent) } });
         }
 
         private void Send(Container container, EventCode code, Dictionary<byte, object> parameters)
