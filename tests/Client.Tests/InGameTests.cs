@@ -80,7 +80,7 @@ namespace Client.Tests
         /// The world and input objects as the scenes hold them; the art is blank placeholders.
         /// Returns the world cursor the input reader aims at.
         /// </summary>
-        private static GameObject BuildWorld()
+        internal static GameObject BuildWorld()
         {
             var animations = new GameObject("Animations").AddComponent<AssetAnimationInfoDb>();
             animations.SkillAnimationInfos = new[]

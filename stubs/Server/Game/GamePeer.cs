@@ -218,6 +218,43 @@ namespace Server
                 case OperationCode.BodyMove:
                     OnBodyMove(request);
                     break;
+                case OperationCode.SendChat:
+                case OperationCode.PartyGet:
+                case OperationCode.PartyInvite:
+                case OperationCode.PartyAcceptInvite:
+                case OperationCode.PartyLeave:
+                case OperationCode.PartyKick:
+                case OperationCode.ClanGet:
+                case OperationCode.ClanCreate:
+                case OperationCode.ClanInvite:
+                case OperationCode.ClanAcceptInvite:
+                case OperationCode.ClanRejectInvite:
+                case OperationCode.ClanLeave:
+                case OperationCode.ClanDisband:
+                case OperationCode.ClanKick:
+                case OperationCode.ClanToggleRight:
+                case OperationCode.ClanTransferLeadership:
+                case OperationCode.ClanVoteForLeader:
+                case OperationCode.ClanSetMotd:
+                case OperationCode.ClanSetAlliances:
+                case OperationCode.ClanJudgementHistory:
+                case OperationCode.FinderClanList:
+                case OperationCode.FinderClanGet:
+                case OperationCode.FinderClanSet:
+                case OperationCode.FinderClanWhisper:
+                case OperationCode.NameQuery:
+                case OperationCode.RespectQueryGeneralInfo:
+                case OperationCode.RespectQueryGive:
+                case OperationCode.RespectGive:
+                case OperationCode.RespectQueryCharacterHistoryGiven:
+                case OperationCode.RespectQueryCharacterHistoryReceived:
+                case OperationCode.RespectQueryClanHistoryReceived:
+                    {
+                        Dictionary<byte, object> answer = null;
+                        string socialRefusal = IsInGame ? server.Social.OnOperation(server, this, op, request, out answer) : "not in the world";
+                        Respond(code, request, socialRefusal == null ? (short)0 : ReturnRefused, socialRefusal, answer);
+                    }
+                    break;
                 case OperationCode.SkillRequestCastStart:
                     if (IsInGame) SkillCasts.OnCastStart(server, body, request);
                     break;

@@ -28,6 +28,11 @@ namespace Server
         /// </summary>
         public int ProtocolVersion = BuildInfo.VERSION;
 
+        /// <summary>
+        /// Chat, parties, clans, respect and judgement.
+        /// </summary>
+        public readonly Social Social = new Social();
+
         public readonly World World = new World();
 
         /// <summary>
