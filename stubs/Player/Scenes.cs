@@ -3,7 +3,6 @@
 // values a scene would give them. "Bootstrap" is the first scene; it loads Menu
 // (Bootstrap.SceneToLoad), the menu loads "parallax", Loader loads World and IngameUI, and
 // UnityUILoader loads "unityUI".
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -13,7 +12,7 @@ using static Player.SceneObjects;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Bootstrap";
 
@@ -69,6 +68,7 @@ namespace Player
                 // binds the keys of the InputManager that InputMode brought
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
+            Set(singletons["UnityUITemplates"], "Templates", SocialTemplates());
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -362,199 +362,7 @@ namespace Player
             }
             TriggerBtn("Logout", canvas.transform, "QUIT");
             Hud(canvas.transform);
-        }
-
-        /// <summary>
-        /// The in-game interface's HUD (UnityUIGameInterface with its writing half): the chat with
-        /// a tab per channel, the system messages, the quick shouts, the clan and party invitations,
-        /// the world HUD a body's status bar and chat bubbles go to, and the minimap and world map
-        /// (both folded away).
-        /// </summary>
-        public static Component Hud(Transform ui)
-        {
-            var go = Obj("GameInterface", ui);
-            var hud = Script(go, "UnityUIGameInterface");
-            if (hud == null)
-            {
-                return null;
-            }
-            var write = go.GetComponent("UnityUIGameInterfaceWrite");
-            var global = Script(go, "UnityUIDataGlobal");
-            var player = Script(Obj("LocalPlayer", go.transform), "UnityUIDataCharacter");
-            Set(hud, "Global", global);
-            Set(hud, "LocalPlayer", player);
-            Set(hud, "LocalEffects", Script(player.gameObject, "UnityUIDataEffects"));
-            Set(hud, "GameWriteInterface", write);
-            Set(hud, "Recycler", Script(Obj("Recycler", go.transform), "UKObjectRecycler"));
-            foreach (var part in new[] { "StaticHUD", "WorldHUD", "LockScreen", "Menu", "ObjectHUD", "StatusHUD", "PartyPanel", "OverWeight", "RespawnMessage", "OutOfLivesMessage", "LoginQueueMessage" })
-            {
-                Set(hud, part, Obj(part, go.transform));
-            }
-            Set(hud, "DropArea", Obj("DropArea", go.transform).AddComponent<CanvasGroup>());
-            foreach (var root in new[] { "CharactersRoot", "PartyRoot", "InfoTextRoot" })
-            {
-                Set(hud, root, Obj(root, go.transform).transform);
-            }
-            var character = GameObject.MakePrefab(Obj("Character"));
-            foreach (var data in new[] { "UnityUIDataCharacter", "UnityUIDataEffects", "UnityUIDataSkill" })
-            {
-                Script(character, data);
-            }
-            Set(hud, "CharacterPrefab", character);
-            Set(hud, "StatusHUD", StatusBar());
-            var bubbleHud = GameObject.MakePrefab(Obj("BubbleHUD"));
-            Set(Script(bubbleHud, "UnityUIBubbleHUD"), "bubbleContainer", Obj("ChatBubbleContainer", bubbleHud.transform).transform);
-            Set(hud, "BubbleHUD", bubbleHud);
-            var bubble = GameObject.MakePrefab(Obj("ChatBubble"));
-            var bubbleScript = Script(bubble, "UnityUIChatBubble");
-            Set(bubbleScript, "BubbleArrow", Obj("Arrow", bubble.transform).GetComponent<RectTransform>());
-            Set(bubbleScript, "BubbleText", Label("Text", bubble.transform));
-            Set(bubbleScript, "BubbleCanvas", bubble.AddComponent<CanvasGroup>());
-            Set(hud, "ChatBubble", bubble);
-
-            // the minimap (with the markers of the bodies) and the world map, folded away
-            var minimap = Obj("Map", go.transform);
-            minimap.SetActive(false);
-            var mapScript = Script(minimap, "UnityUIMap");
-            var marker = GameObject.MakePrefab(Obj("MarkerDynamic"));
-            Script(marker, "UnityUIMapMarker");
-            Set(mapScript, "MarkerDynamic", marker);
-            Set(mapScript, "MarkerArea", Obj("Markers", minimap.transform).transform);
-            Set(hud, "Map", mapScript);
-            var worldMap = Obj("WorldMap", go.transform);
-            worldMap.SetActive(false);
-            Set(hud, "WorldMap", Script(worldMap, "UnityUIWorldMap"));
-
-            var systemChat = Obj("SystemChat", go.transform);
-            var system = Script(systemChat, "UnityUISystemChat");
-            Set(system, "CanvasMessage", systemChat.AddComponent<CanvasGroup>());
-            Set(system, "TextMessage", Label("Text", systemChat.transform));
-            var fade = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f));
-            Set(system, "FadeIn", fade);
-            Set(system, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
-            Set(hud, "SystemChat", systemChat);
-            Set(hud, "Chat", Chat(go.transform, hud, write, global, system));
-
-            var emotes = Obj("EmoteInfo", go.transform);
-            var emote = Script(emotes, "UnityUIEmoteInfo");
-            Set(emote, "GameInterface", write);
-            Set(emote, "EmoteText", Label("Hint", emotes.transform));
-            Set(emote, "EmotePanel", Obj("Panel", emotes.transform));
-            Set(emote, "Shortcut", Label("Shortcut", emotes.transform));
-            Set(emote, "TextList", Label("List", emotes.transform));
-            Set(emote, "TextLines", new[] { "Hello!", "Follow me!", "Help!", "Thanks!", "Retreat!" });
-
-            foreach (var invite in new[] { "Clan", "Party" })
-            {
-                var inviteGo = Obj(invite + "Invite", go.transform);
-                var script = Script(inviteGo, "UnityUI" + invite + "Invite");
-                Set(script, "GameInterfaceRead", hud);
-                Set(script, "GameInterfaceWrite", write);
-                Set(script, "Description", Label("Description", inviteGo.transform));
-                Set(script, "Buttons", Obj("Buttons", inviteGo.transform));
-                Set(script, "Lang" + invite + "Invite", "INGAME_UI." + invite.ToUpperInvariant() + "_INVITE");
-                OnClick(Btn("Accept", inviteGo.transform), script, "Accept");
-                OnClick(Btn("Decline", inviteGo.transform), script, "Decline");
-                Set(hud, invite + "Invite", script);
-            }
-            return hud;
-        }
-
-        /// <summary>
-        /// The status bar over a body: name, clan, the health, energy and determination bars, the
-        /// cast charge and the effects.
-        /// </summary>
-        private static GameObject StatusBar()
-        {
-            var bar = GameObject.MakePrefab(Obj("StatusHUD"));
-            var status = Script(bar, "UnityUIStatusHUD");
-            Set(status, "componentName", "UnityUIDataCharacter");
-            Set(status, "clanSource", "ClanName");
-            foreach (var source in new[] { "name", "health", "healthMax", "healthReg", "energy", "energyMax", "energyReg", "det", "detMax", "detReg" })
-            {
-                Set(status, source + "Source", char.ToUpperInvariant(source[0]) + source.Substring(1));
-            }
-            var title = Obj("StatusTitle", bar.transform).transform;
-            var values = Obj("StatusBar", bar.transform).transform;
-            Set(status, "StatusTitle", title);
-            Set(status, "StatusBar", values);
-            foreach (var label in new[] { "nameUI", "clanUI", "friendlyUI", "searchClanUI" })
-            {
-                Set(status, label, Label(label, title));
-            }
-            foreach (var part in new[] { "StatusSkill", "clanEnemy", "clanFriend", "HealthArrowsLeft", "HealthArrowsRight", "CalledIcon", "HeartsUI", "HealthBar", "EnergyBar", "DeterminationBar", "RankAPPText", "RankAPText", "RankAText", "RankBText", "RankCText" })
-            {
-                Set(status, part, Obj(part, values));
-            }
-            foreach (var image in new[] { "healthBar", "HealthImage", "HealthBackground", "HeartPlusUI" })
-            {
-                Set(status, image, Obj(image, values).AddComponent<Image>());
-            }
-            Set(status, "CalledIconImage", Obj("CalledIconImage", values).GetComponent<RectTransform>());
-            Set(status, "HeartArrayUI", new[] { Obj("Heart0", values).AddComponent<Image>(), Obj("Heart1", values).AddComponent<Image>(), Obj("Heart2", values).AddComponent<Image>() });
-            foreach (var statusBar in new[] { "healthUI", "energyUI", "detUI", "detImmunityUI" })
-            {
-                Set(status, statusBar, Script(Obj(statusBar, values), "UnityUIStatusBar"));
-            }
-            var charge = Obj("SkillCharge", values);
-            charge.AddComponent<CanvasGroup>();
-            Set(status, "SkillChargeUI", Script(charge, "UnityUISkillButton"));
-            var effects = Obj("Effects", values);
-            var effectBar = Script(effects, "UnityUIEffectBar");
-            Set(effectBar, "PositiveEffectBar", Obj("Positive", effects.transform));
-            Set(effectBar, "NegativeEffectBar", Obj("Negative", effects.transform));
-            Set(status, "EffectBar", effectBar);
-            Set(status, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
-            return bar;
-        }
-
-        /// <summary>
-        /// The chat: the text of the current tab, the input line and a tab per channel, with TAB
-        /// order Local, Global, Clan, Party, Whisper, Help, System.
-        /// </summary>
-        private static GameObject Chat(Transform ui, Component hud, Component write, Component global, Component systemChat)
-        {
-            var go = Obj("Chat", ui);
-            var chat = Script(go, "UnityUIChat");
-            Set(chat, "GameInterface", hud);
-            Set(chat, "GameInterfaceWrite", write);
-            Set(chat, "DataGlobal", global);
-            Set(chat, "SystemChat", systemChat);
-            var scroll = Obj("Scroll", go.transform);
-            Set(chat, "scrollRect", scroll.AddComponent<ScrollRect>());
-            Set(chat, "scrollUI", Obj("Scrollbar", go.transform).AddComponent<Scrollbar>());
-            var area = Obj("Content", scroll.transform);
-            Set(chat, "scrollArea", area.GetComponent<RectTransform>());
-            Set(chat, "ConsoleTextUI", Label("Text", area.transform));
-            var input = Obj("Input", go.transform);
-            Set(chat, "inputUI", input.AddComponent<TMPro.TMP_InputField>());
-            Set(chat, "TextUI", Label("InputText", input.transform));
-            Set(chat, "placeholderUI", Obj("Placeholder", input.transform));
-            Set(chat, "ChannelName", Label("Channel", go.transform));
-            Set(chat, "ActiveBorder", Obj("ActiveBorder", go.transform));
-            Set(chat, "SoundWhisper", "sfx_ui_whisper");
-            var channels = new[] { "Local", "Global", "CLAN", "PARTY", "WHISPER", "TYPE_HELP", "ANNOUNCEMENT" };
-            var tabs = new UnityUIChat.Tabs[channels.Length];
-            var group = Obj("Tabs", go.transform).AddComponent<ToggleGroup>();
-            for (int i = 0; i < channels.Length; i++)
-            {
-                var channel = (TalGameCommon.Data.ChatMessageType)Enum.Parse(typeof(TalGameCommon.Data.ChatMessageType), channels[i]);
-                var tab = Obj("Tab" + channel, group.transform);
-                var toggle = tab.AddComponent<Toggle>();
-                toggle.group = group;
-                string name = "HUD.CHAT_" + channel.ToString().ToUpperInvariant();
-                tabs[i] = new UnityUIChat.Tabs
-                {
-                    TabName = name, InputName = name, ChannelRead = channel,
-                    // the system tab is read only: writing there goes to the local channel
-                    ChannelWrite = channel == TalGameCommon.Data.ChatMessageType.ANNOUNCEMENT ? TalGameCommon.Data.ChatMessageType.Local : channel,
-                    ChatColor = Color.white, InputColor = Color.white,
-                    ChatTransform = tab.transform, ChatToggle = toggle, ChatImage = Obj("Active", tab.transform).AddComponent<Image>(),
-                    ChatText = Label("Text", tab.transform), Tooltip = (UnityUITooltipStatic)Script(tab, "UnityUITooltipStatic"), TabIndex = i,
-                };
-            }
-            Set(chat, "chatTabs", tabs);
-            return go;
+            SocialWindows(canvas.transform);
         }
 
         private static void WindowsUI()

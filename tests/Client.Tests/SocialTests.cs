@@ -53,8 +53,17 @@ namespace Client.Tests
             root.AddComponent<DataServiceClans>();
             InGameTests.BuildWorld();
             new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
-            // the HUD as the in-game scene holds it
-            UnityEngine.SceneManagement.SceneManager.RegisterBuilder("SocialHud", () => Player.Scenes.Hud(UnityUIWindowManager.Instance.transform));
+            // the HUD, the window managers and the window templates as the scenes hold them
+            Player.Scenes.WindowTabs(UnityUITemplates.Instance.Templates.Single(it => it.name == "WindowDefault"));
+            UnityUITemplates.Instance.Templates.AddRange(Player.Scenes.SocialTemplates());
+            UnityEngine.SceneManagement.SceneManager.RegisterBuilder("SocialHud", () =>
+            {
+                var ui = UnityUIWindowManager.Instance.transform;
+                Player.Scenes.Hud(ui);
+                Player.Scenes.SocialWindows(ui);
+                new GameObject("GeneralWindowManager").AddComponent<GeneralWindowManager>();
+                Player.Scenes.Popup(ui, "UnityUIPopupYesNo");
+            });
             UnityEngine.SceneManagement.SceneManager.LoadScene("SocialHud", UnityEngine.SceneManagement.LoadSceneMode.Additive);
             Application.logMessageReceived += OnLog;
             PlayerLoop.Step(1f / 60f);
@@ -109,6 +118,31 @@ namespace Client.Tests
             Press(KeyCode.Return);
         }
 
+        private static void Click(Component parent, string button)
+        {
+            parent.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        }
+
+        private static T Open<T>() where T : Component
+        {
+            T found = null;
+            Assert.True(RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null), typeof(T) + " is not open");
+            return found;
+        }
+
+        private static void Yes()
+        {
+            UnityUIPopupYesNo.Instance.ButtonYes.onClick.Invoke();
+        }
+
+        /// <summary>
+        /// Shows the tab of the open window's tab bar with that id.
+        /// </summary>
+        private static void ShowTab(string id)
+        {
+            UnityEngine.Object.FindObjectsOfType<UnityUITab>().Single(it => it.Id == id).CheckButton.isOn = true;
+        }
+
         private string Tab(ChatMessageType channel)
         {
             chat.chatTabs.Single(it => it.ChannelRead == channel).ChatToggle.isOn = true;
@@ -135,6 +169,91 @@ namespace Client.Tests
             Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Dummy is not online")), chat.ConsoleTextUI.text);
             Assert.Single(Tab(ChatMessageType.ANNOUNCEMENT).Split('\n'));
             Assert.True(errors.Count == 0, string.Join("\n---\n", errors));
+        }
+
+        [Fact]
+        public void J30_AnInvitedPlayerAcceptsTheWindowListsThePartyAndTheOwnRowHasNoKick()
+        {
+            Enter();
+            Assert.Null(server.Social.PartyInvite(server, "Dummy", "Alice"));
+            var invite = UnityUIGameInterface.Instance.PartyInvite;
+            Assert.True(RunUntil(() => invite.gameObject.activeSelf));
+            Click(invite, "Accept");
+            Press(KeyCode.B);
+            var party = Open<UnityUIParty>();
+            Assert.True(RunUntil(() => party.MemberList.ListReadOnly.get.Count == 2));
+
+            Assert.Equal(new[] { "Dummy", "Alice" }, party.MemberList.ListReadOnly.get.Select(it => it.Name));
+            var rows = party.MemberList.ContentRect.GetComponentsInChildren<UnityUIPartyMemberListItem>();
+            Assert.Equal(new[] { true, false }, rows.Select(it => it.ButtonKick.interactable));
+            Assert.True(party.ButtonLeave.interactable);
+            party.ButtonLeave.onClick.Invoke();
+            Assert.True(RunUntil(() => party.MemberList.ListReadOnly.get.Count == 0));
+            Assert.False(party.ButtonLeave.interactable);
+        }
+
+        [Fact]
+        public void J31_AnInvitationIsDeclinedAClanFoundedWithAValidNameAndLeft()
+        {
+            Enter();
+            Assert.Null(server.Social.ClanCreate(server, "Dummy", "Ravens"));
+            Assert.Null(server.Social.ClanInvite(server, "Dummy", "Alice"));
+            var invite = UnityUIGameInterface.Instance.ClanInvite;
+            Assert.True(RunUntil(() => invite.gameObject.activeSelf));
+            Click(invite, "Decline");
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.PanelCreate.activeSelf));
+
+            // the mistake: a name of two letters is refused and the create panel stays
+            clan.InputClan.text = "Wo";
+            Click(clan.PanelCreate.transform, "Create");
+            RunUntil(() => false, 0.3);
+            Assert.True(clan.PanelCreate.activeSelf);
+            clan.InputClan.text = "Wolves";
+            Click(clan.PanelCreate.transform, "Create");
+            Assert.True(RunUntil(() => clan.Headline.text.Contains("Wolves")), clan.Headline.text);
+            Assert.EndsWith("Alice", clan.TextClanLeaderName.text);
+            int wolves = LocalControlled.Instance.GetBody().ClanId;
+            DataServiceClans.Instance.PromGetClan(wolves);
+            Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(wolves) != null));
+            Assert.Equal("Wolves", DataServiceClans.Instance.GetClan(wolves).Name);
+            Assert.Equal("not invited", server.Social.ClanAccept(server, "Alice", 1));
+
+            Click(clan.PanelLeave.transform, "Leave");
+            Yes();
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId == 0));
+            Assert.True(clan.PanelCreate.activeSelf);
+        }
+
+        [Fact]
+        public void J32_TheLeaderMakesAMemberRecruiterAndAddsAFriendClanButNotAnUnknownOne()
+        {
+            Enter();
+            long uniqueId;
+            server.World.SpawnPlayer("Carl", out uniqueId);
+            Assert.Null(server.Social.ClanCreate(server, "Carl", "Ravens"));
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            Assert.Null(server.Social.ClanInvite(server, "Alice", "Dummy"));
+            Assert.Null(server.Social.ClanAccept(server, "Dummy", 2));
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Count == 2));
+            var dummy = clan.ClanMemberList.ContentRect.GetComponentsInChildren<UnityUIClanMemberListItem>().Single(it => it.Member.Name == "Dummy");
+            dummy.ButtonToggleInvite.GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Any(it => it.Name == "Dummy" && it.IsRecruiter)));
+
+            ShowTab("tab_clan_alliance");
+            var alliance = Open<UnityUIClanAlliance>();
+            // the mistake: a clan that does not exist is not added
+            alliance.InputClanName.text = "Nobody";
+            Click(alliance, "AddAsFriend");
+            RunUntil(() => false, 0.3);
+            alliance.InputClanName.text = "Ravens";
+            Click(alliance, "AddAsFriend");
+            Assert.True(RunUntil(() => alliance.ListFriends.ListReadOnly.get.Count == 1));
+            Assert.Equal("Ravens", alliance.ListFriends.ListReadOnly.get[0].Name);
+            Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(2) != null && (DataServiceClans.Instance.GetClan(2).AllianceFriendClanIds ?? new List<int>()).SequenceEqual(new[] { 1 })));
         }
     }
 }

@@ -327,9 +327,9 @@ namespace Server
                 {
                     return "can't invite oneself";
                 }
-                if (PeerOf(server, to) == null)
+                if (!IsPlayer(server, to))
                 {
-                    return "no player " + to + " online";
+                    return "no player " + to;
                 }
                 var party = PartyOf(from);
                 if (party == null)
@@ -508,9 +508,9 @@ namespace Server
                 {
                     return "no right to invite";
                 }
-                if (PeerOf(server, to) == null)
+                if (!IsPlayer(server, to))
                 {
-                    return "no player " + to + " online";
+                    return "no player " + to;
                 }
                 if (ClanOf(to) != null)
                 {
@@ -957,14 +957,15 @@ namespace Server
             for (int round = 1; ; round++)
             {
                 int at = clan.FoundedAt + round * JudgementIntervalSeconds;
+                // rounds count from 0
                 if (at > now)
                 {
-                    history.Insert(0, new ClanJudgementHistoryEntry { Round = round, UnixTimestamp = at, IsInFuture = true });
+                    history.Insert(0, new ClanJudgementHistoryEntry { Round = round - 1, UnixTimestamp = at, IsInFuture = true });
                     return history;
                 }
                 int points = RespectBetween(clan, at - JudgementIntervalSeconds, at);
                 int rank = 1 + clans.Values.Count(it => it.FoundedAt + JudgementIntervalSeconds <= at && RespectBetween(it, at - JudgementIntervalSeconds, at) > points);
-                history.Insert(0, new ClanJudgementHistoryEntry { Round = round, UnixTimestamp = at, WasJudged = true, Points = points, Rank = rank });
+                history.Insert(0, new ClanJudgementHistoryEntry { Round = round - 1, UnixTimestamp = at, WasJudged = true, Points = points, Rank = rank });
             }
         }
 
