@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using PrilaRia;
 using Server;
+using TalGame.Common.Api;
 using TalGameCommon.Data;
+using TalGameCommon.Data.Clan;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -254,6 +256,119 @@ namespace Client.Tests
             Assert.True(RunUntil(() => alliance.ListFriends.ListReadOnly.get.Count == 1));
             Assert.Equal("Ravens", alliance.ListFriends.ListReadOnly.get[0].Name);
             Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(2) != null && (DataServiceClans.Instance.GetClan(2).AllianceFriendClanIds ?? new List<int>()).SequenceEqual(new[] { 1 })));
+        }
+
+        [Fact]
+        public void J33_TheFinderListsTheClansAndTheLeaderDescribesTheOwnAfterAMissingPrimeTime()
+        {
+            Enter();
+            long uniqueId;
+            server.World.SpawnPlayer("Carl", out uniqueId);
+            Assert.Null(server.Social.ClanCreate(server, "Carl", "Ravens"));
+            Assert.Null(server.Social.FinderSet("Carl", new ApiFinderSync.ClanEntry { IsListed = true, IsRecruiting = true, JoinMode = 2, Languages = "en" }));
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            Press(KeyCode.N);
+            ShowTab("tab_clan_recruiting");
+            var finder = Open<UnityUIClanRecruiting>();
+            // a spacer, the own clan (not listed yet), a spacer, the listed clans
+            Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 4));
+            var rows = finder.ClanRecruitingList.ListReadOnly.get;
+            Assert.False(rows[1].IsDataAvailable);
+            Assert.True(rows[1].IsAllowedToSet);
+            Assert.Equal("Ravens", rows[3].Data.Name);
+
+            finder.ClanRecruitingList.ContentRect.GetComponentsInChildren<UnityUIClanRecruitingEntry>().Single(it => it.IsCurrentClan).ButtonAction.onClick.Invoke();
+            var edit = Open<UnityUIClanDetailsEdit>();
+            edit.Save.onClick.Invoke();
+            Assert.Equal("Please select a prime time start.", edit.Warning.text);
+            edit.PrimeTimeFrom.value = 18;
+            edit.PrimeTimeTo.value = 22;
+            edit.Language[1].Check.isOn = true;
+            edit.Recruiting.value = 1;
+            edit.Save.onClick.Invoke();
+            Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 5 && finder.ClanRecruitingList.ListReadOnly.get[1].IsDataAvailable));
+            var own = finder.ClanRecruitingList.ListReadOnly.get[1].Data;
+            Assert.Equal("Wolves", own.Name);
+            Assert.Equal("de", own.Languages.Trim(','));
+            Assert.Equal(1, own.JoinMode);
+        }
+
+        [Fact]
+        public void J34_RespectGoesToAnotherPlayerOnceAndNotToOneself()
+        {
+            Enter();
+            GiveRespectInfo info;
+            Assert.Null(server.Social.RespectGive(server, "Dummy", "Alice", true, true, out info));
+            var popups = new List<string>();
+            UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
+            Press(KeyCode.P);
+            var donation = Open<UnityUIRespectDonation>();
+            Assert.True(RunUntil(() => donation.ButtonRespect.interactable));
+
+            // the mistake: respect for oneself
+            donation.InputRespect.text = "Alice";
+            donation.ButtonRespect.onClick.Invoke();
+            Assert.True(RunUntil(() => popups.Count == 1));
+            Assert.Equal("INGAME_UI.CANT_GIVE_RESPECT_YOURSELF", popups[0]);
+            donation.InputRespect.text = "Dummy";
+            donation.ButtonRespect.onClick.Invoke();
+            Assert.True(RunUntil(() => UnityUIPopupYesNo.Instance.gameObject.activeSelf));
+            Yes();
+            Assert.True(RunUntil(() => donation.ContainerRespect.ListReadOnly.get.Count == 1 && !donation.ButtonRespect.interactable));
+            Assert.Equal("Dummy", donation.ContainerRespect.ListReadOnly.get[0].Name);
+
+            ShowTab("tab_respect_earned");
+            var earned = Open<UnityUIRespectEarned>();
+            Assert.True(RunUntil(() => earned.ContainerRespect.ListReadOnly.get.Count == 1));
+            Assert.Equal("Dummy", earned.ContainerRespect.ListReadOnly.get[0].Name);
+            Assert.Equal(Social.RespectPointsPerToken, earned.ContainerRespect.ListReadOnly.get[0].Points);
+        }
+
+        [Fact]
+        public void J35_TheDefenceHistoryShowsTheJudgedRoundsAndNothingWithoutAClan()
+        {
+            Enter();
+            var history = UnityEngine.Object.Instantiate(UnityUITemplates.Instance.GetByName("ClanDefenseHistory"), UnityUIWindowManager.Instance.transform).GetComponent<UnityUIClanDefenseHistory>();
+            RunUntil(() => false, 0.3);
+            Assert.Empty(history.ContainerRespect.ListReadOnly.get);
+
+            // a clan founded eight days ago was judged once, a day ago
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            server.Social.Backdate(1, 8 * 24 * 3600);
+            history.RefreshAll();
+            Assert.True(RunUntil(() => history.ContainerRespect.ListReadOnly.get.Count == 1));
+            var row = history.ContainerRespect.ContentRect.GetComponentInChildren<UnityUIClanDefenseListItem>();
+            Assert.Equal("INGAME_UI.ATTACK #1", row.Phase.text);
+            Assert.Equal("1.", row.Rank.text);
+        }
+
+        [Fact]
+        public void WhisperToAQuotedNickWithASpaceIsSentToThatNick()
+        {
+            Enter();
+            Say("/w \"Big Bob\" see you");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Big Bob is not online")), chat.ConsoleTextUI.text);
+        }
+
+        [Fact]
+        public void ClanRightsDecideWhichButtonsShow()
+        {
+            Enter();
+            Assert.Null(server.Social.ClanCreate(server, "Dummy", "Ravens"));
+            Assert.Null(server.Social.ClanInvite(server, "Dummy", "Alice"));
+            Assert.Null(server.Social.ClanAccept(server, "Alice", 1));
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Count == 2));
+            Assert.False(clan.PanelInvite.activeSelf);
+            Assert.False(clan.ButtonDisband.gameObject.activeSelf);
+            Assert.All(clan.ClanMemberList.ListReadOnly.get, it => Assert.False(it.HasKick));
+
+            // the leader makes Alice a recruiter: she may invite and take members out, not disband
+            Assert.Null(server.Social.ClanToggleRight(server, "Dummy", server.Social.UniqueIdOf("Alice"), Clan.ClanRight.Invite));
+            Assert.True(RunUntil(() => clan.PanelInvite.activeSelf));
+            Assert.False(clan.ButtonDisband.gameObject.activeSelf);
+            Assert.Equal(new[] { true, false }, clan.ClanMemberList.ListReadOnly.get.OrderBy(it => it.Name != "Dummy").Select(it => it.HasKick));
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Server
             public readonly HashSet<string> Invited = new HashSet<string>();
             public List<int> Friends = new List<int>();
             public List<int> Enemies = new List<int>();
-            public ApiFinderSync.ClanEntry Finder;
+            public ApiFinderSync.ClanEntry? Finder;
             public readonly List<RespectHistoryEntry> RespectReceived = new List<RespectHistoryEntry>();
         }
 
@@ -140,7 +140,7 @@ namespace Server
                     case OperationCode.ClanKick:
                         return ClanKick(server, self, Get(request, ParameterKey.UniqueId, 0L));
                     case OperationCode.ClanToggleRight:
-                        return ClanToggleRight(server, self, Get(request, ParameterKey.UniqueId, 0L), (Clan.ClanRight)Get(request, ParameterKey.ClanRight, 0));
+                        return ToggleRight(server, self, Get(request, ParameterKey.UniqueId, 0L), (Clan.ClanRight)Get(request, ParameterKey.ClanRight, 0));
                     case OperationCode.ClanTransferLeadership:
                         return ClanTransferLeadership(server, self, Get(request, ParameterKey.UniqueId, 0L));
                     case OperationCode.ClanVoteForLeader:
@@ -166,7 +166,7 @@ namespace Server
                         return null;
                     case OperationCode.FinderClanSet:
                         var entry = Get<byte[]>(request, ParameterKey.Buffer, null);
-                        return entry == null ? "no clan entry" : FinderSet(self, Data.Deserialize<ApiFinderSync.ClanEntry>(entry));
+                        return entry == null ? "no clan entry" : SetFinder(self, Data.Deserialize<ApiFinderSync.ClanEntry>(entry));
                     case OperationCode.FinderClanWhisper:
                         return FinderWhisper(server, self, Get(request, ParameterKey.ClanId, 0), Get<string>(request, ParameterKey.Text, ""));
                     case OperationCode.NameQuery:
@@ -534,7 +534,8 @@ namespace Server
                 {
                     return "no such clan";
                 }
-                bool isOpen = clan.Finder != null && clan.Finder.IsListed && clan.Finder.IsRecruiting && clan.Finder.JoinMode == 2;
+                // join mode 2: anybody may join
+                bool isOpen = clan.Finder != null && clan.Finder.Value.IsListed && clan.Finder.Value.JoinMode == 2;
                 if (!clan.Invited.Remove(name) && !isOpen)
                 {
                     return "not invited";
@@ -600,7 +601,15 @@ namespace Server
         /// Invite makes a member recruiter or takes it back, Managment the same for manager; each
         /// needs the right to appoint it.
         /// </summary>
-        private string ClanToggleRight(GameServer server, string name, long uniqueId, Clan.ClanRight right)
+        public string ClanToggleRight(GameServer server, string name, long uniqueId, Clan.ClanRight right)
+        {
+            lock (sync)
+            {
+                return ToggleRight(server, name, uniqueId, right);
+            }
+        }
+
+        private string ToggleRight(GameServer server, string name, long uniqueId, Clan.ClanRight right)
         {
             var clan = ClanOf(name);
             if (clan == null || !clan.Members.Any(it => it.UniqueId == uniqueId))
@@ -768,29 +777,35 @@ namespace Server
             return clans.Values.FirstOrDefault(it => it.Members.Any(member => member.Name == name));
         }
 
-        private long UniqueIdOf(string name)
+        /// <summary>
+        /// The unique id a player has as a clan member.
+        /// </summary>
+        public long UniqueIdOf(string name)
         {
-            long id;
-            if (!uniqueIds.TryGetValue(name, out id))
+            lock (sync)
             {
-                id = nextUniqueId++;
-                uniqueIds[name] = id;
+                long id;
+                if (!uniqueIds.TryGetValue(name, out id))
+                {
+                    id = nextUniqueId++;
+                    uniqueIds[name] = id;
+                }
+                return id;
             }
-            return id;
         }
 
         // ---- clan finder
 
         /// <summary>
-        /// The listed clans by id, without those not recruiting unless showClosed; Total counts
-        /// them all.
+        /// The listed clans by id, without the closed ones (join mode 0) unless showClosed; Total
+        /// counts them all.
         /// </summary>
         private ApiFinderSync.ClanListResult FinderList(int start, int limit, bool showClosed)
         {
-            var listed = clans.Values.Where(it => it.Finder != null && it.Finder.IsListed && (showClosed || it.Finder.IsRecruiting)).OrderBy(it => it.Id).ToList();
+            var listed = clans.Values.Where(it => it.Finder != null && it.Finder.Value.IsListed && (showClosed || it.Finder.Value.JoinMode != 0)).OrderBy(it => it.Id).ToList();
             return new ApiFinderSync.ClanListResult
             {
-                List = listed.Skip(Math.Max(0, start)).Take(Math.Max(0, limit)).Select(it => it.Finder).ToList(),
+                List = listed.Skip(Math.Max(0, start)).Take(Math.Max(0, limit)).Select(it => it.Finder.Value).ToList(),
                 Total = listed.Count,
             };
         }
@@ -802,22 +817,28 @@ namespace Server
             {
                 return new ClanFinderInfo();
             }
-            if (clan.Finder != null)
-            {
-                clan.Finder.NumberOfActiveChars = clan.Members.Count(it => PeerOf(server, it.Name) != null);
-            }
+            var entry = clan.Finder ?? new ApiFinderSync.ClanEntry { ClanId = clan.Id, Name = clan.Name };
+            entry.NumberOfActiveChars = clan.Members.Count(it => PeerOf(server, it.Name) != null);
             return new ClanFinderInfo
             {
                 IsDataAvailable = clan.Finder != null,
                 IsAllowedToSet = HasRight(clan, name, Clan.ClanRight.Can_Appoint_Or_Remove_Recruiters),
-                ClanEntry = clan.Finder ?? new ApiFinderSync.ClanEntry { ClanId = clan.Id, Name = clan.Name },
+                ClanEntry = entry,
             };
         }
 
         /// <summary>
         /// Leader and managers describe their own clan; id and name stay the clan's.
         /// </summary>
-        private string FinderSet(string name, ApiFinderSync.ClanEntry entry)
+        public string FinderSet(string name, ApiFinderSync.ClanEntry entry)
+        {
+            lock (sync)
+            {
+                return SetFinder(name, entry);
+            }
+        }
+
+        private string SetFinder(string name, ApiFinderSync.ClanEntry entry)
         {
             var clan = ClanOf(name);
             if (clan == null || !HasRight(clan, name, Clan.ClanRight.Can_Appoint_Or_Remove_Recruiters))
@@ -966,6 +987,17 @@ namespace Server
                 int points = RespectBetween(clan, at - JudgementIntervalSeconds, at);
                 int rank = 1 + clans.Values.Count(it => it.FoundedAt + JudgementIntervalSeconds <= at && RespectBetween(it, at - JudgementIntervalSeconds, at) > points);
                 history.Insert(0, new ClanJudgementHistoryEntry { Round = round - 1, UnixTimestamp = at, WasJudged = true, Points = points, Rank = rank });
+            }
+        }
+
+        /// <summary>
+        /// Moves the founding of the clan seconds back, as if it were that much older.
+        /// </summary>
+        public void Backdate(int clanId, int seconds)
+        {
+            lock (sync)
+            {
+                clans[clanId].FoundedAt -= seconds;
             }
         }
 

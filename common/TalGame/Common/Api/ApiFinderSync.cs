@@ -9,10 +9,11 @@ namespace TalGame.Common.Api
     public static class ApiFinderSync
     {
         /// <summary>
-        /// A clan as the finder lists it.
+        /// A clan as the finder lists it; a value, as the finder list's spacer rows (which carry
+        /// none) read its fields.
         /// </summary>
         [ProtoContract]
-        public class ClanEntry
+        public struct ClanEntry
         {
             [ProtoMember(1)]
             public int ClanId;
