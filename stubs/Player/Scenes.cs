@@ -68,7 +68,7 @@ namespace Player
                 // binds the keys of the InputManager that InputMode brought
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
-            Set(singletons["UnityUITemplates"], "Templates", SocialTemplates());
+            AddSocialTemplates(singletons["UnityUITemplates"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");

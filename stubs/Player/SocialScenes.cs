@@ -265,6 +265,17 @@ namespace Player
         }
 
         /// <summary>
+        /// Adds the social windows' templates to UnityUITemplates (when it is in the build).
+        /// </summary>
+        public static void AddSocialTemplates(Component templates)
+        {
+            if (templates != null)
+            {
+                ((UnityUITemplates)templates).Templates.AddRange(SocialTemplates());
+            }
+        }
+
+        /// <summary>
         /// The window contents of party, clan and respect, as templates of UnityUITemplates.
         /// </summary>
         public static List<GameObject> SocialTemplates()

@@ -322,6 +322,11 @@ namespace Client.Tests
             Assert.True(RunUntil(() => earned.ContainerRespect.ListReadOnly.get.Count == 1));
             Assert.Equal("Dummy", earned.ContainerRespect.ListReadOnly.get[0].Name);
             Assert.Equal(Social.RespectPointsPerToken, earned.ContainerRespect.ListReadOnly.get[0].Points);
+
+            // the reminders before the round ends: all of them lie ahead
+            UnityEngine.Object.FindObjectOfType<RespectNotifications>().SendMessage("Request");
+            Assert.True(RunUntil(() => CallScheduler.Instance.transform.Find("respect_notification") != null));
+            Assert.Equal(7, CallScheduler.Instance.transform.Find("respect_notification").GetComponent<CallSchedulerHelper>().QueuedCalls);
         }
 
         [Fact]
