@@ -49,6 +49,20 @@ namespace Player
             }
             Set(hud, "CharacterPrefab", character);
             Set(hud, "StatusHUD", StatusBar());
+            // a party member's entry in the party panel: name and bars
+            var partyHud = GameObject.MakePrefab(Obj("PartyHUD"));
+            var partyStatus = Script(partyHud, "UnityUIPartyStatus");
+            Set(partyStatus, "componentName", "UnityUIDataCharacter");
+            foreach (var source in new[] { "name", "health", "healthMax", "healthReg", "energy", "energyMax", "energyReg", "det", "detMax", "detReg" })
+            {
+                Set(partyStatus, source + "Source", char.ToUpperInvariant(source[0]) + source.Substring(1));
+            }
+            Set(partyStatus, "nameUI", Obj("Name", partyHud.transform).AddComponent<Text>());
+            foreach (var bar in new[] { "healthUI", "energyUI", "detUI" })
+            {
+                Set(partyStatus, bar, Script(Obj(bar, partyHud.transform), "UnityUIStatusBar"));
+            }
+            Set(hud, "PartyHUD", partyHud);
             var bubbleHud = GameObject.MakePrefab(Obj("BubbleHUD"));
             Set(Script(bubbleHud, "UnityUIBubbleHUD"), "bubbleContainer", Obj("ChatBubbleContainer", bubbleHud.transform).transform);
             Set(hud, "BubbleHUD", bubbleHud);
@@ -221,6 +235,7 @@ namespace Player
                 Set(respect, "Lang" + lang, "INGAME_UI." + lang.ToUpperInvariant());
             }
             Popup(ui, "UnityUIPopupText");
+            Script(Obj("TriggerAutoJoinClan", ui), "TriggerAutoJoinClan");
             Script(Obj("CallScheduler", ui), "CallScheduler");
             // the respect reminders are checked every five minutes, the judgement ones keep their
             // ten

@@ -157,6 +157,9 @@ namespace Client.Tests
             Enter();
             Say("hello world");
             Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hello world")), chat.ConsoleTextUI.text);
+            int own = LocalControlledManager.Instance.GetMainControlledEntityId();
+            var bubble = UnityUIGameInterface.Instance.WorldHUD.transform.Find("bubble_" + own).GetComponentInChildren<UnityUIChatBubble>();
+            Assert.Equal("hello world", bubble.BubbleText.text);
             // V and 1: the first quick shout, heard on the local channel
             Press(KeyCode.V);
             Press(KeyCode.Alpha1);
@@ -170,6 +173,7 @@ namespace Client.Tests
             Say("/w Dummy are you there?");
             Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Dummy is not online")), chat.ConsoleTextUI.text);
             Assert.Single(Tab(ChatMessageType.ANNOUNCEMENT).Split('\n'));
+            Assert.EndsWith("Dummy is not online", UnityUIGameInterface.Instance.SystemChat.GetComponent<UnityUISystemChat>().TextMessage.text);
             Assert.True(errors.Count == 0, string.Join("\n---\n", errors));
         }
 
@@ -188,6 +192,10 @@ namespace Client.Tests
             Assert.Equal(new[] { "Dummy", "Alice" }, party.MemberList.ListReadOnly.get.Select(it => it.Name));
             var rows = party.MemberList.ContentRect.GetComponentsInChildren<UnityUIPartyMemberListItem>();
             Assert.Equal(new[] { true, false }, rows.Select(it => it.ButtonKick.interactable));
+            // the party's channel: the own body is in a party now
+            Tab(ChatMessageType.PARTY);
+            Say("hi party");
+            Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hi party")), chat.ConsoleTextUI.text);
             Assert.True(party.ButtonLeave.interactable);
             party.ButtonLeave.onClick.Invoke();
             Assert.True(RunUntil(() => party.MemberList.ListReadOnly.get.Count == 0));
@@ -266,7 +274,14 @@ namespace Client.Tests
             server.World.SpawnPlayer("Carl", out uniqueId);
             Assert.Null(server.Social.ClanCreate(server, "Carl", "Ravens"));
             Assert.Null(server.Social.FinderSet("Carl", new ApiFinderSync.ClanEntry { IsListed = true, IsRecruiting = true, JoinMode = 2, Languages = "en" }));
+            // the session's start asks a player without a clan to look for one, not one with a clan
+            int prompts = 0;
+            UKMessenger.AddListener("clan_auto_join_popup", new GameObject("Prompt"), () => prompts++);
+            UKMessenger.Broadcast("sessionstats.start", false);
             Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId != 0));
+            UKMessenger.Broadcast("sessionstats.start", false);
+            Assert.Equal(1, prompts);
             Press(KeyCode.N);
             ShowTab("tab_clan_recruiting");
             var finder = Open<UnityUIClanRecruiting>();

@@ -112,11 +112,11 @@ namespace Server
                     case OperationCode.PartyInvite:
                         return PartyInvite(server, self, Get<string>(request, ParameterKey.Name, ""));
                     case OperationCode.PartyAcceptInvite:
-                        return PartyAccept(self, Get(request, ParameterKey.PartyId, 0));
+                        return PartyAccept(server, self, Get(request, ParameterKey.PartyId, 0));
                     case OperationCode.PartyLeave:
-                        return PartyLeave(self);
+                        return PartyLeave(server, self);
                     case OperationCode.PartyKick:
-                        return PartyKick(self, Get<string>(request, ParameterKey.Name, ""));
+                        return PartyKick(server, self, Get<string>(request, ParameterKey.Name, ""));
                     case OperationCode.ClanGet:
                         ClanState clan;
                         if (!clans.TryGetValue(Get(request, ParameterKey.ClanId, 0), out clan))
@@ -348,7 +348,7 @@ namespace Server
             }
         }
 
-        public string PartyAccept(string name, int partyId)
+        public string PartyAccept(GameServer server, string name, int partyId)
         {
             lock (sync)
             {
@@ -357,8 +357,9 @@ namespace Server
                 {
                     return "not invited";
                 }
-                PartyLeave(name);
+                PartyLeave(server, name);
                 party.Members.Add(name);
+                SendBodies(server, party.Members);
                 return null;
             }
         }
@@ -366,7 +367,7 @@ namespace Server
         /// <summary>
         /// A party of less than two is over.
         /// </summary>
-        public string PartyLeave(string name)
+        public string PartyLeave(GameServer server, string name)
         {
             lock (sync)
             {
@@ -380,6 +381,7 @@ namespace Server
                 {
                     parties.Remove(party.Id);
                 }
+                SendBodies(server, party.Members.Concat(new[] { name }));
                 return null;
             }
         }
@@ -387,7 +389,7 @@ namespace Server
         /// <summary>
         /// Only the party's leader (the one who invited first) kicks.
         /// </summary>
-        public string PartyKick(string from, string who)
+        public string PartyKick(GameServer server, string from, string who)
         {
             lock (sync)
             {
@@ -400,7 +402,7 @@ namespace Server
                 {
                     return "only the party's leader kicks";
                 }
-                return PartyLeave(who);
+                return PartyLeave(server, who);
             }
         }
 
@@ -739,7 +741,7 @@ namespace Server
         /// <summary>
         /// The body carries its clan; every player sees the changed body.
         /// </summary>
-        private static void SetClanId(GameServer server, string name, int clanId)
+        private void SetClanId(GameServer server, string name, int clanId)
         {
             var body = BodyOf(server, name);
             if (body == null)
@@ -747,10 +749,36 @@ namespace Server
                 return;
             }
             body.ClanId = clanId;
+            SendBody(server, body);
+        }
+
+        /// <summary>
+        /// Every player sees the body anew, marked as in its party or not.
+        /// </summary>
+        private void SendBody(GameServer server, Body body)
+        {
+            var party = PartyOf(body.Name);
             byte[] encoded = Data.Serialize(body);
             foreach (var peer in server.PeersInGame())
             {
-                peer.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
+                var seen = Data.Deserialize<Body>(encoded);
+                seen.IsInSameParty = party != null && party.Members.Contains(peer.Character.Name);
+                peer.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(seen) } });
+            }
+        }
+
+        /// <summary>
+        /// The players see the bodies of these members anew (their party changed).
+        /// </summary>
+        private void SendBodies(GameServer server, IEnumerable<string> members)
+        {
+            foreach (var member in members.ToList())
+            {
+                var body = BodyOf(server, member);
+                if (body != null)
+                {
+                    SendBody(server, body);
+                }
             }
         }
 
