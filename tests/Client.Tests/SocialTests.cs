@@ -155,6 +155,10 @@ namespace Client.Tests
         public void J29_ChatAndAQuickShoutGoToTheirChannelsAndAWhisperWithoutTextIsNotSent()
         {
             Enter();
+            // TAB goes to the next channel's tab
+            Press(KeyCode.Tab);
+            Assert.Equal(ChatMessageType.Global, chat.CurrentChannelRead);
+            Tab(ChatMessageType.Local);
             Say("hello world");
             Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hello world")), chat.ConsoleTextUI.text);
             int own = LocalControlledManager.Instance.GetMainControlledEntityId();
@@ -229,6 +233,10 @@ namespace Client.Tests
             Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(wolves) != null));
             Assert.Equal("Wolves", DataServiceClans.Instance.GetClan(wolves).Name);
             Assert.Equal("not invited", server.Social.ClanAccept(server, "Alice", 1));
+            Click(clan.PanelLeave.transform, "SetMotd");
+            UnityUIPopupText.Instance.InputValue.text = "Meet at the gate";
+            UnityUIPopupText.Instance.ButtonSubmit.onClick.Invoke();
+            Assert.True(RunUntil(() => clan.TextMotd.text == "Meet at the gate"), clan.TextMotd.text);
 
             Click(clan.PanelLeave.transform, "Leave");
             Yes();
