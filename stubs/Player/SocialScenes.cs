@@ -291,7 +291,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The window contents of party, clan and respect, as templates of UnityUITemplates.
+        /// The window contents of party, clan and respect and the HUD's default info text, as
+        /// templates of UnityUITemplates.
         /// </summary>
         public static List<GameObject> SocialTemplates()
         {
@@ -353,6 +354,12 @@ namespace Player
                 OnClick(Btn("Remove", ally.transform), ally, "Remove");
                 Set(alliance, list, Table(alliance.transform, "UnityUIClanAllianceList", ally));
             }
+
+            // the HUD's info text over a static
+            var infoText = GameObject.MakePrefab(Obj("InfoTextDefault"));
+            infoText.AddComponent<RectTransform>();
+            Script(infoText, "UnityUIInfoTextHUD");
+            templates.Add(infoText);
 
             var donation = Template("RespectDonation", "UnityUIRespectDonation", templates);
             Bind(Part<InputField>(donation, "InputRespect"), donation, "DonationName");

@@ -54,6 +54,8 @@ namespace Client.Tests
             root.AddComponent<Skills>();
             root.AddComponent<DataServiceClans>();
             InGameTests.BuildWorld();
+            // the statics the server places, as the world scene holds them
+            UnityEngine.Object.FindObjectOfType<InGamePrefabDb>().Prefabs.AddRange(Player.ItemScenes.StaticPrefabs());
             new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
             // the HUD, the window managers and the window templates as the scenes hold them
             Player.Scenes.WindowTabs(UnityUITemplates.Instance.Templates.Single(it => it.name == "WindowDefault"));

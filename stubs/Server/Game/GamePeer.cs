@@ -2,8 +2,8 @@
 // client's operations from their values, the shared session registry (Sessions) and the World:
 // protocol version, session login, list and select character, server info, map info and map,
 // static balancing, loading finished (which puts the player's body into the world), body
-// movement and the skill casts (SkillCasts). Operations it does not serve are answered with an
-// error.
+// movement, the skill casts (SkillCasts) and the items (ItemContainers). Operations it does not
+// serve are answered with an error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -250,9 +250,9 @@ namespace Server
                 case OperationCode.RespectQueryCharacterHistoryReceived:
                 case OperationCode.RespectQueryClanHistoryReceived:
                     {
-                        Dictionary<byte, object> answer = null;
-                        string socialRefusal = IsInGame ? server.Social.OnOperation(server, this, op, request, out answer) : "not in the world";
-                        Respond(code, request, socialRefusal == null ? (short)0 : ReturnRefused, socialRefusal, answer);
+                        Dictionary<byte, object> socialAnswer = null;
+                        string socialRefusal = IsInGame ? server.Social.OnOperation(server, this, op, request, out socialAnswer) : "not in the world";
+                        Respond(code, request, socialRefusal == null ? (short)0 : ReturnRefused, socialRefusal, socialAnswer);
                     }
                     break;
                 case OperationCode.SkillRequestCastStart:
@@ -271,6 +271,42 @@ namespace Server
                     {
                         SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
                     }
+                    break;
+                case OperationCode.ClientCalling:
+                    server.Events.OnClientCalling(body, request);
+                    break;
+                case OperationCode.DataStoreGet:
+                    var storeValue = server.Events.DataStoreGet(request);
+                    Respond(code, request, storeValue != null ? (short)0 : ReturnRefused, storeValue != null ? null : "no such value", storeValue != null ? new Dictionary<byte, object> { { KeyPayload, Data.Serialize(storeValue) } } : null);
+                    break;
+                case OperationCode.PopupAnswer:
+                    string popupRefusal = IsInGame ? server.Events.OnPopupAnswer(character.Name, request) : "not in the world";
+                    if (popupRefusal != null) log.InfoFormat("popup answer refused: {0}", popupRefusal);
+                    break;
+                case OperationCode.ConsoleCommand:
+                    string commandRefusal = ConsoleCommands.Run(server, this, request);
+                    Respond(code, request, commandRefusal == null ? (short)0 : ReturnRefused, commandRefusal, null);
+                    break;
+                case OperationCode.DataAdminGetValueRequest:
+                case OperationCode.DataAdminSetValueRequest:
+                case OperationCode.DataAdminGetChildNamesRequest:
+                    Dictionary<byte, object> adminAnswer;
+                    string adminRefusal = DataAdmin.Answer(server, op, request, out adminAnswer);
+                    Respond(code, request, adminRefusal == null ? (short)0 : ReturnRefused, adminRefusal, adminAnswer);
+                    break;
+                case OperationCode.OpenItemContainer:
+                case OperationCode.CloseItemContainer:
+                case OperationCode.MoveItem:
+                case OperationCode.CraftWithRecipe:
+                    Dictionary<byte, object> answer = null;
+                    string itemRefusal = IsInGame ? ItemContainers.OnRequest(server, this, op, request, out answer) : "not in the world";
+                    Respond(code, request, itemRefusal == null ? (short)0 : ReturnRefused, itemRefusal, answer);
+                    break;
+                case OperationCode.UseEntity:
+                case OperationCode.RequestInteractionInfo:
+                case OperationCode.EntityCommand:
+                case OperationCode.ItemCommand:
+                    if (IsInGame) ItemContainers.OnCommand(server, this, op, request);
                     break;
                 default:
                     Respond(code, request, ReturnOperationInvalid, "operation " + op + " is not served", null);
@@ -384,6 +420,7 @@ namespace Server
             character.CurrentServerId = ApplicationName;
             long uniqueId;
             var own = world.SpawnPlayer(character.Name, out uniqueId);
+            world.Items.Join(own);
             Respond(code, request, 0, null, null);
 
             // GameTime.SetTime reads these as: game time, game time to server time delta, tick,
@@ -407,6 +444,7 @@ namespace Server
             });
             SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, world.CoreOf(own, Vec2.Zero).Encode() } });
             body = own;
+            world.Items.SendStatics(server, this);
 
             byte[] spawn = Data.Serialize(own);
             foreach (var peer in server.PeersInGame().Where(it => it != this))
