@@ -25,6 +25,13 @@ namespace Player
             {
                 return null;
             }
+            // the main camera the HUD places a body's bars and bubbles by, which blurs the world
+            // behind open windows
+            var cameraGo = Obj("Main Camera");
+            cameraGo.tag = "MainCamera";
+            var blur = Script(cameraGo, "BlurCamera");
+            Set(blur, "CameraObject", cameraGo.AddComponent<Camera>());
+            Set(blur, "FadeIn", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.3f, 1f)));
             var write = go.GetComponent("UnityUIGameInterfaceWrite");
             var global = Script(go, "UnityUIDataGlobal");
             var player = Script(Obj("LocalPlayer", go.transform), "UnityUIDataCharacter");
@@ -95,6 +102,12 @@ namespace Player
             Set(system, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
             Set(hud, "SystemChat", systemChat);
             Set(hud, "Chat", Chat(go.transform, hud, write, global, system));
+
+            // the tracked opportunities
+            var opportunities = Obj("OpportunitiesHUD", go.transform);
+            var opportunitiesHud = Script(opportunities, "UnityUIOpportunitiesHUD");
+            Set(opportunitiesHud, "OpportunityList", Table(opportunities.transform, "UnityUIOpportunityList", Row("Opportunity", "UnityUIOpportunityEntryHUD")));
+            Set(hud, "OpportunitiesHUD", opportunitiesHud);
 
             var emotes = Obj("EmoteInfo", go.transform);
             var emote = Script(emotes, "UnityUIEmoteInfo");

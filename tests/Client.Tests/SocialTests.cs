@@ -56,7 +56,6 @@ namespace Client.Tests
             InGameTests.BuildWorld();
             // the statics the server places, as the world scene holds them
             UnityEngine.Object.FindObjectOfType<InGamePrefabDb>().Prefabs.AddRange(Player.ItemScenes.StaticPrefabs());
-            new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
             // the HUD, the window managers and the window templates as the scenes hold them
             Player.Scenes.WindowTabs(UnityUITemplates.Instance.Templates.Single(it => it.name == "WindowDefault"));
             UnityUITemplates.Instance.Templates.AddRange(Player.Scenes.SocialTemplates());
