@@ -53,6 +53,7 @@ namespace Client.Tests
             root.AddComponent<Items>();
             root.AddComponent<Skills>();
             root.AddComponent<DataServiceClans>();
+            root.AddComponent<DataServiceDataStore>();
             InGameTests.BuildWorld();
             // the statics the server places, as the world scene holds them
             UnityEngine.Object.FindObjectOfType<InGamePrefabDb>().Prefabs.AddRange(Player.ItemScenes.StaticPrefabs());
@@ -354,7 +355,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J35_TheDefenceHistoryShowsTheJudgedRoundsAndNothingWithoutAClan()
+        public void J35_TheDefenceHistoryShowsTheJudgedRoundsAndTheReminderComesBeforeTheNext()
         {
             Enter();
             var history = UnityEngine.Object.Instantiate(UnityUITemplates.Instance.GetByName("ClanDefenseHistory"), UnityUIWindowManager.Instance.transform).GetComponent<UnityUIClanDefenseHistory>();
@@ -369,6 +370,12 @@ namespace Client.Tests
             var row = history.ContainerRespect.ContentRect.GetComponentInChildren<UnityUIClanDefenseListItem>();
             Assert.Equal("INGAME_UI.ATTACK #1", row.Phase.text);
             Assert.Equal("1.", row.Rank.text);
+
+            // the reminder ten minutes before the next round, with the valley not defended
+            server.Events.SetDataStoreValue("clan", "judgement.next_judgement_game_timestamp", new TalGameCommon.Data.Scripting.Value { Type = TalGameCommon.Data.Scripting.Value.ValueType.Float, FloatValue = (float)game.GameTimeLocalExtrapolated + 602f });
+            server.Events.SetDataStoreValue("clan", "judgement.valley_is_safe", TalGameCommon.Data.Scripting.Value.Boolean(false));
+            UnityEngine.Object.FindObjectOfType<JudgementNotifications>().SendMessage("Request");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("10 minutes until the Jailors attack. Appropriate defenses have not yet been donated!"), 6), chat.ConsoleTextUI.text);
         }
 
         [Fact]
