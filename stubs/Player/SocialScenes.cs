@@ -118,6 +118,14 @@ namespace Player
             Set(emote, "TextList", Label("List", emotes.transform));
             Set(emote, "TextLines", new[] { "Hello!", "Follow me!", "Help!", "Thanks!", "Retreat!" });
 
+            // the clan buttons: the clan window, the clan finder, a new clan by name
+            foreach (var mode in new[] { "CLAN_WINDOW", "CLAN_FINDER", "CREATE_POPUP" })
+            {
+                var button = Btn("Clan_" + mode, go.transform);
+                var clanButton = Set(Script(button.gameObject, "UnityUICreateClan"), "Mode", mode);
+                OnClick(button, clanButton, "Create");
+            }
+
             foreach (var invite in new[] { "Clan", "Party" })
             {
                 var inviteGo = Obj(invite + "Invite", go.transform);

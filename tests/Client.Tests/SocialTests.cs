@@ -292,8 +292,7 @@ namespace Client.Tests
             Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId != 0));
             UKMessenger.Broadcast("sessionstats.start", false);
             Assert.Equal(1, prompts);
-            Press(KeyCode.N);
-            ShowTab("tab_clan_recruiting");
+            Click(UnityUIGameInterface.Instance, "Clan_CLAN_FINDER");
             var finder = Open<UnityUIClanRecruiting>();
             // a spacer, the own clan (not listed yet), a spacer, the listed clans
             Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 4));
