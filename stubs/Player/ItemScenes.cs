@@ -123,15 +123,6 @@ namespace Player
             Set(progress, "ImageItem", Obj("Item", progressPanel.transform).AddComponent<Image>());
             Set(progress, "TextStacks", Obj("Stacks", progressPanel.transform).AddComponent<Text>());
             Set(progress, "TextPercent", Obj("Percent", progressPanel.transform).AddComponent<Text>());
-            if (Object.FindObjectOfType(typeof(UnityUIPopupText)) == null)
-            {
-                var popupText = Script(Obj("PopupText", canvas), "UnityUIPopupText");
-                Set(popupText, "Title", Label("Title", popupText.transform));
-                Set(popupText, "Textbox", Label("Text", popupText.transform));
-                Set(popupText, "InputValue", Field("PopupInput", popupText.transform));
-                Set(popupText, "ButtonSubmit", Btn("Submit", popupText.transform));
-                Set(popupText, "ButtonCancel", Btn("Cancel", popupText.transform));
-            }
         }
 
         /// <summary>

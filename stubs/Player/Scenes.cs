@@ -12,7 +12,7 @@ using static Player.SceneObjects;
 
 namespace Player
 {
-    public static class Scenes
+    public static partial class Scenes
     {
         public const string First = "Bootstrap";
 
@@ -71,6 +71,7 @@ namespace Player
             }
             Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
             ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
+            AddSocialTemplates(singletons["UnityUITemplates"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -370,6 +371,8 @@ namespace Player
             TriggerBtn("Logout", canvas.transform, "QUIT");
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
+            Hud(canvas.transform);
+            SocialWindows(canvas.transform);
         }
 
         private static void WindowsUI()

@@ -145,7 +145,7 @@ namespace Client.Tests
             Say("click PutAll");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_stone") == 5));
             // named in the rename popup
-            Say("click Rename", "type PopupInput Edge", "click Submit");
+            Say("click Rename", "type InputValue Edge", "click ButtonSubmit");
             Assert.True(RunUntil(() => crafting.TextCraftingDescription.text == "\"Edge\""));
             Say("click Craft");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_sword") == 2));

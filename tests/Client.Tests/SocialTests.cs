@@ -1,0 +1,409 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PrilaRia;
+using Server;
+using TalGame.Common.Api;
+using TalGameCommon.Data;
+using TalGameCommon.Data.Clan;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using static Client.Tests.GameServerTests;
+
+namespace Client.Tests
+{
+    /// <summary>
+    /// In game, social (JOBS.md J29-J35): the world of InGameTests with the in-game HUD as the
+    /// start's scene holds it (Player.Scenes.Hud), joined to the game-server stand-in. The world
+    /// holds one more player's body ("Dummy") before Alice joins; the tests act for it through the
+    /// server's Social.
+    /// </summary>
+    [Collection("engine")]
+    public class SocialTests : IDisposable
+    {
+        private readonly GameServer server;
+        private readonly RestServer rest;
+        private readonly Game game;
+        private UnityUIChat chat { get { return UnityUIChat.Instance; } }
+        private readonly List<string> errors = new List<string>();
+
+        public SocialTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
+            var account = Sessions.Open("account-" + Guid.NewGuid().ToString("N"), "alice");
+            var character = Sessions.AddCharacter(account.AccountId, "Alice");
+            long uniqueId;
+            server.World.SpawnPlayer("Dummy", out uniqueId);
+
+            var root = new GameObject("Bootstrap");
+            root.AddComponent<ClientConfig>().ServerListUrl = rest.Prefix + "servers";
+            root.AddComponent<DataServicePing>();
+            root.AddComponent<DataServiceServers>();
+            root.AddComponent<GameListener>();
+            game = root.AddComponent<Game>();
+            root.AddComponent<Session>();
+            root.AddComponent<NewSession>();
+            root.AddComponent<InvokeManager>();
+            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
+            root.AddComponent<GlobalBalancing>();
+            root.AddComponent<Items>();
+            root.AddComponent<Skills>();
+            root.AddComponent<DataServiceClans>();
+            root.AddComponent<DataServiceDataStore>();
+            InGameTests.BuildWorld();
+            // the statics the server places, as the world scene holds them
+            UnityEngine.Object.FindObjectOfType<InGamePrefabDb>().Prefabs.AddRange(Player.ItemScenes.StaticPrefabs());
+            // the HUD, the window managers and the window templates as the scenes hold them
+            Player.Scenes.WindowTabs(UnityUITemplates.Instance.Templates.Single(it => it.name == "WindowDefault"));
+            UnityUITemplates.Instance.Templates.AddRange(Player.Scenes.SocialTemplates());
+            UnityEngine.SceneManagement.SceneManager.RegisterBuilder("SocialHud", () =>
+            {
+                var ui = UnityUIWindowManager.Instance.transform;
+                Player.Scenes.Hud(ui);
+                Player.Scenes.SocialWindows(ui);
+                new GameObject("GeneralWindowManager").AddComponent<GeneralWindowManager>();
+                Player.Scenes.Popup(ui, "UnityUIPopupYesNo");
+            });
+            UnityEngine.SceneManagement.SceneManager.LoadScene("SocialHud", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            Application.logMessageReceived += OnLog;
+            PlayerLoop.Step(1f / 60f);
+
+            NewSession.Instance.SessionId = account.Id;
+            NewSession.Instance.ClusterCharacterId = character.Id;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            game.Disconnect();
+            server.Dispose();
+            rest.Dispose();
+            PlayerLoop.Reset();
+            Input.ResetAll();
+        }
+
+        private void OnLog(string message, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception)
+            {
+                errors.Add(message + "\n" + stackTrace);
+            }
+        }
+
+        /// <summary>
+        /// Joins as the character list does and waits until the own body is controlled.
+        /// </summary>
+        private void Enter()
+        {
+            NewSession.Instance.NextConnect("127.0.0.1:" + server.Port, "TalGameRpg");
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled));
+            RunUntil(() => false, 0.2);
+        }
+
+        private void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            PlayerLoop.Step(0.02f);
+            Input.SetKey(key, false);
+            PlayerLoop.Step(0.02f);
+        }
+
+        /// <summary>
+        /// Opens the chat with Enter, types the line and sends it with Enter.
+        /// </summary>
+        private void Say(string line)
+        {
+            Press(KeyCode.Return);
+            chat.inputUI.text = line;
+            Press(KeyCode.Return);
+        }
+
+        private static void Click(Component parent, string button)
+        {
+            parent.transform.Find(button).GetComponent<Button>().onClick.Invoke();
+        }
+
+        private static T Open<T>() where T : Component
+        {
+            T found = null;
+            Assert.True(RunUntil(() => (found = UnityEngine.Object.FindObjectOfType<T>()) != null), typeof(T) + " is not open");
+            return found;
+        }
+
+        private static void Yes()
+        {
+            UnityUIPopupYesNo.Instance.ButtonYes.onClick.Invoke();
+        }
+
+        /// <summary>
+        /// Shows the tab of the open window's tab bar with that id.
+        /// </summary>
+        private static void ShowTab(string id)
+        {
+            UnityEngine.Object.FindObjectsOfType<UnityUITab>().Single(it => it.Id == id).CheckButton.isOn = true;
+        }
+
+        private string Tab(ChatMessageType channel)
+        {
+            chat.chatTabs.Single(it => it.ChannelRead == channel).ChatToggle.isOn = true;
+            return chat.ConsoleTextUI.text;
+        }
+
+        [Fact]
+        public void J29_ChatAndAQuickShoutGoToTheirChannelsAndAWhisperWithoutTextIsNotSent()
+        {
+            Enter();
+            // TAB goes to the next channel's tab
+            Press(KeyCode.Tab);
+            Assert.Equal(ChatMessageType.Global, chat.CurrentChannelRead);
+            Tab(ChatMessageType.Local);
+            Say("hello world");
+            Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hello world")), chat.ConsoleTextUI.text);
+            int own = LocalControlledManager.Instance.GetMainControlledEntityId();
+            var bubble = UnityUIGameInterface.Instance.WorldHUD.transform.Find("bubble_" + own).GetComponentInChildren<UnityUIChatBubble>();
+            Assert.Equal("hello world", bubble.BubbleText.text);
+            // V and 1: the first quick shout, heard on the local channel
+            Press(KeyCode.V);
+            Press(KeyCode.Alpha1);
+            Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> Hello!")), chat.ConsoleTextUI.text);
+
+            server.Social.Chat(server, "Dummy", ChatMessageType.Local, "/w Alice psst");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.WHISPER).Contains("from Dummy:</color> psst")), chat.ConsoleTextUI.text);
+            // the mistake (a whisper line without text) is not sent; the next line is, to a player
+            // without a connection, and the server says so
+            Say("/w \"Dummy\"");
+            Say("/w Dummy are you there?");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Dummy is not online")), chat.ConsoleTextUI.text);
+            Assert.Single(Tab(ChatMessageType.ANNOUNCEMENT).Split('\n'));
+            Assert.EndsWith("Dummy is not online", UnityUIGameInterface.Instance.SystemChat.GetComponent<UnityUISystemChat>().TextMessage.text);
+            Assert.True(errors.Count == 0, string.Join("\n---\n", errors));
+        }
+
+        [Fact]
+        public void J30_AnInvitedPlayerAcceptsTheWindowListsThePartyAndTheOwnRowHasNoKick()
+        {
+            Enter();
+            Assert.Null(server.Social.PartyInvite(server, "Dummy", "Alice"));
+            var invite = UnityUIGameInterface.Instance.PartyInvite;
+            Assert.True(RunUntil(() => invite.gameObject.activeSelf));
+            Click(invite, "Accept");
+            Press(KeyCode.B);
+            var party = Open<UnityUIParty>();
+            Assert.True(RunUntil(() => party.MemberList.ListReadOnly.get.Count == 2));
+
+            Assert.Equal(new[] { "Dummy", "Alice" }, party.MemberList.ListReadOnly.get.Select(it => it.Name));
+            var rows = party.MemberList.ContentRect.GetComponentsInChildren<UnityUIPartyMemberListItem>();
+            Assert.Equal(new[] { true, false }, rows.Select(it => it.ButtonKick.interactable));
+            // the party's channel: the own body is in a party now
+            Tab(ChatMessageType.PARTY);
+            Say("hi party");
+            Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hi party")), chat.ConsoleTextUI.text);
+            Assert.True(party.ButtonLeave.interactable);
+            party.ButtonLeave.onClick.Invoke();
+            Assert.True(RunUntil(() => party.MemberList.ListReadOnly.get.Count == 0));
+            Assert.False(party.ButtonLeave.interactable);
+        }
+
+        [Fact]
+        public void J31_AnInvitationIsDeclinedAClanFoundedWithAValidNameAndLeft()
+        {
+            Enter();
+            Assert.Null(server.Social.ClanCreate(server, "Dummy", "Ravens"));
+            Assert.Null(server.Social.ClanInvite(server, "Dummy", "Alice"));
+            var invite = UnityUIGameInterface.Instance.ClanInvite;
+            Assert.True(RunUntil(() => invite.gameObject.activeSelf));
+            Click(invite, "Decline");
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.PanelCreate.activeSelf));
+
+            // the mistake: a name of two letters is refused and the create panel stays
+            clan.InputClan.text = "Wo";
+            Click(clan.PanelCreate.transform, "Create");
+            RunUntil(() => false, 0.3);
+            Assert.True(clan.PanelCreate.activeSelf);
+            clan.InputClan.text = "Wolves";
+            Click(clan.PanelCreate.transform, "Create");
+            Assert.True(RunUntil(() => clan.Headline.text.Contains("Wolves")), clan.Headline.text);
+            Assert.EndsWith("Alice", clan.TextClanLeaderName.text);
+            int wolves = LocalControlled.Instance.GetBody().ClanId;
+            DataServiceClans.Instance.PromGetClan(wolves);
+            Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(wolves) != null));
+            Assert.Equal("Wolves", DataServiceClans.Instance.GetClan(wolves).Name);
+            Assert.Equal("not invited", server.Social.ClanAccept(server, "Alice", 1));
+            Click(clan.PanelLeave.transform, "SetMotd");
+            UnityUIPopupText.Instance.InputValue.text = "Meet at the gate";
+            UnityUIPopupText.Instance.ButtonSubmit.onClick.Invoke();
+            Assert.True(RunUntil(() => clan.TextMotd.text == "Meet at the gate"), clan.TextMotd.text);
+
+            Click(clan.PanelLeave.transform, "Leave");
+            Yes();
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId == 0));
+            Assert.True(clan.PanelCreate.activeSelf);
+        }
+
+        [Fact]
+        public void J32_TheLeaderMakesAMemberRecruiterAndAddsAFriendClanButNotAnUnknownOne()
+        {
+            Enter();
+            long uniqueId;
+            server.World.SpawnPlayer("Carl", out uniqueId);
+            Assert.Null(server.Social.ClanCreate(server, "Carl", "Ravens"));
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            Assert.Null(server.Social.ClanInvite(server, "Alice", "Dummy"));
+            Assert.Null(server.Social.ClanAccept(server, "Dummy", 2));
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Count == 2));
+            var dummy = clan.ClanMemberList.ContentRect.GetComponentsInChildren<UnityUIClanMemberListItem>().Single(it => it.Member.Name == "Dummy");
+            dummy.ButtonToggleInvite.GetComponent<Button>().onClick.Invoke();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Any(it => it.Name == "Dummy" && it.IsRecruiter)));
+
+            ShowTab("tab_clan_alliance");
+            var alliance = Open<UnityUIClanAlliance>();
+            // the mistake: a clan that does not exist is not added
+            alliance.InputClanName.text = "Nobody";
+            Click(alliance, "AddAsFriend");
+            RunUntil(() => false, 0.3);
+            alliance.InputClanName.text = "Ravens";
+            Click(alliance, "AddAsFriend");
+            Assert.True(RunUntil(() => alliance.ListFriends.ListReadOnly.get.Count == 1));
+            Assert.Equal("Ravens", alliance.ListFriends.ListReadOnly.get[0].Name);
+            Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(2) != null && (DataServiceClans.Instance.GetClan(2).AllianceFriendClanIds ?? new List<int>()).SequenceEqual(new[] { 1 })));
+        }
+
+        [Fact]
+        public void J33_TheFinderListsTheClansAndTheLeaderDescribesTheOwnAfterAMissingPrimeTime()
+        {
+            Enter();
+            long uniqueId;
+            server.World.SpawnPlayer("Carl", out uniqueId);
+            Assert.Null(server.Social.ClanCreate(server, "Carl", "Ravens"));
+            Assert.Null(server.Social.FinderSet("Carl", new ApiFinderSync.ClanEntry { IsListed = true, IsRecruiting = true, JoinMode = 2, Languages = "en" }));
+            // the session's start asks a player without a clan to look for one, not one with a clan
+            int prompts = 0;
+            UKMessenger.AddListener("clan_auto_join_popup", new GameObject("Prompt"), () => prompts++);
+            UKMessenger.Broadcast("sessionstats.start", false);
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId != 0));
+            UKMessenger.Broadcast("sessionstats.start", false);
+            Assert.Equal(1, prompts);
+            Click(UnityUIGameInterface.Instance, "Clan_CLAN_FINDER");
+            var finder = Open<UnityUIClanRecruiting>();
+            // a spacer, the own clan (not listed yet), a spacer, the listed clans
+            Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 4));
+            var rows = finder.ClanRecruitingList.ListReadOnly.get;
+            Assert.False(rows[1].IsDataAvailable);
+            Assert.True(rows[1].IsAllowedToSet);
+            Assert.Equal("Ravens", rows[3].Data.Name);
+
+            finder.ClanRecruitingList.ContentRect.GetComponentsInChildren<UnityUIClanRecruitingEntry>().Single(it => it.IsCurrentClan).ButtonAction.onClick.Invoke();
+            var edit = Open<UnityUIClanDetailsEdit>();
+            edit.Save.onClick.Invoke();
+            Assert.Equal("Please select a prime time start.", edit.Warning.text);
+            edit.PrimeTimeFrom.value = 18;
+            edit.PrimeTimeTo.value = 22;
+            edit.Language[1].Check.isOn = true;
+            edit.Recruiting.value = 1;
+            edit.Save.onClick.Invoke();
+            Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 5 && finder.ClanRecruitingList.ListReadOnly.get[1].IsDataAvailable));
+            var own = finder.ClanRecruitingList.ListReadOnly.get[1].Data;
+            Assert.Equal("Wolves", own.Name);
+            Assert.Equal("de", own.Languages.Trim(','));
+            Assert.Equal(1, own.JoinMode);
+        }
+
+        [Fact]
+        public void J34_RespectGoesToAnotherPlayerOnceAndNotToOneself()
+        {
+            Enter();
+            GiveRespectInfo info;
+            Assert.Null(server.Social.RespectGive(server, "Dummy", "Alice", true, true, out info));
+            var popups = new List<string>();
+            UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
+            Press(KeyCode.P);
+            var donation = Open<UnityUIRespectDonation>();
+            Assert.True(RunUntil(() => donation.ButtonRespect.interactable));
+
+            // the mistake: respect for oneself
+            donation.InputRespect.text = "Alice";
+            donation.ButtonRespect.onClick.Invoke();
+            Assert.True(RunUntil(() => popups.Count == 1));
+            Assert.Equal("INGAME_UI.CANT_GIVE_RESPECT_YOURSELF", popups[0]);
+            donation.InputRespect.text = "Dummy";
+            donation.ButtonRespect.onClick.Invoke();
+            Assert.True(RunUntil(() => UnityUIPopupYesNo.Instance.gameObject.activeSelf));
+            Yes();
+            Assert.True(RunUntil(() => donation.ContainerRespect.ListReadOnly.get.Count == 1 && !donation.ButtonRespect.interactable));
+            Assert.Equal("Dummy", donation.ContainerRespect.ListReadOnly.get[0].Name);
+
+            ShowTab("tab_respect_earned");
+            var earned = Open<UnityUIRespectEarned>();
+            Assert.True(RunUntil(() => earned.ContainerRespect.ListReadOnly.get.Count == 1));
+            Assert.Equal("Dummy", earned.ContainerRespect.ListReadOnly.get[0].Name);
+            Assert.Equal(Social.RespectPointsPerToken, earned.ContainerRespect.ListReadOnly.get[0].Points);
+
+            // the reminders before the round ends: all of them lie ahead
+            UnityEngine.Object.FindObjectOfType<RespectNotifications>().SendMessage("Request");
+            Assert.True(RunUntil(() => CallScheduler.Instance.transform.Find("respect_notification") != null));
+            Assert.Equal(7, CallScheduler.Instance.transform.Find("respect_notification").GetComponent<CallSchedulerHelper>().QueuedCalls);
+        }
+
+        [Fact]
+        public void J35_TheDefenceHistoryShowsTheJudgedRoundsAndTheReminderComesBeforeTheNext()
+        {
+            Enter();
+            var history = UnityEngine.Object.Instantiate(UnityUITemplates.Instance.GetByName("ClanDefenseHistory"), UnityUIWindowManager.Instance.transform).GetComponent<UnityUIClanDefenseHistory>();
+            RunUntil(() => false, 0.3);
+            Assert.Empty(history.ContainerRespect.ListReadOnly.get);
+
+            // a clan founded eight days ago was judged once, a day ago
+            Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
+            server.Social.Backdate(1, 8 * 24 * 3600);
+            history.RefreshAll();
+            Assert.True(RunUntil(() => history.ContainerRespect.ListReadOnly.get.Count == 1));
+            var row = history.ContainerRespect.ContentRect.GetComponentInChildren<UnityUIClanDefenseListItem>();
+            Assert.Equal("INGAME_UI.ATTACK #1", row.Phase.text);
+            Assert.Equal("1.", row.Rank.text);
+
+            // the reminder ten minutes before the next round, with the valley not defended
+            server.Events.SetDataStoreValue("clan", "judgement.next_judgement_game_timestamp", new TalGameCommon.Data.Scripting.Value { Type = TalGameCommon.Data.Scripting.Value.ValueType.Float, FloatValue = (float)game.GameTimeLocalExtrapolated + 602f });
+            server.Events.SetDataStoreValue("clan", "judgement.valley_is_safe", TalGameCommon.Data.Scripting.Value.Boolean(false));
+            UnityEngine.Object.FindObjectOfType<JudgementNotifications>().SendMessage("Request");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("10 minutes until the Jailors attack. Appropriate defenses have not yet been donated!"), 6), chat.ConsoleTextUI.text);
+        }
+
+        [Fact]
+        public void WhisperToAQuotedNickWithASpaceIsSentToThatNick()
+        {
+            Enter();
+            Say("/w \"Big Bob\" see you");
+            Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Big Bob is not online")), chat.ConsoleTextUI.text);
+        }
+
+        [Fact]
+        public void ClanRightsDecideWhichButtonsShow()
+        {
+            Enter();
+            Assert.Null(server.Social.ClanCreate(server, "Dummy", "Ravens"));
+            Assert.Null(server.Social.ClanInvite(server, "Dummy", "Alice"));
+            Assert.Null(server.Social.ClanAccept(server, "Alice", 1));
+            Press(KeyCode.N);
+            var clan = Open<UnityUIClan>();
+            Assert.True(RunUntil(() => clan.ClanMemberList.ListReadOnly.get.Count == 2));
+            Assert.False(clan.PanelInvite.activeSelf);
+            Assert.False(clan.ButtonDisband.gameObject.activeSelf);
+            Assert.All(clan.ClanMemberList.ListReadOnly.get, it => Assert.False(it.HasKick));
+
+            // the leader makes Alice a recruiter: she may invite and take members out, not disband
+            Assert.Null(server.Social.ClanToggleRight(server, "Dummy", server.Social.UniqueIdOf("Alice"), Clan.ClanRight.Invite));
+            Assert.True(RunUntil(() => clan.PanelInvite.activeSelf));
+            Assert.False(clan.ButtonDisband.gameObject.activeSelf);
+            Assert.Equal(new[] { true, false }, clan.ClanMemberList.ListReadOnly.get.OrderBy(it => it.Name != "Dummy").Select(it => it.HasKick));
+        }
+    }
+}
