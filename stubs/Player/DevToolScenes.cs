@@ -1,7 +1,8 @@
 // Part of the start (stubs/Player): the developer and support tools as the scenes hold them, with
 // the field values their scripts need: the tracking sinks under Tracking (Bootstrap), the feedback
 // form (Menu), the command console, dev tools panel, performance line, network debug overlay, bug
-// report hint and data admin browser (IngameUI), and the scene "Bot" that BotCheck loads with
+// report hint and data admin browser (IngameUI), the camera and the focus that moves the world
+// cursor with the mouse (World), and the scene "Bot" that BotCheck loads with
 // -bot: the services the bot drives and the Bot itself.
 using System;
 using System.Collections.Generic;
@@ -173,6 +174,44 @@ namespace Player
             OnClick(Btn("Filter", searchPage.transform), search, "UpdateFilter");
             OnClick(Btn("Depth", searchPage.transform), search, "UpdateDepth");
             panel.SetActive(false);
+        }
+
+        /// <summary>
+        /// The world's camera (the main camera, looking down at the focus it follows) and the focus
+        /// between the local player and the mouse, which puts the world cursor where the mouse
+        /// points on the ground; the entity picker sits on the cursor, so it picks what is under
+        /// the mouse (Shift+OPEN_DATA_ADMIN, CALL_TARGET).
+        /// </summary>
+        public static void World(Transform localPlayer)
+        {
+            var cursor = GameObject.Find("Cursor");
+            if (localPlayer == null || cursor == null)
+            {
+                return;
+            }
+            var camera = Obj("Main Camera");
+            camera.tag = "MainCamera";
+            camera.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
+            // the focus' scripts read their fields in Awake
+            var focus = Obj("Focus");
+            focus.SetActive(false);
+            focus.transform.SetParent(localPlayer, false);
+            // the camera follows the focus before the focus reads the mouse through it
+            var follow = Script(focus, "DisplacedFollowCamera");
+            // 20 above and 20 / tan 60° behind: the middle of the view is the focus
+            Set(follow, "displacement", new Vector3(0f, 20f, -11.547f));
+            Set(follow, "displaceCamera", camera.transform);
+            var center = Script(focus, "CenterBetweenObjAndMouse");
+            Set(center, "obj", localPlayer.gameObject);
+            Set(center, "cursor", cursor);
+            Set(center, "cam", camera.AddComponent<Camera>());
+            Set(center, "maxFocusDistanceFromObj", 5f);
+            focus.SetActive(true);
+            var picker = GameObject.Find("RaycastToEntity");
+            if (picker != null)
+            {
+                picker.transform.SetParent(cursor.transform, false);
+            }
         }
 
         /// <summary>

@@ -88,6 +88,8 @@ namespace Player
             {
             }
             UnityEngine.Object.DontDestroyOnLoad(new GameObject("Terminal").AddComponent<Terminal>().gameObject);
+            // the pointer starts in the middle of the window
+            Input.SetMousePosition(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f));
             Scenes.Register();
             UnityEngine.SceneManagement.SceneManager.LoadScene(Scenes.First);
         }

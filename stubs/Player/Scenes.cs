@@ -328,6 +328,7 @@ namespace Player
             }
             WorldEventScenes.World();
             ItemScenes.World(local != null ? local.transform : null);
+            DevToolScenes.World(local != null ? local.transform : null);
         }
 
         /// <summary>
@@ -360,7 +361,8 @@ namespace Player
         /// </summary>
         private static void IngameUI()
         {
-            var canvas = Obj("IngameCanvas");
+            // named as the dev tools' "show ui" toggle looks it up
+            var canvas = Obj("UnityUI");
             canvas.AddComponent<Canvas>();
             foreach (var name in new[] { "UnityUIWindowManager", "GeneralWindowManager", "ItemContainerManager", "UnityUIItemContainerWindowManager" })
             {

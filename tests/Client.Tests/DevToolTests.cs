@@ -171,6 +171,33 @@ namespace Client.Tests
             Assert.Contains(PrilaRia.Game.Instance.TrafficStatistics.EnumPacketStats(), it => (EventCode)it.a == EventCode.UpdateBody);
             Enter("key LeftAlt+Alpha3");
             Assert.Null(GameObject.Find("StatsText"));
+            // "show ui" off hides the in-game interface's root
+            var ui = GameObject.Find("UnityUI");
+            GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>().Single(it => it.text == "show ui").GetComponentInParent<Toggle>().isOn = false;
+            Assert.False(ui.activeSelf);
+        }
+
+        /// <summary>
+        /// With Shift, OPEN_DATA_ADMIN opens the browser at the entity under the mouse.
+        /// </summary>
+        [Fact]
+        public void ShiftDataAdminOpensTheEntityUnderTheMouse()
+        {
+            EnterGame();
+            var player = LocalControlled.Instance.transform.position;
+            var tent = EntityInfo.Instances.OrderByDescending(it => Vector3.Distance(it.transform.position, player)).First();
+            // the mouse kept on it while the view settles
+            RunUntil(() =>
+            {
+                Input.SetMousePosition(Camera.main.WorldToScreenPoint(tent.transform.position));
+                return false;
+            }, 0.5);
+            Assert.Equal(tent, RaycastToEntity.Instance.UnfilteredNearestEntityInfo);
+            // Shift held while F9 opens the panel
+            Input.SetKey(KeyCode.LeftShift, true);
+            Enter("key F9");
+            Input.SetKey(KeyCode.LeftShift, false);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UnityUITreeRoot>().Path == "/EntityWorld/Entities/Entity{" + tent.EntityId + "}"));
         }
 
         /// <summary>
