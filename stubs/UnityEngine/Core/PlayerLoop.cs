@@ -1,6 +1,6 @@
 // Stand-in for the engine's frame loop, which only the start (stubs/Player) and tests drive:
 // Step(deltaTime) runs one frame (Start, FixedUpdate, Update, work posted to the main thread, Invoke, coroutines, LateUpdate,
-// end-of-frame coroutines, deferred Destroy) and advances Time; Run loops until Application.Quit.
+// OnGUI, end-of-frame coroutines, deferred Destroy) and advances Time; Run loops until Application.Quit.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(false);
             CallAll("LateUpdate");
+            CallAll("OnGUI");
             ResumeCoroutines(true);
             RunDestroys();
         }
