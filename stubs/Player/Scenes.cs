@@ -72,6 +72,7 @@ namespace Player
             Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
             ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
             AddSocialTemplates(singletons["UnityUITemplates"]);
+            WorldEventScenes.Menu(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -371,7 +372,7 @@ namespace Player
             TriggerBtn("Logout", canvas.transform, "QUIT");
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
-            Hud(canvas.transform);
+            WorldEventScenes.Maps(Hud(canvas.transform));
             SocialWindows(canvas.transform);
         }
 

@@ -2,8 +2,12 @@
 // not written to hold. The world gets the storm, the AFK watch in the tutorial, the opportunities
 // (with their manager), the leaderboard pages, the clan and party members' positions and the
 // session's stats, and the entity picker on the world cursor; the in-game interface gets the
-// server's popup with options.
+// server's popup with options, the window managers of the statistics, the character's stats and the
+// exit menu (with their templates), and the HUD's minimap, world map (with the admin's map info),
+// fog of war and marker arrows.
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using static Player.SceneObjects;
 
 namespace Player
@@ -12,7 +16,7 @@ namespace Player
     {
         public static void World()
         {
-            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats" })
+            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats", "DataServiceBodyUpdates" })
             {
                 Script(Obj(name), name);
             }
@@ -41,6 +45,234 @@ namespace Player
             {
                 Scenes.Popups.Add(options);
             }
+
+            Set(Set(Script(Obj("ExitMenuWindowManager", canvas), "ExitMenuWindowManager"), "LangExitMenu", "INGAME_UI.EXIT_MENU"), "LangHelp", "HELP.EXIT_MENU");
+            Set(Set(Script(Obj("StatsWindowManager", canvas), "StatsWindowManager"), "LangStatus", "INGAME_UI.STATUS"), "LangHelp", "HELP.STATUS");
+            var statistics = Script(Obj("StatisticsWindowManager", canvas), "StatisticsWindowManager");
+            Set(statistics, "LangStatistics", "INGAME_UI.STATISTICS");
+            Set(statistics, "LangHelp", "HELP.STATISTICS");
+            // one page: the clans' respect
+            Set(statistics, "Tabs", new List<StatisticsWindowManager.Tab>
+            {
+                new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "INGAME_UI.RESPECT", TabKey = "respect", PageKey = "Respect", IsActive = true },
+            });
+        }
+
+        /// <summary>
+        /// Adds the window contents of the statistics, the character's stats and the exit menu to
+        /// UnityUITemplates, and the map art to UnityUISprites: a blank fallback and the stand-in
+        /// server's map (each when it is in the build).
+        /// </summary>
+        public static void Menu(Component templates, Component sprites)
+        {
+            if (sprites != null)
+            {
+                Set(sprites, "Fallback", Blank("fallback", 8));
+                ((UnityUISprites)sprites).Sprites.Add(Blank("minimap_stand_in", 512));
+            }
+            if (templates == null)
+            {
+                return;
+            }
+            var list = ((UnityUITemplates)templates).Templates;
+
+            var row = GameObject.MakePrefab(Obj("StatisticRow"));
+            row.AddComponent<RectTransform>();
+            var item = Script(row, "UnityUIClanStatisticListItem");
+            foreach (var field in new[] { "Rank", "Name", "Score" })
+            {
+                Set(item, field, Label(field, row.transform));
+            }
+            Set(item, "Backgrounds", new[] { row.AddComponent<Image>() });
+            var statistic = Template("ClanStatistic", "UnityUIClanStatistic", list);
+            foreach (var field in new[] { "Title", "ClanTitle", "OwnRank", "OwnName", "OwnScore", "LastUpdateTime" })
+            {
+                Set(statistic, field, Label(field, statistic.transform));
+            }
+            var table = Script(Obj("List", statistic.transform), "UnityUIClanStatisticList");
+            Set(table, "ContentRect", Obj("Content", table.transform).GetComponent<RectTransform>());
+            Set(table, "ContentTemplate", row);
+            Set(statistic, "ContainerClanStatistic", table);
+
+            var stats = Template("Stats", "UnityUIStats", list);
+            foreach (var field in typeof(UnityUIStats).GetFields())
+            {
+                if (field.FieldType == typeof(TMPro.TextMeshProUGUI))
+                {
+                    field.SetValue(stats, Label(field.Name, stats.transform));
+                }
+            }
+            Set(stats, "StatusExperience", Obj("StatusExperience", stats.transform).AddComponent<Scrollbar>());
+
+            var exit = Template("ExitMenuSettings", "UnityUIExitMenuSettings", list);
+            foreach (var button in new[] { "Controls", "Audio", "Quit" })
+            {
+                Set(exit, button, Btn(button, exit.transform));
+            }
+        }
+
+        /// <summary>
+        /// A window content named name (with its UnityUIProperties) holding the script.
+        /// </summary>
+        private static Component Template(string name, string script, List<GameObject> templates)
+        {
+            var go = GameObject.MakePrefab(Obj(name));
+            go.AddComponent<RectTransform>();
+            Script(go, "UnityUIProperties");
+            templates.Add(go);
+            return Script(go, script);
+        }
+    
+        /// <summary>
+        /// The HUD's maps as the scene holds them (UnityUIGameInterface.Map and WorldMap): the
+        /// minimap (shown) with its zoom buttons, coordinates and markers, the world map (folded
+        /// away) with its layers, markers, the player's marker and ping and the admin's map info,
+        /// the fog of war over both, the map pings, and the marker arrows of the zergs and of the
+        /// events at the screen's edge. Sprites hold the map art: a blank fallback and the stand-in
+        /// server's map.
+        /// </summary>
+        public static void Maps(Component hud)
+        {
+            var gameInterface = hud as UnityUIGameInterface;
+            if (gameInterface == null || gameInterface.Map == null || gameInterface.WorldMap == null)
+            {
+                return;
+            }
+            var ui = hud.transform;
+            var global = gameInterface.Global;
+            var player = gameInterface.LocalPlayer;
+
+            var fogGo = Obj("FoW", ui);
+            var fog = Script(fogGo, "UnityUIFoW");
+            Set(fog, "Global", global);
+            Set(fog, "Player", player);
+
+            var minimap = gameInterface.Map;
+            var map = minimap.transform;
+            Set(fog, "FoWMinimapImage", Obj("FoWMinimap", map).AddComponent<RawImage>());
+            minimap.gameObject.AddComponent<Image>();
+            Set(minimap, "Global", global);
+            Set(minimap, "Player", player);
+            Set(minimap, "FogOfWar", fog);
+            Set(minimap, "zoneName", Label("ZoneName", ui));
+            var coordinates = Label("Coordinates", ui);
+            Set(Script(coordinates.gameObject, "UITranslateText"), "TranslationKey", "HUD.COORDINATES");
+            Set(minimap, "coordinates", coordinates);
+            Set(minimap, "ButtonZoomIn", Btn("ZoomIn", ui));
+            Set(minimap, "ButtonZoomOut", Btn("ZoomOut", ui));
+            var markerStatic = GameObject.MakePrefab(Obj("MarkerStatic"));
+            markerStatic.AddComponent<RectTransform>();
+            var staticScript = Script(markerStatic, "UnityUIMapMarkerStatic");
+            foreach (var image in new[] { "Icon", "Direction", "BlinkAnimation" })
+            {
+                Set(staticScript, image, Obj(image, markerStatic.transform).AddComponent<Image>());
+            }
+            Set(minimap, "MarkerStatic", markerStatic);
+            Set(minimap, "MarkerRespawn", Marker("MarkerRespawn"));
+            var dynamic = minimap.MarkerDynamic;
+            var dynamicScript = dynamic.GetComponent<UnityUIMapMarker>();
+            if (dynamicScript != null)
+            {
+                Set(dynamicScript, "Icon", Obj("Icon", dynamic.transform).AddComponent<Image>());
+                Set(dynamicScript, "Marker", new[]
+                {
+                    new UnityUIMapMarker.MarkerType { Name = "Self", Icon = "icon-minimap-player", Type = UnityUIDataCharacter.DataCharacterType.Self },
+                    new UnityUIMapMarker.MarkerType { Name = "Party", Icon = "icon-minimap-party", Type = UnityUIDataCharacter.DataCharacterType.Party },
+                    new UnityUIMapMarker.MarkerType { Name = "Clan", Icon = "icon-minimap-clan", Type = UnityUIDataCharacter.DataCharacterType.Clan },
+                    new UnityUIMapMarker.MarkerType { Name = "Mob", Icon = "icon-minimap-mob", Type = UnityUIDataCharacter.DataCharacterType.Mob },
+                });
+                Set(dynamicScript, "FallbackIcon", "icon-minimap-other");
+            }
+            minimap.gameObject.SetActive(true);
+
+            var worldMap = gameInterface.WorldMap;
+            var world = worldMap.transform;
+            Set(fog, "FoWWorldmapImage", Obj("FoWWorldmap", world).AddComponent<RawImage>());
+            Set(worldMap, "Global", global);
+            Set(worldMap, "Player", player);
+            Set(worldMap, "FogOfWar", fog);
+            var border = Obj("MapBorder", world).GetComponent<RectTransform>();
+            var container = Obj("MapContainer", border).GetComponent<RectTransform>();
+            Set(worldMap, "MapBorder", border);
+            Set(worldMap, "MapContainer", container);
+            foreach (var image in new[] { "MapImage", "BulkImage", "IngredientsImage", "PigmentsImage" })
+            {
+                Set(worldMap, image, Obj(image, container).AddComponent<Image>());
+            }
+            var markers = Obj("Markers", container).transform;
+            Set(worldMap, "MarkerContainer", markers);
+            var marker = GameObject.MakePrefab(Obj("WorldMapMarker"));
+            marker.AddComponent<RectTransform>();
+            var markerScript = Script(marker, "UnityUIWorldMapMarkerStatic");
+            Set(markerScript, "MarkerImage", Obj("Image", marker.transform).AddComponent<Image>());
+            Set(markerScript, "MarkerText", Obj("Text", marker.transform).AddComponent<Text>());
+            Set(markerScript, "BlinkAnimation", Obj("Blink", marker.transform).AddComponent<Image>());
+            Set(worldMap, "Marker", marker);
+            Set(worldMap, "MarkerPlayer", Marker("MarkerPlayer"));
+            Set(worldMap, "MarkerRespawn", Marker("MarkerRespawn"));
+            var ping = Marker("PlayerPing");
+            var pingScript = Script(ping, "UnityUIMarkerPing");
+            Set(pingScript, "ImageBlink", Obj("Blink", ping.transform).AddComponent<Image>());
+            Set(pingScript, "AnimationPing", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            Set(worldMap, "PlayerPing", ping);
+            Set(worldMap, "MapScrollbar", Obj("Scrollbar", world).AddComponent<Scrollbar>());
+            var info = Script(Obj("MapInfo", world), "UnityUIMapInfo");
+            Set(info, "WorldMap", worldMap);
+            Set(info, "Player", player);
+            Set(info, "MapContainer", container);
+            Set(info, "PlayerPosition", Obj("PlayerPosition", world).AddComponent<Text>());
+            Set(info, "CursorPosition", Obj("CursorPosition", world).AddComponent<Text>());
+
+            // a ping on the maps: a growing, fading image
+            var mapPing = Marker("Ping");
+            mapPing.AddComponent<Image>();
+            Set(Script(mapPing, "UnityUIPing"), "ScaleCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            Set(mapPing.GetComponent<UnityUIPing>(), "AlphaCurve", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
+            Set(hud, "PingMarker", mapPing);
+            var zergPing = Marker("ZergPing");
+            var zergPingScript = Script(zergPing, "UnityUIZergPing");
+            Set(zergPingScript, "Rect", zergPing.GetComponent<RectTransform>());
+            Set(zergPingScript, "Icon", Obj("Icon", zergPing.transform).GetComponent<RectTransform>());
+            Set(zergPingScript, "Canvas", zergPing.AddComponent<CanvasGroup>());
+            Set(zergPingScript, "FadeIn", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
+            Set(zergPingScript, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
+            Set(hud, "ZergPingMarker", zergPing);
+
+            // the arrows at the screen's edge toward the zergs and toward the events' markers
+            foreach (var provider in new[] { "Zerg", "Event" })
+            {
+                var arrows = Script(Obj(provider + "HUD", ui), "UnityUIMarkerHUD");
+                Set(arrows, "Player", player);
+                Set(arrows, "UseZergProvider", provider == "Zerg");
+                Set(arrows, "ValidMarkerImage", provider == "Zerg" ? null : "icon-map-event");
+                var arrow = Marker(provider + "Arrow");
+                var arrowScript = Script(arrow, "UnityUIZergMarker");
+                Set(arrowScript, "Arrow", arrow.AddComponent<Image>());
+                Set(arrowScript, "Icon", Obj("Icon", arrow.transform).AddComponent<Image>());
+                Set(arrowScript, "Canvas", arrow.AddComponent<CanvasGroup>());
+                Set(arrowScript, "ColorGradient", new Gradient());
+                Set(arrows, "MarkerPrefab", arrow);
+            }
+        }
+
+        /// <summary>
+        /// A blank prefab of a map's marker.
+        /// </summary>
+        private static GameObject Marker(string name)
+        {
+            var go = GameObject.MakePrefab(Obj(name));
+            go.AddComponent<RectTransform>();
+            return go;
+        }
+
+        /// <summary>
+        /// A blank square sprite of that name and size.
+        /// </summary>
+        private static Sprite Blank(string name, int size)
+        {
+            var sprite = Sprite.Create(new Texture2D(size, size), new Rect(0f, 0f, size, size), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
         }
     }
 }

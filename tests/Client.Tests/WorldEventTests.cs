@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using PrilaRia;
 using Server;
+using TalGame.Common.Api;
 using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
@@ -601,6 +603,88 @@ namespace Client.Tests
 
             Assert.True(RunUntil(() => messages.Contains("gameserver.disconnected"), 3));
             Assert.False(Session.Instance.AutomaticallyConnectIntoTheGame);
+        }
+    }
+
+    /// <summary>
+    /// J36 in the start's in-game scene (stubs/Player): the HUD's minimap and world map.
+    /// </summary>
+    [Collection("engine")]
+    public class WorldMapTests : IDisposable
+    {
+        private readonly GameServer server;
+        private readonly RestServer rest;
+
+        public WorldMapTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
+            rest.State.AddRegistrationKey("map-test");
+            var session = rest.State.Signup("mapper", "secret1", "map-test");
+            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Mapper" });
+            Player.Program.PointAt(rest.Prefix);
+            Player.Program.Boot();
+            RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+            foreach (var line in new[] { "key Space", "type Username mapper", "type Password secret1", "click Login", "click Play", "click Join" })
+            {
+                Player.Terminal.Lines.Enqueue(line);
+            }
+            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+        }
+
+        public void Dispose()
+        {
+            Player.Program.PointAt(null);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
+        }
+
+        private static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            RunUntil(() => false, 0.05);
+            Input.SetKey(key, false);
+            RunUntil(() => false, 0.05);
+        }
+
+        private static string[] Names(Transform markers, string prefix)
+        {
+            return markers.GetComponentsInChildren<Transform>(true).Select(it => it.name).Where(it => it.StartsWith(prefix)).OrderBy(it => it).ToArray();
+        }
+
+        [Fact]
+        public void J36_MarkersShowOnBothMapsAndTheAdminTeleportsByTheWorldMap()
+        {
+            var hud = UnityUIGameInterface.Instance;
+            var own = server.World.Bodies().Single();
+            Vec2 at = own.Position;
+            server.Events.CreateMarker(new MapMarker { Id = 1, Position = at + new Vec2(5f, 5f), Image = "icon-map-well" });
+            server.Events.CreateMarker(new MapMarker { Id = 2, Position = at + new Vec2(9f, 0f), Image = "icon-map-event" });
+            server.Events.DestroyMarker(1);
+            Assert.True(RunUntil(() => Names(hud.Map.MarkerArea, "minimap_marker_").Contains("minimap_marker_2")));
+            Assert.Equal(new[] { "minimap_marker_2", "minimap_marker_respawn" }, Names(hud.Map.MarkerArea, "minimap_marker_"));
+
+            Press(KeyCode.KeypadPlus);
+            Assert.Equal(10f, hud.Map.zoomDest);
+            Press(KeyCode.M);
+            var worldMap = hud.WorldMap;
+            Assert.True(worldMap.IsOpen());
+            Assert.Contains("worldmap_marker_2", Names(worldMap.MarkerContainer, "worldmap_marker_"));
+            Assert.DoesNotContain("worldmap_marker_1", Names(worldMap.MarkerContainer, "worldmap_marker_"));
+
+            // Shift+T over the world map sends "teleport x y" for the point under the cursor
+            var info = worldMap.GetComponentInChildren<UnityUIMapInfo>();
+            Input.SetMousePosition(info.MapContainer.TransformPoint(worldMap.Converter.MapPositionToLocalMapPos(new Vector2(at.X + 20f, at.Y + 10f))));
+            Input.SetKey(KeyCode.LeftShift, true);
+            Press(KeyCode.T);
+            Input.SetKey(KeyCode.LeftShift, false);
+            Assert.True(RunUntil(() => own.Position == at + new Vec2(20f, 10f)));
+            Assert.True(RunUntil(() => InGameUnits.UnityToInGame(LocalControlled.Instance.GetBodyState().transform.position) == own.Position));
         }
     }
 }
