@@ -2,9 +2,9 @@
 // not written to hold. The world gets the storm, the AFK watch in the tutorial, the opportunities
 // (with their manager), the leaderboard pages, the clan and party members' positions and the
 // session's stats, and the entity picker on the world cursor; the in-game interface gets the
-// server's popup with options, the window managers of the statistics, the character's stats and the
-// exit menu (with their templates), and the HUD's minimap, world map (with the admin's map info),
-// fog of war and marker arrows.
+// server's popup with options, the window managers of the statistics, the character's stats, the
+// opportunities and the exit menu (with their templates and the event schedule's), and the HUD's
+// minimap, world map (with the admin's map info), fog of war and marker arrows.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,6 +19,11 @@ namespace Player
             foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats", "DataServiceBodyUpdates" })
             {
                 Script(Obj(name), name);
+            }
+            var schedule = GameObject.Find("EventScheduleManager");
+            if (schedule != null)
+            {
+                Set(Set(schedule.GetComponent("EventScheduleManager"), "LangEventSchedule", "INGAME_UI.EVENT_SCHEDULE"), "LangHelp", "HELP.EVENT_SCHEDULE");
             }
             // the entity picker sits on the world cursor: CALL_TARGET calls what is under it
             var cursor = GameObject.Find("Cursor");
@@ -47,6 +52,7 @@ namespace Player
             }
 
             Set(Set(Script(Obj("ExitMenuWindowManager", canvas), "ExitMenuWindowManager"), "LangExitMenu", "INGAME_UI.EXIT_MENU"), "LangHelp", "HELP.EXIT_MENU");
+            Set(Set(Script(Obj("OpportunityWindowManager", canvas), "OpportunityWindowManager"), "LangOpportunities", "INGAME_UI.OPPORTUNITIES"), "LangHelp", "HELP.OPPORTUNITIES");
             Set(Set(Script(Obj("StatsWindowManager", canvas), "StatsWindowManager"), "LangStatus", "INGAME_UI.STATUS"), "LangHelp", "HELP.STATUS");
             var statistics = Script(Obj("StatisticsWindowManager", canvas), "StatisticsWindowManager");
             Set(statistics, "LangStatistics", "INGAME_UI.STATISTICS");
@@ -59,8 +65,8 @@ namespace Player
         }
 
         /// <summary>
-        /// Adds the window contents of the statistics, the character's stats and the exit menu to
-        /// UnityUITemplates, and the map art to UnityUISprites: a blank fallback and the stand-in
+        /// Adds the window contents of the statistics, the character's stats, the event schedule,
+        /// the opportunities and the exit menu to UnityUITemplates, and the map art to UnityUISprites: a blank fallback and the stand-in
         /// server's map (each when it is in the build).
         /// </summary>
         public static void Menu(Component templates, Component sprites)
@@ -103,6 +109,37 @@ namespace Player
                 }
             }
             Set(stats, "StatusExperience", Obj("StatusExperience", stats.transform).AddComponent<Scrollbar>());
+
+            // the event schedule: a row per event (icon, time, texts) or per day
+            var eventRow = GameObject.MakePrefab(Obj("EventRow"));
+            eventRow.AddComponent<RectTransform>();
+            var eventEntry = Script(eventRow, "UnityUIEventScheduleEntry");
+            Set(eventEntry, "Icon", Obj("Icon", eventRow.transform).AddComponent<Image>());
+            foreach (var field in new[] { "Time", "TextLong", "TextShort", "PositionText" })
+            {
+                Set(eventEntry, field, Label(field, eventRow.transform));
+            }
+            Set(eventEntry, "DefaultColor", Color.white);
+            Set(eventEntry, "Backgrounds", new[] { eventRow.AddComponent<Image>() });
+            var schedule = Template("EventSchedule", "UnityUIEventSchedule", list);
+            var events = Script(Obj("List", schedule.transform), "UnityUIEventScheduleList");
+            Set(events, "ContentRect", Obj("Content", events.transform).GetComponent<RectTransform>());
+            Set(events, "ContentTemplate", eventRow);
+            Set(schedule, "EventList", events);
+
+            // the opportunities: tracked, other and completed, each entry with its (un)track button
+            var opportunity = Template("Opportunity", "UnityUIOpportunity", list);
+            foreach (var part in new[] { "Tracked", "Other", "Completed" })
+            {
+                Set(opportunity, "EntryContainer" + part, Obj(part, opportunity.transform).transform);
+                var entry = GameObject.MakePrefab(Obj("Opportunity" + part));
+                entry.AddComponent<RectTransform>();
+                var entryScript = Script(entry, "UnityUIOpportunityEntryHUD");
+                Set(entryScript, "Status", Obj("Status", entry.transform).AddComponent<Image>());
+                Set(entryScript, "Description", Label("Description", entry.transform));
+                Btn("Track", entry.transform);
+                Set(opportunity, "Entry" + part + "Template", entry);
+            }
 
             var exit = Template("ExitMenuSettings", "UnityUIExitMenuSettings", list);
             foreach (var button in new[] { "Controls", "Audio", "Quit" })
@@ -216,7 +253,12 @@ namespace Player
             Set(pingScript, "AnimationPing", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
             Set(worldMap, "PlayerPing", ping);
             Set(worldMap, "MapScrollbar", Obj("Scrollbar", world).AddComponent<Scrollbar>());
-            var info = Script(Obj("MapInfo", world), "UnityUIMapInfo");
+            // the positions and the admin's teleport: shown in development builds and to admin
+            // characters
+            var infoGo = Obj("MapInfo", world);
+            var shown = Script(infoGo, "ActiveInVersion");
+            Set(Set(shown, "InDev", true), "InAdminCharacter", true);
+            var info = Script(infoGo, "UnityUIMapInfo");
             Set(info, "WorldMap", worldMap);
             Set(info, "Player", player);
             Set(info, "MapContainer", container);
