@@ -1,10 +1,11 @@
 // Part of the start (stubs/Player): the scene objects of the world's events, which the scenes are
 // not written to hold. The world gets the storm, the AFK watch in the tutorial, the opportunities
 // (with their manager), the leaderboard pages, the clan and party members' positions and the
-// session's stats, and the entity picker on the world cursor; the in-game interface gets the
-// server's popup with options, the window managers of the statistics, the character's stats, the
-// opportunities and the exit menu (with their templates and the event schedule's), and the HUD's
-// minimap, world map (with the admin's map info), fog of war and marker arrows.
+// session's stats, the body updates the stats window reads and the event schedule's texts; the
+// in-game interface gets the server's popup with options, the window managers of the statistics,
+// the character's stats, the opportunities and the exit menu (with their templates and the event
+// schedule's), and the HUD's minimap, world map (with the admin's map info), fog of war and marker
+// arrows.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,13 +25,6 @@ namespace Player
             if (schedule != null)
             {
                 Set(Set(schedule.GetComponent("EventScheduleManager"), "LangEventSchedule", "INGAME_UI.EVENT_SCHEDULE"), "LangHelp", "HELP.EVENT_SCHEDULE");
-            }
-            // the entity picker sits on the world cursor: CALL_TARGET calls what is under it
-            var cursor = GameObject.Find("Cursor");
-            var picker = GameObject.Find("RaycastToEntity");
-            if (cursor != null && picker != null && picker.transform.parent == null)
-            {
-                picker.transform.SetParent(cursor.transform, false);
             }
         }
 
