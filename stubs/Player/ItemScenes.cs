@@ -33,8 +33,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The entity picking that moves with the local player: the nearest entity in reach, used
-        /// with USE, marked and shown by the cursor of its interaction.
+        /// The entity picking (the world's camera rig then moves it onto the world cursor): the
+        /// nearest entity in reach, used with USE, marked and shown by the cursor of its interaction.
         /// </summary>
         public static void World(Transform localPlayer)
         {
