@@ -312,8 +312,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The window contents of party, clan and respect and the HUD's default info text, as
-        /// templates of UnityUITemplates.
+        /// The window contents of party, clan, respect and the clan's valley and the HUD's default
+        /// info text, as templates of UnityUITemplates.
         /// </summary>
         public static List<GameObject> SocialTemplates()
         {
@@ -390,6 +390,34 @@ namespace Player
             Set(donation, "TextWait", "INGAME_UI.RESPECT_WAIT");
             var given = Row("RespectGivenEntry", "UnityUIRespectListItem");
             Set(donation, "ContainerRespect", Table(donation.transform, "UnityUIRespectDonationList", given));
+
+            // the clan's valley: the donation with its groups, and who may enter
+            var clanDonation = Template("RespectClanDonation", "UnityUIRespectClanDonation", templates);
+            OnClick(Part<Button>(clanDonation, "ButtonDonate"), clanDonation, "Donate");
+            Set(clanDonation, "LangDonationWorth", "Worth {0} respect ({1}%)");
+            Set(clanDonation, "LangDonationGain", "{0} respect in {1} s ({2}%)");
+            Table(clanDonation.transform, "UnityUIRespectClanDonationList", Row("DonationGroup", "UnityUIRespectClanDonationEntry"));
+            var access = Template("AccessRights", "UnityUIAccessRights", templates);
+            var accessEntry = Row("AccessEntry", "UnityUIItem");
+            Script(accessEntry.gameObject, "UnityUIContextable");
+            Parts(Script(accessEntry.gameObject, "UnityUIAccessRightsItem"), accessEntry.transform);
+            foreach (var kind in new[] { "Allow", "Deny" })
+            {
+                var listGo = Obj(kind + "List", access.transform);
+                var list = Set(Script(listGo, "UnityUIItemList"), "ItemTemplate", accessEntry.gameObject);
+                Set(list, "PanelContent", Obj("Items", listGo.transform));
+                Set(Script(listGo, "UnityUIItemListWhereType"), "WhereAnyOfType", new List<string> { "access-" + kind.ToLowerInvariant() });
+                Set(access, kind + "List", list);
+            }
+            var commands = Part<GameObject>(access, "CommandPanel").transform;
+            foreach (var command in new[] { "AllowName", "DenyName", "AllowAll" })
+            {
+                var commandGo = Obj(command, commands);
+                var script = Set(Script(commandGo, "UnityUIAccessRightsCommand"), "Input", Obj("Input", commandGo.transform).AddComponent<InputField>());
+                Set(script, "AccessAllow", command != "DenyName");
+                Set(script, "AccessAll", command == "AllowAll");
+                OnClick(Btn("Execute", commandGo.transform), script, "OnExecute");
+            }
             return templates;
         }
 

@@ -406,4 +406,103 @@ namespace Client.Tests
             Assert.Equal(new[] { true, false }, clan.ClanMemberList.ListReadOnly.get.OrderBy(it => it.Name != "Dummy").Select(it => it.HasKick));
         }
     }
+
+    /// <summary>
+    /// The clan's valley (JOBS.md J32, J34, J35): stubs/Player's scenes started as a user does,
+    /// driven through the player's console lines. Smith founds a clan; the judgement key (G) opens
+    /// its valley: the clan donation, with the rounds and the access rights as tabs.
+    /// </summary>
+    [Collection("engine")]
+    public class ValleyTests : IDisposable
+    {
+        private readonly GameServer server;
+        private readonly RestServer rest;
+        private UnityUIRespectClanDonation valley;
+
+        public ValleyTests()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory().FullName;
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
+            rest.State.AddRegistrationKey("valley-test");
+            var session = rest.State.Signup("smith", "secret1", "valley-test");
+            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Smith" });
+            Player.Program.PointAt(rest.Prefix);
+            Player.Program.Boot();
+            RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+            Say("key Space", "type Username smith", "type Password secret1", "click Login", "click Play", "click Join");
+            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+            Assert.Null(server.Social.ClanCreate(server, "Smith", "Wolves"));
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId != 0));
+            Say("key G");
+            Assert.True(RunUntil(() => (valley = UnityEngine.Object.FindObjectOfType<UnityUIRespectClanDonation>()) != null && valley.ButtonDonate.interactable));
+        }
+
+        public void Dispose()
+        {
+            Player.Program.PointAt(null);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
+        }
+
+        private static void Say(params string[] said)
+        {
+            foreach (var line in said)
+            {
+                Player.Terminal.Lines.Enqueue(line);
+            }
+        }
+
+        [Fact]
+        public void J35_TheJudgementKeyOpensTheClansValleyWithItsRounds()
+        {
+            Assert.True(UnityUIGameInterface.Instance.IsJudgementOpen());
+            Assert.Equal("Wolves", valley.GetComponentInParent<UnityUIWindow>().Title.text);
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityUITab>(), it => it.Label.text == "INGAME_UI.CLAN_DEFENSE_HISTORY");
+        }
+
+        [Fact]
+        public void J34_GoodsPutIntoTheValleyAreDonatedForTheirWorthToTheClan()
+        {
+            int inventory = LocalControlled.Instance.GetBody().InventoryContainerId;
+            var wood = server.World.Items.Find(inventory).List.Single(it => it.DefinitionId == ItemContainers.WoodId);
+            DataServiceMoveItem.Instance.MoveItem(wood.Id, inventory, valley.ItemContainerId);
+            // five wood, of the resources (base value 2): worth 10
+            Assert.True(RunUntil(() => valley.TextInfo.text == "Worth 10 respect (100%)"), valley.TextInfo.text);
+            valley.ButtonDonate.onClick.Invoke();
+            Assert.True(RunUntil(() => valley.TextInfo.text == "Worth 0 respect (100%)"), valley.TextInfo.text);
+            Assert.DoesNotContain(valley.Items, it => it.Id == wood.Id);
+            var rows = UnityEngine.Object.FindObjectOfType<UnityUIRespectClanDonationList>().List.get;
+            Assert.Equal(5f, rows.Single(it => it.Name == "resources").AlreadyDonated);
+        }
+
+        [Fact]
+        public void J32_TheLeaderLetsAPlayerInButNotAnUnknownName()
+        {
+            long uniqueId;
+            server.World.SpawnPlayer("Dummy", out uniqueId);
+            UnityEngine.Object.FindObjectsOfType<UnityUITab>().Single(it => it.Label.text == "INGAME_UI.ACCESS_RIGHTS").CheckButton.isOn = true;
+            UnityUIAccessRights access = null;
+            Assert.True(RunUntil(() => (access = UnityEngine.Object.FindObjectOfType<UnityUIAccessRights>()) != null && access.CommandPanel.activeSelf));
+            var popups = new List<string>();
+            UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
+            // the commands start with the panel shown
+            PlayerLoop.Step(0.02f);
+            var deny = access.CommandPanel.transform.Find("DenyName").GetComponent<UnityUIAccessRightsCommand>();
+            var allow = access.CommandPanel.transform.Find("AllowName").GetComponent<UnityUIAccessRightsCommand>();
+            // the mistake: a name of nobody
+            deny.Input.text = "Nobody";
+            deny.OnExecute();
+            Assert.True(RunUntil(() => popups.Count == 1));
+            allow.Input.text = "Dummy";
+            allow.OnExecute();
+            Assert.True(RunUntil(() => access.AllowList.Items.Count() == 1));
+            Assert.Equal("Dummy", access.AllowList.Items.Single().NameCreator);
+            Assert.Empty(access.DenyList.Items);
+        }
+    }
 }

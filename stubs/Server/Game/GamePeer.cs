@@ -249,6 +249,7 @@ namespace Server
                 case OperationCode.RespectQueryCharacterHistoryGiven:
                 case OperationCode.RespectQueryCharacterHistoryReceived:
                 case OperationCode.RespectQueryClanHistoryReceived:
+                case OperationCode.GetEntityByGlobalName:
                     {
                         Dictionary<byte, object> socialAnswer = null;
                         string socialRefusal = IsInGame ? server.Social.OnOperation(server, this, op, request, out socialAnswer) : "not in the world";

@@ -96,7 +96,7 @@ namespace Server
             public int DestinationItemId;
         }
 
-        private readonly object sync = new object();
+        internal readonly object sync = new object();
         private readonly Dictionary<int, Container> containers = new Dictionary<int, Container>();
         private readonly Dictionary<int, Usable> usables = new Dictionary<int, Usable>();
         private readonly Dictionary<int, Vec2> entered = new Dictionary<int, Vec2>();
@@ -244,7 +244,7 @@ namespace Server
             }
         }
 
-        private Container NewContainer(int ownerId, int entityId, ItemContainerType type, string title, float maxWeight, params Item[] items)
+        internal Container NewContainer(int ownerId, int entityId, ItemContainerType type, string title, float maxWeight, params Item[] items)
         {
             var container = new Container
             {
@@ -263,7 +263,7 @@ namespace Server
             usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = body.Position + offset, Radius = 0.5f }, PlacedFor = body.Id, Interaction = interaction, Container = container };
         }
 
-        private Item NewItem(int definitionId, int stacks)
+        internal Item NewItem(int definitionId, int stacks)
         {
             return new Item { Id = nextItemId++, DefinitionId = definitionId, Stacks = stacks };
         }
@@ -315,7 +315,7 @@ namespace Server
 
         /// <summary>
         /// Serves the operations sent without an answer: use entity, interaction info, entity
-        /// command and item command.
+        /// command and item command (the clans' valley entity and container are Social's).
         /// </summary>
         public static void OnCommand(GameServer server, GamePeer peer, OperationCode op, Dictionary<byte, object> request)
         {
@@ -333,13 +333,13 @@ namespace Server
                     });
                     break;
                 case OperationCode.UseEntity:
-                    items.Use(peer, target);
+                    if (!server.Social.Use(server, peer, target)) items.Use(peer, target);
                     break;
                 case OperationCode.EntityCommand:
                     items.EntityCommand(server, peer, target, command as string);
                     break;
                 case OperationCode.ItemCommand:
-                    items.ItemCommand(peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
+                    if (!server.Social.ItemCommand(server, peer, request)) items.ItemCommand(peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
                     break;
             }
         }
@@ -409,7 +409,7 @@ namespace Server
             }
         }
 
-        private void SendOpen(GamePeer peer, Container container)
+        internal void SendOpen(GamePeer peer, Container container)
         {
             byte[] snapshot;
             lock (sync)
@@ -759,17 +759,17 @@ namespace Server
             return null;
         }
 
-        private void SendAdded(Container container, Item item)
+        internal void SendAdded(Container container, Item item)
         {
             Send(container, EventCode.AddItemToItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(item) }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
         }
 
-        private void SendUpdated(Container container, Item item)
+        internal void SendUpdated(Container container, Item item)
         {
             Send(container, EventCode.UpdateItem, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(item) }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
         }
 
-        private void SendRemoved(Container container, int itemId)
+        internal void SendRemoved(Container container, int itemId)
         {
             Send(container, EventCode.RemoveItemFromItemContainer, new Dictionary<byte, object> { { (byte)ParameterKey.ItemId, itemId }, { (byte)ParameterKey.ItemContainerId, container.Snapshot.Id } });
         }

@@ -194,6 +194,14 @@ namespace Server
                         clan = ClanOf(self);
                         answer = Payload(clan != null ? Page(clan.RespectReceived, request) : new List<RespectHistoryEntry>());
                         return null;
+                    case OperationCode.GetEntityByGlobalName:
+                        int entityId;
+                        if (!GlobalEntities.TryGetValue(Get<string>(request, ParameterKey.Name, ""), out entityId))
+                        {
+                            return "no entity of that name";
+                        }
+                        answer = Payload(entityId);
+                        return null;
                     default:
                         return "operation " + op + " is not social";
                 }

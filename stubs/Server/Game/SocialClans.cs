@@ -18,7 +18,8 @@ namespace Server
 
         /// <summary>
         /// The rights a member has: the leader all, a manager those of a recruiter and to appoint
-        /// recruiters, a recruiter to invite and to take members in (and out).
+        /// recruiters, a recruiter (the Invite role) to invite, to take members in (and out) and
+        /// to change who may enter the clan's valley.
         /// </summary>
         private static List<Clan.ClanRight> RightsOf(ClanState clan, long uniqueId)
         {
@@ -29,6 +30,7 @@ namespace Server
             {
                 rights.Add(Clan.ClanRight.Can_Invite_Members);
                 rights.Add(Clan.ClanRight.Accept_Member_Requests);
+                rights.Add(Clan.ClanRight.Invite);
             }
             if (isManager)
             {

@@ -240,7 +240,7 @@ namespace Server
                     FarseerStaticCollisionMaxResolveSteps = 8,
                 },
                 SkillDefinitions = new SkillDefinitions { Definitions = SkillCasts.Definitions() },
-                ItemDefinitions = new ItemDefinitions { Definitions = ItemContainers.Definitions() },
+                ItemDefinitions = new ItemDefinitions { Definitions = ItemContainers.Definitions().Concat(Social.Definitions()).ToArray() },
                 ItemRecipes = new ItemRecipes { Recipes = ItemContainers.Recipes() },
                 EmptyCharacterStats = ItemContainers.EmptyStats(),
             };
