@@ -361,18 +361,16 @@ namespace Client.Tests
             RunUntil(() => false, 0.3);
             Assert.Empty(history.ContainerRespect.ListReadOnly.get);
 
-            // a clan founded eight days ago was judged once, a day ago
+            // a clan founded two weeks less ten minutes ago was judged once, a week ago
             Assert.Null(server.Social.ClanCreate(server, "Alice", "Wolves"));
-            server.Social.Backdate(1, 8 * 24 * 3600);
+            server.Social.Backdate(1, 2 * Social.JudgementIntervalSeconds - 602);
             history.RefreshAll();
             Assert.True(RunUntil(() => history.ContainerRespect.ListReadOnly.get.Count == 1));
             var row = history.ContainerRespect.ContentRect.GetComponentInChildren<UnityUIClanDefenseListItem>();
             Assert.Equal("INGAME_UI.ATTACK #1", row.Phase.text);
             Assert.Equal("1.", row.Rank.text);
 
-            // the reminder ten minutes before the next round, with the valley not defended
-            server.Events.SetDataStoreValue("clan", "judgement.next_judgement_game_timestamp", new TalGameCommon.Data.Scripting.Value { Type = TalGameCommon.Data.Scripting.Value.ValueType.Float, FloatValue = (float)game.GameTimeLocalExtrapolated + 602f });
-            server.Events.SetDataStoreValue("clan", "judgement.valley_is_safe", TalGameCommon.Data.Scripting.Value.Boolean(false));
+            // the reminder ten minutes before the next round, with nothing donated this round
             UnityEngine.Object.FindObjectOfType<JudgementNotifications>().SendMessage("Request");
             Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("10 minutes until the Jailors attack. Appropriate defenses have not yet been donated!"), 6), chat.ConsoleTextUI.text);
         }

@@ -277,7 +277,7 @@ namespace Server
                     server.Events.OnClientCalling(body, request);
                     break;
                 case OperationCode.DataStoreGet:
-                    var storeValue = server.Events.DataStoreGet(request);
+                    var storeValue = (IsInGame ? server.Social.DataStoreGet(server, this, request) : null) ?? server.Events.DataStoreGet(request);
                     Respond(code, request, storeValue != null ? (short)0 : ReturnRefused, storeValue != null ? null : "no such value", storeValue != null ? new Dictionary<byte, object> { { KeyPayload, Data.Serialize(storeValue) } } : null);
                     break;
                 case OperationCode.PopupAnswer:

@@ -7,7 +7,8 @@
 // with the access entries (who may enter the valley). Goods the members put into it are donated with
 // the donate command: they go, the groups count them, and the clan receives the respect points
 // (which the judgement rounds rank the clans by). The access commands add entries by the name of a
-// player or clan, or everyone; only members with the Invite role change them.
+// player or clan, or everyone; only members with the Invite role change them. The data store's
+// "clan" values are read from the player's clan.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,7 @@ using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Clan;
 using TalGameCommon.Data.Item;
+using TalGameCommon.Data.Scripting;
 
 namespace Server
 {
@@ -143,6 +145,39 @@ namespace Server
                 valleys[clan.Id] = valley;
             }
             return valley;
+        }
+
+        /// <summary>
+        /// The data store's "clan" values for the player's clan: its name, the game time of its
+        /// next judgement round and whether its valley is safe (it received respect in this
+        /// round); null for other values and players without a clan.
+        /// </summary>
+        public Value DataStoreGet(GameServer server, GamePeer peer, Dictionary<byte, object> request)
+        {
+            if (Get<string>(request, ParameterKey.DataStoreRequest, "") != "clan")
+            {
+                return null;
+            }
+            lock (sync)
+            {
+                var clan = ClanOf(peer.Character.Name);
+                if (clan == null)
+                {
+                    return null;
+                }
+                int now = Now();
+                int next = JudgementHistory(clan)[0].UnixTimestamp;
+                switch (Get<string>(request, ParameterKey.Name, ""))
+                {
+                    case "name":
+                        return new Value { Type = Value.ValueType.String, StringValue = clan.Name };
+                    case "judgement.next_judgement_game_timestamp":
+                        return new Value { Type = Value.ValueType.Float, FloatValue = server.World.GameTime + (next - now) };
+                    case "judgement.valley_is_safe":
+                        return Value.Boolean(RespectBetween(clan, next - JudgementIntervalSeconds, now + 1) > 0);
+                }
+                return null;
+            }
         }
 
         /// <summary>
