@@ -483,13 +483,13 @@ namespace Client.Tests
         {
             long uniqueId;
             server.World.SpawnPlayer("Dummy", out uniqueId);
-            UnityEngine.Object.FindObjectsOfType<UnityUITab>().Single(it => it.Label.text == "INGAME_UI.ACCESS_RIGHTS").CheckButton.isOn = true;
+            UnityEngine.Object.FindObjectsOfType<UnityUITab>().Single(it => it.Label.text == "INGAME_UI.ACCESS_RIGHTS").SetChecked(true);
             UnityUIAccessRights access = null;
             Assert.True(RunUntil(() => (access = UnityEngine.Object.FindObjectOfType<UnityUIAccessRights>()) != null && access.CommandPanel.activeSelf));
             var popups = new List<string>();
             UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
             // the commands start with the panel shown
-            PlayerLoop.Step(0.02f);
+            RunUntil(() => false, 0.2);
             var deny = access.CommandPanel.transform.Find("DenyName").GetComponent<UnityUIAccessRightsCommand>();
             var allow = access.CommandPanel.transform.Find("AllowName").GetComponent<UnityUIAccessRightsCommand>();
             // the mistake: a name of nobody
