@@ -276,7 +276,7 @@ namespace Server
                 {
                     return "the item is not there";
                 }
-                if (command == "remove" && item.DefinitionId >= AllowEveryoneId)
+                if (command == "remove" && item.DefinitionId >= AllowEveryoneId && item.DefinitionId <= DenyCharacterId)
                 {
                     valley.List.Remove(item);
                 }
