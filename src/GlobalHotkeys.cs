@@ -16,10 +16,11 @@ public class GlobalHotkeys : UKUnitySingletonManuallyCreated<GlobalHotkeys>
 {
     void Start(){
         if(DevTools.Instance != null){
+            GameObject ui = null;
             DevTools.Instance.RegisterToggle("show ui", true, gameObject, (bool v)=>{
-                // Find returns null if no object named UnityUI is active, so this throws once the
-                // UI is hidden and searched for again.
-                GameObject.Find("UnityUI").SetActive(v);
+                // Find skips inactive objects: the UI found when hiding it is kept to show it again.
+                if(ui == null) ui = GameObject.Find("UnityUI");
+                ui.SetActive(v);
             });
             DevTools.Instance.RegisterToggle("y flip", false, gameObject, (bool v)=>{
                 var fow = FindObjectOfType<FOWEffect>();

@@ -173,8 +173,12 @@ namespace Client.Tests
             Assert.Null(GameObject.Find("StatsText"));
             // "show ui" off hides the in-game interface's root
             var ui = GameObject.Find("UnityUI");
-            GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>().Single(it => it.text == "show ui").GetComponentInParent<Toggle>().isOn = false;
+            var showUi = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>().Single(it => it.text == "show ui").GetComponentInParent<Toggle>();
+            showUi.isOn = false;
             Assert.False(ui.activeSelf);
+            // and on again shows it (the hidden root is no longer found by name)
+            showUi.isOn = true;
+            Assert.True(ui.activeSelf);
         }
 
         /// <summary>
