@@ -41,19 +41,7 @@ namespace Client.Tests
             account = Sessions.Open("account-" + Guid.NewGuid().ToString("N"), "alice");
             character = Sessions.AddCharacter(account.AccountId, "Alice");
 
-            root = new GameObject("Bootstrap");
-            root.AddComponent<ClientConfig>().ServerListUrl = rest.Prefix + "servers";
-            root.AddComponent<DataServicePing>();
-            root.AddComponent<DataServiceServers>();
-            root.AddComponent<GameListener>();
-            game = root.AddComponent<Game>();
-            root.AddComponent<Session>();
-            root.AddComponent<NewSession>();
-            root.AddComponent<InvokeManager>();
-            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
-            root.AddComponent<GlobalBalancing>();
-            root.AddComponent<Items>();
-            root.AddComponent<Skills>();
+            root = Bootstrap(rest, out game);
             UKMessenger.AddListener<GameState>("state.enter", root, it => states.Add(it));
             foreach (var key in new[] { "gameserver.connected", "gameserver.char_selected", "gameserver.loading_done", "gameserver.disconnected" })
             {
@@ -96,6 +84,28 @@ namespace Client.Tests
         /// Runs frames until condition holds, each as long as the real time it took, since the
         /// client mixes game time (WaitForSeconds) and real time (the peer's service rate).
         /// </summary>
+        /// <summary>
+        /// The first scene's services that reach the game server through the REST stand-in's
+        /// server list, as the bootstrap scene holds them (without loading the map).
+        /// </summary>
+        internal static GameObject Bootstrap(RestServer rest, out Game game)
+        {
+            var root = new GameObject("Bootstrap");
+            root.AddComponent<ClientConfig>().ServerListUrl = rest.Prefix + "servers";
+            root.AddComponent<DataServicePing>();
+            root.AddComponent<DataServiceServers>();
+            root.AddComponent<GameListener>();
+            game = root.AddComponent<Game>();
+            root.AddComponent<Session>();
+            root.AddComponent<NewSession>();
+            root.AddComponent<InvokeManager>();
+            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
+            root.AddComponent<GlobalBalancing>();
+            root.AddComponent<Items>();
+            root.AddComponent<Skills>();
+            return root;
+        }
+
         internal static bool RunUntil(Func<bool> condition, double seconds = 10)
         {
             var clock = Stopwatch.StartNew();

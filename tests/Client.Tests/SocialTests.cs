@@ -39,19 +39,7 @@ namespace Client.Tests
             long uniqueId;
             server.World.SpawnPlayer("Dummy", out uniqueId);
 
-            var root = new GameObject("Bootstrap");
-            root.AddComponent<ClientConfig>().ServerListUrl = rest.Prefix + "servers";
-            root.AddComponent<DataServicePing>();
-            root.AddComponent<DataServiceServers>();
-            root.AddComponent<GameListener>();
-            game = root.AddComponent<Game>();
-            root.AddComponent<Session>();
-            root.AddComponent<NewSession>();
-            root.AddComponent<InvokeManager>();
-            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
-            root.AddComponent<GlobalBalancing>();
-            root.AddComponent<Items>();
-            root.AddComponent<Skills>();
+            var root = Bootstrap(rest, out game);
             root.AddComponent<DataServiceClans>();
             root.AddComponent<DataServiceDataStore>();
             InGameTests.BuildWorld();

@@ -49,21 +49,8 @@ namespace Client.Tests
             long uniqueId;
             dummy = server.World.SpawnPlayer("Dummy", out uniqueId);
 
-            root = new GameObject("Bootstrap");
-            var config = root.AddComponent<ClientConfig>();
-            config.ServerListUrl = rest.Prefix + "servers";
-            config.UrlApiLeaderboard = rest.Prefix + "leaderboard";
-            root.AddComponent<DataServicePing>();
-            root.AddComponent<DataServiceServers>();
-            root.AddComponent<GameListener>();
-            game = root.AddComponent<Game>();
-            root.AddComponent<Session>();
-            root.AddComponent<NewSession>();
-            root.AddComponent<InvokeManager>();
-            root.AddComponent<Loader>().DontLoadAndSpawnMap = true;
-            root.AddComponent<GlobalBalancing>();
-            root.AddComponent<Items>();
-            root.AddComponent<Skills>();
+            root = Bootstrap(rest, out game);
+            root.GetComponent<ClientConfig>().UrlApiLeaderboard = rest.Prefix + "leaderboard";
             cursor = BuildWorld();
             foreach (var key in new[] { "popup.show", "audio.play_music", "ev.system_msg" })
             {
