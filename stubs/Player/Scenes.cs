@@ -306,6 +306,8 @@ namespace Player
             {
                 spawner.enabled = false;
             }
+            // the terrain loader each zone with a terrain asset copies (the terrain art is blank)
+            Set(spawner, "PrefabTerrainLoader", Script(GameObject.MakePrefab(Obj("TerrainLoader")), "TerrainLoader"));
             Obj("FOWSystem").AddComponent<FOWSystem>();
             // the control of the player's body, with the LocalControlled and InputReader it requires
             // on the same object, the markers of its server and local positions and the world

@@ -1,6 +1,3 @@
-// Pending: compiles once src/MapSpawner.cs and src/MapCurrent.cs are in the build (they wait for Loader and
-// LocalControlled, which wait for Game); then rename to MapSpawnTests.cs. Passed on a scratch copy with
-// placeholders for Loader (ProgressSub), LocalControlled and GameEventManager (NotifyEvent).
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

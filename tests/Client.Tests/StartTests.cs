@@ -72,6 +72,10 @@ namespace Client.Tests
                     int own = LocalControlledManager.Instance.GetMainControlledEntityId();
                     Assert.NotNull(BodyManager.Instance.FindByEntityId(own));
                     Assert.Contains(game.World.Bodies(), it => it.Id == own);
+                    // each zone with a terrain asset got its copy of the scene's terrain loader
+                    var zones = UnityEngine.Object.FindObjectsOfType<MapZone>();
+                    Assert.NotEmpty(zones);
+                    Assert.All(zones, it => Assert.Equal("terrain_default", it.TerrainLoader.AssetName));
 
                     // holding D walks the body on the server too
                     float startX = game.World.Bodies().Single(it => it.Id == own).Position.X;
