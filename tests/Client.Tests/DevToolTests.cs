@@ -55,11 +55,7 @@ namespace Client.Tests
         /// </summary>
         private Body EnterGame()
         {
-            var session = rest.State.Signup("tester", "secret1", Key);
-            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Hero" });
-            Player.Program.Boot();
-            Enter("key Space", "type Username tester", "type Password secret1", "click Login", "click Play", "click Join");
-            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null));
+            StartTests.BootAndJoin(rest, "tester", "Hero");
             return game.World.Bodies().Single(it => it.Name == "Hero");
         }
 

@@ -36,14 +36,7 @@ namespace Client.Tests
             Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             server = GameServer.Start(0);
             rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
-            rest.State.AddRegistrationKey("item-test");
-            var session = rest.State.Signup("smith", "secret1", "item-test");
-            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Smith" });
-            Player.Program.PointAt(rest.Prefix);
-            Player.Program.Boot();
-            RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
-            Say("key Space", "type Username smith", "type Password secret1", "click Login", "click Play", "click Join");
-            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+            StartTests.BootAndJoin(rest, "smith", "Smith");
             own = server.World.Bodies().Single();
         }
 

@@ -33,6 +33,26 @@ namespace Client.Tests
         }
 
         /// <summary>
+        /// Boots the start against the REST stand-in and joins the game as a user does (login, Play,
+        /// Join), with a new account holding one character; the account signs up with a
+        /// registration key of the test's own.
+        /// </summary>
+        internal static void BootAndJoin(RestServer rest, string account, string character)
+        {
+            rest.State.AddRegistrationKey(account + "-key");
+            var session = rest.State.Signup(account, "secret1", account + "-key");
+            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = character });
+            Player.Program.PointAt(rest.Prefix);
+            Player.Program.Boot();
+            GameServerTests.RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+            foreach (var line in new[] { "key Space", "type Username " + account, "type Password secret1", "click Login", "click Play", "click Join" })
+            {
+                Player.Terminal.Lines.Enqueue(line);
+            }
+            Assert.True(GameServerTests.RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+        }
+
+        /// <summary>
         /// Bootstrap loads the menu scene and drops its splash, the settings point the client at the
         /// stand-in, and a user's login, the character's Play and the server's Join lead through
         /// loading into the game, where the player's body spawns under its control.

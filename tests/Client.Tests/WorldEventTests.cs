@@ -609,17 +609,7 @@ namespace Client.Tests
             Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             server = GameServer.Start(0);
             rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
-            rest.State.AddRegistrationKey("map-test");
-            var session = rest.State.Signup("mapper", "secret1", "map-test");
-            rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = "Mapper" });
-            Player.Program.PointAt(rest.Prefix);
-            Player.Program.Boot();
-            RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
-            foreach (var line in new[] { "key Space", "type Username mapper", "type Password secret1", "click Login", "click Play", "click Join" })
-            {
-                Player.Terminal.Lines.Enqueue(line);
-            }
-            Assert.True(RunUntil(() => LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled, 30));
+            StartTests.BootAndJoin(rest, "mapper", "Mapper");
         }
 
         public void Dispose()
