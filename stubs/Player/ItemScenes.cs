@@ -77,7 +77,7 @@ namespace Player
 
         /// <summary>
         /// The window manager's canvas, the local player's windows (inventory, equipment), the
-        /// body's Unstuck button, the context menu of items, the progress of item moves and the
+        /// body's Unstuck button, the pointer's context menu, drag icon and tooltip, the progress of item moves and the
         /// text popup the crafting window's rename asks with.
         /// </summary>
         public static void IngameUI(Transform canvas)
@@ -102,7 +102,13 @@ namespace Player
             Set(command, "AdditionalConfirmPopupYes", "INGAME_UI.YES");
             Set(command, "AdditionalConfirmPopupNo", "INGAME_UI.NO");
             OnClick(unstuck, command, "Execute");
-            var menuManager = Script(Obj("UnityUIContextMenuManager", canvas), "UnityUIContextMenuManager");
+            // what follows the pointer (UnityUIGameInterface.PointerArea): the context menu, the
+            // icon a dragged item shows and the tooltip
+            var pointer = Obj("PointerArea", canvas);
+            pointer.AddComponent<CanvasGroup>();
+            var menuManager = Script(pointer, "UnityUIContextMenuManager");
+            Set(Script(pointer, "UnityUIDragArea"), "DragIcon", Obj("DragIcon", pointer.transform).AddComponent<Image>());
+            Set(Script(pointer, "UnityUITooltipArea"), "Tooltip", Tooltip(pointer.transform));
             var blocker = Obj("RayBlocker", canvas).AddComponent<CanvasGroup>();
             var menuGo = Obj("ContextMenu", canvas);
             var menu = Script(menuGo, "UnityUIContextMenu");
@@ -123,6 +129,32 @@ namespace Player
             Set(progress, "ImageItem", Obj("Item", progressPanel.transform).AddComponent<Image>());
             Set(progress, "TextStacks", Obj("Stacks", progressPanel.transform).AddComponent<Text>());
             Set(progress, "TextPercent", Obj("Percent", progressPanel.transform).AddComponent<Text>());
+        }
+
+        /// <summary>
+        /// The tooltip: its three titles, the description (or a copy of the default content) and
+        /// the fade-in.
+        /// </summary>
+        private static Component Tooltip(Transform parent)
+        {
+            var go = Obj("Tooltip", parent);
+            var tooltip = Script(go, "UnityUITooltip");
+            var titles = Obj("TitleContainer", go.transform);
+            Set(tooltip, "TitleContainer", titles);
+            foreach (var title in new[] { "Title", "TitleCenter", "TitleRight" })
+            {
+                Set(tooltip, title, Label(title, titles.transform));
+            }
+            var description = Obj("DescriptionContainer", go.transform);
+            Set(tooltip, "DescriptionContainer", description);
+            Set(tooltip, "Description", Label("Description", description.transform));
+            var content = Obj("Content");
+            content.AddComponent<RectTransform>();
+            Label("Text", content.transform);
+            Set(tooltip, "DefaultContent", GameObject.MakePrefab(content));
+            Set(tooltip, "GroupContainer", go.AddComponent<CanvasGroup>());
+            Set(tooltip, "FadeCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.2f, 1f)));
+            return tooltip;
         }
 
         /// <summary>
@@ -294,7 +326,7 @@ namespace Player
                 var go = Obj(stat, panel.transform);
                 var link = Script(go, "UnityUICraftingSliderLink");
                 Set(link, "Name", stat);
-                Set(link, "SliderAttribute", Obj("Slider", go.transform).AddComponent<Slider>());
+                Set(link, "SliderAttribute", Obj(stat + "_slider", go.transform).AddComponent<Slider>());
                 Set(link, "IconResource", Obj("Icon", go.transform).AddComponent<Image>());
                 foreach (var text in new[] { "TextValue", "TextBalance", "TextCosts" })
                 {

@@ -1,14 +1,23 @@
 // The start (stubs/Player): the host's part of the engine for the client, which the engine loads
 // by its scenes. It registers the scenes (Scenes), loads the first one and runs the frame loop
 // until Application.Quit. Without a screen, it reads short lines from standard input and prints
-// which screen shows, popups and the log:
-//   type <field> <text>   types into the input field of that name on the shown screen
-//   click <button>        clicks the button of that name on the shown screen
+// which screen shows, popups and the log. A line acts as the engine's event system does on the
+// object of that name that a user can reach now (on a shown screen, active, interactable): named
+// as the scene names it (a copy's "(Clone)" left off), or else by the caption it shows (an item by
+// its name); NAME#k takes the k-th of them as they show (Choose#2).
+//   type <field> <text>   types into the input field (UI or TMP) of that name
+//   enter <field> <text>  types into the input field of that name and presses Enter in it
+//   click <object>        clicks the object: a button, a toggle (flips it), an item
+//   doubleclick <object>  clicks it twice
+//   rightclick <object>   clicks it with the right button (an item's commands)
+//   drag <object> <onto>  drags the object and drops it onto the other (an item onto a list)
+//   slide <slider> <value>  moves the slider to the value
+//   choose <dropdown> <option>  chooses the dropdown's option of that text
 //   key <KeyCode>         presses and releases a key (e.g. key Space, key F4), or keys together
 //                         (key LeftShift+F12)
-//   enter <field> <text>  types into the input field of that name and presses Enter in it
 //   show <object>         prints the texts shown by the object of that name and its children
 //   wait <seconds>        holds the next lines back
+//   focus                 the window loses the focus and gets it back (OnApplicationFocus)
 // usage: Player [--rest http://127.0.0.1:5080/] [client flags such as --no-pd]
 using System;
 using System.Collections.Concurrent;
@@ -16,6 +25,7 @@ using System.Linq;
 using System.Threading;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -200,43 +210,63 @@ namespace Player
         private bool Execute(string line)
         {
             var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            switch (words.Length < 2 ? "" : words[0])
+            switch (words.Length < 2 && line != "focus" ? "" : words[0])
             {
                 case "type":
-                    var field = Find<InputField>(words[1]);
-                    if (field == null)
-                    {
-                        return false;
-                    }
-                    field.ActivateInputField();
-                    field.text = words.Length > 2 ? words[2] : "";
-                    field.DeactivateInputField();
-                    return true;
+                case "enter":
+                    return Edit(words[1], words.Length > 2 ? words[2] : "", words[0] == "enter");
                 case "click":
-                    var button = Find<Button>(words[1]);
-                    if (button == null)
+                case "doubleclick":
+                case "rightclick":
+                    var clicked = Find(words[1], it => it.GetComponent<IPointerClickHandler>() != null || it.GetComponent<IPointerDownHandler>() != null);
+                    if (clicked == null)
                     {
                         return false;
                     }
-                    button.OnSubmit(null);
+                    for (int i = words[0] == "doubleclick" ? 2 : 1; i > 0; --i)
+                    {
+                        Click(clicked, words[0] == "rightclick" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left);
+                    }
+                    return true;
+                case "drag":
+                    var dragged = Find(words[1], it => it.GetComponent<IDragHandler>() != null);
+                    var onto = words.Length > 2 ? Find(words[2], it => true) : null;
+                    if (dragged == null || onto == null)
+                    {
+                        return false;
+                    }
+                    Drag(dragged, onto);
+                    return true;
+                case "slide":
+                    var slider = Find<Slider>(words[1]);
+                    float value;
+                    if (slider == null)
+                    {
+                        return false;
+                    }
+                    if (words.Length > 2 && float.TryParse(words[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                    {
+                        slider.value = value;
+                    }
+                    return true;
+                case "choose":
+                    var dropdown = Find<Dropdown>(words[1]);
+                    if (dropdown == null)
+                    {
+                        return false;
+                    }
+                    int option = dropdown.options.FindIndex(it => it.text == (words.Length > 2 ? words[2] : ""));
+                    if (option < 0)
+                    {
+                        System.Console.WriteLine("[input] " + words[1] + " has no option " + (words.Length > 2 ? words[2] : "") + ": " + string.Join(" | ", dropdown.options.Select(it => it.text)));
+                        return true;
+                    }
+                    dropdown.value = option;
                     return true;
                 case "key":
                     var keys = words[1].Split('+').Select(it => { KeyCode k; return Enum.TryParse(it, true, out k) ? k : KeyCode.None; }).Where(it => it != KeyCode.None).ToList();
                     keys.ForEach(it => Input.SetKey(it, true));
                     keys.ForEach(it => Input.SetKey(it, false));
-                    return true;
-                case "enter":
-                    var input = Find<InputField>(words[1]);
-                    if (input == null)
-                    {
-                        return false;
-                    }
-                    input.ActivateInputField();
-                    input.text = words.Length > 2 ? words[2] : "";
-                    Input.SetKey(KeyCode.Return, true);
-                    Input.SetKey(KeyCode.Return, false);
-                    // the next line waits until the field has taken the Enter
-                    heldUntil = Time.time + 0.1f;
                     return true;
                 case "show":
                     var shown = GameObject.Find(words[1]);
@@ -256,20 +286,158 @@ namespace Player
                         heldUntil = Time.time + seconds;
                     }
                     return true;
+                case "focus":
+                    // the user leaves the window (the store page opens) and comes back
+                    PlayerLoop.SendToAll("OnApplicationFocus", false);
+                    PlayerLoop.SendToAll("OnApplicationFocus", true);
+                    return true;
             }
             if (words.Length > 0)
             {
-                System.Console.WriteLine("[input] type <field> <text> | enter <field> <text> | click <button> | key <KeyCode>[+<KeyCode>] | show <object> | wait <seconds>");
+                System.Console.WriteLine("[input] type|enter <field> <text> | click|doubleclick|rightclick <object> | drag <object> <onto> | slide <slider> <value> | choose <dropdown> <option> | key <KeyCode>[+<KeyCode>] | show <object> | wait <seconds> | focus");
             }
             return true;
         }
 
         /// <summary>
-        /// The widget of that name that a user can use now: active and not under a hidden screen.
+        /// Types into a UI or TMP input field as a user does: it takes the focus, gets the text,
+        /// and then loses the focus or (enter) takes the Enter key.
         /// </summary>
-        private static T Find<T>(string name) where T : Selectable
+        private bool Edit(string name, string text, bool enter)
         {
-            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(it => it.name == name && it.IsActive() && it.IsInteractable());
+            var go = Find(name, it => it.GetComponent<InputField>() != null || it.GetComponent<TMP_InputField>() != null);
+            if (go == null)
+            {
+                return false;
+            }
+            var field = go.GetComponent<InputField>();
+            var tmp = go.GetComponent<TMP_InputField>();
+            if (field != null)
+            {
+                field.ActivateInputField();
+                field.text = text;
+            }
+            else
+            {
+                tmp.ActivateInputField();
+                tmp.text = text;
+            }
+            if (enter)
+            {
+                Input.SetKey(KeyCode.Return, true);
+                Input.SetKey(KeyCode.Return, false);
+                // the next line waits until the field has taken the Enter
+                heldUntil = Time.time + 0.1f;
+            }
+            else if (field != null)
+            {
+                field.DeactivateInputField();
+            }
+            else
+            {
+                tmp.DeactivateInputField();
+            }
+            return true;
+        }
+
+        private static PointerEventData Pointer(PointerEventData.InputButton button)
+        {
+            return new PointerEventData(EventSystem.current) { button = button, position = Input.mousePosition };
+        }
+
+        /// <summary>
+        /// A press and release on the object: the press goes to the first handler of it from the
+        /// object up its parents, and so does the click.
+        /// </summary>
+        private static void Click(GameObject go, PointerEventData.InputButton button)
+        {
+            var pointer = Pointer(button);
+            ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// A press on the object, a drag of it, and its release over the other object: the drop goes
+        /// to the first drop handler from there up its parents (or, when the pointer is over a
+        /// window, to the first one inside it), then the drag ends.
+        /// </summary>
+        private static void Drag(GameObject go, GameObject onto)
+        {
+            var pointer = Pointer(PointerEventData.InputButton.Left);
+            ExecuteEvents.ExecuteHierarchy(go, pointer, ExecuteEvents.pointerDownHandler);
+            pointer.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            pointer.dragging = true;
+            ExecuteEvents.Execute(pointer.pointerDrag, pointer, ExecuteEvents.beginDragHandler);
+            ExecuteEvents.Execute(pointer.pointerDrag, pointer, ExecuteEvents.dragHandler);
+            var dropOn = ExecuteEvents.GetEventHandler<IDropHandler>(onto);
+            if (dropOn == null)
+            {
+                var inside = onto.GetComponentsInChildren<IDropHandler>().FirstOrDefault();
+                dropOn = inside != null ? ((Component)inside).gameObject : onto;
+            }
+            ExecuteEvents.ExecuteHierarchy(dropOn, pointer, ExecuteEvents.dropHandler);
+            ExecuteEvents.Execute(pointer.pointerDrag, pointer, ExecuteEvents.endDragHandler);
+            pointer.dragging = false;
+        }
+
+        private static T Find<T>(string name) where T : Component
+        {
+            var go = Find(name, it => it.GetComponent<T>() != null);
+            return go != null ? go.GetComponent<T>() : null;
+        }
+
+        /// <summary>
+        /// The object of that name (NAME#k: the k-th) that fits and that a user can reach now, in
+        /// the order they show; named as the scene names it, or else by a caption it shows.
+        /// </summary>
+        private static GameObject Find(string name, Func<GameObject, bool> fits)
+        {
+            int k = 1;
+            int hash = name.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k))
+            {
+                name = name.Substring(0, hash);
+            }
+            var reachable = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(it => fits(it) && Reachable(it)).ToList();
+            var named = reachable.Where(it => it.name.Replace("(Clone)", "") == name).ToList();
+            if (named.Count == 0)
+            {
+                named = reachable.Where(it => Captions(it).Contains(name)).ToList();
+            }
+            var roots = named.Select(it => it.transform.root).Distinct().ToList();
+            return named.OrderBy(it => roots.IndexOf(it.transform.root)).ThenBy(Place, StringComparer.Ordinal).Skip(k - 1).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Active, its widgets interactable, and no canvas group above it (a hidden screen) turns
+        /// interaction off.
+        /// </summary>
+        private static bool Reachable(GameObject go)
+        {
+            return go.activeInHierarchy && go.GetComponents<Selectable>().All(it => it.IsActive() && it.IsInteractable())
+                && go.GetComponentsInParent<CanvasGroup>().All(it => !it.enabled || it.interactable);
+        }
+
+        /// <summary>
+        /// The texts the object and its direct children show.
+        /// </summary>
+        private static System.Collections.Generic.IEnumerable<string> Captions(GameObject go)
+        {
+            return go.transform.Cast<Transform>().Select(it => it.gameObject).Concat(new[] { go })
+                .SelectMany(it => it.GetComponents<Text>().Select(text => text.text).Concat(it.GetComponents<TMP_Text>().Select(text => text.text)));
+        }
+
+        /// <summary>
+        /// Where the object sits below its root: the sibling indices down to it.
+        /// </summary>
+        private static string Place(GameObject go)
+        {
+            var place = "";
+            for (var t = go.transform; t.parent != null; t = t.parent)
+            {
+                place = t.GetSiblingIndex().ToString("D5") + "/" + place;
+            }
+            return place;
         }
     }
 }

@@ -119,9 +119,13 @@ namespace Player
             CharacterCreation(screens[8].transform);
             ServerList(screens[9].transform);
             TriggerBtn("Cancel", screens[12].transform, "CANCEL");
+            // on every screen whose state takes QUIT (outside Steam the server list does not)
             foreach (var s in screens)
             {
-                TriggerBtn("Quit", s.transform, "QUIT");
+                if (s != screens[9])
+                {
+                    TriggerBtn("Quit", s.transform, "QUIT");
+                }
             }
 
             DevToolScenes.Feedback(ui);

@@ -9,7 +9,6 @@ using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Scripting;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using static Client.Tests.GameServerTests;
 
@@ -112,18 +111,16 @@ namespace Client.Tests
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
             Assert.Equal(new[] { "Stone 4", "Sword 1", "Wood 5" }, Shown(Inventory()));
 
-            // the sword dragged onto the workbench's material
+            // the sword dragged onto the workbench's window, where its material takes it (a press
+            // within half a second of the item's showing would count as a double click)
             var crafting = OpenWorkbench();
-            var sword = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword");
-            crafting.Contributions.GetComponent<UnityUIDropArea>().OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = sword.gameObject });
+            RunUntil(() => false, 0.6);
+            Say("drag Sword Crafting");
             Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 3 && Inventory().Items.Count() == 2));
-            Assert.False(DataServiceMoveItem.Instance.IsItemQueued(sword.Item.Id));
+            Assert.False(UnityUIDragArea.Instance.DragIcon.gameObject.activeSelf);
 
             // its context menu's drop asks first
-            var moved = crafting.Contributions.PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword");
-            moved.GetComponent<UnityUIContextable>().OnPointerClick(new PointerEventData(null) { button = PointerEventData.InputButton.Right });
-            UnityUIContextMenuManager.Instance.menu.GetComponentInChildren<UnityEngine.UI.Button>().onClick.Invoke();
-            Say("click Yes");
+            Say("rightclick Sword", "click INGAME_UI.DROP", "click Yes");
             Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 2));
             Assert.DoesNotContain(Usable("workbench").Container.List, it => it.DefinitionId == ItemContainers.SwordId);
         }
@@ -201,10 +198,8 @@ namespace Client.Tests
             Say("key I");
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
             int staff = server.World.Items.Find(own.EquipmentContainerId).List.Single().Id;
-            var click = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Sword").GetComponent<UnityUIItemMoveOnClick>();
             RunUntil(() => false, 0.6);
-            click.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
-            click.OnPointerDown(new PointerEventData(null) { button = PointerEventData.InputButton.Left });
+            Say("doubleclick Sword");
             var progress = UnityEngine.Object.FindObjectOfType<UnityUIItemMoveProgress>();
             Assert.True(RunUntil(() => progress.Panel.activeSelf));
             Assert.Equal("1", progress.TextStacks.text);
@@ -223,14 +218,10 @@ namespace Client.Tests
             Say("key I");
             var crafting = OpenWorkbench();
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
-            var items = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>();
-            var wood = items.Single(it => it.LabelName.text == "Wood");
-            var stone = items.Single(it => it.LabelName.text == "Stone");
-            var drop = crafting.Contributions.GetComponent<UnityUIDropArea>();
-            foreach (var dragged in new[] { wood, wood, stone })
-            {
-                drop.OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = dragged.gameObject });
-            }
+            var stone = Inventory().PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Stone");
+            RunUntil(() => false, 0.6);
+            // the inventory's wood is the first that shows
+            Say("drag Wood Contributions", "drag Wood Contributions", "drag Stone Contributions");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_wood") == 8 && !DataServiceMoveItem.Instance.IsItemQueued(stone.Item.Id)));
             RunUntil(() => false, 1);
             Assert.Equal(new[] { "Stone 4", "Sword 1" }, Shown(Inventory()));
@@ -249,8 +240,8 @@ namespace Client.Tests
             Assert.Equal("<color=#ff0000>2</color>", health.TextCosts.text);
             Assert.Equal("1", speed.TextCosts.text);
 
-            health.SliderAttribute.value = -10f;
-            speed.SliderAttribute.value = 10f;
+            Say("slide health_max_slider -10", "slide run_speed_slider 10");
+            Assert.True(RunUntil(() => lines.IsEmpty));
             Assert.Equal("0", health.TextCosts.text);
             Assert.Equal("2", speed.TextCosts.text);
             Assert.Equal("0", crafting.TextTotal.text);
@@ -263,8 +254,9 @@ namespace Client.Tests
             var crafting = OpenWorkbench();
             Assert.True(RunUntil(() => Inventory() != null));
             var wood = crafting.Contributions.PanelContent.GetComponentsInChildren<UnityUIItem>().Single(it => it.LabelName.text == "Wood");
-            Inventory().GetComponent<UnityUIDropArea>().OnDrop(new PointerEventData(null) { dragging = true, pointerDrag = wood.gameObject });
-            Assert.True(DataServiceMoveItem.Instance.IsItemQueued(wood.Item.Id));
+            RunUntil(() => false, 0.6);
+            Say("drag Wood#2 Inventory");
+            Assert.True(RunUntil(() => DataServiceMoveItem.Instance.IsItemQueued(wood.Item.Id)));
 
             Assert.True(RunUntil(() => UnityUIPopup.Instance.Textbox.text.Contains("Inventory is full")));
             Assert.False(DataServiceMoveItem.Instance.IsItemQueued(wood.Item.Id));

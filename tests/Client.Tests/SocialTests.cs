@@ -57,6 +57,7 @@ namespace Client.Tests
                 Player.Scenes.Popup(ui, "UnityUIPopupYesNo");
             });
             UnityEngine.SceneManagement.SceneManager.LoadScene("SocialHud", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+            new GameObject("Terminal").AddComponent<Player.Terminal>();
             Application.logMessageReceived += OnLog;
             PlayerLoop.Step(1f / 60f);
 
@@ -101,13 +102,14 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// Opens the chat with Enter, types the line and sends it with Enter.
+        /// Opens the chat with Enter, types the line and sends it with Enter, at the start's console.
         /// </summary>
         private void Say(string line)
         {
-            Press(KeyCode.Return);
-            chat.inputUI.text = line;
-            Press(KeyCode.Return);
+            Player.Terminal.Lines.Enqueue("key Return");
+            Player.Terminal.Lines.Enqueue("enter Input " + line);
+            Assert.True(RunUntil(() => Player.Terminal.Lines.IsEmpty));
+            RunUntil(() => false, 0.1);
         }
 
         private static void Click(Component parent, string button)

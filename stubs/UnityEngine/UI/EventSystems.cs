@@ -1,6 +1,7 @@
 // Part of the engine stand-in: UnityEngine.EventSystems — UIBehaviour, EventSystem (the current one,
 // the selected object), the event data, the handler interfaces and ExecuteEvents. Nothing raycasts:
-// events reach a component only through ExecuteEvents or a direct call. Stand-in control:
+// events reach a component only through ExecuteEvents (the start's console sends the pointer's) or a
+// direct call. Stand-in control:
 // EventSystem.SetPointerOverGameObject(true) makes IsPointerOverGameObject answer true.
 using System.Collections.Generic;
 
@@ -195,20 +196,36 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<ISelectHandler> selectHandler = (h, e) => h.OnSelect(e);
         public static readonly EventFunction<IDeselectHandler> deselectHandler = (h, e) => h.OnDeselect(e);
         public static readonly EventFunction<ISubmitHandler> submitHandler = (h, e) => h.OnSubmit(e);
+        public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+        public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+        public static readonly EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+        public static readonly EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+        public static readonly EventFunction<IDropHandler> dropHandler = (h, e) => h.OnDrop((PointerEventData)e);
+        public static readonly EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+
+        /// <summary>The first object from <paramref name="root"/> up its parents that has an active handler of <typeparamref name="T"/>, or null.</summary>
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (var t = root != null ? root.transform : null; t != null; t = t.parent) {
+                if (Handlers<T>(t.gameObject).Count > 0) {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Executes the event on the first object from <paramref name="root"/> up its parents that handles it; returns that object, or null.</summary>
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            var handler = GetEventHandler<T>(root);
+            Execute(handler, eventData, callbackFunction);
+            return handler;
+        }
 
         /// <summary>Calls the handler on each active and enabled component of <paramref name="target"/> that implements <typeparamref name="T"/>; true if there was one.</summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            if (target == null || !target.activeInHierarchy) {
-                return false;
-            }
-            var handlers = new List<T>();
-            foreach (var component in target.GetComponents<Component>()) {
-                var behaviour = component as Behaviour;
-                if (component is T && (behaviour == null || behaviour.isActiveAndEnabled)) {
-                    handlers.Add((T)(object)component);
-                }
-            }
+            var handlers = Handlers<T>(target);
             foreach (var handler in handlers) {
                 try {
                     functor(handler, eventData);
@@ -217,6 +234,21 @@ namespace UnityEngine.EventSystems
                 }
             }
             return handlers.Count > 0;
+        }
+
+        static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
+        {
+            var handlers = new List<T>();
+            if (target == null || !target.activeInHierarchy) {
+                return handlers;
+            }
+            foreach (var component in target.GetComponents<Component>()) {
+                var behaviour = component as Behaviour;
+                if (component is T && (behaviour == null || behaviour.isActiveAndEnabled)) {
+                    handlers.Add((T)(object)component);
+                }
+            }
+            return handlers;
         }
     }
 }

@@ -2,7 +2,7 @@
 // Button, Toggle and ToggleGroup, Slider, Scrollbar, Dropdown, InputField. Each keeps its value and
 // raises its event when the value changes, with the engine's rules (clamping, toggle groups, focus).
 // Stand-in control: a test clicks a button with button.onClick.Invoke() (or OnPointerClick/OnSubmit,
-// which also check interactable), sets toggle.isOn, slider.value, dropdown.value, inputField.text;
+// which also check interactable, as a toggle's do), sets toggle.isOn, slider.value, dropdown.value, inputField.text;
 // inputField.ActivateInputField() then DeactivateInputField() ends an edit and fires onEndEdit.
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -28,7 +28,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler
     {
         [SerializeField] bool m_Interactable = true;
         [SerializeField] ColorBlock m_Colors = ColorBlock.Default;
@@ -68,6 +68,14 @@ namespace UnityEngine.UI
             }
             return true;
         }
+
+        /// <summary>A left press selects it, if it can be used (so a press on a widget stays with the widget).</summary>
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && IsInteractable() && EventSystem.current != null) {
+                EventSystem.current.SetSelectedGameObject(gameObject, eventData);
+            }
+        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -104,7 +112,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
     {
         public class ToggleEvent : UnityEvent<bool>
         {
@@ -173,6 +181,26 @@ namespace UnityEngine.UI
             }
             // as in the engine, a toggle kept on by its group still reports (true)
             onValueChanged.Invoke(m_IsOn);
+        }
+
+        /// <summary>A left click or a submit flips it, if it can be used.</summary>
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left) {
+                InternalToggle();
+            }
+        }
+
+        public virtual void OnSubmit(BaseEventData eventData)
+        {
+            InternalToggle();
+        }
+
+        void InternalToggle()
+        {
+            if (IsActive() && IsInteractable()) {
+                isOn = !isOn;
+            }
         }
     }
 
