@@ -51,7 +51,12 @@ namespace Player
         /// </summary>
         private static void Menu()
         {
-            Script(Obj("ClientConfig"), "ClientConfig");
+            var config = Script(Obj("ClientConfig"), "ClientConfig");
+            // the stand-in's cluster group; the character slots offer the server-open notification,
+            // and the marketplace's token is asked for
+            Set(config, "ClusterGroup", "local");
+            Set(config, "IsUsingCharacterServerStartNotifications", true);
+            Set(config, "UseSwapsterTokenPopup", true);
             var services = Obj("Services");
             var singletons = new Dictionary<string, Component>();
             foreach (var name in new[] {
@@ -103,6 +108,9 @@ namespace Player
             Set(accountMenu, "Customize", TriggerBtn("Customize", navigation.transform, "CLICK_MAIN_CUSTOMIZE"));
             Set(accountMenu, "ChallengesBadge", Obj("ChallengesBadge", navigation.transform));
             Set(accountMenu, "CustomizeBadge", Obj("CustomizeBadge", navigation.transform));
+            Set(accountMenu, "LangCharacterCount", "MENU.CHARACTER_COUNT");
+            Set(accountMenu, "LangFameRank", "MENU.FAME_RANK");
+            Set(accountMenu, "LangUnlockedOptions", "MENU.UNLOCKED_OPTIONS");
 
             var screens = new[] {
                 MenuScreen("SPLASH", ui), MenuScreen("LOGIN", ui), MenuScreen("REGISTER", ui), MenuScreen("LOGIN_STEAM", ui),
@@ -115,7 +123,8 @@ namespace Player
             Register(screens[2].transform);
             MailCheck(screens[4].transform);
             Characters(screens[5].transform);
-            Set(accountMenu, "CustomizeCharacter", Script(screens[7].gameObject, "UnityUICustomizeCharacter"));
+            Challenges(screens[6].transform);
+            Set(accountMenu, "CustomizeCharacter", Customize(screens[7].transform));
             CharacterCreation(screens[8].transform);
             ServerList(screens[9].transform);
             TriggerBtn("Cancel", screens[12].transform, "CANCEL");
@@ -129,6 +138,7 @@ namespace Player
             }
 
             DevToolScenes.Feedback(ui);
+            FreeUntilTimestamp(ui);
 
             var menu = Script(Obj("OutOfGameMenu"), "OutOfGameMenu");
             Set(menu, "Screens", System.Array.ConvertAll(screens, s => s.gameObject.GetComponent("UnityUIScreen")));
@@ -228,13 +238,21 @@ namespace Player
             Set(character, "TextName", Label("Name", slot.transform));
             Set(character, "TextServer", Label("Server", slot.transform));
             var panelCharacter = Obj("PanelCharacter", slot.transform);
+            var panelNotification = Obj("PanelNotification", slot.transform);
             var panelEmpty = Obj("PanelEmpty", slot.transform);
             var panelBuy = Obj("PanelBuy", slot.transform);
             Set(character, "PanelCharacter", panelCharacter);
-            Set(character, "PanelCharacterNotification", Obj("PanelNotification", slot.transform));
+            Set(character, "PanelCharacterNotification", panelNotification);
             Set(character, "PanelEmpty", panelEmpty);
             Set(character, "PanelBuy", panelBuy);
-            Set(character, "Notification", Obj("Notification", slot.transform).AddComponent<Toggle>());
+            var notification = Obj("Notification", panelNotification.transform).AddComponent<Toggle>();
+            Set(character, "Notification", notification);
+            if (character != null)
+            {
+                var listener = notification.gameObject.AddComponent<PersistentToggle>();
+                listener.Target = character;
+                listener.Method = "OnNotificationChanged";
+            }
             var play = Btn("Play", panelCharacter.transform);
             var queue = Btn("Queue", panelCharacter.transform);
             Set(character, "ButtonPlay", play);
@@ -243,7 +261,7 @@ namespace Player
             OnClick(queue, character, "Join");
             OnClick(Btn("Delete", panelCharacter.transform), character, "Delete");
             OnClick(Btn("Create", panelEmpty.transform), character, "Create");
-            Btn("Buy", panelBuy.transform);
+            BuyButton(Btn("Buy", panelBuy.transform));
 
             var row = Obj("Cluster");
             row.AddComponent<RectTransform>();
@@ -255,14 +273,6 @@ namespace Player
             var clusters = Script(screen.gameObject, "UnityUIClustersTable");
             Set(clusters, "ContentRect", Obj("Content", screen).GetComponent<RectTransform>());
             Set(clusters, "ContentTemplate", GameObject.MakePrefab(row));
-        }
-
-        private static void CharacterCreation(Transform screen)
-        {
-            var create = Script(screen.gameObject, "UnityUICreateCharacter");
-            Set(create, "InputFields", new[] { Field("CharacterName", screen) });
-            OnClick(Btn("Create", screen), create, "CreateCharacter");
-            TriggerBtn("Cancel", screen, "CANCEL");
         }
 
         /// <summary>
@@ -378,6 +388,7 @@ namespace Player
             }
             ItemScenes.IngameUI(canvas.transform);
             TriggerBtn("Logout", canvas.transform, "QUIT");
+            ChallengeHud(canvas.transform);
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
             WorldEventScenes.Maps(Hud(canvas.transform));

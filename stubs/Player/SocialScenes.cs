@@ -458,7 +458,7 @@ namespace Player
 
         /// <summary>
         /// Gives each UI reference of script the scene leaves empty a child named as the field: a
-        /// text, button, image, input field, toggle, dropdown, panel or transform (an image array
+        /// text, button, image, input field, toggle, dropdown, slider, panel or transform (an image array
         /// gets one image).
         /// </summary>
         private static Component Parts(Component script, Transform parent)
@@ -475,7 +475,7 @@ namespace Player
                 else if (t == typeof(GameObject)) part = Obj(f.Name, parent);
                 else if (t == typeof(Transform) || t == typeof(RectTransform)) part = Obj(f.Name, parent).GetComponent<RectTransform>();
                 else if (t == typeof(Button)) part = Btn(f.Name, parent);
-                else if (t == typeof(Image) || t == typeof(InputField) || t == typeof(Toggle) || t == typeof(Dropdown)) part = Obj(f.Name, parent).AddComponent(t);
+                else if (t == typeof(Image) || t == typeof(InputField) || t == typeof(Toggle) || t == typeof(Dropdown) || t == typeof(Slider)) part = Obj(f.Name, parent).AddComponent(t);
                 else if (t == typeof(Image[])) part = new[] { Obj(f.Name, parent).AddComponent<Image>() };
                 if (part != null)
                 {
@@ -518,16 +518,18 @@ namespace Player
     }
 
     /// <summary>
-    /// A listener a scene stores with a tab's toggle: calls the tab's ValueChange on a change.
+    /// A listener a scene stores with a toggle: calls Method of Target on a change (a tab's
+    /// ValueChange), with the new value when the method takes one.
     /// </summary>
     public class PersistentToggle : MonoBehaviour
     {
         public Component Target;
+        public string Method = "ValueChange";
 
         private void Awake()
         {
-            var method = Target.GetType().GetMethod("ValueChange");
-            GetComponent<Toggle>().onValueChanged.AddListener(on => method.Invoke(Target, null));
+            var method = Target.GetType().GetMethod(Method);
+            GetComponent<Toggle>().onValueChanged.AddListener(on => method.Invoke(Target, method.GetParameters().Length == 1 ? new object[] { on } : null));
         }
     }
 }

@@ -234,7 +234,7 @@ namespace Client.Tests
             {
                 Assert.Equal("player log line", reader.ReadToEnd());
             }
-            Assert.True(RunUntil(() => Scenes.Popups[0].activeInHierarchy));
+            Assert.True(RunUntil(() => UnityUIPopup.Instance.gameObject.activeInHierarchy));
         }
 
         /// <summary>

@@ -427,7 +427,7 @@ namespace Client.Tests
             }
 
             var storm = SandStorm.Instance;
-            Assert.True(RunUntil(() => storm.IsStormActive && storm.SafeArea.MinRect.Bottom == 160f && storm.SafeArea.MaxRect.Right == 256f));
+            Assert.True(RunUntil(() => storm.IsStormActive && storm.SafeArea.MinRect.Bottom == 160f && storm.SafeArea.MaxRect.Right == 256f && storm.SafeArea.MaxRect.Bottom == 256f));
             Assert.Equal(new Rect2(0f, 0f, 256f, 256f), storm.SafeArea.CalculateAt(start - 1));
             Assert.Equal(new Rect2(50f, 60f, 198f, 208f), storm.SafeArea.CalculateAt(start + 50));
             Assert.Equal(new Rect2(100f, 120f, 140f, 160f), storm.SafeArea.CalculateAt(start + 500));
