@@ -92,6 +92,7 @@ namespace Player
             var windows = Script(Obj("UnityUILocalPlayersWindows", canvas), "UnityUILocalPlayersWindows");
             Set(windows, "LangYourInventory", "INGAME_UI.INVENTORY");
             Set(windows, "LangYourEquipment", "INGAME_UI.EQUIPMENT");
+            OnClick(Btn("Equipment", canvas), windows, "ToggleEquipment");
             // the body's command that puts it back where it entered, asked first
             var unstuck = Btn("Unstuck", canvas);
             var command = Script(unstuck.gameObject, "UnityUIEntityContextCommand");
@@ -253,7 +254,7 @@ namespace Player
         /// An item of a list: its name and stack, draggable, a drop target, equipped on a double
         /// click, with its commands on a right click; a blueprint's selects its recipe.
         /// </summary>
-        private static GameObject Item(string name, bool isBlueprint)
+        internal static GameObject Item(string name, bool isBlueprint)
         {
             var go = Obj(name);
             go.AddComponent<RectTransform>();
@@ -285,7 +286,7 @@ namespace Player
             OnClick(Btn("PutAll", list.transform), moveAll, "PutAll");
         }
 
-        private static Component List(string name, Transform parent, GameObject itemTemplate)
+        internal static Component List(string name, Transform parent, GameObject itemTemplate)
         {
             var go = Obj(name, parent);
             var list = Script(go, "UnityUIItemList");

@@ -410,12 +410,12 @@ namespace Player
 
         /// <summary>
         /// Active, its widgets interactable, and no canvas group above it (a hidden screen) turns
-        /// interaction off.
+        /// interaction or the pointer off.
         /// </summary>
         private static bool Reachable(GameObject go)
         {
             return go.activeInHierarchy && go.GetComponents<Selectable>().All(it => it.IsActive() && it.IsInteractable())
-                && go.GetComponentsInParent<CanvasGroup>().All(it => !it.enabled || it.interactable);
+                && go.GetComponentsInParent<CanvasGroup>().All(it => !it.enabled || (it.interactable && it.blocksRaycasts));
         }
 
         /// <summary>

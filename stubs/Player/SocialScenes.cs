@@ -44,7 +44,10 @@ namespace Player
             {
                 Set(hud, part, Obj(part, go.transform));
             }
-            Set(hud, "DropArea", Obj("DropArea", go.transform).AddComponent<CanvasGroup>());
+            // items dropped on the world outside the windows are thrown away
+            var dropArea = Obj("DropArea", go.transform);
+            Set(hud, "DropArea", dropArea.AddComponent<CanvasGroup>());
+            Set(Script(dropArea, "UnityUIDropArea"), "DropTarget", "WORLD");
             foreach (var root in new[] { "CharactersRoot", "PartyRoot", "InfoTextRoot" })
             {
                 Set(hud, root, Obj(root, go.transform).transform);
@@ -397,10 +400,15 @@ namespace Player
             Set(clanDonation, "LangDonationWorth", "Worth {0} respect ({1}%)");
             Set(clanDonation, "LangDonationGain", "{0} respect in {1} s ({2}%)");
             Table(clanDonation.transform, "UnityUIRespectClanDonationList", Row("DonationGroup", "UnityUIRespectClanDonationEntry"));
+            // the goods put into the valley (all but its control items), taking a dropped item
+            var goods = ItemScenes.List("Goods", clanDonation.transform, ItemScenes.Item("Item", false));
+            Set(Set(Script(goods.gameObject, "UnityUIItemListWhereType"), "WhereAnyOfType", new List<string> { "feature" }), "Not", true);
             var access = Template("AccessRights", "UnityUIAccessRights", templates);
             var accessEntry = Row("AccessEntry", "UnityUIItem");
             Script(accessEntry.gameObject, "UnityUIContextable");
-            Parts(Script(accessEntry.gameObject, "UnityUIAccessRightsItem"), accessEntry.transform);
+            var accessItem = Parts(Script(accessEntry.gameObject, "UnityUIAccessRightsItem"), accessEntry.transform);
+            // an entry's Remove sends the row's item command "remove"
+            OnClick(Part<Button>(accessItem, "ButtonRemove"), Set(Script(accessEntry.gameObject, "UnityUIItemCommandButton"), "Command", "remove"), "OnExecute");
             foreach (var kind in new[] { "Allow", "Deny" })
             {
                 var listGo = Obj(kind + "List", access.transform);

@@ -187,7 +187,7 @@ namespace Player
             Set(minimap, "FogOfWar", fog);
             Set(minimap, "zoneName", Label("ZoneName", ui));
             var coordinates = Label("Coordinates", ui);
-            Set(Script(coordinates.gameObject, "UITranslateText"), "TranslationKey", "HUD.COORDINATES");
+            Set(Set(Script(coordinates.gameObject, "UITranslateText"), "Group", "HUD"), "TranslationKey", "COORDINATES");
             Set(minimap, "coordinates", coordinates);
             Set(minimap, "ButtonZoomIn", Btn("ZoomIn", ui));
             Set(minimap, "ButtonZoomOut", Btn("ZoomOut", ui));

@@ -123,6 +123,13 @@ namespace Client.Tests
             Say("rightclick Sword", "click INGAME_UI.DROP", "click Yes");
             Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 2));
             Assert.DoesNotContain(Usable("workbench").Container.List, it => it.DefinitionId == ItemContainers.SwordId);
+
+            // the stone dragged out of the windows onto the world is thrown away
+            Say("drag Stone DropArea");
+            Assert.True(RunUntil(() => Inventory().Items.Count() == 1));
+            // the equipment window shows what the body wears
+            Say("click Equipment");
+            Assert.True(RunUntil(() => UnityUILocalPlayersWindows.Instance.IsEquipmentOpen));
         }
 
         [Fact]
@@ -137,6 +144,7 @@ namespace Client.Tests
             // named in the rename popup
             Say("click Rename", "type InputValue Edge", "click ButtonSubmit");
             Assert.True(RunUntil(() => crafting.TextCraftingDescription.text == "\"Edge\""));
+            Assert.Equal("Crafted by Smith", crafting.TextCraftedBy.text);
             Say("click Craft");
             Assert.True(RunUntil(() => crafting.GetItemCountByDefinitionId("item_sword") == 2));
             var made = Usable("workbench").Container.List.Single(it => it.CraftedWithRecipeId == ItemContainers.SwordRecipeId);
@@ -149,6 +157,13 @@ namespace Client.Tests
         [Fact]
         public void J28_ConstructionAndSiegeWindowsSplitTheirItemsAndTheTentShowsItsPhase()
         {
+            // the tent's info text over it (on the world's HUD, hidden while a window is open): the
+            // countdown to the siege its placing announced
+            UnityUISiegeTentHUD tent = null;
+            Assert.True(RunUntil(() => (tent = UnityEngine.Object.FindObjectOfType<UnityUISiegeTentHUD>()) != null && tent.TimeText.text != ""));
+            Assert.True(tent.TimePanel.activeSelf);
+            Assert.False(tent.NextEventPanel.activeSelf);
+            Assert.Matches("^(9|10):", tent.TimeText.text);
             // south to the construction site, then on to the siege tent
             Input.SetKey(KeyCode.S, true);
             Assert.True(RunUntil(() => RaycastToEntity.Instance.CurrentEntityInfo != null && RaycastToEntity.Instance.CurrentEntityInfo.EntityId == Usable("construction_site").Static.Id));
@@ -169,27 +184,6 @@ namespace Client.Tests
             Assert.Equal(new[] { "Select time 1" }, Shown(siege.FeaturesTime));
             Assert.Equal(new[] { "Siege tent 1" }, Shown(siege.FeaturesPlace));
 
-            // the tent's info text, as the game interface hands it to the info panel: the countdown
-            var data = new GameObject("infotext").AddComponent<UnityUIDataInfoText>();
-            var hud = new GameObject("hud").AddComponent<UnityUIInfoHUD>();
-            hud.DataObject = data;
-            hud.Recycler = UKObjectRecycler.Instance;
-            data.Template = "SiegeTent";
-            Assert.True(RunUntil(() => hud.GetComponentInChildren<UnityUISiegeTentHUD>() != null));
-            RunUntil(() => false, 0.1);
-            int now = GameTime.Instance.ServerUnixTimestamp;
-            data.KeyValueMap = new Dictionary<string, Value>
-            {
-                { "phase", new Value { Type = Value.ValueType.Integer, IntegerValue = 3 } },
-                { "closeTime", new Value { Type = Value.ValueType.Integer, IntegerValue = now + 150 } },
-                { "durationLimit", new Value { Type = Value.ValueType.Float, FloatValue = 600 } },
-            };
-            data.FrameLastChange = Time.frameCount + 1;
-            Assert.True(RunUntil(() => hud.GetComponentInChildren<UnityUISiegeTentHUD>().TimeText.text != ""));
-            var tent = hud.GetComponentInChildren<UnityUISiegeTentHUD>();
-            Assert.True(tent.TimePanel.activeSelf);
-            Assert.False(tent.NextEventPanel.activeSelf);
-            Assert.StartsWith("2:", tent.TimeText.text);
         }
 
         [Fact]

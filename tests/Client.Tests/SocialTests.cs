@@ -220,10 +220,11 @@ namespace Client.Tests
             Click(clan.PanelCreate.transform, "Create");
             Assert.True(RunUntil(() => clan.Headline.text.Contains("Wolves")), clan.Headline.text);
             Assert.EndsWith("Alice", clan.TextClanLeaderName.text);
-            int wolves = LocalControlled.Instance.GetBody().ClanId;
-            DataServiceClans.Instance.PromGetClan(wolves);
-            Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(wolves) != null));
-            Assert.Equal("Wolves", DataServiceClans.Instance.GetClan(wolves).Name);
+            // the clan's name is known without a window asking for it: the clan channel is open
+            Assert.True(RunUntil(() => UnityUIGameInterface.Instance.LocalPlayer.ClanName == "Wolves"));
+            Tab(ChatMessageType.CLAN);
+            Say("hi clan");
+            Assert.True(RunUntil(() => chat.ConsoleTextUI.text.Contains("Alice:</color> hi clan")), chat.ConsoleTextUI.text);
             Assert.Equal("not invited", server.Social.ClanAccept(server, "Alice", 1));
             Click(clan.PanelLeave.transform, "SetMotd");
             UnityUIPopupText.Instance.InputValue.text = "Meet at the gate";
@@ -451,10 +452,10 @@ namespace Client.Tests
         {
             int inventory = LocalControlled.Instance.GetBody().InventoryContainerId;
             var wood = server.World.Items.Find(inventory).List.Single(it => it.DefinitionId == ItemContainers.WoodId);
-            DataServiceMoveItem.Instance.MoveItem(wood.Id, inventory, valley.ItemContainerId);
+            Say("key I", "wait 0.6", "drag Wood Goods");
             // five wood, of the resources (base value 2): worth 10
             Assert.True(RunUntil(() => valley.TextInfo.text == "Worth 10 respect (100%)"), valley.TextInfo.text);
-            valley.ButtonDonate.onClick.Invoke();
+            Say("click Donate");
             Assert.True(RunUntil(() => valley.TextInfo.text == "Worth 0 respect (100%)"), valley.TextInfo.text);
             Assert.DoesNotContain(valley.Items, it => it.Id == wood.Id);
             var rows = UnityEngine.Object.FindObjectOfType<UnityUIRespectClanDonationList>().List.get;
@@ -473,17 +474,16 @@ namespace Client.Tests
             UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
             // the commands start with the panel shown
             RunUntil(() => false, 0.2);
-            var deny = access.CommandPanel.transform.Find("DenyName").GetComponent<UnityUIAccessRightsCommand>();
-            var allow = access.CommandPanel.transform.Find("AllowName").GetComponent<UnityUIAccessRightsCommand>();
-            // the mistake: a name of nobody
-            deny.Input.text = "Nobody";
-            deny.OnExecute();
+            // the mistake: a name of nobody (the commands in order: allow, deny, allow all)
+            Say("type Input#2 Nobody", "click Execute#2");
             Assert.True(RunUntil(() => popups.Count == 1));
-            allow.Input.text = "Dummy";
-            allow.OnExecute();
+            Say("type Input#1 Dummy", "click Execute#1");
             Assert.True(RunUntil(() => access.AllowList.Items.Count() == 1));
             Assert.Equal("Dummy", access.AllowList.Items.Single().NameCreator);
             Assert.Empty(access.DenyList.Items);
+            // the entry's Remove takes it out again
+            Say("click ButtonRemove");
+            Assert.True(RunUntil(() => !access.AllowList.Items.Any()));
         }
     }
 }

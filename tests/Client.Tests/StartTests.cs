@@ -97,6 +97,8 @@ namespace Client.Tests
                     Assert.NotEmpty(zones);
                     Assert.All(zones, it => Assert.Equal("terrain_default", it.TerrainLoader.AssetName));
 
+                    // the minimap shows where the body stands
+                    Assert.True(GameServerTests.RunUntil(() => System.Text.RegularExpressions.Regex.IsMatch(GameObject.Find("Coordinates").GetComponent<TMPro.TextMeshProUGUI>().text, "^[0-9]+, [0-9]+$")));
                     // holding D walks the body on the server too
                     float startX = game.World.Bodies().Single(it => it.Id == own).Position.X;
                     Input.SetKey(KeyCode.D, true);

@@ -11,7 +11,8 @@ namespace TalGameCommon.Utils
     /// again. A rejected promise is dropped at once, so the next Get retries.
     ///
     /// The last value each key resolved with is kept apart from the promises, for synchronous reads
-    /// (GetLastResolved); it survives Invalidate and expiry, and is only dropped by Clear.
+    /// (GetLastResolved, which requests a key that is not cached); it survives Invalidate and
+    /// expiry, and is only dropped by Clear.
     /// Thread-safe.
     /// </summary>
     public class CacheTimedPromise<K, V>
@@ -83,10 +84,12 @@ namespace TalGameCommon.Utils
         }
 
         /// <summary>
-        /// The value key last resolved with, or the type's default when it never resolved.
+        /// The value key last resolved with, or the type's default when it never resolved. Does
+        /// not wait: a key that is not cached is asked for (as Get does) for later reads.
         /// </summary>
         public V GetLastResolved(K key)
         {
+            Get(key);
             lock (entries)
             {
                 V value;

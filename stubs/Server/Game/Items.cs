@@ -18,6 +18,7 @@ using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Item;
+using TalGameCommon.Data.Scripting;
 using TalGameCommon.Data.Opportunities;
 
 namespace Server
@@ -83,7 +84,16 @@ namespace Server
             public int PlacedFor;
             public InteractionType Interaction;
             public Container Container;
+            /// <summary>
+            /// When it was placed (Unix time).
+            /// </summary>
+            public int PlacedAt;
         }
+
+        /// <summary>
+        /// The siege a tent announces starts this long after the tent was placed.
+        /// </summary>
+        public const int SiegeCountdownSeconds = 600;
 
         /// <summary>
         /// A move a player asked for.
@@ -220,8 +230,28 @@ namespace Server
                 foreach (var to in usable.PlacedFor == peer.Body.Id ? server.PeersInGame() : new List<GamePeer> { peer })
                 {
                     to.SendEvent(EventCode.InstanceStatic, parameters);
+                    if (usable.Static.Asset == "siege_tent")
+                    {
+                        SendGameEvent(to, SiegeInfo(usable));
+                    }
                 }
             }
+        }
+
+        /// <summary>
+        /// The info text of a siege tent: the countdown (phase 3) to the siege its placing
+        /// announced.
+        /// </summary>
+        private static GameEvent SiegeInfo(Usable tent)
+        {
+            var values = new Dictionary<string, Value>
+            {
+                { "phase", new Value { Type = Value.ValueType.Integer, IntegerValue = 3 } },
+                { "title", new Value { Type = Value.ValueType.String, StringValue = tent.Container.Snapshot.Title } },
+                { "closeTime", new Value { Type = Value.ValueType.Integer, IntegerValue = tent.PlacedAt + SiegeCountdownSeconds } },
+                { "durationLimit", new Value { Type = Value.ValueType.Float, FloatValue = SiegeCountdownSeconds } },
+            };
+            return new GameEvent { Type = GameEvent.GameEventType.InfoText, EntityId = tent.Static.Id, Text = tent.Container.Snapshot.Title, Template = "SiegeTent", Payload = Data.Serialize(values) };
         }
 
         public Container Find(int containerId)
@@ -260,7 +290,7 @@ namespace Server
             int id = nextStaticId++;
             var container = NewContainer(0, id, type, title, 0f, items);
             container.Snapshot.TemplateOverride = template;
-            usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = body.Position + offset, Radius = 0.5f }, PlacedFor = body.Id, Interaction = interaction, Container = container };
+            usables[id] = new Usable { Static = new Static { Id = id, Asset = asset, Position = body.Position + offset, Radius = 0.5f }, PlacedFor = body.Id, Interaction = interaction, Container = container, PlacedAt = (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() };
         }
 
         internal Item NewItem(int definitionId, int stacks)

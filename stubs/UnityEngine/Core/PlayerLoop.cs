@@ -1,5 +1,6 @@
 // Stand-in for the engine's frame loop, which only the start (stubs/Player) and tests drive:
-// Step(deltaTime) runs one frame (Start, FixedUpdate, Update, work posted to the main thread, Invoke, coroutines, LateUpdate,
+// Step(deltaTime) runs one frame (Start, FixedUpdate, Update, work posted to the main thread, Invoke, coroutines, Start of
+// what these made, LateUpdate,
 // OnGUI, end-of-frame coroutines, deferred Destroy) and advances Time; Run loops until Application.Quit.
 using System;
 using System.Collections;
@@ -94,6 +95,8 @@ namespace UnityEngine
             UnitySynchronizationContext.Instance.ExecuteTasks();
             RunInvokes();
             ResumeCoroutines(false);
+            // what these made starts before the end of the frame, as in the engine
+            RunStarts();
             CallAll("LateUpdate");
             CallAll("OnGUI");
             ResumeCoroutines(true);
