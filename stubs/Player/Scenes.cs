@@ -42,6 +42,8 @@ namespace Player
             Set(boot, "SceneToLoad", "Menu");
             Set(boot, "DestroyAfterLoading", new[] { splash });
             Script(Obj("Log4NetManager"), "Log4NetManager");
+            // starts Steam in its Awake and stays across scenes
+            Obj("SteamManager").AddComponent<SteamManager>();
             DevToolScenes.Tracking(Script(Obj("Tracking"), "Tracking"));
         }
 

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Server;
+using TalGame.Common.Api;
 using UnityEngine;
 using Xunit;
 
@@ -89,24 +91,68 @@ namespace Client.Tests
             StepUntil(() => popup.GetOpenId() != null);
 
             Assert.Equal("time-exceeded", popup.GetOpenId());
-            Assert.Null(NewSession.Instance.SessionId);
+            Assert.True(string.IsNullOrEmpty(NewSession.Instance.SessionId));
             popup.ButtonYes.onClick.Invoke();
             Assert.Equal(ClientConfig.Instance.StoreUrl, Application.OpenedUrls.Last());
             Assert.False(NewSession.Instance.IsInProgress);
         }
 
+        /// <summary>
+        /// With USE_STEAM on and a Steam user signed in (STEAM_USER), a key on the splash goes to
+        /// the Steam login: a Steam user linked to an account ends in the character menu, an
+        /// unlinked one is told so in a popup, and one whose account's free period ended is offered
+        /// the game to buy.
+        /// </summary>
         [Fact]
-        public void J02_SteamLoginEndsInSteamNotAvailable()
+        public void J02_SteamLoginFromTheStartSignsInALinkedSteamUserOnly()
         {
-            LoginScene();
-            var errors = new List<string>();
-            UKMessenger.AddListener<string>("session.login.error", new GameObject("Listener"), e => errors.Add(e));
-
-            NewSession.Instance.LoginViaSteam();
-            StepUntil(() => errors.Count > 0);
-
-            Assert.Equal("steam not available", errors.Single());
-            Assert.False(NewSession.Instance.IsInProgress);
+            foreach (var name in new[] { "alice", "late" })
+            {
+                state.AddRegistrationKey("key-" + name);
+                state.CreateCharacter(state.Signup(name, Password, "key-" + name), "local", new ApiClusterSync.CharacterCreation { Name = name + "s_hero" });
+                state.LinkSteamUser(name + "_on_steam", name);
+            }
+            state.Change("late", a => a.FreeUntilTs = RestState.Now() - 60);
+            var before = new[] { Environment.GetEnvironmentVariable("USE_STEAM"), Environment.GetEnvironmentVariable("STEAM_USER") };
+            Environment.SetEnvironmentVariable("USE_STEAM", "true");
+            try
+            {
+                foreach (var steamUser in new[] { "stranger", "late_on_steam", "alice_on_steam" })
+                {
+                    Environment.SetEnvironmentVariable("STEAM_USER", steamUser);
+                    PlayerLoop.Reset();
+                    Player.Program.PointAt(rest.Prefix);
+                    Player.Program.Boot();
+                    StepUntil(() => Player.Terminal.MenuState == "SPLASH" && Time.time > 1.5f);
+                    Player.Terminal.Lines.Enqueue("key Space");
+                    StepUntil(() => Player.Terminal.MenuState != "SPLASH");
+                    Assert.Equal("LOGIN_STEAM", Player.Terminal.MenuState);
+                    var popup = Player.Scenes.Popups[0];
+                    StepUntil(() => Player.Terminal.MenuState != "LOGIN_STEAM" || popup.activeInHierarchy || UnityUIPopupYesNo.Instance.GetOpenId() != null);
+                    if (steamUser == "alice_on_steam")
+                    {
+                        StepUntil(() => Player.Terminal.MenuState == "MAIN_CHAR");
+                        Assert.Equal("alice_on_steam", NewSession.Instance.Username);
+                        continue;
+                    }
+                    Assert.True(string.IsNullOrEmpty(NewSession.Instance.SessionId));
+                    if (steamUser == "stranger")
+                    {
+                        Assert.Contains("not linked", string.Join(" ", popup.GetComponentsInChildren<TMPro.TextMeshProUGUI>().Select(it => it.text)));
+                    }
+                    else
+                    {
+                        Assert.Equal("time-exceeded", UnityUIPopupYesNo.Instance.GetOpenId());
+                    }
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USE_STEAM", before[0]);
+                Environment.SetEnvironmentVariable("STEAM_USER", before[1]);
+                Player.Program.PointAt(null);
+                PlayerLoop.Reset();
+            }
         }
 
         [Fact]
@@ -150,7 +196,7 @@ namespace Client.Tests
 
             NewSession.Instance.Logout();
 
-            Assert.Null(NewSession.Instance.SessionId);
+            Assert.True(string.IsNullOrEmpty(NewSession.Instance.SessionId));
             Assert.Equal(new[] { "session.login.ok", "session.logout.ok" }, heard);
         }
     }

@@ -1,8 +1,14 @@
-// Stand-in for Steamworks.NET (namespace Steamworks) on a machine where the Steam client is not
-// running: the members the client calls. As in the library before SteamAPI.Init succeeded, the
-// user and friends calls throw InvalidOperationException, and a registered callback is never
-// called.
+// Stand-in for Steamworks.NET (namespace Steamworks) and the Steam client, a sign-in host that is
+// not rebuilt: the members the client calls. Steam runs only when the environment variable
+// STEAM_USER names a Steam user; then SteamAPI.Init succeeds and that user is signed in: its
+// Steam ID is derived from the name, its persona name is the name, and an auth session ticket is
+// the stand-in's own bytes, which the REST stand-in (stubs/Server) reads back: the Steam ID (8
+// bytes, little-endian), then the user name (UTF-8). Otherwise, as in the library before
+// SteamAPI.Init succeeded, the user and friends calls throw InvalidOperationException. A
+// registered callback is never called.
 using System;
+using System.Buffers.Binary;
+using System.Text;
 
 namespace Steamworks
 {
@@ -76,21 +82,74 @@ namespace Steamworks
         public byte m_bActive;
     }
 
+    public static class SteamAPI
+    {
+        /// <summary>
+        /// The signed-in Steam user, null while Steam does not run.
+        /// </summary>
+        internal static string User;
+
+        /// <summary>
+        /// Starts Steam for the user that STEAM_USER names; false without one.
+        /// </summary>
+        public static bool Init()
+        {
+            User = Environment.GetEnvironmentVariable("STEAM_USER");
+            if (string.IsNullOrEmpty(User))
+            {
+                User = null;
+            }
+            return User != null;
+        }
+
+        public static void Shutdown()
+        {
+            User = null;
+        }
+
+        internal static string RunningUser()
+        {
+            if (User == null)
+            {
+                throw new InvalidOperationException("Steamworks is not initialized.");
+            }
+            return User;
+        }
+    }
+
     public static class SteamUser
     {
+        private static uint lastTicket;
+
+        /// <summary>
+        /// An individual account of the public universe whose account number is the FNV-1a hash
+        /// of the user name in lower case.
+        /// </summary>
         public static CSteamID GetSteamID()
         {
-            throw NotRunning();
+            uint account = 2166136261;
+            foreach (var b in Encoding.UTF8.GetBytes(SteamAPI.RunningUser().ToLowerInvariant()))
+            {
+                account = (account ^ b) * 16777619;
+            }
+            return new CSteamID(0x0110000100000000UL | account);
         }
 
+        /// <summary>
+        /// Writes the user's ticket into pTicket; Invalid when it does not fit in cbMaxTicket bytes.
+        /// </summary>
         public static HAuthTicket GetAuthSessionTicket(byte[] pTicket, int cbMaxTicket, out uint pcbTicket)
         {
-            throw NotRunning();
-        }
-
-        internal static InvalidOperationException NotRunning()
-        {
-            return new InvalidOperationException("Steamworks is not initialized.");
+            var name = Encoding.UTF8.GetBytes(SteamAPI.RunningUser());
+            pcbTicket = 0;
+            if (8 + name.Length > Math.Min(cbMaxTicket, pTicket.Length))
+            {
+                return HAuthTicket.Invalid;
+            }
+            BinaryPrimitives.WriteUInt64LittleEndian(pTicket, GetSteamID().m_SteamID);
+            name.CopyTo(pTicket, 8);
+            pcbTicket = (uint)(8 + name.Length);
+            return new HAuthTicket(++lastTicket);
         }
     }
 
@@ -98,7 +157,7 @@ namespace Steamworks
     {
         public static string GetPersonaName()
         {
-            throw SteamUser.NotRunning();
+            return SteamAPI.RunningUser();
         }
     }
 

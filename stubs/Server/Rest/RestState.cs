@@ -1,8 +1,8 @@
 // Part of the REST stand-in (see RestServer): the in-memory state the services answer from, and
 // their rules. A fresh state knows one cluster and, in it, the game server stand-in; everything a
 // real service would have in its database (registration keys, ownership, VIP, free periods,
-// challenge definitions, levels, rewards, products, leaderboard scores, translations) is empty
-// until a test's own call adds it. Every member is thread-safe.
+// links of Steam users to accounts, challenge definitions, levels, rewards, products, leaderboard
+// scores, translations) is empty until a test's own call adds it. Every member is thread-safe.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -108,6 +108,7 @@ namespace Server
         private readonly List<ApiChallenges.Reward> rewards = new List<ApiChallenges.Reward>();
         private readonly Dictionary<string, List<ApiLeaderboard.Entry>> leaderboards = new Dictionary<string, List<ApiLeaderboard.Entry>>();
         private readonly Dictionary<string, string> translations = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> steamLinks = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The state of a fresh service: cluster "local" of group "local", and in it the game
@@ -190,6 +191,14 @@ namespace Server
             }
         }
 
+        /// <summary>
+        /// Links the Steam user of that name (as STEAM_USER names it) to the account.
+        /// </summary>
+        public void LinkSteamUser(string steamUser, string accountName)
+        {
+            lock (sync) steamLinks[steamUser] = AccountNamed(accountName).Id;
+        }
+
         public void GrantProduct(string accountName, ApiProducts.Product product, params string[] features)
         {
             lock (sync) AccountNamed(accountName).Products.Add(new OwnedProduct { Product = product, Features = features });
@@ -264,20 +273,38 @@ namespace Server
                 {
                     throw new RestError(401, "wrong account name or password");
                 }
-                if (!account.OwnsGame && account.FreeUntilTs > 0 && account.FreeUntilTs <= Now())
-                {
-                    throw new RestError(402, "test time exceeded");
-                }
-                return Sessions.Open(account.Id, account.Name).Id;
+                return SignIn(account);
             }
         }
 
         /// <summary>
-        /// Steam is not running here, so no ticket can be checked.
+        /// A hex-encoded ticket of the Steamworks stand-in (stubs/Libs/Steamworks: the Steam ID in 8
+        /// bytes, then the user name in UTF-8) signs in the account its Steam user is linked to.
         /// </summary>
         public string LoginViaSteam(string ticket)
         {
-            throw new RestError(401, "steam ticket not accepted");
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromHexString(ticket ?? "");
+            }
+            catch (FormatException)
+            {
+                bytes = new byte[0];
+            }
+            if (bytes.Length <= 8)
+            {
+                throw new RestError(400, "steam ticket not readable");
+            }
+            lock (sync)
+            {
+                string accountId;
+                if (!steamLinks.TryGetValue(System.Text.Encoding.UTF8.GetString(bytes, 8, bytes.Length - 8), out accountId))
+                {
+                    throw new RestError(406, "This Steam account is not linked to a game account.");
+                }
+                return SignIn(accountsById[accountId]);
+            }
         }
 
         /// <summary>
@@ -733,6 +760,18 @@ namespace Server
                 throw new RestError(401, "session not valid");
             }
             return account;
+        }
+
+        /// <summary>
+        /// A new session of the account; one whose free period ended without the game is refused.
+        /// </summary>
+        private string SignIn(Account account)
+        {
+            if (!account.OwnsGame && account.FreeUntilTs > 0 && account.FreeUntilTs <= Now())
+            {
+                throw new RestError(402, "test time exceeded");
+            }
+            return Sessions.Open(account.Id, account.Name).Id;
         }
 
         private void KnownCluster(string clusterId)
