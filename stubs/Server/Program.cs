@@ -1,7 +1,8 @@
 // Stand-in for the game's servers, not a rebuild of them: one console program on 127.0.0.1 that
 // answers the client's REST calls (Rest/) and its game operations (Game/) from the request's
-// values and an in-memory state.
+// values and an in-memory state; the REST state starts with the data of RestData.json.
 using System;
+using System.IO;
 using System.Threading;
 
 namespace Server
@@ -20,7 +21,7 @@ namespace Server
                     gamePort = int.Parse(args[i + 1]);
                 }
             }
-            using (var rest = RestServer.Start(restPrefix, "127.0.0.1:" + gamePort))
+            using (var rest = StartRest(restPrefix, "127.0.0.1:" + gamePort))
             using (var game = GameServer.Start(gamePort)) {
                 Console.WriteLine("REST on " + restPrefix + ", game server on 127.0.0.1:" + gamePort + "; Ctrl+C stops");
                 var stop = new ManualResetEvent(false);
@@ -28,6 +29,16 @@ namespace Server
                 stop.WaitOne();
             }
             return 0;
+        }
+
+        /// <summary>
+        /// The REST stand-in with the data it ships (RestData.json beside the program).
+        /// </summary>
+        public static RestServer StartRest(string prefix, string gameServerAddress)
+        {
+            var rest = RestServer.Start(prefix, gameServerAddress);
+            rest.State.Load(Path.Combine(AppContext.BaseDirectory, "RestData.json"));
+            return rest;
         }
     }
 }

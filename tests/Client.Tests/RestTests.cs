@@ -253,7 +253,7 @@ namespace Client.Tests
             var session = SignedUp("alice");
             foreach (var name in new[] { "kill", "craft", "walk" })
             {
-                state.AddChallengeDefinition(new ApiChallenges.Challenge { Id = name, Name = name, Type = "daily", ScoreGoal = 5, Xp = 100 });
+                state.AddChallengeDefinition(new ApiChallenges.Challenge { Id = name, Name = name, Type = "daily", ScoreGoal = 5, Xp = 100, CanRedraw = true });
             }
             state.AddLevel(0, 0);
             state.AddLevel(1, 100);
@@ -314,6 +314,32 @@ namespace Client.Tests
             Await(api.UnToken(session));
             Assert.Equal("", Await(api.GetToken(session)));
             Assert.False(Await(api.IsAccountConnected(session)));
+        }
+
+        /// <summary>
+        /// The stand-in started as its program starts it draws the challenges of its data file and
+        /// gives each new account its own copy of the starter products; it still sells nothing.
+        /// </summary>
+        [Fact]
+        public void TheServerProgramServesTheChallengesAndStarterProductsOfItsDataFile()
+        {
+            using (var shipped = Server.Program.StartRest("http://127.0.0.1:" + GameServerTests.FreePort() + "/", "127.0.0.1:5055"))
+            {
+                SetUrls(shipped.Prefix);
+                Scene();
+                shipped.State.AddRegistrationKey("key-bob");
+                shipped.State.AddRegistrationKey("key-carol");
+                var bob = Await(AccountRestApi.Instance.Signup("bob", Password, "key-bob"));
+                var carol = Await(AccountRestApi.Instance.Signup("carol", Password, "key-carol"));
+
+                Await(ChallengesRestApi.Instance.RequestFillup(bob));
+                Assert.Equal("hunt_monsters", Await(ChallengesRestApi.Instance.ListActiveChallenges(bob)).Single().Id);
+                Assert.Equal(1, Await(ChallengesRestApi.Instance.GetStatus(bob)).Level);
+                Await(ProductsRestApi.Instance.ToggleActive(bob, "pet_cat"));
+                Assert.Equal(new[] { "pet" }, Await(ProductsRestApi.Instance.GetFeatures(bob)));
+                Assert.Equal(new[] { "Pets", "Skins" }, Await(ProductsRestApi.Instance.GetProducts(carol)).Where(it => !it.IsActive).Select(it => it.CustomizeGroup));
+                Assert.False(Await(AccountRestApi.Instance.OwnsGame(bob)) || Await(AccountRestApi.Instance.IsVip(bob)));
+            }
         }
 
         [Fact]

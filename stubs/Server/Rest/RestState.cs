@@ -2,10 +2,17 @@
 // their rules. A fresh state knows one cluster and, in it, the game server stand-in; everything a
 // real service would have in its database (registration keys, ownership, VIP, free periods,
 // links of Steam users to accounts, challenge definitions, levels, rewards, products, leaderboard
-// scores, translations) is empty until a test's own call adds it. Every member is thread-safe.
+// scores, translations) is empty until a test's own call adds it, or Load reads a data file: the
+// stand-in started as a program (Program.StartRest) loads its RestData.json, which holds challenge
+// definitions (daily and weekly, some that may be redrawn), levels 1 to 10 with the fame XP each
+// starts at, rewards of each type the profile shows (avatar, frame, background, name_color,
+// title) and the free products each new account starts with (a pet and a skin, of the "Pets" and
+// "Skins" customisation groups). Every member is thread-safe.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using TalGame.Common;
 using TalGame.Common.Api;
 using TalGame.Common.Validators;
@@ -54,6 +61,17 @@ namespace Server
         {
             public ApiProducts.Product Product;
             public string[] Features;
+        }
+
+        /// <summary>
+        /// What a data file holds (see Load).
+        /// </summary>
+        public class Data
+        {
+            public List<ApiChallenges.Challenge> Challenges = new List<ApiChallenges.Challenge>();
+            public List<ApiChallenges.LevelInfo> Levels = new List<ApiChallenges.LevelInfo>();
+            public List<ApiChallenges.Reward> Rewards = new List<ApiChallenges.Reward>();
+            public List<OwnedProduct> StarterProducts = new List<OwnedProduct>();
         }
 
         /// <summary>
@@ -108,6 +126,7 @@ namespace Server
         private readonly List<ApiChallenges.Reward> rewards = new List<ApiChallenges.Reward>();
         private readonly Dictionary<string, List<ApiLeaderboard.Entry>> leaderboards = new Dictionary<string, List<ApiLeaderboard.Entry>>();
         private readonly Dictionary<string, string> translations = new Dictionary<string, string>();
+        private readonly List<OwnedProduct> starterProducts = new List<OwnedProduct>();
         private readonly Dictionary<string, string> steamLinks = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
@@ -139,6 +158,18 @@ namespace Server
         }
 
         // ------------------------------------------------------------------ what tests set
+
+        /// <summary>
+        /// Adds what the data file at path (the JSON form of Data) holds.
+        /// </summary>
+        public void Load(string path)
+        {
+            var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(path), ApiClient.Json);
+            data.Challenges.ForEach(AddChallengeDefinition);
+            data.Levels.ForEach(it => AddLevel(it.Level, it.Xp));
+            data.Rewards.ForEach(AddReward);
+            lock (sync) starterProducts.AddRange(data.StarterProducts);
+        }
 
         /// <summary>
         /// Makes key a registration key that one sign-up may use.
@@ -260,6 +291,11 @@ namespace Server
                 registrationKeys.Remove(key);
                 var account = new Account { Id = Guid.NewGuid().ToString("N"), Name = name, Password = password };
                 accountsById[account.Id] = account;
+                foreach (var starter in starterProducts)
+                {
+                    // each account's own copy, which it activates on its own
+                    GrantProduct(name, JsonSerializer.Deserialize<ApiProducts.Product>(JsonSerializer.Serialize(starter.Product, ApiClient.Json), ApiClient.Json), starter.Features);
+                }
                 return Sessions.Open(account.Id, account.Name).Id;
             }
         }
@@ -540,7 +576,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Draws the first definitions the account does not have into its free slots.
+        /// Draws the first definitions the account does not have into its free slots; a drawn one may
+        /// be redrawn when its definition allows it.
         /// </summary>
         public void Fillup(string sessionId)
         {
@@ -556,7 +593,6 @@ namespace Server
                     }
                     var drawn = Copy(definition);
                     drawn.ScoreCurrent = 0;
-                    drawn.CanRedraw = true;
                     account.Challenges.Add(drawn);
                 }
             }
