@@ -1,11 +1,18 @@
 // Part of the REST stand-in (see RestServer): the in-memory state the services answer from, and
 // their rules. A fresh state knows one cluster and, in it, the game server stand-in; everything a
 // real service would have in its database (registration keys, ownership, VIP, free periods,
-// challenge definitions, levels, rewards, products, leaderboard scores, translations) is empty
-// until a test's own call adds it. Every member is thread-safe.
+// links of Steam users to accounts, challenge definitions, levels, rewards, products, leaderboard
+// scores, translations) is empty until a test's own call adds it, or Load reads a data file: the
+// stand-in started as a program (Program.StartRest) loads its RestData.json, which holds challenge
+// definitions (daily and weekly, some that may be redrawn), levels 1 to 10 with the fame XP each
+// starts at, rewards of each type the profile shows (avatar, frame, background, name_color,
+// title) and the free products each new account starts with (a pet and a skin, of the "Pets" and
+// "Skins" customisation groups). Every member is thread-safe.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using TalGame.Common;
 using TalGame.Common.Api;
 using TalGame.Common.Validators;
@@ -54,6 +61,17 @@ namespace Server
         {
             public ApiProducts.Product Product;
             public string[] Features;
+        }
+
+        /// <summary>
+        /// What a data file holds (see Load).
+        /// </summary>
+        public class Data
+        {
+            public List<ApiChallenges.Challenge> Challenges = new List<ApiChallenges.Challenge>();
+            public List<ApiChallenges.LevelInfo> Levels = new List<ApiChallenges.LevelInfo>();
+            public List<ApiChallenges.Reward> Rewards = new List<ApiChallenges.Reward>();
+            public List<OwnedProduct> StarterProducts = new List<OwnedProduct>();
         }
 
         /// <summary>
@@ -108,6 +126,8 @@ namespace Server
         private readonly List<ApiChallenges.Reward> rewards = new List<ApiChallenges.Reward>();
         private readonly Dictionary<string, List<ApiLeaderboard.Entry>> leaderboards = new Dictionary<string, List<ApiLeaderboard.Entry>>();
         private readonly Dictionary<string, string> translations = new Dictionary<string, string>();
+        private readonly List<OwnedProduct> starterProducts = new List<OwnedProduct>();
+        private readonly Dictionary<string, string> steamLinks = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// The state of a fresh service: cluster "local" of group "local", and in it the game
@@ -138,6 +158,18 @@ namespace Server
         }
 
         // ------------------------------------------------------------------ what tests set
+
+        /// <summary>
+        /// Adds what the data file at path (the JSON form of Data) holds.
+        /// </summary>
+        public void Load(string path)
+        {
+            var data = JsonSerializer.Deserialize<Data>(File.ReadAllText(path), ApiClient.Json);
+            data.Challenges.ForEach(AddChallengeDefinition);
+            data.Levels.ForEach(it => AddLevel(it.Level, it.Xp));
+            data.Rewards.ForEach(AddReward);
+            lock (sync) starterProducts.AddRange(data.StarterProducts);
+        }
 
         /// <summary>
         /// Makes key a registration key that one sign-up may use.
@@ -188,6 +220,14 @@ namespace Server
                 var challenge = AccountNamed(accountName).Challenges.FirstOrDefault(it => it.Id == challengeId);
                 if (challenge != null) challenge.ScoreCurrent = score;
             }
+        }
+
+        /// <summary>
+        /// Links the Steam user of that name (as STEAM_USER names it) to the account.
+        /// </summary>
+        public void LinkSteamUser(string steamUser, string accountName)
+        {
+            lock (sync) steamLinks[steamUser] = AccountNamed(accountName).Id;
         }
 
         public void GrantProduct(string accountName, ApiProducts.Product product, params string[] features)
@@ -251,6 +291,11 @@ namespace Server
                 registrationKeys.Remove(key);
                 var account = new Account { Id = Guid.NewGuid().ToString("N"), Name = name, Password = password };
                 accountsById[account.Id] = account;
+                foreach (var starter in starterProducts)
+                {
+                    // each account's own copy, which it activates on its own
+                    GrantProduct(name, JsonSerializer.Deserialize<ApiProducts.Product>(JsonSerializer.Serialize(starter.Product, ApiClient.Json), ApiClient.Json), starter.Features);
+                }
                 return Sessions.Open(account.Id, account.Name).Id;
             }
         }
@@ -264,20 +309,38 @@ namespace Server
                 {
                     throw new RestError(401, "wrong account name or password");
                 }
-                if (!account.OwnsGame && account.FreeUntilTs > 0 && account.FreeUntilTs <= Now())
-                {
-                    throw new RestError(402, "test time exceeded");
-                }
-                return Sessions.Open(account.Id, account.Name).Id;
+                return SignIn(account);
             }
         }
 
         /// <summary>
-        /// Steam is not running here, so no ticket can be checked.
+        /// A hex-encoded ticket of the Steamworks stand-in (stubs/Libs/Steamworks: the Steam ID in 8
+        /// bytes, then the user name in UTF-8) signs in the account its Steam user is linked to.
         /// </summary>
         public string LoginViaSteam(string ticket)
         {
-            throw new RestError(401, "steam ticket not accepted");
+            byte[] bytes;
+            try
+            {
+                bytes = Convert.FromHexString(ticket ?? "");
+            }
+            catch (FormatException)
+            {
+                bytes = new byte[0];
+            }
+            if (bytes.Length <= 8)
+            {
+                throw new RestError(400, "steam ticket not readable");
+            }
+            lock (sync)
+            {
+                string accountId;
+                if (!steamLinks.TryGetValue(System.Text.Encoding.UTF8.GetString(bytes, 8, bytes.Length - 8), out accountId))
+                {
+                    throw new RestError(406, "This Steam account is not linked to a game account.");
+                }
+                return SignIn(accountsById[accountId]);
+            }
         }
 
         /// <summary>
@@ -513,7 +576,8 @@ namespace Server
         }
 
         /// <summary>
-        /// Draws the first definitions the account does not have into its free slots.
+        /// Draws the first definitions the account does not have into its free slots; a drawn one may
+        /// be redrawn when its definition allows it.
         /// </summary>
         public void Fillup(string sessionId)
         {
@@ -529,7 +593,6 @@ namespace Server
                     }
                     var drawn = Copy(definition);
                     drawn.ScoreCurrent = 0;
-                    drawn.CanRedraw = true;
                     account.Challenges.Add(drawn);
                 }
             }
@@ -733,6 +796,18 @@ namespace Server
                 throw new RestError(401, "session not valid");
             }
             return account;
+        }
+
+        /// <summary>
+        /// A new session of the account; one whose free period ended without the game is refused.
+        /// </summary>
+        private string SignIn(Account account)
+        {
+            if (!account.OwnsGame && account.FreeUntilTs > 0 && account.FreeUntilTs <= Now())
+            {
+                throw new RestError(402, "test time exceeded");
+            }
+            return Sessions.Open(account.Id, account.Name).Id;
         }
 
         private void KnownCluster(string clusterId)
