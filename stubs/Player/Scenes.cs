@@ -67,7 +67,7 @@ namespace Player
                 "DataServicePing", "DataServiceServers", "DataServiceCustomizations", "DataServiceChallenges", "DataServiceMoveItem",
                 "GlobalBalancing", "Items", "Skills", "Translation", "UnityUISprites", "UnityUITemplates",
                 "AudioSetup", "AudioManager", "AudioController", "InputMode", "DevTools", "GlobalHotkeys",
-                "UnityUIScreenManager", "UnityUILoader", "BotCheck" })
+                "UnityUIScreenManager", "UnityUILoader", "BotCheck", "AutoLoginViaSteam" })
             {
                 singletons[name] = Script(Obj(name, services.transform), name);
             }

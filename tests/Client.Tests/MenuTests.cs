@@ -114,7 +114,7 @@ namespace Client.Tests
         {
             foreach (var id in new[] { "kill", "walk", "craft" })
             {
-                rest.State.AddChallengeDefinition(new ApiChallenges.Challenge { Id = id, Name = id, Text = id + " text", Type = "daily", ScoreGoal = 3, Xp = 50 });
+                rest.State.AddChallengeDefinition(new ApiChallenges.Challenge { Id = id, Name = id, Text = id + " text", Type = "daily", ScoreGoal = 3, Xp = 50, CanRedraw = true });
             }
             rest.State.AddLevel(1, 0);
             rest.State.AddLevel(2, 100);

@@ -127,7 +127,7 @@ namespace Client.Tests
                     Player.Terminal.Lines.Enqueue("key Space");
                     StepUntil(() => Player.Terminal.MenuState != "SPLASH");
                     Assert.Equal("LOGIN_STEAM", Player.Terminal.MenuState);
-                    var popup = Player.Scenes.Popups[0];
+                    var popup = UnityUIPopup.Instance.gameObject;
                     StepUntil(() => Player.Terminal.MenuState != "LOGIN_STEAM" || popup.activeInHierarchy || UnityUIPopupYesNo.Instance.GetOpenId() != null);
                     if (steamUser == "alice_on_steam")
                     {
