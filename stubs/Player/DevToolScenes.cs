@@ -127,12 +127,16 @@ namespace Player
             Set(Script(adminGo, "DataAdminToggler"), "ToggleObject", panel);
             var pages = Script(Obj("Pages", panel.transform), "PagesByName");
             Set(pages, "ActivePageName", "Browser");
+            // the tabs above the pages
+            OnClick(Btn("BrowserTab", panel.transform), pages, "SetActivePage", "Browser");
+            OnClick(Btn("SearchTab", panel.transform), pages, "SetActivePage", "Search");
 
             var browser = Obj("Browser", pages.transform);
             var node = GameObject.MakePrefab(Obj("Node", canvas));
             var treeNode = Script(node, "UnityUITreeNode");
             Set(treeNode, "Name", Txt("Name", node.transform));
-            var toggleChilds = Btn("ToggleChilds", node.transform);
+            // its caption is the UI Text the node turns to "v" when open and back to ">"
+            var toggleChilds = Obj("ToggleChilds", node.transform).AddComponent<Button>();
             Txt("Text", toggleChilds.transform).text = ">";
             Set(treeNode, "ToggleChilds", toggleChilds);
             OnClick(toggleChilds, treeNode, "OnToggleChilds");

@@ -79,10 +79,10 @@ namespace Player
         }
 
         /// <summary>
-        /// Wires a button to a method of a script without arguments, as the engine's persistent
-        /// listeners do (kept by a copy made with Instantiate).
+        /// Wires a button to a method of a script without arguments, or with the text argument
+        /// given, as the engine's persistent listeners do (kept by a copy made with Instantiate).
         /// </summary>
-        public static void OnClick(Button button, Component target, string method)
+        public static void OnClick(Button button, Component target, string method, string argument = null)
         {
             if (target == null)
             {
@@ -91,6 +91,7 @@ namespace Player
             var call = button.gameObject.AddComponent<PersistentCall>();
             call.Target = target;
             call.Method = method;
+            call.Argument = argument;
         }
 
         public static TextMeshProUGUI Label(string name, Transform parent, string text = "")
@@ -205,17 +206,20 @@ namespace Player
     }
 
     /// <summary>
-    /// A listener a scene stores with a button: calls Method of Target on click.
+    /// A listener a scene stores with a button: calls Method of Target on click, with Argument
+    /// when it is set.
     /// </summary>
     public class PersistentCall : MonoBehaviour
     {
         public Component Target;
         public string Method;
+        public string Argument;
 
         private void Awake()
         {
-            var method = Target.GetType().GetMethod(Method, Type.EmptyTypes);
-            GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, null));
+            var method = Target.GetType().GetMethod(Method, Argument == null ? Type.EmptyTypes : new[] { typeof(string) });
+            var arguments = Argument == null ? null : new object[] { Argument };
+            GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, arguments));
         }
     }
 }

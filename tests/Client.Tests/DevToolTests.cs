@@ -117,14 +117,14 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// OPEN_DATA_ADMIN shows the browser; it lists the server's data under a path, fetches the
-        /// values and writes one back.
+        /// OPEN_DATA_ADMIN shows the browser; the search page roots it at an entity, and it lists
+        /// the server's data there, fetches the values and writes one back.
         /// </summary>
         [Fact]
         public void DataAdminBrowsesTheServersDataAndSetsAValue()
         {
             var hero = EnterGame();
-            Enter("key F9", "type InputFieldRoot /EntityWorld/Entities/Entity{" + hero.Id + "}", "click Go");
+            Enter("key F9", "click SearchTab", "type InputId " + hero.Id, "click Entity", "click BrowserTab");
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Length > 10));
             Enter("click GetAll");
 
@@ -198,6 +198,16 @@ namespace Client.Tests
             Enter("key F9");
             Input.SetKey(KeyCode.LeftShift, false);
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UnityUITreeRoot>().Path == "/EntityWorld/Entities/Entity{" + tent.EntityId + "}"));
+            // the static's tree: its asset, and its position opens to its parts and closes again
+            Func<string[]> rows = () => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Select(it => it.Name.text).ToArray();
+            Assert.True(RunUntil(() => rows().Contains("Asset")));
+            Enter("click GetAll");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Single(it => it.Name.text == "Asset").Value.text == "siege_tent"));
+            int shown = rows().Length;
+            Enter("click ToggleChilds#3");
+            Assert.True(RunUntil(() => rows().Contains("X")));
+            Enter("click ToggleChilds#3");
+            Assert.True(RunUntil(() => rows().Length == shown));
         }
 
         /// <summary>

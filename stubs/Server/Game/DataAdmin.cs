@@ -1,11 +1,12 @@
 // Part of the game-server stand-in (not the game's server): the data admin's tree, read and
 // written by the DataAdminGetValueRequest, DataAdminSetValueRequest and
 // DataAdminGetChildNamesRequest operations (the path under ParameterKey.DataPath). The tree is the
-// world's own in-memory data: "/EntityWorld/Entities/Entity{id}" is the body of that entity, and
-// below it each public field and property, list item ("[i]") and dictionary entry by its key. A
-// node's value is the text of a number, text, flag or enum and null for anything else; only those
-// can be set (not inside a value such as a Vec2, nor a property without a setter), and setting a
-// value of a body sends the changed body to the players in the world.
+// world's own in-memory data: "/EntityWorld/Entities/Entity{id}" is the body or static (a placed
+// workbench, construction site or siege tent) of that entity, and below it each public field and
+// property, list item ("[i]") and dictionary entry by its key. A node's value is the text of a
+// number, text, flag or enum and null for anything else; only those can be set (not inside a value
+// such as a Vec2, nor a property without a setter), and setting a value of a body sends the changed
+// body to the players in the world.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -100,7 +101,8 @@ namespace Server
                 return null;
             }
             body = world.Bodies().FirstOrDefault(it => it.Id == id);
-            var node = new Node { Value = body };
+            var usable = body == null ? world.Items.FindUsable(id) : null;
+            var node = new Node { Value = body ?? (object)(usable != null ? usable.Static : null) };
             for (int i = 3; i < names.Length && node != null && node.Value != null; i++)
             {
                 node = Child(node.Value, names[i]);
@@ -120,7 +122,7 @@ namespace Server
             }
             if (names.Length == 2)
             {
-                return world.Bodies().OrderBy(it => it.Id).Select(it => EntityPrefix + it.Id + "}");
+                return world.Bodies().Select(it => it.Id).Concat(world.Items.Statics().Select(it => it.Id)).OrderBy(id => id).Select(id => EntityPrefix + id + "}");
             }
             if (IsLeaf(value))
             {

@@ -234,6 +234,17 @@ namespace Server
             }
         }
 
+        /// <summary>
+        /// The statics placed in the world.
+        /// </summary>
+        public List<Static> Statics()
+        {
+            lock (sync)
+            {
+                return usables.Values.Select(it => it.Static).ToList();
+            }
+        }
+
         public Usable FindUsable(int entityId)
         {
             lock (sync)
