@@ -84,7 +84,10 @@ namespace Player
             OnClick(Btn("CopyOutput", consolePanel.transform), console, "CopyOutput");
             OnClick(Btn("ClearOutput", consolePanel.transform), console, "ClearOutput");
 
-            var devGo = Obj("DevTools", canvas);
+            // on a canvas of its own: "show ui" hides the in-game interface, not the panel it sits in
+            var devCanvas = Obj("DevToolsCanvas");
+            devCanvas.AddComponent<Canvas>();
+            var devGo = Obj("DevTools", devCanvas.transform);
             var devPanel = Obj("DevToolsPanel", devGo.transform);
             var devTools = Script(devGo, "UnityUIDevTools");
             Set(devTools, "Panel", devPanel.GetComponent<RectTransform>());

@@ -152,7 +152,10 @@ namespace Client.Tests
             enabler.GameObjects = new System.Collections.Generic.List<GameObject> { marker };
             Enter("key F6");
             var rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
-            Assert.Contains(rows, it => it.text == "skip tutorial");
+            // the first commands: skip tutorial and debug collision
+            Enter("click DevCommand#1", "click DevCommand#2");
+            Assert.True(RunUntil(() => game.PeersInGame().Single().Character.HasPlayedTutorial));
+            Assert.True(RunUntil(() => ConsoleOutput.Contains("> debug collision\ndebug collision on\n")));
 
             rows.Single(it => it.text == "spectator on").GetComponentInParent<Button>().onClick.Invoke();
             Assert.True(RunUntil(() => hero.IsSpectator && LocalControlled.Instance.GetBodyState().IsSpectator));
@@ -167,13 +170,12 @@ namespace Client.Tests
             Assert.Contains(PrilaRia.Game.Instance.TrafficStatistics.EnumPacketStats(), it => (EventCode)it.a == EventCode.UpdateBody);
             Enter("key LeftAlt+Alpha3");
             Assert.Null(GameObject.Find("StatsText"));
-            // "show ui" off hides the in-game interface's root
+            // the first toggle, "show ui", off hides the in-game interface's root, but not the
+            // panel: on again shows it (the hidden root is no longer found by name)
             var ui = GameObject.Find("UnityUI");
-            var showUi = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>().Single(it => it.text == "show ui").GetComponentInParent<Toggle>();
-            showUi.isOn = false;
+            Enter("click DevToggle#1");
             Assert.False(ui.activeSelf);
-            // and on again shows it (the hidden root is no longer found by name)
-            showUi.isOn = true;
+            Enter("click DevToggle#1");
             Assert.True(ui.activeSelf);
         }
 

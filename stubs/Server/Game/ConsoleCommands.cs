@@ -2,8 +2,10 @@
 // world sends (the ConsoleCommand operation, the command line under ParameterKey.JSON). Each
 // command comes back first as a line of output ("> command"), then what it did, as CommandOutput
 // events to that player. The stand-in knows the commands the client's own buttons and keys send:
-// teleport x y, teleport_to entityId, cmd spec_on / cmd spec_off (spectator mode) and admin_speed n
-// (the body's run speed). Another command, or an empty one, is refused.
+// teleport x y, teleport_to entityId, cmd spec_on / cmd spec_off (spectator mode), admin_speed n
+// (the body's run speed) and debug collision / pathfinding / path_ai (turns that debug view of the
+// player on or off; the stand-in has no debug drawing to send). Another command, or an empty one,
+// is refused.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -31,7 +33,7 @@ namespace Server
             request.TryGetValue((byte)ParameterKey.JSON, out text);
             string line = (text as string ?? "").Trim();
             Output(peer, "> " + line);
-            string refusal = peer.IsInGame ? Execute(server, peer.Body, line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) : "not in the world";
+            string refusal = peer.IsInGame ? Execute(server, peer, line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) : "not in the world";
             if (refusal != null)
             {
                 log.InfoFormat("console command '{0}' refused: {1}", line, refusal);
@@ -40,9 +42,15 @@ namespace Server
             return refusal;
         }
 
-        private static string Execute(GameServer server, Body body, string[] words)
+        /// <summary>
+        /// The server's debug views a player may turn on and off.
+        /// </summary>
+        private static readonly string[] KnownDebugViews = { "collision", "pathfinding", "path_ai" };
+
+        private static string Execute(GameServer server, GamePeer peer, string[] words)
         {
             var world = server.World;
+            var body = peer.Body;
             float x, y, speed;
             int id;
             switch (words.Length == 0 ? "" : words[0])
@@ -79,6 +87,19 @@ namespace Server
                     body.CurrentMaxSpeed = speed;
                     SendCore(server, body);
                     Output(server, body, "speed " + speed.ToString(CultureInfo.InvariantCulture));
+                    return null;
+                case "debug":
+                    if (words.Length != 2 || !KnownDebugViews.Contains(words[1]))
+                    {
+                        return "usage: debug " + string.Join("|", KnownDebugViews);
+                    }
+                    // each command turns the view over
+                    bool on = !peer.DebugViews.Remove(words[1]);
+                    if (on)
+                    {
+                        peer.DebugViews.Add(words[1]);
+                    }
+                    Output(peer, "debug " + words[1] + (on ? " on" : " off"));
                     return null;
                 default:
                     return "unknown command " + words[0];

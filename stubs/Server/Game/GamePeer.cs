@@ -82,6 +82,11 @@ namespace Server
             get { return body != null; }
         }
 
+        /// <summary>
+        /// The server's debug views ("debug collision", ...) the player turned on.
+        /// </summary>
+        public readonly HashSet<string> DebugViews = new HashSet<string>();
+
         public void Start()
         {
             var thread = new Thread(Run) { IsBackground = true, Name = "GamePeer" };

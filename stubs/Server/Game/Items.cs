@@ -676,14 +676,23 @@ namespace Server
         }
 
         /// <summary>
-        /// "unstuck" on the own body puts it back where it entered; other commands are not known.
+        /// On the own body, "unstuck" puts it back where it entered, and "skip_tutorial" marks the
+        /// character's tutorial as played and tells its client that the tutorial stopped; other
+        /// commands are not known.
         /// </summary>
         private void EntityCommand(GameServer server, GamePeer peer, int entityId, string command)
         {
             var body = peer.Body;
-            if (command != "unstuck" || entityId != body.Id)
+            if ((command != "unstuck" && command != "skip_tutorial") || entityId != body.Id)
             {
                 log.InfoFormat("entity command {0} on {1} by {2} refused", command, entityId, body.Id);
+                return;
+            }
+            if (command == "skip_tutorial")
+            {
+                peer.Character.HasPlayedTutorial = true;
+                log.InfoFormat("{0} skipped the tutorial", body.Name);
+                SendGameEvent(peer, new GameEvent { Type = GameEvent.GameEventType.ClientCustom, Text = "tutorial_stop" });
                 return;
             }
             body.Position = entered[body.Id];
