@@ -289,14 +289,15 @@ public static class PostFeedback
       var possibleLogFiles = new List<string>();
 
       var username = Environment.UserName;
+      var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
       var productName = Application.productName; // "{company}/{productname}";
       var companyName = Application.companyName;
-      possibleLogFiles.Add("~/.config/unity3d/" + companyName + "/" + productName + "/Player.log");
+      possibleLogFiles.Add(home + "/.config/unity3d/" + companyName + "/" + productName + "/Player.log");
 
       possibleLogFiles.Add(productName + "_Data\\output_log.txt");
 
-      possibleLogFiles.Add("~/Library/Logs/Unity/Player.log");
-      possibleLogFiles.Add("~/Library/Logs/Unity/Editor.log");
+      possibleLogFiles.Add(home + "/Library/Logs/Unity/Player.log");
+      possibleLogFiles.Add(home + "/Library/Logs/Unity/Editor.log");
       possibleLogFiles.Add("C:\\Documents and Settings\\" + username + "\\Local Setting\\Application Data_\\Unity\\Editor\\Editor.log");
       //For windows
       possibleLogFiles.Add("C:\\Users\\" + username + "\\AppData\\Local\\Unity\\Editor\\Editor.log");

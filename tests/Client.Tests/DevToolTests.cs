@@ -219,10 +219,9 @@ namespace Client.Tests
         [Fact]
         public void BugReportPostsScreenshotLogAndSession()
         {
-            // the engine's log where the client looks for it first
-            var log = Path.Combine("~", ".config", "unity3d", Application.companyName, Application.productName, "Player.log");
-            Directory.CreateDirectory(Path.GetDirectoryName(log));
-            File.WriteAllText(log, "player log line");
+            // a home of its own, where the engine writes the log of this run
+            var home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", Application.persistentDataPath);
             try
             {
                 EnterGame();
@@ -232,7 +231,7 @@ namespace Client.Tests
             }
             finally
             {
-                File.Delete(log);
+                Environment.SetEnvironmentVariable("HOME", home);
             }
 
             var feedback = rest.State.ReceivedFeedbacks()[0];
@@ -244,7 +243,7 @@ namespace Client.Tests
             using (var gzip = new GZipStream(new MemoryStream(feedback.Files["log"]), CompressionMode.Decompress))
             using (var reader = new StreamReader(gzip, Encoding.UTF8))
             {
-                Assert.Equal("player log line", reader.ReadToEnd());
+                Assert.Contains("login via username tester", reader.ReadToEnd());
             }
             Assert.True(RunUntil(() => Scenes.Popups[0].activeInHierarchy));
         }

@@ -1,8 +1,10 @@
 // Part of the engine stand-in: UnityEngine.Debug and LogType. Messages go to the console (stdout,
-// errors and exceptions to stderr) and are handed to the core's Application.RaiseLog, which raises
-// Application.logMessageReceived (for messages logged on the frame loop's thread, as the engine
-// does). DrawLine draws nothing.
+// errors and exceptions to stderr) and to Player.log where the engine on Linux writes it
+// (~/.config/unity3d/<companyName>/<productName>/Player.log, begun anew by each run), and are
+// handed to the core's Application.RaiseLog, which raises Application.logMessageReceived (for
+// messages logged on the frame loop's thread, as the engine does). DrawLine draws nothing.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -57,6 +59,35 @@ namespace UnityEngine
             return message == null ? "Null" : message.ToString();
         }
 
+        static string playerLogPath;
+        static StreamWriter playerLog;
+
+        /// <summary>
+        /// Appends the line to the Player.log of the home folder, company and product (read for
+        /// each line); the first line written to a path begins that file anew. Called under
+        /// consoleLock; a log that can't be written is left out.
+        /// </summary>
+        static void WritePlayerLog(string line)
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".config", "unity3d", Application.companyName, Application.productName, "Player.log");
+            try {
+                if (path != playerLogPath) {
+                    playerLogPath = path;
+                    if (playerLog != null) {
+                        playerLog.Dispose();
+                        playerLog = null;
+                    }
+                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    playerLog = new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
+                }
+                if (playerLog != null) {
+                    playerLog.WriteLine(line);
+                }
+            } catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {
+                playerLog = null;
+            }
+        }
+
         [ThreadStatic]
         static bool inHandler;
 
@@ -72,6 +103,7 @@ namespace UnityEngine
                 } else {
                     Console.Out.WriteLine(consoleText ?? text);
                 }
+                WritePlayerLog(consoleText ?? text);
             }
             if (inHandler) {
                 return;    // a log handler that logs does not hear itself again
