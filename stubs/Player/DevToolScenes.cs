@@ -222,25 +222,28 @@ namespace Player
         }
 
         /// <summary>
-        /// The bot's scene: the services it drives (as the menu holds them, without the menu) and
-        /// the Bot, on the stand-in's cluster "local" and server group "main".
+        /// The bot's scene: the services it drives (as the menu holds them, without the menu), the
+        /// templates and sprites of the in-game interface its loader loads, and the Bot, on the
+        /// stand-in's cluster "local" and server group "main".
         /// </summary>
         public static void Bot()
         {
             Script(Obj("ClientConfig"), "ClientConfig");
             var services = Obj("Services");
-            Component inputMode = null;
+            var singletons = new Dictionary<string, Component>();
             foreach (var name in new[] {
                 "PrilaRia.GameListener", "PrilaRia.Game", "Session", "NewSession", "InvokeManager",
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
-                "DataServicePing", "DataServiceServers", "GlobalBalancing", "Items", "Skills", "InputMode" })
+                "DataServicePing", "DataServiceServers", "GlobalBalancing", "Items", "Skills",
+                "UnityUISprites", "UnityUITemplates", "InputMode" })
             {
-                inputMode = Script(Obj(name, services.transform), name);
+                singletons[name] = Script(Obj(name, services.transform), name);
             }
-            if (inputMode != null)
+            if (singletons["InputMode"] != null)
             {
-                Script(inputMode.gameObject, "InputConfigReader");
+                Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
+            Scenes.UiAssets(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
             var loader = Script(Obj("Loader", services.transform), "Loader");
             Set(loader, "WorldScene", "World");
             Set(loader, "UiScene", "IngameUI");

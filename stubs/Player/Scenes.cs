@@ -70,9 +70,7 @@ namespace Player
                 Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
             Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
-            ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
-            AddSocialTemplates(singletons["UnityUITemplates"]);
-            WorldEventScenes.Menu(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
+            UiAssets(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
@@ -156,6 +154,17 @@ namespace Player
             {
                 Popups.Add(yesNo);
             }
+        }
+
+        /// <summary>
+        /// The templates and sprites the in-game interface takes from UnityUITemplates and
+        /// UnityUISprites.
+        /// </summary>
+        public static void UiAssets(Component templates, Component sprites)
+        {
+            ItemScenes.AddTemplates(templates);
+            AddSocialTemplates(templates);
+            WorldEventScenes.Menu(templates, sprites);
         }
 
         /// <summary>

@@ -306,6 +306,9 @@ namespace Client.Tests
         [Fact]
         public void BotSignsUpCreatesACharacterAndPlaysHeadless()
         {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(text + "\n" + stackTrace); };
+            Application.logMessageReceived += onLog;
             var bot = StartBot();
             Assert.NotNull(rest.State.FindAccount("robot"));
             var body = game.World.Bodies().Single();
@@ -316,18 +319,23 @@ namespace Client.Tests
 
             var start = body.Position;
             Assert.True(RunUntil(() => body.Position.DistTo(start) > 1f));
+            Application.logMessageReceived -= onLog;
+            // the in-game interface its loader loads finds what it needs
+            Assert.True(exceptions.Count == 0, string.Join("\n---\n", exceptions));
         }
 
         /// <summary>
-        /// "!bots ..." chat lines switch casting and using on and off and run admin commands; other
-        /// lines are not commands.
+        /// "!bots ..." chat lines of another player switch casting and using on and off and run
+        /// admin commands; other lines are not commands.
         /// </summary>
         [Fact]
         public void BotTakesBotsChatCommands()
         {
             var bot = StartBot();
             var peer = game.PeersInGame().Single();
-            Action<string> say = text => peer.SendEvent(EventCode.Chat, new System.Collections.Generic.Dictionary<byte, object> { { (byte)ParameterCode.UserMessage, text } });
+            long uniqueId;
+            game.World.SpawnPlayer("Dummy", out uniqueId);
+            Action<string> say = text => Assert.Null(game.Social.Chat(game, "Dummy", ChatMessageType.Global, text));
 
             say("cast on");
             say("!bots use on");

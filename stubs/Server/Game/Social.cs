@@ -315,7 +315,9 @@ namespace Server
             var chat = new Dictionary<byte, object>
             {
                 { (byte)ParameterCode.Username, from },
+                // the chat window reads Message, the bot UserMessage
                 { (byte)ParameterCode.Message, text },
+                { (byte)ParameterCode.UserMessage, text },
                 { (byte)ParameterCode.ChatType, (int)type },
                 { (byte)ParameterCode.EntityId, sender != null ? sender.Id : 0 },
             };
