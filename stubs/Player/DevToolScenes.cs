@@ -84,7 +84,10 @@ namespace Player
             OnClick(Btn("CopyOutput", consolePanel.transform), console, "CopyOutput");
             OnClick(Btn("ClearOutput", consolePanel.transform), console, "ClearOutput");
 
-            var devGo = Obj("DevTools", canvas);
+            // on a canvas of its own: "show ui" hides the in-game interface, not the panel it sits in
+            var devCanvas = Obj("DevToolsCanvas");
+            devCanvas.AddComponent<Canvas>();
+            var devGo = Obj("DevTools", devCanvas.transform);
             var devPanel = Obj("DevToolsPanel", devGo.transform);
             var devTools = Script(devGo, "UnityUIDevTools");
             Set(devTools, "Panel", devPanel.GetComponent<RectTransform>());
@@ -127,12 +130,16 @@ namespace Player
             Set(Script(adminGo, "DataAdminToggler"), "ToggleObject", panel);
             var pages = Script(Obj("Pages", panel.transform), "PagesByName");
             Set(pages, "ActivePageName", "Browser");
+            // the tabs above the pages
+            OnClick(Btn("BrowserTab", panel.transform), pages, "SetActivePage", "Browser");
+            OnClick(Btn("SearchTab", panel.transform), pages, "SetActivePage", "Search");
 
             var browser = Obj("Browser", pages.transform);
             var node = GameObject.MakePrefab(Obj("Node", canvas));
             var treeNode = Script(node, "UnityUITreeNode");
             Set(treeNode, "Name", Txt("Name", node.transform));
-            var toggleChilds = Btn("ToggleChilds", node.transform);
+            // its caption is the UI Text the node turns to "v" when open and back to ">"
+            var toggleChilds = Obj("ToggleChilds", node.transform).AddComponent<Button>();
             Txt("Text", toggleChilds.transform).text = ">";
             Set(treeNode, "ToggleChilds", toggleChilds);
             OnClick(toggleChilds, treeNode, "OnToggleChilds");
@@ -215,25 +222,28 @@ namespace Player
         }
 
         /// <summary>
-        /// The bot's scene: the services it drives (as the menu holds them, without the menu) and
-        /// the Bot, on the stand-in's cluster "local" and server group "main".
+        /// The bot's scene: the services it drives (as the menu holds them, without the menu), the
+        /// templates and sprites of the in-game interface its loader loads, and the Bot, on the
+        /// stand-in's cluster "local" and server group "main".
         /// </summary>
         public static void Bot()
         {
             Script(Obj("ClientConfig"), "ClientConfig");
             var services = Obj("Services");
-            Component inputMode = null;
+            var singletons = new Dictionary<string, Component>();
             foreach (var name in new[] {
                 "PrilaRia.GameListener", "PrilaRia.Game", "Session", "NewSession", "InvokeManager",
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
-                "DataServicePing", "DataServiceServers", "GlobalBalancing", "Items", "Skills", "InputMode" })
+                "DataServicePing", "DataServiceServers", "GlobalBalancing", "Items", "Skills",
+                "UnityUISprites", "UnityUITemplates", "InputMode" })
             {
-                inputMode = Script(Obj(name, services.transform), name);
+                singletons[name] = Script(Obj(name, services.transform), name);
             }
-            if (inputMode != null)
+            if (singletons["InputMode"] != null)
             {
-                Script(inputMode.gameObject, "InputConfigReader");
+                Script(singletons["InputMode"].gameObject, "InputConfigReader");
             }
+            Scenes.UiAssets(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
             var loader = Script(Obj("Loader", services.transform), "Loader");
             Set(loader, "WorldScene", "World");
             Set(loader, "UiScene", "IngameUI");

@@ -117,14 +117,14 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// OPEN_DATA_ADMIN shows the browser; it lists the server's data under a path, fetches the
-        /// values and writes one back.
+        /// OPEN_DATA_ADMIN shows the browser; the search page roots it at an entity, and it lists
+        /// the server's data there, fetches the values and writes one back.
         /// </summary>
         [Fact]
         public void DataAdminBrowsesTheServersDataAndSetsAValue()
         {
             var hero = EnterGame();
-            Enter("key F9", "type InputFieldRoot /EntityWorld/Entities/Entity{" + hero.Id + "}", "click Go");
+            Enter("key F9", "click SearchTab", "type InputId " + hero.Id, "click Entity", "click BrowserTab");
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Length > 10));
             Enter("click GetAll");
 
@@ -152,7 +152,10 @@ namespace Client.Tests
             enabler.GameObjects = new System.Collections.Generic.List<GameObject> { marker };
             Enter("key F6");
             var rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
-            Assert.Contains(rows, it => it.text == "skip tutorial");
+            // the first commands: skip tutorial and debug collision
+            Enter("click DevCommand#1", "click DevCommand#2");
+            Assert.True(RunUntil(() => game.PeersInGame().Single().Character.HasPlayedTutorial));
+            Assert.True(RunUntil(() => ConsoleOutput.Contains("> debug collision\ndebug collision on\n")));
 
             rows.Single(it => it.text == "spectator on").GetComponentInParent<Button>().onClick.Invoke();
             Assert.True(RunUntil(() => hero.IsSpectator && LocalControlled.Instance.GetBodyState().IsSpectator));
@@ -167,13 +170,12 @@ namespace Client.Tests
             Assert.Contains(PrilaRia.Game.Instance.TrafficStatistics.EnumPacketStats(), it => (EventCode)it.a == EventCode.UpdateBody);
             Enter("key LeftAlt+Alpha3");
             Assert.Null(GameObject.Find("StatsText"));
-            // "show ui" off hides the in-game interface's root
+            // the first toggle, "show ui", off hides the in-game interface's root, but not the
+            // panel: on again shows it (the hidden root is no longer found by name)
             var ui = GameObject.Find("UnityUI");
-            var showUi = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>().Single(it => it.text == "show ui").GetComponentInParent<Toggle>();
-            showUi.isOn = false;
+            Enter("click DevToggle#1");
             Assert.False(ui.activeSelf);
-            // and on again shows it (the hidden root is no longer found by name)
-            showUi.isOn = true;
+            Enter("click DevToggle#1");
             Assert.True(ui.activeSelf);
         }
 
@@ -198,6 +200,16 @@ namespace Client.Tests
             Enter("key F9");
             Input.SetKey(KeyCode.LeftShift, false);
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UnityUITreeRoot>().Path == "/EntityWorld/Entities/Entity{" + tent.EntityId + "}"));
+            // the static's tree: its asset, and its position opens to its parts and closes again
+            Func<string[]> rows = () => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Select(it => it.Name.text).ToArray();
+            Assert.True(RunUntil(() => rows().Contains("Asset")));
+            Enter("click GetAll");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Single(it => it.Name.text == "Asset").Value.text == "siege_tent"));
+            int shown = rows().Length;
+            Enter("click ToggleChilds#3");
+            Assert.True(RunUntil(() => rows().Contains("X")));
+            Enter("click ToggleChilds#3");
+            Assert.True(RunUntil(() => rows().Length == shown));
         }
 
         /// <summary>
@@ -207,10 +219,9 @@ namespace Client.Tests
         [Fact]
         public void BugReportPostsScreenshotLogAndSession()
         {
-            // the engine's log where the client looks for it first
-            var log = Path.Combine("~", ".config", "unity3d", Application.companyName, Application.productName, "Player.log");
-            Directory.CreateDirectory(Path.GetDirectoryName(log));
-            File.WriteAllText(log, "player log line");
+            // a home of its own, where the engine writes the log of this run
+            var home = Environment.GetEnvironmentVariable("HOME");
+            Environment.SetEnvironmentVariable("HOME", Application.persistentDataPath);
             try
             {
                 EnterGame();
@@ -220,7 +231,7 @@ namespace Client.Tests
             }
             finally
             {
-                File.Delete(log);
+                Environment.SetEnvironmentVariable("HOME", home);
             }
 
             var feedback = rest.State.ReceivedFeedbacks()[0];
@@ -232,7 +243,7 @@ namespace Client.Tests
             using (var gzip = new GZipStream(new MemoryStream(feedback.Files["log"]), CompressionMode.Decompress))
             using (var reader = new StreamReader(gzip, Encoding.UTF8))
             {
-                Assert.Equal("player log line", reader.ReadToEnd());
+                Assert.Contains("login via username tester", reader.ReadToEnd());
             }
             Assert.True(RunUntil(() => UnityUIPopup.Instance.gameObject.activeInHierarchy));
         }
@@ -295,6 +306,9 @@ namespace Client.Tests
         [Fact]
         public void BotSignsUpCreatesACharacterAndPlaysHeadless()
         {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback onLog = (text, stackTrace, type) => { if (type == LogType.Exception) exceptions.Add(text + "\n" + stackTrace); };
+            Application.logMessageReceived += onLog;
             var bot = StartBot();
             Assert.NotNull(rest.State.FindAccount("robot"));
             var body = game.World.Bodies().Single();
@@ -305,18 +319,23 @@ namespace Client.Tests
 
             var start = body.Position;
             Assert.True(RunUntil(() => body.Position.DistTo(start) > 1f));
+            Application.logMessageReceived -= onLog;
+            // the in-game interface its loader loads finds what it needs
+            Assert.True(exceptions.Count == 0, string.Join("\n---\n", exceptions));
         }
 
         /// <summary>
-        /// "!bots ..." chat lines switch casting and using on and off and run admin commands; other
-        /// lines are not commands.
+        /// "!bots ..." chat lines of another player switch casting and using on and off and run
+        /// admin commands; other lines are not commands.
         /// </summary>
         [Fact]
         public void BotTakesBotsChatCommands()
         {
             var bot = StartBot();
             var peer = game.PeersInGame().Single();
-            Action<string> say = text => peer.SendEvent(EventCode.Chat, new System.Collections.Generic.Dictionary<byte, object> { { (byte)ParameterCode.UserMessage, text } });
+            long uniqueId;
+            game.World.SpawnPlayer("Dummy", out uniqueId);
+            Action<string> say = text => Assert.Null(game.Social.Chat(game, "Dummy", ChatMessageType.Global, text));
 
             say("cast on");
             say("!bots use on");
