@@ -234,7 +234,7 @@ namespace Player
             foreach (var name in new[] {
                 "PrilaRia.GameListener", "PrilaRia.Game", "Session", "NewSession", "InvokeManager",
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
-                "DataServicePing", "DataServiceServers", "GlobalBalancing", "Items", "Skills",
+                "DataServicePing", "DataServiceServers", "DataServiceChallenges", "GlobalBalancing", "Items", "Skills",
                 "UnityUISprites", "UnityUITemplates", "InputMode" })
             {
                 singletons[name] = Script(Obj(name, services.transform), name);

@@ -10,6 +10,8 @@
 //   click <object>        clicks the object: a button, a toggle (flips it), an item
 //   doubleclick <object>  clicks it twice
 //   rightclick <object>   clicks it with the right button (an item's commands)
+//   point <object>        keeps the pointer over the object (a thing in the world where the camera
+//                         shows it) until the next point
 //   drag <object> <onto>  drags the object and drops it onto the other (an item onto a list)
 //   slide <slider> <value>  moves the slider to the value
 //   choose <dropdown> <option>  chooses the dropdown's option of that text
@@ -117,6 +119,7 @@ namespace Player
         private const float WidgetTimeout = 30f;
 
         private float heldUntil;
+        private GameObject pointedAt;
         private float waitingSince = -1f;
         private string shownScreen, shownState;
         private readonly System.Collections.Generic.Dictionary<GameObject, string> shownPopups = new System.Collections.Generic.Dictionary<GameObject, string>();
@@ -153,6 +156,12 @@ namespace Player
 
         private void Update()
         {
+            // the user keeps the pointer over what they pointed at, a widget where it is, a thing in
+            // the world where the main camera shows it (while the view moves)
+            if (pointedAt != null)
+            {
+                Input.SetMousePosition(pointedAt.GetComponent<RectTransform>() != null || Camera.main == null ? pointedAt.transform.position : Camera.main.WorldToScreenPoint(pointedAt.transform.position));
+            }
             Report("menu", MenuState, ref shownState);
             Report("screen", ShownScreen, ref shownScreen);
             foreach (var popup in Scenes.Popups.Where(it => it != null))
@@ -210,6 +219,8 @@ namespace Player
         private bool Execute(string line)
         {
             var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            // a line that names one object names it by the rest of the line (a caption may hold spaces)
+            string rest = words.Length > 1 ? line.Substring(words[0].Length).Trim() : "";
             switch (words.Length < 2 && line != "focus" ? "" : words[0])
             {
                 case "type":
@@ -218,7 +229,7 @@ namespace Player
                 case "click":
                 case "doubleclick":
                 case "rightclick":
-                    var clicked = Find(words[1], it => it.GetComponent<IPointerClickHandler>() != null || it.GetComponent<IPointerDownHandler>() != null);
+                    var clicked = Find(rest, it => it.GetComponent<IPointerClickHandler>() != null || it.GetComponent<IPointerDownHandler>() != null);
                     if (clicked == null)
                     {
                         return false;
@@ -268,8 +279,11 @@ namespace Player
                     keys.ForEach(it => Input.SetKey(it, true));
                     keys.ForEach(it => Input.SetKey(it, false));
                     return true;
+                case "point":
+                    pointedAt = Find(rest, it => true);
+                    return pointedAt != null;
                 case "show":
-                    var shown = GameObject.Find(words[1]);
+                    var shown = GameObject.Find(rest);
                     if (shown == null)
                     {
                         return false;
@@ -277,7 +291,7 @@ namespace Player
                     var texts = shown.GetComponentsInChildren<Text>().Select(it => it.text)
                         .Concat(shown.GetComponentsInChildren<TextMeshProUGUI>().Select(it => it.text))
                         .Concat(shown.GetComponentsInChildren<InputField>().Select(it => it.name + ": " + it.text));
-                    System.Console.WriteLine("[show " + words[1] + "] " + string.Join(" | ", texts.Where(it => !string.IsNullOrEmpty(it))));
+                    System.Console.WriteLine("[show " + rest + "] " + string.Join(" | ", texts.Where(it => !string.IsNullOrEmpty(it))));
                     return true;
                 case "wait":
                     float seconds;
@@ -294,7 +308,7 @@ namespace Player
             }
             if (words.Length > 0)
             {
-                System.Console.WriteLine("[input] type|enter <field> <text> | click|doubleclick|rightclick <object> | drag <object> <onto> | slide <slider> <value> | choose <dropdown> <option> | key <KeyCode>[+<KeyCode>] | show <object> | wait <seconds> | focus");
+                System.Console.WriteLine("[input] type|enter <field> <text> | click|doubleclick|rightclick <object> | drag <object> <onto> | slide <slider> <value> | choose <dropdown> <option> | point <object> | key <KeyCode>[+<KeyCode>] | show <object> | wait <seconds> | focus");
             }
             return true;
         }

@@ -188,17 +188,10 @@ namespace Client.Tests
             EnterGame();
             var player = LocalControlled.Instance.transform.position;
             var tent = EntityInfo.Instances.OrderByDescending(it => Vector3.Distance(it.transform.position, player)).First();
-            // the mouse kept on it while the view settles
-            RunUntil(() =>
-            {
-                Input.SetMousePosition(Camera.main.WorldToScreenPoint(tent.transform.position));
-                return false;
-            }, 0.5);
-            Assert.Equal(tent, RaycastToEntity.Instance.UnfilteredNearestEntityInfo);
-            // Shift held while F9 opens the panel
-            Input.SetKey(KeyCode.LeftShift, true);
-            Enter("key F9");
-            Input.SetKey(KeyCode.LeftShift, false);
+            // the pointer kept on it while the view settles, then Shift+F9
+            Enter("point " + tent.name);
+            Assert.True(RunUntil(() => RaycastToEntity.Instance.UnfilteredNearestEntityInfo == tent));
+            Enter("key LeftShift+F9");
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UnityUITreeRoot>().Path == "/EntityWorld/Entities/Entity{" + tent.EntityId + "}"));
             // the static's tree: its asset, and its position opens to its parts and closes again
             Func<string[]> rows = () => UnityEngine.Object.FindObjectsOfType<UnityUITreeNode>().Select(it => it.Name.text).ToArray();

@@ -452,7 +452,9 @@ namespace Client.Tests
         {
             int inventory = LocalControlled.Instance.GetBody().InventoryContainerId;
             var wood = server.World.Items.Find(inventory).List.Single(it => it.DefinitionId == ItemContainers.WoodId);
-            Say("key I", "wait 0.6", "drag Wood Goods");
+            // the valley opens with the inventory beside it
+            Assert.True(RunUntil(() => UnityUILocalPlayersWindows.Instance.IsInventoryOpen));
+            Say("wait 0.6", "drag Wood Goods");
             // five wood, of the resources (base value 2): worth 10
             Assert.True(RunUntil(() => valley.TextInfo.text == "Worth 10 respect (100%)"), valley.TextInfo.text);
             Say("click Donate");
