@@ -69,6 +69,8 @@ namespace Player
             }) { IsBackground = true };
             input.Start();
             PlayerLoop.Run(1f / 60f, -1, true);
+            // as the engine quits, it disables and destroys every object
+            PlayerLoop.Reset();
             return 0;
         }
 

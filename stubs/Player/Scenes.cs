@@ -77,6 +77,7 @@ namespace Player
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
             Set(singletons["AudioManager"], "Mixer", mixer);
+            SettingsScenes.Menu(services.transform, singletons["UnityUITemplates"], singletons["AudioManager"]);
             var loader = Script(Obj("Loader", services.transform), "Loader");
             Set(loader, "WorldScene", "World");
             Set(loader, "UiScene", "IngameUI");
@@ -187,6 +188,8 @@ namespace Player
         {
             var login = Script(Btn("Login", screen).gameObject, "UnityUISessionLogin");
             var username = Field("Username", screen);
+            // the name typed last comes back (PlayerPrefs "username", which a bug report names)
+            Set(Set(Script(username.gameObject, "UnityUISetTextFromPlayerPrefs"), "TextInput", username), "PlayerPrefsKey", "username");
             Set(login, "Username", username);
             Set(login, "Password", Field("Password", screen));
             Set(Script(Btn("ResetPassword", screen).gameObject, "UnityUISessionResetPassword"), "Username", username);

@@ -1,11 +1,11 @@
 // Part of the start (stubs/Player): the scene objects of the world's events, which the scenes are
 // not written to hold. The world gets the storm, the AFK watch in the tutorial, the opportunities
-// (with their manager), the leaderboard pages, the clan and party members' positions and the
-// session's stats, the body updates the stats window reads and the event schedule's texts; the
-// in-game interface gets the server's popup with options, the window managers of the statistics,
-// the character's stats, the opportunities and the exit menu (with their templates and the event
-// schedule's), and the HUD's minimap, world map (with the admin's map info), fog of war and marker
-// arrows.
+// (with their manager), the leaderboard pages, the clan and party members' positions, the body
+// updates the stats window reads and the event schedule's texts; the in-game interface gets the
+// server's popup with options, the window managers of the statistics, the character's stats, the
+// opportunities and the exit menu (with their templates, the exit menu's with the language list,
+// and the event schedule's), and the HUD's minimap, world map (with the admin's map info), fog of
+// war and marker arrows. The settings are in SettingsScenes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,7 +17,7 @@ namespace Player
     {
         public static void World()
         {
-            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "SessionStats", "DataServiceBodyUpdates" })
+            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "DataServiceBodyUpdates" })
             {
                 Script(Obj(name), name);
             }
@@ -56,12 +56,14 @@ namespace Player
             {
                 new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "INGAME_UI.RESPECT", TabKey = "respect", PageKey = "Respect", IsActive = true },
             });
+            SettingsScenes.IngameUI(canvas);
         }
 
         /// <summary>
         /// Adds the window contents of the statistics, the character's stats, the event schedule,
-        /// the opportunities and the exit menu to UnityUITemplates, and the map art to UnityUISprites: a blank fallback and the stand-in
-        /// server's map (each when it is in the build).
+        /// the opportunities and the exit menu to UnityUITemplates, and the art to UnityUISprites: a
+        /// blank fallback, the stand-in server's map and the languages' flags (each when it is in
+        /// the build).
         /// </summary>
         public static void Menu(Component templates, Component sprites)
         {
@@ -69,6 +71,11 @@ namespace Player
             {
                 Set(sprites, "Fallback", Blank("fallback", 8));
                 ((UnityUISprites)sprites).Sprites.Add(Blank("minimap_stand_in", 512));
+                // the flags of the languages (Translation.AvailableLanguages)
+                foreach (var language in new[] { "de", "en", "br", "fr", "pl", "ru" })
+                {
+                    ((UnityUISprites)sprites).Sprites.Add(Blank(language, 32));
+                }
             }
             if (templates == null)
             {
@@ -140,18 +147,20 @@ namespace Player
             {
                 Set(exit, button, Btn(button, exit.transform));
             }
+            SettingsScenes.LanguageList(exit.transform);
         }
 
         /// <summary>
-        /// A window content named name (with its UnityUIProperties) holding the script.
+        /// A window content named name (with its UnityUIProperties) holding the script (or none:
+        /// its RectTransform).
         /// </summary>
-        private static Component Template(string name, string script, List<GameObject> templates)
+        internal static Component Template(string name, string script, List<GameObject> templates)
         {
             var go = GameObject.MakePrefab(Obj(name));
             go.AddComponent<RectTransform>();
             Script(go, "UnityUIProperties");
             templates.Add(go);
-            return Script(go, script);
+            return script != null ? Script(go, script) : go.transform;
         }
     
         /// <summary>
@@ -289,6 +298,7 @@ namespace Player
                 Set(arrowScript, "ColorGradient", new Gradient());
                 Set(arrows, "MarkerPrefab", arrow);
             }
+            SettingsScenes.Hud(ui, gameInterface.OpportunitiesHUD, worldMap);
         }
 
         /// <summary>

@@ -33,6 +33,16 @@ namespace Client.Tests
         }
 
         /// <summary>
+        /// Boots the start against the REST stand-in and runs until the menu shows.
+        /// </summary>
+        internal static void Boot(RestServer rest)
+        {
+            Player.Program.PointAt(rest.Prefix);
+            Player.Program.Boot();
+            GameServerTests.RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+        }
+
+        /// <summary>
         /// Boots the start against the REST stand-in and joins the game as a user does (login, Play,
         /// Join), with a new account holding one character; the account signs up with a
         /// registration key of the test's own.
@@ -42,9 +52,7 @@ namespace Client.Tests
             rest.State.AddRegistrationKey(account + "-key");
             var session = rest.State.Signup(account, "secret1", account + "-key");
             rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = character });
-            Player.Program.PointAt(rest.Prefix);
-            Player.Program.Boot();
-            GameServerTests.RunUntil(() => GameObject.Find("BootstrapSplash") == null && ClientConfig.Instance != null && Time.time > 1.5f);
+            Boot(rest);
             foreach (var line in new[] { "key Space", "type Username " + account, "type Password secret1", "click Login", "click Play", "click Join" })
             {
                 Player.Terminal.Lines.Enqueue(line);
