@@ -26,6 +26,12 @@ public class OpportunitiesManager : UKUnitySingletonManuallyCreated<Opportunitie
 	/// </summary>
 	public int UnixTimestampOfLastTrackedUpdate;
 
+	/// <summary>
+	/// The opportunities the player knows of from the start (as the scene lists them): the others
+	/// until one is tracked or solved.
+	/// </summary>
+	public List<UnityUIDataOpportunities.Entry> Opportunities = new List<UnityUIDataOpportunities.Entry>();
+
 	private readonly List<UnityUIDataOpportunities.Entry> tracked = new List<UnityUIDataOpportunities.Entry>();
 	private readonly List<UnityUIDataOpportunities.Entry> other = new List<UnityUIDataOpportunities.Entry>();
 	private readonly List<UnityUIDataOpportunities.Entry> completed = new List<UnityUIDataOpportunities.Entry>();
@@ -34,6 +40,7 @@ public class OpportunitiesManager : UKUnitySingletonManuallyCreated<Opportunitie
 	{
 		base.Awake();
 		UnixTimestampOfLastTrackedUpdate = TimeUtils.UnixTimestamp();
+		other.AddRange(Opportunities);
 	}
 
 	void Start()

@@ -315,7 +315,9 @@ namespace Player
             }
             // the terrain loader each zone with a terrain asset copies (the terrain art is blank)
             Set(spawner, "PrefabTerrainLoader", Script(GameObject.MakePrefab(Obj("TerrainLoader")), "TerrainLoader"));
-            Obj("FOWSystem").AddComponent<FOWSystem>();
+            // the fog of war's square (FOWSystem.worldSize) centred over the stand-in server's
+            // 256 x 256 map
+            Obj("FOWSystem").AddComponent<FOWSystem>().transform.position = new Vector3(128f, 0f, 128f);
             // the control of the player's body, with the LocalControlled and InputReader it requires
             // on the same object, the markers of its server and local positions and the world
             // cursor the reader aims at
@@ -337,7 +339,7 @@ namespace Player
             {
                 Script(Obj(name), name);
             }
-            WorldEventScenes.World();
+            WorldEventScenes.World(local != null ? local.transform : null);
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
         }

@@ -1,11 +1,12 @@
 // Part of the start (stubs/Player): the scene objects of the world's events, which the scenes are
 // not written to hold. The world gets the storm, the AFK watch in the tutorial, the opportunities
-// (with their manager), the leaderboard pages, the clan and party members' positions, the body
-// updates the stats window reads and the event schedule's texts; the in-game interface gets the
-// server's popup with options, the window managers of the statistics, the character's stats, the
-// opportunities and the exit menu (with their templates, the exit menu's with the language list,
-// and the event schedule's), and the HUD's minimap, world map (with the admin's map info), fog of
-// war and marker arrows. The settings are in SettingsScenes.
+// (with their manager, the ones the client knows of and the player's body), the leaderboard pages,
+// the clan and party members' positions, the body updates the stats window reads and the event
+// schedule's texts; the in-game interface gets the server's popup with options, the window
+// managers of the statistics (with the leaderboard), the character's stats, the opportunities and
+// the exit menu (with their templates, the exit menu's with the language list, and the event
+// schedule's), and the HUD's minimap (with the storm), world map (with the admin's map info), fog
+// of war and marker arrows. The settings are in SettingsScenes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -15,12 +16,30 @@ namespace Player
 {
     public static class WorldEventScenes
     {
-        public static void World()
+        /// <summary>
+        /// The opportunities the client knows of: those its keys, chat and quick shouts solve, and
+        /// the one the stand-in server's map solves on entering its zone.
+        /// </summary>
+        public static readonly string[] Opportunities = {
+            "opt_study_map", "opt_controls_screenshot", "opt_leaderboard", "opt_chat_quick_shout", "opt_chat_local",
+            "opt_chat_clan", "opt_chat_global", "opt_chat_help", "opt_chat_whisper", "opt_enter_zone",
+        };
+
+        public static void World(Transform local)
         {
-            foreach (var name in new[] { "SandStorm", "AfkManager", "OpportunitiesEvents", "DataServiceStatistics", "PositionTrackerManager", "DataServiceBodyUpdates" })
+            foreach (var name in new[] { "SandStorm", "AfkManager", "DataServiceStatistics", "PositionTrackerManager", "DataServiceBodyUpdates" })
             {
                 Script(Obj(name), name);
             }
+            // the hints near markers and on entering zones follow the player's body
+            var opportunities = Script(Obj("OpportunitiesEvents"), "OpportunitiesEvents");
+            Set(opportunities, "LocalPlayer", local != null ? local.gameObject : null);
+            var known = new List<UnityUIDataOpportunities.Entry>();
+            foreach (var id in Opportunities)
+            {
+                known.Add(new UnityUIDataOpportunities.Entry { Id = id, Text = id });
+            }
+            Set(opportunities != null ? opportunities.GetComponent("OpportunitiesManager") : null, "Opportunities", known);
             var schedule = GameObject.Find("EventScheduleManager");
             if (schedule != null)
             {
@@ -56,6 +75,21 @@ namespace Player
             {
                 new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "INGAME_UI.RESPECT", TabKey = "respect", PageKey = "Respect", IsActive = true },
             });
+            // the leaderboard: a row per entry of its model (LeaderboardModel, filled from outside)
+            var leaderboard = Obj("Leaderboard", statistics != null ? statistics.transform : canvas);
+            var controller = Script(leaderboard, "LeaderboardController");
+            Set(controller, "model", Script(leaderboard, "LeaderboardModel"));
+            Set(controller, "leaderboardContainer", Obj("Rows", leaderboard.transform).GetComponent<RectTransform>());
+            var row = GameObject.MakePrefab(Obj("LeaderboardRow"));
+            var rowScript = Script(row, "LeaderboardRow");
+            foreach (var text in new[] { "positionText", "nameText", "scoreText" })
+            {
+                Set(rowScript, text, Obj(text, row.transform).AddComponent<Text>());
+            }
+            Set(rowScript, "background", row.AddComponent<Image>());
+            Set(rowScript, "evenColor", Color.white);
+            Set(rowScript, "oddColor", new Color(1f, 1f, 1f, 0.667f));
+            Set(controller, "rowPrefab", rowScript);
             SettingsScenes.IngameUI(canvas);
         }
 
@@ -107,6 +141,11 @@ namespace Player
                 if (field.FieldType == typeof(TMPro.TextMeshProUGUI))
                 {
                     field.SetValue(stats, Label(field.Name, stats.transform));
+                }
+                else if (field.Name.StartsWith("Lang"))
+                {
+                    // LangRunSpeed: INGAME_UI.RUN_SPEED
+                    field.SetValue(stats, "INGAME_UI." + System.Text.RegularExpressions.Regex.Replace(field.Name.Substring(4), "(?<=.)([A-Z])", "_$1").ToUpperInvariant());
                 }
             }
             Set(stats, "StatusExperience", Obj("StatusExperience", stats.transform).AddComponent<Scrollbar>());
@@ -223,6 +262,10 @@ namespace Player
                 });
                 Set(dynamicScript, "FallbackIcon", "icon-minimap-other");
             }
+            // the storm over the minimap: its safe zone, in the map's texture space, for the shaders
+            var storm = Script(Obj("Storm", map), "UnityUIStorm");
+            Set(storm, "Global", global);
+            Set(storm, "FogImage", storm != null ? storm.gameObject.AddComponent<RawImage>() : null);
             minimap.gameObject.SetActive(true);
 
             var worldMap = gameInterface.WorldMap;
@@ -283,10 +326,14 @@ namespace Player
             Set(zergPingScript, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
             Set(hud, "ZergPingMarker", zergPing);
 
-            // the arrows at the screen's edge toward the zergs and toward the events' markers
+            // the arrows at the screen's edge toward the zergs and toward the events' markers,
+            // placed from the HUD's middle (which sits half the screen right of and below its
+            // top left corner)
             foreach (var provider in new[] { "Zerg", "Event" })
             {
-                var arrows = Script(Obj(provider + "HUD", ui), "UnityUIMarkerHUD");
+                var arrowsGo = Obj(provider + "HUD", ui);
+                arrowsGo.transform.localPosition = new Vector3(Screen.width / 2f, -Screen.height / 2f, 0f);
+                var arrows = Script(arrowsGo, "UnityUIMarkerHUD");
                 Set(arrows, "Player", player);
                 Set(arrows, "UseZergProvider", provider == "Zerg");
                 Set(arrows, "ValidMarkerImage", provider == "Zerg" ? null : "icon-map-event");

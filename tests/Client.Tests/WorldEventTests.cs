@@ -21,11 +21,11 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game (JOBS.md J36-J43): the first commit's components for the map markers, calls,
-    /// zergs, event schedule and storm, opportunities, statistics, server popups and commands, AFK
-    /// and the exit menu, built as the scenes hold them and joined to the game-server stand-in on a
-    /// loopback port, whose WorldEvents send what these jobs react to. The world holds one more
-    /// player's body ("Dummy").
+    /// In game (JOBS.md J36-J43): the first commit's components for the map markers, calls, event
+    /// schedule and storm, server popups and commands, AFK, the exit menu and the lobby, built as
+    /// the scenes hold them and joined to the game-server stand-in on a loopback port, whose
+    /// WorldEvents send what these jobs react to. The world holds one more player's body ("Dummy").
+    /// The zergs, opportunities and statistics run in the start's scenes (WorldEventStartTests).
     /// </summary>
     [Collection("engine")]
     public class WorldEventTests : IDisposable
@@ -50,9 +50,8 @@ namespace Client.Tests
             dummy = server.World.SpawnPlayer("Dummy", out uniqueId);
 
             root = Bootstrap(rest, out game);
-            root.GetComponent<ClientConfig>().UrlApiLeaderboard = rest.Prefix + "leaderboard";
             cursor = BuildWorld();
-            foreach (var key in new[] { "popup.show", "audio.play_music", "ev.system_msg" })
+            foreach (var key in new[] { "popup.show", "audio.play_music" })
             {
                 string name = key;
                 UKMessenger.AddListener<string>(name, root, it => messages.Add(name + ": " + it));
@@ -99,13 +98,10 @@ namespace Client.Tests
             world.AddComponent<EventScheduleManager>();
             world.AddComponent<DataServiceDataStore>();
             world.AddComponent<DataServiceClientCalling>();
-            world.AddComponent<DataServiceStatistics>();
             world.AddComponent<SandStorm>().Timeout = 0.2f;
             world.AddComponent<AfkManager>().AfkDisconnectTime = 0.5f;
-            world.AddComponent<OpportunitiesEvents>().TimeoutMarker = 0.2f;
             world.AddComponent<PositionTrackerManager>();
             world.AddComponent<DataServiceBodyUpdates>();
-            world.AddComponent<SessionStats>();
 
             var local = new GameObject("LocalPlayer");
             var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
@@ -158,52 +154,21 @@ namespace Client.Tests
 
             var schedule = Content("EventSchedule");
             schedule.AddComponent<UnityUIEventSchedule>();
-            // the list's own filling needs the whole game interface; the window holds it switched off
-            var opportunity = Content("Opportunity");
-            opportunity.AddComponent<UnityUIOpportunity>().enabled = false;
             var exit = Content("ExitMenuSettings");
             var exitMenu = exit.AddComponent<UnityUIExitMenuSettings>();
             exitMenu.Controls = exit.AddComponent<Button>();
             exitMenu.Audio = new GameObject("Audio").AddComponent<Button>();
             exitMenu.Quit = new GameObject("Quit").AddComponent<Button>();
 
-            var row = GameObject.MakePrefab(new GameObject("StatisticRow", typeof(RectTransform)));
-            var item = row.AddComponent<UnityUIClanStatisticListItem>();
-            item.Rank = Label("Rank", row.transform);
-            item.Name = Label("Name", row.transform);
-            item.Score = Label("Score", row.transform);
-            item.Backgrounds = new[] { row.AddComponent<Image>() };
-            var statistic = Content("ClanStatistic").AddComponent<UnityUIClanStatistic>();
-            foreach (var field in new[] { "Title", "ClanTitle", "OwnRank", "OwnName", "OwnScore", "LastUpdateTime" })
-            {
-                typeof(UnityUIClanStatistic).GetField(field).SetValue(statistic, Label(field, statistic.transform));
-            }
-            statistic.ContainerClanStatistic = new GameObject("List", typeof(RectTransform)).AddComponent<UnityUIClanStatisticList>();
-            statistic.ContainerClanStatistic.transform.SetParent(statistic.transform, false);
-            statistic.ContainerClanStatistic.ContentRect = statistic.ContainerClanStatistic.GetComponent<RectTransform>();
-            statistic.ContainerClanStatistic.ContentTemplate = row;
-
-            var stats = Content("Stats").AddComponent<UnityUIStats>();
-            foreach (var field in new[] { "HealthNumber", "EnergyNumber", "RunSpeedNumber" })
-            {
-                typeof(UnityUIStats).GetField(field).SetValue(stats, Label(field, stats.transform));
-            }
-
             var ui = new GameObject("IngameCanvas", typeof(RectTransform));
-            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, opportunity, exit, statistic.gameObject, stats.gameObject };
+            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, exit };
             ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
             var manager = ui.AddComponent<UnityUIWindowManager>();
             manager.WindowContainer = ui.transform;
             manager.Scaler = ui.AddComponent<CanvasScaler>();
             ui.AddComponent<ExitMenuWindowManager>();
-            ui.AddComponent<StatsWindowManager>();
             ui.AddComponent<ItemContainerManager>();
             ui.AddComponent<UnityUIItemContainerWindowManager>();
-            ui.AddComponent<OpportunityWindowManager>();
-            ui.AddComponent<StatisticsWindowManager>().Tabs = new List<StatisticsWindowManager.Tab>
-            {
-                new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "Respect", TabKey = "respect", PageKey = "Respect", IsActive = true },
-            };
 
             var popup = new GameObject("PopupOptions", typeof(RectTransform));
             popup.transform.SetParent(ui.transform, false);
@@ -216,13 +181,6 @@ namespace Client.Tests
             button.AddComponent<Button>();
             button.AddComponent<TextMeshProUGUI>();
             options.ButtonTemplate = button;
-        }
-
-        private static TextMeshProUGUI Label(string name, Transform parent)
-        {
-            var label = new GameObject(name, typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
-            label.transform.SetParent(parent, false);
-            return label;
         }
 
         private static GameObject Content(string name)
@@ -334,38 +292,6 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J38_AZergNotificationPointsTheHudAtItUntilItsTimeout()
-        {
-            var created = new List<float>();
-            UKMessenger.AddListener<ZergInfo, float>("zerg.create", root, (zerg, duration) => created.Add(duration));
-            var own = Enter();
-            var hud = new GameObject("ZergHUD").AddComponent<UnityUIMarkerHUD>();
-            hud.UseZergProvider = true;
-            hud.Player = hud.gameObject.AddComponent<UnityUIDataCharacter>();
-            hud.Player.InGameCharacterTransform = own.transform;
-            var arrow = GameObject.MakePrefab(new GameObject("ZergArrow", typeof(RectTransform)));
-            var marker = arrow.AddComponent<UnityUIZergMarker>();
-            marker.Arrow = arrow.AddComponent<Image>();
-            marker.Icon = new GameObject("Icon").AddComponent<Image>();
-            marker.Icon.transform.SetParent(arrow.transform, false);
-            marker.Canvas = arrow.AddComponent<CanvasGroup>();
-            marker.ColorGradient = new Gradient();
-            hud.MarkerPrefab = arrow;
-            Vec2 zergAt = InGameUnits.UnityToInGame(own.transform.position) + new Vec2(40f, 0f);
-
-            server.Events.NotifyZerg(new ZergInfo { Position = zergAt, ThreatLevel = 3 });
-
-            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 1));
-            Assert.Equal(zergAt, ZergManager.Instance.EnumMarkerPositions().Single());
-            Assert.Equal(3, ZergManager.Instance.Zergs[0].ThreatLevel);
-            Assert.Equal(1f, hud.GetComponentInChildren<UnityUIZergMarker>().Canvas.alpha);
-            // the server's balancing sets no detection timeout: the alert lasts 0 + 1 seconds
-            Assert.Equal(new[] { 1f }, created);
-            Assert.True(RunUntil(() => ZergManager.Instance.MarkerCount == 0, 3));
-            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 0));
-        }
-
-        [Fact]
         public void J39_TheScheduleKeyOpensTheServersEventSchedule()
         {
             Enter();
@@ -437,74 +363,8 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J40_OpportunitiesAreTrackedSolvedByTheServerAndShownNearTheirMarker()
+        public void TheLobbyRebuildsItsRowsFromItsModel()
         {
-            var events = UnityEngine.Object.FindObjectOfType<OpportunitiesEvents>();
-            var changes = new List<UnityUIDataOpportunities>();
-            UKMessenger.AddListener<UnityUIDataOpportunities>("ui.opportunities.changed", root, it => changes.Add(it));
-            var own = Enter();
-            events.LocalPlayer = own.gameObject;
-            var manager = OpportunitiesManager.Instance;
-
-            manager.Track("opt_study_map");
-            manager.Track("opt_chat_local");
-            manager.UnTrack("opt_chat_local");
-            server.Events.SolveOpportunity("opt_study_map");
-            Assert.True(RunUntil(() => manager.GetData().Completed.Count == 1));
-            Assert.Empty(manager.GetData().Tracked);
-            Assert.Equal(new[] { "opt_chat_local" }, manager.GetData().Other.Select(it => it.Id));
-            Assert.Equal(4, changes.Count);
-
-            Press(KeyCode.O);
-            Assert.True(OpportunityWindowManager.Instance.IsOpportunityOpen);
-            Press(KeyCode.O);
-            Assert.False(OpportunityWindowManager.Instance.IsOpportunityOpen);
-
-            // a marker showing an opportunity near the player brings its text up, once it is not solved
-            server.Events.CreateMarker(new MapMarker { Id = 7, Position = InGameUnits.UnityToInGame(own.transform.position), Image = "icon-map-camp", OpportunityShowed = "opt_chat_local" });
-            Assert.True(RunUntil(() => messages.Contains("ev.system_msg: opt_chat_local"), 3));
-        }
-
-        [Fact]
-        public void J41_TheStatisticsKeyShowsTheLeaderboardAndTheStatsKeyTheCharacter()
-        {
-            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
-            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
-            Enter();
-
-            Press(KeyCode.L);
-
-            Assert.True(StatisticsWindowManager.Instance.IsStatisticsOpen);
-            var page = StatisticsWindowManager.Instance.Tabs[0].Content;
-            Assert.True(RunUntil(() => page.ContainerClanStatistic.List.get.Count == 2));
-            var rows = page.ContainerClanStatistic.ContentRect.GetComponentsInChildren<UnityUIClanStatisticListItem>();
-            Assert.Equal(new[] { "#1 Gold Clan 90", "#2 Iron Clan 40" }, rows.Select(it => it.Rank.text + " " + it.Name.text + " " + it.Score.text));
-            // the player has no clan: no own row
-            Assert.Equal("no clan", page.OwnName.text);
-
-            Press(KeyCode.C);
-
-            Assert.True(StatsWindowManager.Instance.IsLocalCharacterOpen);
-            var stats = UnityEngine.Object.FindObjectOfType<UnityUIStats>();
-            Assert.Equal(new[] { "100", "100", "600" }, new[] { stats.HealthNumber.text, stats.EnergyNumber.text, stats.RunSpeedNumber.text });
-        }
-
-        [Fact]
-        public void TheLeaderboardAndLobbyRebuildTheirRowsFromTheirModels()
-        {
-            var leaderboard = new GameObject("Leaderboard").AddComponent<LeaderboardController>();
-            leaderboard.model = leaderboard.gameObject.AddComponent<LeaderboardModel>();
-            leaderboard.leaderboardContainer = new GameObject("Rows", typeof(RectTransform)).GetComponent<RectTransform>();
-            var row = GameObject.MakePrefab(new GameObject("Row")).AddComponent<LeaderboardRow>();
-            row.positionText = new GameObject("Position").AddComponent<Text>();
-            row.nameText = new GameObject("Name").AddComponent<Text>();
-            row.scoreText = new GameObject("Score").AddComponent<Text>();
-            row.background = row.gameObject.AddComponent<Image>();
-            foreach (var text in new Component[] { row.positionText, row.nameText, row.scoreText })
-            {
-                text.transform.SetParent(row.transform, false);
-            }
-            leaderboard.rowPrefab = row;
             var lobby = new GameObject("Lobby").AddComponent<LobbyController>();
             lobby.model = lobby.gameObject.AddComponent<LobbyModel>();
             lobby.lobbyContainer = new GameObject("Rooms", typeof(RectTransform)).GetComponent<RectTransform>();
@@ -517,28 +377,11 @@ namespace Client.Tests
             lobby.roomPrefab = room;
             PlayerLoop.Step(0.02f);
 
-            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Ann", score = 9 }, new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 7 } };
-            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 12 } };
+            lobby.model.lobby.Set = new[] { new LobbyModel.Room { name = "Duel", players = 2, maxPlayers = 2 } };
             lobby.model.lobby.Set = new[] { new LobbyModel.Room { name = "Arena", players = 3, maxPlayers = 8 } };
 
-            var rows = leaderboard.leaderboardContainer.GetComponentsInChildren<LeaderboardRow>();
-            Assert.Equal(new[] { "1 Bob 12" }, rows.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.scoreText.text));
             var rooms = lobby.lobbyContainer.GetComponentsInChildren<LobbyRoom>();
             Assert.Equal(new[] { "1 Arena 3/8" }, rooms.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.playersText.text));
-        }
-
-        [Fact]
-        public void SessionStatsAreSavedForTheCharacterWhenThePlayerLeaves()
-        {
-            Enter();
-
-            Press(KeyCode.F7);
-
-            Assert.True(RunUntil(() => game.State == GameState.Disconnected));
-            var saved = Data.Deserialize<SessionStats.StatsContainer>(Storage.Instance.LoadBinary("sessionstats"));
-            var own = saved.Stats.Single(it => it.ClusterCharacterId == NewSession.Instance.ClusterCharacterId);
-            Assert.Equal(NewSession.Instance.ClusterId, own.ClusterId);
-            Assert.Equal(0, own.Death);
         }
 
         [Fact]
@@ -594,15 +437,16 @@ namespace Client.Tests
     }
 
     /// <summary>
-    /// J36 in the start's in-game scene (stubs/Player): the HUD's minimap and world map.
+    /// J36 and J38–J41 in the start's in-game scene (stubs/Player): the HUD's minimap and world
+    /// map, the zergs' arrows, the storm's safe area, the opportunities and the statistics.
     /// </summary>
     [Collection("engine")]
-    public class WorldMapTests : IDisposable
+    public class WorldEventStartTests : IDisposable
     {
         private readonly GameServer server;
         private readonly RestServer rest;
 
-        public WorldMapTests()
+        public WorldEventStartTests()
         {
             PlayerLoop.Reset();
             Input.ResetAll();
@@ -662,6 +506,107 @@ namespace Client.Tests
             Input.SetKey(KeyCode.LeftShift, false);
             Assert.True(RunUntil(() => own.Position == at + new Vec2(20f, 10f)));
             Assert.True(RunUntil(() => InGameUnits.UnityToInGame(LocalControlled.Instance.GetBodyState().transform.position) == own.Position));
+        }
+
+        [Fact]
+        public void J38_AZergAlertPointsAnArrowFromTheHudsMiddleToTheScreensEdgeUntilItsTimeout()
+        {
+            var own = server.World.Bodies().Single();
+            var hud = GameObject.Find("ZergHUD");
+            server.Events.NotifyZerg(new ZergInfo { Position = own.Position + new Vec2(60f, 30f), ThreatLevel = 3 });
+
+            // far to the right and above: the arrow sits in the screen's top right corner, inside the padding
+            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 1));
+            var arrow = hud.GetComponentInChildren<UnityUIZergMarker>();
+            Assert.True(RunUntil(() => arrow.transform.localPosition == new Vector3(Screen.width / 2f - 32f, Screen.height / 2f - 32f, 0f)), arrow.transform.localPosition.ToString());
+            Assert.Equal(1f, arrow.Canvas.alpha);
+            Assert.Equal(3, ZergManager.Instance.Zergs[0].ThreatLevel);
+            // the server's balancing sets no detection timeout: the alert lasts 0 + 1 seconds
+            Assert.True(RunUntil(() => hud.GetComponentsInChildren<UnityUIZergMarker>().Length == 0, 3));
+        }
+
+        [Fact]
+        public void J39_TheStormsSafeAreaLiesInTheFogOfWarsSquareOverTheMap()
+        {
+            var values = new Dictionary<string, Value>
+            {
+                { "is_storm_active", Value.Boolean(true) },
+                { "storm.duration", new Value { Type = Value.ValueType.Float, FloatValue = 100 } },
+                { "storm.start_time", new Value { Type = Value.ValueType.Float, FloatValue = server.World.GameTime - 1000 } },
+            };
+            foreach (var side in new[] { "left", "top", "right", "bottom" })
+            {
+                values["storm.safe_area_max." + side] = new Value { Type = Value.ValueType.Integer, IntegerValue = side == "left" || side == "top" ? 0 : 256 };
+                values["storm.safe_area_min." + side] = new Value { Type = Value.ValueType.Integer, IntegerValue = side == "left" || side == "top" ? 64 : 192 };
+            }
+            foreach (var it in values)
+            {
+                server.Events.SetDataStoreValue("global", "world_end." + it.Key, it.Value);
+            }
+
+            var storm = SandStorm.Instance;
+            Assert.True(RunUntil(() => storm.IsStormActive && storm.SafeArea.MinRect.Bottom == 192f && storm.SafeArea.MaxRect.Right == 256f, 15));
+            // long shrunk: the middle half of the map, in the middle of the fog's texture
+            Rect2 safe = storm.SafeArea.CalculateAt(Game.Instance.GameTimeLocalExtrapolated);
+            Assert.Equal(new Vector3(0.25f, 0f, 0.25f), FOWSystem.instance.TransformPointToFOWTextureSpace(new Vector3(safe.Min.X, 0f, safe.Min.Y)));
+            Assert.Equal(new Vector3(0.75f, 0f, 0.75f), FOWSystem.instance.TransformPointToFOWTextureSpace(new Vector3(safe.Max.X, 0f, safe.Max.Y)));
+            Assert.NotNull(UnityUIGameInterface.Instance.Map.GetComponentInChildren<UnityUIStorm>());
+        }
+
+        [Fact]
+        public void J40_TheKnownOpportunitiesAreTrackedSolvedAndHintedNearMarkersAndInZones()
+        {
+            var hints = new List<string>();
+            UKMessenger.AddListener<string>("ev.system_msg", new GameObject("Listener"), it => hints.Add(it));
+            var manager = OpportunitiesManager.Instance;
+            var own = server.World.Bodies().Single();
+
+            // the window's first Track is the first other opportunity, then the tracked one's untrack
+            SettingsTests.Enter("key O", "click Track", "click Track", "click Track");
+            Assert.Equal(new[] { "opt_controls_screenshot" }, manager.GetData().Tracked.Select(it => it.Id));
+            Assert.Equal("opt_study_map", manager.GetData().Other.Last().Id);
+            Assert.Equal(new[] { "opt_controls_screenshot" }, UnityUIGameInterface.Instance.OpportunitiesHUD.OpportunityList.List.get.Select(it => it.Id));
+
+            // the world map is studied; the map's zone and a marker near the player give hints
+            SettingsTests.Enter("key O", "key M");
+            server.Events.CreateMarker(new MapMarker { Id = 7, Position = own.Position, Image = "icon-map-camp", OpportunityShowed = "opt_chat_clan" });
+            Assert.True(RunUntil(() => hints.Contains("opt_chat_clan") && manager.GetData().Completed.Any(it => it.Id == "opt_enter_zone"), 12));
+            Assert.Contains("opt_study_map", manager.GetData().Completed.Select(it => it.Id));
+            Assert.Equal(new[] { "opt_controls_screenshot" }, manager.GetData().Tracked.Select(it => it.Id));
+        }
+
+        [Fact]
+        public void J41_StatisticsStatsAndLeaderboardShowAndTheSessionsStatsAreSavedOnLeaving()
+        {
+            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
+            rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
+
+            SettingsTests.Enter("key L");
+            var page = StatisticsWindowManager.Instance.Tabs[0].Content;
+            Assert.True(RunUntil(() => page.ContainerClanStatistic.List.get.Count == 2));
+            var rows = page.ContainerClanStatistic.ContentRect.GetComponentsInChildren<UnityUIClanStatisticListItem>();
+            Assert.Equal(new[] { "#1 Gold Clan 90", "#2 Iron Clan 40" }, rows.Select(it => it.Rank.text + " " + it.Name.text + " " + it.Score.text));
+            // the player has no clan: no own row
+            Assert.Equal("no clan", page.OwnName.text);
+
+            SettingsTests.Enter("key L", "key C");
+            var stats = UnityEngine.Object.FindObjectOfType<UnityUIStats>();
+            Assert.Equal(new[] { "100", "100", "600" }, new[] { stats.HealthNumber.text, stats.EnergyNumber.text, stats.RunSpeedNumber.text });
+            Assert.Equal(new[] { "INGAME_UI.HEALTH", "INGAME_UI.RUN_SPEED" }, new[] { stats.HealthTitle.text, stats.RunSpeedTitle.text });
+
+            // the leaderboard shows the entries its model is given
+            var leaderboard = UnityEngine.Object.FindObjectOfType<LeaderboardController>();
+            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Ann", score = 9 }, new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 7 } };
+            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 12 } };
+            var entries = leaderboard.leaderboardContainer.GetComponentsInChildren<LeaderboardRow>();
+            Assert.Equal(new[] { "1 Bob 12" }, entries.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.scoreText.text));
+
+            SettingsTests.Enter("key F7");
+            Assert.True(RunUntil(() => Game.Instance.State == GameState.Disconnected));
+            var saved = Data.Deserialize<SessionStats.StatsContainer>(Storage.Instance.LoadBinary("sessionstats"));
+            var own = saved.Stats.Single(it => it.ClusterCharacterId == NewSession.Instance.ClusterCharacterId);
+            Assert.Equal(NewSession.Instance.ClusterId, own.ClusterId);
+            Assert.Equal(0, own.Death);
         }
     }
 }

@@ -188,7 +188,7 @@ namespace Server
         }
 
         /// <summary>
-        /// A 256 x 256 map of one grass zone.
+        /// A 256 x 256 map of one grass zone, whose entry solves the opportunity opt_enter_zone.
         /// </summary>
         private static Map CreateMap()
         {
@@ -200,6 +200,7 @@ namespace Server
                 Biome = Zone.BiomeType.BioEmerald,
                 Ground = new ZoneGround(16, 16, grass),
                 TerrainAsset = "terrain_default",
+                OpportunitySolved = "opt_enter_zone",
                 AssetInstances = new List<AssetInstance>(),
                 PolygonAssets = new List<PolygonAsset>(),
                 InitialEntityPositions = new List<InitialEntityPosition>(),
