@@ -82,6 +82,7 @@ namespace Player
             Set(singletons["Translation"], "IsDorkDork", false);
             var mixer = Resources.Load<AudioMixer>("Audio/MasterMixer");
             Set(singletons["AudioManager"], "Mixer", mixer);
+            SettingsScenes.Menu(services.transform, singletons["UnityUITemplates"], singletons["AudioManager"]);
             var loader = Script(Obj("Loader", services.transform), "Loader");
             Set(loader, "WorldScene", "World");
             Set(loader, "UiScene", "IngameUI");
@@ -208,6 +209,8 @@ namespace Player
         {
             var login = Script(Btn("Login", screen).gameObject, "UnityUISessionLogin");
             var username = Field("Username", screen);
+            // the name typed last comes back (PlayerPrefs "username", which a bug report names)
+            Set(Set(Script(username.gameObject, "UnityUISetTextFromPlayerPrefs"), "TextInput", username), "PlayerPrefsKey", "username");
             Set(login, "Username", username);
             Set(login, "Password", Field("Password", screen));
             Set(Script(Btn("ResetPassword", screen).gameObject, "UnityUISessionResetPassword"), "Username", username);
@@ -333,7 +336,9 @@ namespace Player
             }
             // the terrain loader each zone with a terrain asset copies (the terrain art is blank)
             Set(spawner, "PrefabTerrainLoader", Script(GameObject.MakePrefab(Obj("TerrainLoader")), "TerrainLoader"));
-            Obj("FOWSystem").AddComponent<FOWSystem>();
+            // the fog of war's square (FOWSystem.worldSize) centred over the stand-in server's
+            // 256 x 256 map
+            Obj("FOWSystem").AddComponent<FOWSystem>().transform.position = new Vector3(128f, 0f, 128f);
             // the control of the player's body, with the LocalControlled and InputReader it requires
             // on the same object, the markers of its server and local positions and the world
             // cursor the reader aims at
@@ -355,7 +360,7 @@ namespace Player
             {
                 Script(Obj(name), name);
             }
-            WorldEventScenes.World();
+            WorldEventScenes.World(local != null ? local.transform : null);
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
         }
