@@ -235,7 +235,7 @@ namespace Player
                 "PrilaRia.GameListener", "PrilaRia.Game", "Session", "NewSession", "InvokeManager",
                 "AccountRestApi", "EmailRestApi", "ChallengesRestApi", "ProductsRestApi",
                 "DataServicePing", "DataServiceServers", "DataServiceChallenges", "GlobalBalancing", "Items", "Skills",
-                "UnityUISprites", "UnityUITemplates", "InputMode" })
+                "UnityUISprites", "UnityUITemplates", "UnityUIConfigManager", "InputMode" })
             {
                 singletons[name] = Script(Obj(name, services.transform), name);
             }

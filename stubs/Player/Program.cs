@@ -120,6 +120,9 @@ namespace Player
         /// <summary>A line waits this long (game time) for its widget to show.</summary>
         private const float WidgetTimeout = 30f;
 
+        /// <summary>The least time (game time) between two lines.</summary>
+        private const float LineGap = 0.1f;
+
         private float heldUntil;
         private GameObject pointedAt;
         private float waitingSince = -1f;
@@ -203,6 +206,8 @@ namespace Player
                 }
                 waitingSince = -1f;
                 Lines.TryDequeue(out line);
+                // a user's next action comes a moment later: what this one opened has started
+                heldUntil = Math.Max(heldUntil, Time.time + LineGap);
             }
         }
 
@@ -342,8 +347,6 @@ namespace Player
             {
                 Input.SetKey(KeyCode.Return, true);
                 Input.SetKey(KeyCode.Return, false);
-                // the next line waits until the field has taken the Enter
-                heldUntil = Time.time + 0.1f;
             }
             else if (field != null)
             {

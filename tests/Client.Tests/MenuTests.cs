@@ -82,21 +82,21 @@ namespace Client.Tests
             LogIn();
             Assert.True(RunUntil(() => Shown("AccountMenu").Contains("Characters: 0")), Shown("AccountMenu"));
 
-            Say("click Create", "type CharacterName Hero", "click Friendly", "click LookingForClan", "click Create");
-            Assert.True(RunUntil(() => Player.Terminal.MenuState == "SERVERLIST"));
-            var hero = Sessions.CharactersOf(account.Id).Single();
-            Assert.Equal("Hero", hero.Name);
-            Assert.True(hero.IsFriendly && hero.IsLookingForClan);
-
             // the reserved names: one character name for a player without the game, the other
             // fields locked behind the buy overlay
-            Say("click Characters", "click Create", "click ReservedNames");
+            Say("click Create", "click ReservedNames");
             var popup = UnityUIPopupReservedNames.Instance;
             Assert.True(RunUntil(() => popup.InputsChar[0].interactable && !popup.InputsChar[1].interactable));
             Assert.True(popup.InputsChar[1].transform.Find("BuyOverlay").gameObject.activeSelf);
             Say("type CharName1 Heroine", "click Submit");
             Assert.True(RunUntil(() => account.CharNames.Length == 1));
             Assert.Equal("Heroine", account.CharNames[0]);
+
+            Say("type CharacterName Hero", "click Friendly", "click LookingForClan", "click Create");
+            Assert.True(RunUntil(() => Player.Terminal.MenuState == "SERVERLIST"));
+            var hero = Sessions.CharactersOf(account.Id).Single();
+            Assert.Equal("Hero", hero.Name);
+            Assert.True(hero.IsFriendly && hero.IsLookingForClan);
         }
 
         [Fact]
