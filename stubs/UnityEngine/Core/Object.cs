@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Object: names, instance ids, the engine's "destroyed equals null" rule,
-// deferred Destroy, DontDestroyOnLoad, Instantiate (deep clone with references inside the clone
-// remapped) and FindObjectOfType(s) over the live scenes.
+// deferred Destroy, DontDestroyOnLoad, Instantiate (a clone of the hierarchy holding what the engine
+// serializes, with references inside the clone remapped) and FindObjectOfType(s) over the live scenes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -268,20 +268,103 @@ namespace UnityEngine
             return copy;
         }
 
-        /// <summary>Copies the serialised state of a component, pointing references into the source hierarchy at their clones.</summary>
+        /// <summary>
+        /// Copies what the engine serializes of a component, pointing references into the source
+        /// hierarchy at their clones. The engine's own classes copy all their state; a script copies
+        /// its public and [SerializeField] fields of a serializable type, and its other fields keep
+        /// the values the new instance was made with.
+        /// </summary>
         static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
         {
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType) {
+                if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) {
+                    continue;
+                }
+                bool engine = IsEngineType(t);
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                    if (t == typeof(Behaviour) || t == typeof(MonoBehaviour)) {
-                        continue;
+                    if (engine) {
+                        f.SetValue(to, Remap(f.GetValue(from), map));
+                    } else if (IsSerialized(f)) {
+                        f.SetValue(to, CopySerialized(f.GetValue(from), f.FieldType, map, 0));
                     }
-                    f.SetValue(to, Remap(f.GetValue(from), map));
                 }
             }
             if (from is Behaviour) {
                 ((Behaviour)to).enabled = ((Behaviour)from).enabled;
             }
+        }
+
+        static bool IsEngineType(Type t)
+        {
+            return t.Assembly.GetName().Name.StartsWith("UnityEngine", StringComparison.Ordinal);
+        }
+
+        static bool IsSerialized(FieldInfo f)
+        {
+            return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                && IsSerializable(f.FieldType, true);
+        }
+
+        /// <summary>The types the engine serializes in a script's field: one level of array or list.</summary>
+        static bool IsSerializable(Type t, bool allowCollection)
+        {
+            if (allowCollection && t.IsArray && t.GetArrayRank() == 1) {
+                return IsSerializable(t.GetElementType(), false);
+            }
+            if (allowCollection && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
+                return IsSerializable(t.GetGenericArguments()[0], false);
+            }
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) {
+                return true;
+            }
+            if (IsEngineType(t)) {
+                // the engine's structs and data classes; its events carry only persistent listeners, which the stand-in has none of
+                return t.Namespace != "UnityEngine.Events";
+            }
+            // a [Serializable] class or struct of the scripts (the runtime's own types, such as dictionaries, are not)
+            bool runtime = t.Namespace != null && (t.Namespace == "System" || t.Namespace.StartsWith("System.", StringComparison.Ordinal));
+            return !runtime && !t.IsAbstract && !t.IsArray && !t.IsGenericTypeDefinition && t.IsDefined(typeof(SerializableAttribute), false)
+                && !typeof(Delegate).IsAssignableFrom(t) && (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null);
+        }
+
+        /// <summary>A serialized value as the engine copies it: objects remapped, collections and [Serializable] values copied field by field.</summary>
+        static object CopySerialized(object value, Type type, Dictionary<Object, Object> map, int depth)
+        {
+            if (value == null || value is string || type.IsPrimitive || type.IsEnum) {
+                return value;
+            }
+            var o = value as Object;
+            if (!ReferenceEquals(o, null)) {
+                Object mapped;
+                return map.TryGetValue(o, out mapped) ? mapped : o;
+            }
+            if (type.IsArray) {
+                var array = (Array)value;
+                var copy = Array.CreateInstance(type.GetElementType(), array.Length);
+                for (int i = 0; i < copy.Length; ++i) {
+                    copy.SetValue(CopySerialized(array.GetValue(i), type.GetElementType(), map, depth), i);
+                }
+                return copy;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) {
+                var copy = (System.Collections.IList)Activator.CreateInstance(type);
+                foreach (var item in (System.Collections.IList)value) {
+                    copy.Add(CopySerialized(item, type.GetGenericArguments()[0], map, depth));
+                }
+                return copy;
+            }
+            if (IsEngineType(type) || depth >= 10) {
+                return value;
+            }
+            var result = Activator.CreateInstance(value.GetType(), true);
+            for (Type t = value.GetType(); t != null && t != typeof(object) && t != typeof(ValueType); t = t.BaseType) {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    if (IsSerialized(f)) {
+                        f.SetValue(result, CopySerialized(f.GetValue(value), f.FieldType, map, depth + 1));
+                    }
+                }
+            }
+            return result;
         }
 
         static object Remap(object value, Dictionary<Object, Object> map)
