@@ -177,10 +177,10 @@ namespace Player
         }
 
         /// <summary>
-        /// The world's camera (the main camera, looking down at the focus it follows) and the focus
-        /// between the local player and the mouse, which puts the world cursor where the mouse
-        /// points on the ground; the entity picker sits on the cursor, so it picks what is under
-        /// the mouse (Shift+OPEN_DATA_ADMIN, CALL_TARGET).
+        /// The world's camera (the main camera with its shaker, in a rig looking down at the focus
+        /// it follows) and the focus between the local player and the mouse, which puts the world
+        /// cursor where the mouse points on the ground; the entity picker sits on the cursor, so it
+        /// picks what is under the mouse (Shift+OPEN_DATA_ADMIN, CALL_TARGET).
         /// </summary>
         public static void World(Transform localPlayer)
         {
@@ -189,9 +189,13 @@ namespace Player
             {
                 return;
             }
+            // the rig follows the focus; the camera in it shakes on shake_cam (CamShaker)
+            var rig = Obj("CameraRig");
+            rig.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
             var camera = Obj("Main Camera");
             camera.tag = "MainCamera";
-            camera.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
+            camera.transform.SetParent(rig.transform, false);
+            Script(camera, "CamShaker");
             // the focus' scripts read their fields in Awake
             var focus = Obj("Focus");
             focus.SetActive(false);
@@ -200,7 +204,7 @@ namespace Player
             var follow = Script(focus, "DisplacedFollowCamera");
             // 20 above and 20 / tan 60° behind: the middle of the view is the focus
             Set(follow, "displacement", new Vector3(0f, 20f, -11.547f));
-            Set(follow, "displaceCamera", camera.transform);
+            Set(follow, "displaceCamera", rig.transform);
             var center = Script(focus, "CenterBetweenObjAndMouse");
             Set(center, "obj", localPlayer.gameObject);
             Set(center, "cursor", cursor);

@@ -300,7 +300,8 @@ namespace Player
         /// <summary>
         /// The world: InGameRoot (the loader waits for it), the map spawner (off until the loader
         /// hands it the map and turns it on), the fog of war and the managers of the bodies,
-        /// entities and events in it. Their fields keep the scene's defaults.
+        /// entities and events in it, with the configuration and art of WorldScenes. Their other
+        /// fields keep the scene's defaults.
         /// </summary>
         private static void World()
         {
@@ -324,33 +325,38 @@ namespace Player
                 Set(controlled, "LocalPositionMarker", Obj("LocalPosition").transform);
                 Set(local.gameObject.GetComponent("InputReader"), "Cursor", Obj("Cursor"));
             }
-            Set(Script(Obj("BodyManager"), "BodyManager"), "Prefab", Body());
+            var factory = Script(Obj("SkinnedMeshFactory"), "SkinnedMeshFactory");
+            WorldScenes.MeshFactory(factory);
+            Set(Script(Obj("BodyManager"), "BodyManager"), "Prefab", Body(factory as SkinnedMeshFactory));
+            var managers = new Dictionary<string, Component>();
             foreach (var name in new[] {
                 "MapCurrent", "GameTime", "StaticManager", "ProjectileManager",
                 "GameEventManager", "InteractionManager",
-                "FootstepManager", "VfxManager", "InGamePrefabDb", "SkinnedMeshFactory", "ZergManager",
+                "FootstepManager", "VfxManager", "InGamePrefabDb", "EffectLinkMananger", "DataCastMode", "ZergManager",
                 "EventScheduleManager", "DataServiceClans", "DataServiceDataStore",
                 "DataServiceGlobalEntityIds", "DataServiceGeneralStorage", "DataServiceClientCalling" })
             {
-                Script(Obj(name), name);
+                managers[name] = Script(Obj(name), name);
             }
+            WorldScenes.Prefabs(managers["InGamePrefabDb"], managers["ProjectileManager"], managers["VfxManager"]);
             WorldEventScenes.World();
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
+            WorldScenes.Zones(spawner, GameObject.Find("Focus"));
         }
 
         /// <summary>
         /// The body BodyManager spawns for each body in the world: its state with the rotation and
-        /// aim transforms, its network control, and the animation of its state (with an empty
-        /// animation db; the art is left out).
+        /// aim transforms, its network control, the animation of its state and the parts of
+        /// WorldScenes.Body (blank art).
         /// </summary>
-        private static GameObject Body()
+        private static GameObject Body(SkinnedMeshFactory factory)
         {
             var body = GameObject.MakePrefab(Obj("Body"));
             body.AddComponent<CapsuleCollider>();
             Script(body, "NetworkControlled");
             var toAnimation = Script(body, "BodyStateToAnimation");
-            Set(toAnimation, "AnimationInfoDb", Script(Obj("Animations"), "AssetAnimationInfoDb"));
+            Set(toAnimation, "AnimationInfoDb", Set(Script(Obj("Animations"), "AssetAnimationInfoDb"), "SkillAnimationInfos", WorldScenes.SkillAnimations()));
             // the run animation plays at normal speed at the top speed of a player (6 per second)
             Set(toAnimation, "NormalSpeed", 6f);
             var state = body.GetComponent("BodyState");
@@ -360,6 +366,7 @@ namespace Player
                 Set(state, "RotationTransform", rotation);
                 Set(state, "AimRotationTransform", Obj("Aim", rotation).transform);
             }
+            WorldScenes.Body(body, factory);
             return body;
         }
 

@@ -473,11 +473,7 @@ namespace Server
             }
             var ack = new InputAck { SeqNr = movement.SeqNr, Position = core.Position, IsUnableToMove = core.IsUnableToMove, CanCastBits = SkillCasts.CanCastBits(server.World, body), IsToggledBits = SkillCasts.IsToggledBits(body) };
             SendEvent(EventCode.InputAck, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, ack.Encode() } });
-            byte[] encoded = core.Encode();
-            foreach (var peer in server.PeersInGame())
-            {
-                peer.SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
-            }
+            server.SendCore(core);
         }
 
         private void LeaveWorld()

@@ -10,6 +10,7 @@ using System.Threading;
 using log4net;
 using TalGame.Common;
 using TalGame.EventManagement;
+using TalGameCommon.Data.Core;
 
 namespace Server
 {
@@ -95,6 +96,33 @@ namespace Server
         public List<GamePeer> PeersInGame()
         {
             return Peers().Where(it => it.IsInGame).ToList();
+        }
+
+        /// <summary>
+        /// Moves the body as its client's BodyMove does (World.Move) and tells every player in the
+        /// world its new core; a test acts so for a body without a connection. Null for an unknown
+        /// body.
+        /// </summary>
+        public CoreUpdate Move(int entityId, BodyMovement movement)
+        {
+            var core = World.Move(entityId, movement);
+            if (core != null)
+            {
+                SendCore(core);
+            }
+            return core;
+        }
+
+        /// <summary>
+        /// Tells every player in the world a body's core.
+        /// </summary>
+        public void SendCore(CoreUpdate core)
+        {
+            byte[] encoded = core.Encode();
+            foreach (var peer in PeersInGame())
+            {
+                peer.SendEvent(EventCode.UpdateCore, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
+            }
         }
 
         internal void Remove(GamePeer peer)

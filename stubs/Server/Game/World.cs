@@ -134,7 +134,8 @@ namespace Server
 
         /// <summary>
         /// Moves the body by the movement's change, shortened to what its speed allows in the
-        /// movement's time and kept inside the map. Null for an unknown body.
+        /// movement's time and kept inside the map; its position change counter rises. Null for an
+        /// unknown body.
         /// </summary>
         public CoreUpdate Move(int entityId, BodyMovement movement)
         {
@@ -157,6 +158,9 @@ namespace Server
                     body.Velocity = movement.DeltaTime > 0f ? (position - body.Position) / movement.DeltaTime : Vec2.Zero;
                     body.Position = position;
                 }
+                // each movement is a new sample of the body's position: the clients take one only
+                // with a newer counter
+                body.PositionChangeCounter++;
                 body.LookAt = movement.LookAt;
                 return CoreOf(body, movement.LastMovementDirection);
             }

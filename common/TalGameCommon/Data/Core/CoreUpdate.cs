@@ -99,7 +99,8 @@ namespace TalGameCommon.Data.Core
         public bool IsCCImmunityActive;
 
         /// <summary>
-        /// Rises whenever the server changed the position on its own (not by movement input).
+        /// Rises with each new sample of the position (a movement, a teleport); a client takes a
+        /// sample only with a newer counter.
         /// </summary>
         [ProtoMember(15)]
         public int PositionChangeCounter;
