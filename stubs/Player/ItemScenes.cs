@@ -21,7 +21,7 @@ namespace Player
         public static List<GameObject> StaticPrefabs()
         {
             var prefabs = new List<GameObject>();
-            foreach (var name in new[] { "workbench", "construction_site", "siege_tent" })
+            foreach (var name in new[] { "workbench", "construction_site", "siege_tent", "ability_trainer", "skill_library", "skill_trainer" })
             {
                 var go = Obj(name);
                 var mesh = Obj("mesh", go.transform);

@@ -72,6 +72,7 @@ namespace Player
             Set(singletons["BotCheck"], "SceneBot", DevToolScenes.SceneBot);
             ItemScenes.AddTemplates(singletons["UnityUITemplates"]);
             AddSocialTemplates(singletons["UnityUITemplates"]);
+            AddSkillTemplates(singletons["UnityUITemplates"]);
             WorldEventScenes.Menu(singletons["UnityUITemplates"], singletons["UnityUISprites"]);
             // the language loads at start; the --dork flag turns that off
             Set(singletons["Translation"], "IsDorkDork", false);
@@ -371,8 +372,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The in-game interface: the window managers; its Logout button takes the player back to
-        /// the menu (QUIT).
+        /// The in-game interface: the window managers (skills: SkillScenes); its Logout button
+        /// takes the player back to the menu (QUIT).
         /// </summary>
         private static void IngameUI()
         {
@@ -389,6 +390,7 @@ namespace Player
             DevToolScenes.InGame(canvas.transform);
             WorldEventScenes.Maps(Hud(canvas.transform));
             SocialWindows(canvas.transform);
+            SkillWindows(canvas.transform);
         }
 
         private static void WindowsUI()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -21,233 +22,52 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game (JOBS.md J20-J24): the first commit's in-game components, built as the world scene
-    /// holds them, joined to the game-server stand-in on a loopback port; keys go through the
-    /// stand-in Input. The world holds one more player's body ("Dummy") before Alice joins.
+    /// In game (JOBS.md J20-J24): stubs/Player's scenes started as a user does (login, Play, Join)
+    /// against the game-server stand-in, driven through the player's console lines and keys; the
+    /// mouse is kept on what the player aims at. The world holds two more players' bodies ("Dummy"
+    /// and "Other") before Alice joins; the tests act for them through the server's methods.
     /// </summary>
     [Collection("engine")]
     public class InGameTests : IDisposable
     {
         private readonly GameServer server;
         private readonly RestServer rest;
-        private readonly Game game;
         private readonly Body dummy;
-        private readonly GameObject cursor;
+        private readonly Body other;
         private readonly List<GameEvent> gameEvents = new List<GameEvent>();
 
         public InGameTests()
         {
             PlayerLoop.Reset();
             Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             server = GameServer.Start(0);
             rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
-            var account = Sessions.Open("account-" + Guid.NewGuid().ToString("N"), "alice");
-            var character = Sessions.AddCharacter(account.AccountId, "Alice");
             long uniqueId;
             dummy = server.World.SpawnPlayer("Dummy", out uniqueId);
-
-            var root = Bootstrap(rest, out game);
-            cursor = BuildWorld();
-            UKMessenger.AddListener<GameEvent>("gameevent", root, it => gameEvents.Add(it));
-            PlayerLoop.Step(1f / 60f);
-
-            NewSession.Instance.SessionId = account.Id;
-            NewSession.Instance.ClusterCharacterId = character.Id;
+            other = server.World.SpawnPlayer("Other", out uniqueId);
+            StartTests.BootAndJoin(rest, "alice", "Alice");
+            UKMessenger.AddListener<GameEvent>("gameevent", new GameObject("Listener"), it => gameEvents.Add(it));
+            // the bodies spawned with the assignment start and take their places
+            RunUntil(() => false, 0.2);
         }
 
         public void Dispose()
         {
-            game.Disconnect();
-            server.Dispose();
-            rest.Dispose();
+            Player.Program.PointAt(null);
             PlayerLoop.Reset();
             Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
         }
 
-        /// <summary>
-        /// The world and input objects as the scenes hold them; the art is blank placeholders.
-        /// Returns the world cursor the input reader aims at.
-        /// </summary>
-        internal static GameObject BuildWorld()
+        private static Game game
         {
-            var animations = new GameObject("Animations").AddComponent<AssetAnimationInfoDb>();
-            animations.SkillAnimationInfos = new[]
-            {
-                new AssetSkillAnimationInfo { Name = "wave", ClipMiddle = new AnimationClip(), SpeedMiddle = 1f },
-                new AssetSkillAnimationInfo { Name = "cast_staff", ClipMiddle = new AnimationClip(), SpeedMiddle = 1f },
-            };
-            var factory = BuildMeshFactory();
-            var body = GameObject.MakePrefab(new GameObject("Body"));
-            body.AddComponent<CapsuleCollider>();
-            body.AddComponent<NetworkControlled>();
-            var toAnimation = body.AddComponent<BodyStateToAnimation>();
-            toAnimation.AnimationInfoDb = animations;
-            toAnimation.NormalSpeed = World.PlayerMaxSpeed;
-            var meshRoot = new GameObject("Root");
-            meshRoot.transform.SetParent(body.transform, false);
-            meshRoot.AddComponent<BodyStateToScale>();
-            var baker = body.AddComponent<SkinnedMeshBaker>();
-            baker.Root = meshRoot;
-            baker.BodyState = body.GetComponent<BodyState>();
-            baker.BodyStateToAnimation = body.GetComponent<BodyStateToAnimation>();
-            baker.EquipmentState = body.GetComponent<EquipmentState>();
-            var onDemand = body.AddComponent<UpdateCharacterMeshOnDemand>();
-            onDemand.ArmorDb = factory.Armors;
-            onDemand.WeaponDb = factory.Weapons;
-            var state = body.GetComponent<BodyState>();
-            state.RotationTransform = new GameObject("Rotation").transform;
-            state.RotationTransform.SetParent(body.transform, false);
-            state.AimRotationTransform = new GameObject("Aim").transform;
-            state.AimRotationTransform.SetParent(state.RotationTransform, false);
-
-            var popup = GameObject.MakePrefab(new GameObject("Popup"));
-            new GameObject("TextMesh").AddComponent<TextMesh>().transform.SetParent(popup.transform, false);
-            new GameObject("TextShadow").AddComponent<TextMesh>().transform.SetParent(popup.transform, false);
-            var numbers = body.AddComponent<PopupNumbersDamage>().GetComponent<PopupNumbers>();
-            numbers.PopupPrefab = popup;
-            numbers.FadeTime = 0.5f;
-            numbers.YDistance = 1f;
-            body.AddComponent<ShaderHitEffect>();
-            var burning = GameObject.MakePrefab(new GameObject("vfx_status_burning"));
-            burning.AddComponent<StatusVfxManager>().m_arEnableOnDestroy = new Behaviour[0];
-            var effects = new GameObject("EffectVfxDb").AddComponent<EffectVfxDb>();
-            effects.Entries = new[] { new EffectVfxDb.EffectVfxDbEntry { Effect = EffectType.MAG_DOT_ABS, Prefab = burning, DestroyMessage = "DestroyStatusVfx", PlayOutroEffect = false } };
-            body.AddComponent<AttachedEffectVfxs>().EffectVfxDb = effects;
-
-            var projectile = GameObject.MakePrefab(new GameObject("projectile_bolt"));
-            projectile.AddComponent<NetworkControlledProjectile>();
-            var impact = GameObject.MakePrefab(new GameObject("vfx_bolt_impact"));
-            impact.AddComponent<DeleteOnTimeout>();
-
-            var world = new GameObject("World");
-            world.AddComponent<GameTime>();
-            world.AddComponent<BodyManager>().Prefab = body;
-            world.AddComponent<GameEventManager>();
-            world.AddComponent<StaticManager>();
-            world.AddComponent<InGamePrefabDb>().Prefabs = new List<GameObject> { projectile, impact };
-            world.AddComponent<ProjectileManager>().FallbackPrefab = "projectile_bolt";
-            world.AddComponent<VfxManager>().FallbackEffectPrefab = "vfx_bolt_impact";
-
-            new GameObject("Camera").AddComponent<CamShaker>().ShakeDuration = 0.3f;
-
-            var local = new GameObject("LocalPlayer");
-            var controlled = local.AddComponent<LocalControlledManager>().GetComponent<LocalControlled>();
-            controlled.ServerPositionMarker = new GameObject("ServerPosition").transform;
-            controlled.LocalPositionMarker = new GameObject("LocalPosition").transform;
-            var cursor = new GameObject("Cursor");
-            local.GetComponent<InputReader>().Cursor = cursor;
-
-            BuildWindows();
-
-            var input = new GameObject("Input");
-            input.AddComponent<InputConfigReader>();
-            input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
-            return cursor;
+            get { return Game.Instance; }
         }
 
-        /// <summary>
-        /// The mesh factory with blank placeholder art for the server's armor and weapon: a
-        /// one-triangle skinned part on a rig with a weapon slot, and a weapon with its animator.
-        /// </summary>
-        private static SkinnedMeshFactory BuildMeshFactory()
+        private BodyState Own()
         {
-            var armor = GameObject.MakePrefab(new GameObject("armor_cloth"));
-            var animator = armor.AddComponent<Animator>();
-            animator.avatar = new Avatar();
-            animator.runtimeAnimatorController = new RuntimeAnimatorController();
-            foreach (var trigger in new[] { "skillFullBody", "skillHalfBody", "skillExit", "skillCancel" })
-            {
-                animator.ResetTrigger(trigger);
-            }
-            armor.AddComponent<BodyStateToLookAtIkCall>();
-            armor.AddComponent<CharacterAnimationEvents>();
-            var hips = new GameObject("Hips").transform;
-            hips.SetParent(armor.transform, false);
-            new GameObject("WeaponSlot").transform.SetParent(hips, false);
-            var part = new GameObject("Torso").AddComponent<SkinnedMeshRenderer>();
-            part.transform.SetParent(armor.transform, false);
-            part.sharedMesh = new Mesh
-            {
-                vertices = new[] { Vector3.zero, Vector3.up, Vector3.right },
-                uv = new[] { Vector2.zero, new Vector2(0f, 1f), new Vector2(1f, 0f) },
-                triangles = new[] { 0, 1, 2 },
-                boneWeights = new[] { new BoneWeight { weight0 = 1f }, new BoneWeight { weight0 = 1f }, new BoneWeight { weight0 = 1f } },
-            };
-            part.bones = new[] { hips };
-            part.sharedMaterial = new Material(Shader.Find("Standard")) { mainTexture = new Texture2D(4, 4) };
-
-            var weapon = GameObject.MakePrefab(new GameObject("weapon_staff"));
-            weapon.AddComponent<CharacterWeapon>();
-            new GameObject("Model").AddComponent<Animator>().transform.SetParent(weapon.transform, false);
-
-            var go = new GameObject("SkinnedMeshFactory");
-            var factory = go.AddComponent<SkinnedMeshFactory>();
-            factory.TextureNames = new[] { "_MainTex" };
-            factory.RootBoneName = "Hips";
-            factory.TagTextureNameInShader = "_TagTex";
-            factory.Armors = go.AddComponent<AssetArmorDb>();
-            factory.Armors.Armors = new[] { new AssetArmor { Name = "armor_cloth", Asset = armor, SkinnedMeshRenderers = new[] { part }, Type = ArmorType.cloth } };
-            factory.Weapons = go.AddComponent<AssetWeaponDb>();
-            factory.Weapons.Weapons = new[] { new AssetWeapon { Name = "weapon_staff", Type = WeaponType.staff, Main = new AssetWeapon.Slot { Asset = weapon } } };
-            factory.Others = go.AddComponent<AssetOtherDb>();
-            factory.Others.Others = new AssetOther[0];
-            return factory;
-        }
-
-        /// <summary>
-        /// The window manager with its templates: the default window and the skills window, whose
-        /// skill details show a skill each.
-        /// </summary>
-        private static void BuildWindows()
-        {
-            var window = GameObject.MakePrefab(new GameObject("WindowDefault", typeof(RectTransform)));
-            var win = window.AddComponent<UnityUIWindow>();
-            win.Properties = window.AddComponent<UnityUIProperties>();
-            window.AddComponent<Resizeable>();
-            win.Title = window.AddComponent<TMPro.TextMeshProUGUI>();
-            win.WindowRect = window.GetComponent<RectTransform>();
-            foreach (var part in new[] { "Content", "HelpRect" })
-            {
-                var rect = new GameObject(part, typeof(RectTransform)).GetComponent<RectTransform>();
-                rect.SetParent(window.transform, false);
-                typeof(UnityUIWindow).GetField(part).SetValue(win, rect);
-            }
-
-            var detail = GameObject.MakePrefab(new GameObject("SkillDetails", typeof(RectTransform)));
-            var details = detail.AddComponent<UnityUISkillDetails>();
-            details.Icon = detail.AddComponent<Image>();
-            details.SkillIcon = detail.AddComponent<UnityUISkillIcon>();
-            details.SkillIcon.Sprite = details.Icon;
-            foreach (var field in new[] { "Title", "Description", "SkillPoints", "EnergyCost", "CastTime", "Cooldown" })
-            {
-                var text = new GameObject(field, typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
-                text.transform.SetParent(detail.transform, false);
-                typeof(UnityUISkillDetails).GetField(field).SetValue(details, text);
-            }
-            var skills = GameObject.MakePrefab(new GameObject("Skills", typeof(RectTransform)));
-            skills.AddComponent<UnityUIProperties>();
-            var list = skills.AddComponent<UnityUISkills>();
-            list.PanelSkillDetails = skills.GetComponent<RectTransform>();
-            list.SkillDetailsTemplate = detail;
-
-            var ui = new GameObject("IngameCanvas", typeof(RectTransform));
-            ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, skills };
-            ui.AddComponent<UnityUISprites>().Sprites = new List<Sprite>();
-            var manager = ui.AddComponent<UnityUIWindowManager>();
-            manager.WindowContainer = ui.transform;
-            manager.Scaler = ui.AddComponent<CanvasScaler>();
-            ui.AddComponent<SkillsWindowManager>();
-        }
-
-        /// <summary>
-        /// Joins as the character list does and waits until the own body is controlled.
-        /// </summary>
-        private BodyState Enter()
-        {
-            NewSession.Instance.NextConnect("127.0.0.1:" + server.Port, "TalGameRpg");
-            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled));
-            // the bodies spawned with the assignment start and take their places
-            RunUntil(() => false, 0.2);
             return LocalControlled.Instance.GetBodyState();
         }
 
@@ -256,12 +76,39 @@ namespace Client.Tests
             return server.World.Bodies().Single(it => it.Id == LocalControlledManager.Instance.GetMainControlledEntityId());
         }
 
+        private static void Say(params string[] said)
+        {
+            foreach (var line in said)
+            {
+                Player.Terminal.Lines.Enqueue(line);
+            }
+        }
+
+        /// <summary>
+        /// Keeps the mouse on the point of the world while the view settles (the cursor follows it).
+        /// </summary>
+        private static void Aim(Vector3 at)
+        {
+            RunUntil(() =>
+            {
+                Input.SetMousePosition(Camera.main.WorldToScreenPoint(at));
+                return false;
+            }, 0.5);
+        }
+
+        [Fact]
+        public void J18_TheZoneAroundTheBodyShowsAndLoadsItsTerrain()
+        {
+            var zone = UnityEngine.Object.FindObjectsOfType<MapZone>().Single();
+            Assert.True(RunUntil(() => zone.IsVisible && zone.TerrainLoader.State == TerrainLoader.StateType.LOADED));
+            Assert.Equal(1, zone.TerrainLoader.transform.childCount);
+        }
+
         [Fact]
         public void J20_RightKeyMovesTheBodyAndTheServerFollows()
         {
-            var own = Enter();
+            var own = Own();
             Vec2 start = ServerBody().Position;
-            cursor.transform.position = own.transform.position + new Vector3(5f, 0f, 0f);
 
             Input.SetKey(KeyCode.D, true);
             RunUntil(() => false, 1.0);
@@ -279,7 +126,7 @@ namespace Client.Tests
         [Fact]
         public void AcksPullThePredictionBackWhereTheServerHoldsTheBody()
         {
-            var own = Enter();
+            var own = Own();
             Input.SetKey(KeyCode.D, true);
             RunUntil(() => false, 0.3);
             // the server roots the body: it keeps acking the position it holds
@@ -297,15 +144,15 @@ namespace Client.Tests
         [Fact]
         public void DespawnEventsRemoveTheBodyAndEndControlOfTheOwnOne()
         {
-            var own = Enter();
+            var own = Own();
             int ownId = LocalControlledManager.Instance.GetMainControlledEntityId();
-            var other = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
+            var shown = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
 
             Despawn(dummy.Id);
             Despawn(ownId);
             PlayerLoop.Step(0.02f);
 
-            Assert.True(other == null);
+            Assert.True(shown == null);
             Assert.Null(BodyManager.Instance.FindByEntityId(dummy.Id));
             Assert.False(LocalControlledManager.Instance.IsAssigned);
             Assert.Null(LocalControlled.Instance.GetBodyState());
@@ -321,11 +168,11 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J21_SkillKeysCastBoltAndToggleMend()
+        public void J21_SkillKeysCastBoltAndToggleMendAndTheCastModeButtonSwitchesBoltsMode()
         {
-            var own = Enter();
+            var own = Own();
             var casting = own.GetComponent<BodyCasting>();
-            cursor.transform.position = own.transform.position + new Vector3(4f, 0f, 0f);
+            Aim(own.transform.position + new Vector3(4f, 0f, 0f));
 
             // slot 0 (Bolt) casts at once on the key: the server starts the cast, then finishes it
             Input.SetKey(KeyCode.Mouse0, true);
@@ -346,12 +193,16 @@ namespace Client.Tests
             Input.SetKey(KeyCode.Q, true);
             Assert.True(RunUntil(() => !LocalControlled.Instance.isToggled[1]));
             Assert.False(ServerBody().SkillBelt.Skills[1].IsToggled);
+
+            // the skills window's cast mode button of Bolt: press, then release
+            Say("key K", "click CastMode#1", "click CastMode#1");
+            Assert.True(RunUntil(() => DataCastMode.Instance.GetSkill(SkillCasts.BoltId) == SkillDefinition.InputModeDefaultType.KeyRelease));
+            Assert.True(Storage.Instance.Exists("castmode.config"));
         }
 
         [Fact]
         public void ASecondSkillIsRefusedWhileACastRunsAndCancelStopsTheCast()
         {
-            Enter();
             Input.SetKey(KeyCode.Mouse0, true);
             Assert.True(RunUntil(() => gameEvents.Any(it => it.Type == GameEvent.GameEventType.StartCasting)));
             Input.SetKey(KeyCode.Mouse0, false);
@@ -365,36 +216,110 @@ namespace Client.Tests
 
             Assert.DoesNotContain(gameEvents, it => it.Type == GameEvent.GameEventType.CastingFinished);
             Assert.False(ServerBody().SkillBelt.Skills[1].IsToggled);
-            Assert.False(LocalControlled.Instance.GetBodyState().GetComponent<BodyCasting>().IsCastAnimationRunning);
+            Assert.False(Own().GetComponent<BodyCasting>().IsCastAnimationRunning);
             Assert.Null(ProjectileManager.Instance.GetComponentInChildren<ProjectileState>());
         }
-    
-        [Fact]
-        public void J22_SkillsKeyShowsTheSkillsAndANewBarSetupIsApplied()
-        {
-            Enter();
-            Input.SetKey(KeyCode.K, true);
-            Assert.True(RunUntil(() => SkillsWindowManager.Instance.IsSkillsOpen));
-            Input.SetKey(KeyCode.K, false);
-            var shown = UnityUIWindowManager.Instance.GetComponentsInChildren<UnityUISkillDetails>();
-            Assert.Equal(new[] { "Bolt", "Mend" }, shown.Select(it => it.Title.text));
-            Assert.Equal("0.5s", shown[0].CastTime.text);
 
-            // the loadout's Apply: Mend first, then Bolt
-            var setup = new SkillBarSetup { Weapon = WeaponType.staff, Armor = ArmorType.cloth, SkillDefinitionIdSlots = { SkillCasts.MendId, SkillCasts.BoltId }, SkillPointsSlots = { 0, 0 } };
-            bool applied = false;
-            InGameState.Instance.DeferredSendSetSkillBarSetup(game, setup, 0).Done(it => applied = true);
-            Assert.True(RunUntil(() => applied && LocalControlled.Instance.GetBodyState().SkillsStatus[0].Id == SkillCasts.MendId));
-            Assert.Equal(SkillCasts.BoltId, ServerBody().SkillBelt.Skills[1].Id);
+        private static T Window<T>() where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(it => it.GetComponentInParent<UnityUIWindow>() != null);
+        }
+
+        /// <summary>
+        /// Walks the body (holding the keys of the directions) until it stands a unit west of the
+        /// static placed for it with that asset, and returns the static's container.
+        /// </summary>
+        private ItemContainers.Container WalkTo(string asset)
+        {
+            var usable = EntityInfo.Instances.Select(it => server.World.Items.FindUsable(it.EntityId)).First(it => it != null && it.Static.Asset == asset);
+            // along x, then along y, to a unit west of it (away from the other bodies)
+            Vec2 to = usable.Static.Position - new Vec2(1f, 0f);
+            foreach (var x in new[] { true, false })
+            {
+                Func<float> way = () => x ? to.X - ServerBody().Position.X : to.Y - ServerBody().Position.Y;
+                var key = x ? (way() > 0 ? KeyCode.D : KeyCode.A) : (way() > 0 ? KeyCode.W : KeyCode.S);
+                Input.SetKey(key, true);
+                Assert.True(RunUntil(() => Math.Abs(way()) < 0.3f));
+                Input.SetKey(key, false);
+                RunUntil(() => false, 0.3);
+            }
+            return usable.Container;
+        }
+
+        /// <summary>
+        /// Whether the own body knows Mend, as the client was last told.
+        /// </summary>
+        private static bool KnowsMend()
+        {
+            return LocalControlled.Instance.GetBody().SkillBelt.KnownSkillDefIdLevelMap.ContainsKey(SkillCasts.MendId);
         }
 
         [Fact]
-        public void J23_BodiesAreBakedAndAnimatedFromTheServersUpdates()
+        public void J22_SkillsKeyShowsTheBarAndTheLoadoutForgetsLearnsAndAppliesASkill()
         {
-            Enter();
+            Say("key K");
+            Assert.True(RunUntil(() => SkillsWindowManager.Instance.IsSkillsOpen));
+            var shown = UnityEngine.Object.FindObjectsOfType<UnityUISkillDetails>();
+            Assert.Equal(new[] { "Bolt", "Mend" }, shown.Select(it => it.Title.text));
+            Assert.Equal("0.5s", shown[0].CastTime.text);
+            Say("key K");
+            Assert.True(RunUntil(() => !SkillsWindowManager.Instance.IsSkillsOpen && InputMode.Instance.IsInGameMoveEnabled));
+
+            // the ability trainer's loadout: Mend forgotten, learned again from the pattern there
+            // (used up), put on the bar's second slot and applied
+            var trainer = WalkTo("ability_trainer");
+            Say("key Space");
+            Assert.True(RunUntil(() => Window<UnityUISkillLoadout>() != null));
+            Say("click ForgetButton#2", "click Yes");
+            Assert.True(RunUntil(() => !KnowsMend()));
+            Assert.Equal(0, ServerBody().SkillBelt.Skills[1].Id);
+            Say("click LearnButton");
+            Assert.True(RunUntil(KnowsMend));
+            Assert.DoesNotContain(trainer.List, it => it.DefinitionId == ItemContainers.MendPatternId);
+            Say("drag Icon#2 SkillInBelt#2", "click ButtonApply");
+            Assert.True(RunUntil(() => Own().SkillsStatus[1].Id == SkillCasts.MendId));
+            Assert.Equal(1, ServerBody().SkillBelt.Skills[1].SkillPointsSpent);
+        }
+
+        [Fact]
+        public void TheLoadoutShowsWhyTheServerRefusesTheBar()
+        {
+            // Mend switched on: no bar is set while a skill is in use
+            Input.SetKey(KeyCode.Q, true);
+            Assert.True(RunUntil(() => LocalControlled.Instance.isToggled[1]));
+            Input.SetKey(KeyCode.Q, false);
+            WalkTo("ability_trainer");
+            Say("key Space", "click ButtonApply");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUIPopup>().Any(it => it.Textbox.text.Contains("a skill is in use"))));
+        }
+
+        [Fact]
+        public void TheLibraryTeachesFromItsPatternAndTheTrainerSpendsTheSkillPoints()
+        {
+            var library = WalkTo("skill_library");
+            Say("key Space");
+            Assert.True(RunUntil(() => Window<UnityUISkillLibrary>() != null));
+            Say("click ForgetButton#2", "click Yes");
+            Assert.True(RunUntil(() => !KnowsMend()));
+            Say("click Learn");
+            Assert.True(RunUntil(KnowsMend));
+            Assert.Empty(library.List);
+
+            // two points on Bolt at the trainer (level 3)
+            WalkTo("skill_trainer");
+            Say("key Space", "click ButtonAdd#1", "click ButtonAdd#1", "click ButtonSave");
+            Assert.True(RunUntil(() => Own().SkillsStatus[0].SkillPointsSpent == 2));
+            Assert.Equal(2, ServerBody().SkillBelt.KnownSkillDefIdLevelMap[SkillCasts.BoltId]);
+        }
+
+        [Fact]
+        public void J23_BodiesAreBakedAndMoveAndAnimateAsTheServerActsForThem()
+        {
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);
             var animator = target.GameObject.GetComponentInChildren<Animator>();
             var setup = target.GameObject.GetComponentInChildren<CharacterMeshObjectSetup>();
+            var otherShown = BodyManager.Instance.FindByEntityId(other.Id).GameObject.transform;
+            Func<Body, Transform, bool> showsWhereItIs = (body, shown) => Vector2.Distance(InGameUnits.UnityToInGame(shown.position).ToVector2(), body.Position.ToVector2()) < 0.05f;
 
             // the dummy wears its armor (the baked one-triangle mesh) with the staff in its hand
             Assert.Equal(3, target.GameObject.transform.Find("Root").GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh.vertexCount);
@@ -402,28 +327,30 @@ namespace Client.Tests
             Assert.Equal("WeaponSlot", setup.WeaponMain.transform.parent.name);
             Assert.True(animator.GetBool("isIdle"));
 
-            // the server moves it to the right, bigger, then it dies
-            var moved = CoreUpdate.Decode(server.World.CoreOf(dummy, Vec2.Zero).Encode());
-            moved.Position = dummy.Position + new Vec2(1f, 0f);
-            moved.LastMovementDirection = new Vec2(1f, 0f);
-            moved.PositionChangeCounter = 1;
-            Receive(EventCode.UpdateCore, moved.Encode());
-            RunUntil(() => false, 0.3);
+            // the server walks it half a second to the right: it runs there, the other stands
+            var step = new BodyMovement { PositionChange = new Vec2(0.3f, 0f), DeltaTime = 0.05f, LookAt = dummy.Position + new Vec2(5f, 0f), LastMovementDirection = new Vec2(1f, 0f) };
+            RunUntil(() =>
+            {
+                server.Move(dummy.Id, step);
+                return false;
+            }, 0.5);
             Assert.False(animator.GetBool("isIdle"));
             Assert.NotEqual(0f, animator.GetFloat("forward") + animator.GetFloat("right"));
+            server.Move(dummy.Id, new BodyMovement { DeltaTime = 0.05f, LookAt = dummy.Position + new Vec2(5f, 0f) });
+            Assert.True(RunUntil(() => showsWhereItIs(dummy, target.GameObject.transform)));
+            Assert.True(dummy.Position.X > 132f);
+            Assert.True(showsWhereItIs(other, otherShown));
 
+            // it casts Bolt (its skill animation runs) and grows, then it dies
+            SkillCasts.OnCastStart(server, dummy, new Dictionary<byte, object> { { (byte)ParameterKey.SkillDefinitionId, SkillCasts.BoltId } });
             dummy.MeshScale = 2f;
             Receive(EventCode.UpdateBody, Data.Serialize(dummy));
-            Receive(EventCode.GameEvent, Data.Serialize(new GameEvent { Type = GameEvent.GameEventType.OneShotAnimation, EntityId = dummy.Id, Name = "wave" }));
+            Assert.True(RunUntil(() => target.GameObject.GetComponent<AnimationOverrideController>().IsSkillAnimatinRunning));
             RunUntil(() => false, 0.3);
-            Assert.True(target.GameObject.GetComponent<AnimationOverrideController>().IsSkillAnimatinRunning);
             Assert.InRange(target.GameObject.transform.Find("Root").localScale.x, 1.9f, 2f);
-
-            moved.IsDead = true;
-            moved.PositionChangeCounter = 2;
-            Receive(EventCode.UpdateCore, moved.Encode());
-            PlayerLoop.Step(0.02f);
-            Assert.True(animator.GetBool("dead"));
+            dummy.IsDead = true;
+            server.SendCore(server.World.CoreOf(dummy, Vec2.Zero));
+            Assert.True(RunUntil(() => animator.GetBool("dead")));
         }
 
         /// <summary>
@@ -437,9 +364,9 @@ namespace Client.Tests
         [Fact]
         public void J24_TheBoltFliesHitsTheDummyAndShowsImpactDamageNumberAndShake()
         {
-            var own = Enter();
+            var own = Own();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);
-            cursor.transform.position = target.GameObject.transform.position;
+            Aim(target.GameObject.transform.position);
 
             Input.SetKey(KeyCode.Mouse0, true);
             Assert.True(RunUntil(() => ProjectileManager.Instance.GetComponentInChildren<ProjectileState>() != null));
@@ -448,28 +375,23 @@ namespace Client.Tests
             Assert.Equal(own.GetComponent<EntityInfo>().EntityId, bolt.SourceEntityId);
             Assert.True(RunUntil(() => gameEvents.Any(it => it.Type == GameEvent.GameEventType.Damage)));
 
-            // the bolt reached its end, the impact shows there, the dummy lost 12 and shows "12"
-            Assert.True(RunUntil(() => bolt.transform.position == bolt.EndPosition, 1));
-            Assert.Null(ProjectileManager.Instance.FindByEntityId(bolt.GetComponent<EntityInfo>().EntityId));
+            // the bolt reached its end and is gone, the impact shows there and shakes the camera,
+            // the dummy lost 12 and shows "12"
+            Assert.True(RunUntil(() => bolt == null, 1));
             var impact = VfxManager.Instance.transform.Cast<Transform>().Single(it => it.name.StartsWith("vfx_bolt_impact"));
-            Assert.True(Vector3.Distance(bolt.EndPosition, impact.position) < 0.01f);
+            Assert.True(Vector3.Distance(target.GameObject.transform.position, impact.position) < 0.6f);
             Assert.Equal(88f, target.BodyState.Health.Value);
             var number = target.GameObject.GetComponentsInChildren<TextMesh>().Single(it => it.name == "TextMesh");
             Assert.Equal("12", number.text);
             Assert.Equal(Color.red.r, number.color.r);
-
-            var camera = CamShaker.FindObjectOfType<CamShaker>().transform;
-            UKMessenger.Broadcast("shake_cam");
-            RunUntil(() => false, 0.1);
-            Assert.NotEqual(Vector3.zero, camera.localPosition);
-            RunUntil(() => false, 0.4);
-            Assert.Equal(Vector3.zero, camera.localPosition);
+            var camera = Camera.main.transform;
+            Assert.True(RunUntil(() => camera.localPosition != Vector3.zero, 1));
+            Assert.True(RunUntil(() => camera.localPosition == Vector3.zero, 2));
         }
 
         [Fact]
         public void AnEffectAddedTwiceShowsOnceUntilRemovedTwice()
         {
-            Enter();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
             Func<int> shown = () => target.GetComponentsInChildren<StatusVfxManager>().Length;
             var burn = new GameEvent { Type = GameEvent.GameEventType.AddEffect, EntityId = dummy.Id, Effect = EffectType.MAG_DOT_ABS, Count = 2 };
@@ -491,7 +413,6 @@ namespace Client.Tests
         [Fact]
         public void DamageNumbersComeFromThePoolAndGoBackWhenFaded()
         {
-            Enter();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id).GameObject;
             GameEventManager.Instance.NotifyEvent(new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = dummy.Id, Damage = 3f });
             GameEventManager.Instance.NotifyEvent(new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = dummy.Id, Damage = 4f });

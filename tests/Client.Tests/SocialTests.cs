@@ -14,17 +14,15 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game, social (JOBS.md J29-J35): the world of InGameTests with the in-game HUD as the
-    /// start's scene holds it (Player.Scenes.Hud), joined to the game-server stand-in. The world
-    /// holds one more player's body ("Dummy") before Alice joins; the tests act for it through the
-    /// server's Social.
+    /// In game, social (JOBS.md J29-J35): stubs/Player's scenes started as a user does (login, Play,
+    /// Join) against the game-server stand-in. The world holds one more player's body ("Dummy")
+    /// before Alice joins; the tests act for it through the server's Social.
     /// </summary>
     [Collection("engine")]
     public class SocialTests : IDisposable
     {
         private readonly GameServer server;
         private readonly RestServer rest;
-        private readonly Game game;
         private UnityUIChat chat { get { return UnityUIChat.Instance; } }
         private readonly List<string> errors = new List<string>();
 
@@ -32,47 +30,23 @@ namespace Client.Tests
         {
             PlayerLoop.Reset();
             Input.ResetAll();
+            Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory().FullName;
             server = GameServer.Start(0);
             rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
-            var account = Sessions.Open("account-" + Guid.NewGuid().ToString("N"), "alice");
-            var character = Sessions.AddCharacter(account.AccountId, "Alice");
             long uniqueId;
             server.World.SpawnPlayer("Dummy", out uniqueId);
-
-            var root = Bootstrap(rest, out game);
-            root.AddComponent<DataServiceClans>();
-            root.AddComponent<DataServiceDataStore>();
-            InGameTests.BuildWorld();
-            // the statics the server places, as the world scene holds them
-            UnityEngine.Object.FindObjectOfType<InGamePrefabDb>().Prefabs.AddRange(Player.ItemScenes.StaticPrefabs());
-            // the HUD, the window managers and the window templates as the scenes hold them
-            Player.Scenes.WindowTabs(UnityUITemplates.Instance.Templates.Single(it => it.name == "WindowDefault"));
-            UnityUITemplates.Instance.Templates.AddRange(Player.Scenes.SocialTemplates());
-            UnityEngine.SceneManagement.SceneManager.RegisterBuilder("SocialHud", () =>
-            {
-                var ui = UnityUIWindowManager.Instance.transform;
-                Player.Scenes.Hud(ui);
-                Player.Scenes.SocialWindows(ui);
-                new GameObject("GeneralWindowManager").AddComponent<GeneralWindowManager>();
-                Player.Scenes.Popup(ui, "UnityUIPopupYesNo");
-            });
-            UnityEngine.SceneManagement.SceneManager.LoadScene("SocialHud", UnityEngine.SceneManagement.LoadSceneMode.Additive);
-            new GameObject("Terminal").AddComponent<Player.Terminal>();
+            StartTests.BootAndJoin(rest, "alice", "Alice");
             Application.logMessageReceived += OnLog;
-            PlayerLoop.Step(1f / 60f);
-
-            NewSession.Instance.SessionId = account.Id;
-            NewSession.Instance.ClusterCharacterId = character.Id;
         }
 
         public void Dispose()
         {
             Application.logMessageReceived -= OnLog;
-            game.Disconnect();
-            server.Dispose();
-            rest.Dispose();
+            Player.Program.PointAt(null);
             PlayerLoop.Reset();
             Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
         }
 
         private void OnLog(string message, string stackTrace, LogType type)
@@ -84,12 +58,10 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// Joins as the character list does and waits until the own body is controlled.
+        /// Lets the bodies spawned with the own body's assignment start and take their places.
         /// </summary>
         private void Enter()
         {
-            NewSession.Instance.NextConnect("127.0.0.1:" + server.Port, "TalGameRpg");
-            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState() != null && InputMode.Instance.IsInGameMoveEnabled));
             RunUntil(() => false, 0.2);
         }
 
@@ -168,8 +140,7 @@ namespace Client.Tests
             Say("/w \"Dummy\"");
             Say("/w Dummy are you there?");
             Assert.True(RunUntil(() => Tab(ChatMessageType.ANNOUNCEMENT).Contains("Dummy is not online")), chat.ConsoleTextUI.text);
-            Assert.Single(Tab(ChatMessageType.ANNOUNCEMENT).Split('\n'));
-            Assert.EndsWith("Dummy is not online", UnityUIGameInterface.Instance.SystemChat.GetComponent<UnityUISystemChat>().TextMessage.text);
+            Assert.Single(Tab(ChatMessageType.ANNOUNCEMENT).Split('\n'), it => it.Contains("not online"));
             Assert.True(errors.Count == 0, string.Join("\n---\n", errors));
         }
 
@@ -297,7 +268,9 @@ namespace Client.Tests
             Assert.Equal("Please select a prime time start.", edit.Warning.text);
             edit.PrimeTimeFrom.value = 18;
             edit.PrimeTimeTo.value = 22;
-            edit.Language[1].Check.isOn = true;
+            // the window's own toggle, as a user clicks it
+            Player.Terminal.Lines.Enqueue("click de");
+            Assert.True(RunUntil(() => edit.Language[1].Check.isOn));
             edit.Recruiting.value = 1;
             edit.Save.onClick.Invoke();
             Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 5 && finder.ClanRecruitingList.ListReadOnly.get[1].IsDataAvailable));

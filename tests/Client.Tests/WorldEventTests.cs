@@ -188,6 +188,7 @@ namespace Client.Tests
             {
                 typeof(UnityUIStats).GetField(field).SetValue(stats, Label(field, stats.transform));
             }
+            stats.StatusExperience = new GameObject("StatusExperience").AddComponent<Scrollbar>();
 
             var ui = new GameObject("IngameCanvas", typeof(RectTransform));
             ui.AddComponent<UnityUITemplates>().Templates = new List<GameObject> { window, schedule, opportunity, exit, statistic.gameObject, stats.gameObject };

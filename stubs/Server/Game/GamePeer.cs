@@ -2,7 +2,7 @@
 // client's operations from their values, the shared session registry (Sessions) and the World:
 // protocol version, session login, list and select character, server info, map info and map,
 // static balancing, loading finished (which puts the player's body into the world), body
-// movement, the skill casts (SkillCasts) and the items (ItemContainers). Operations it does not
+// movement, the skills (SkillCasts) and the items (ItemContainers). Operations it does not
 // serve are answered with an error.
 using System;
 using System.Collections.Generic;
@@ -266,12 +266,23 @@ namespace Server
                     if (IsInGame) SkillCasts.OnCastToggle(server, body, request);
                     break;
                 case OperationCode.SkillSetBar:
-                    string refusal = IsInGame ? SkillCasts.SetBar(server.World, body, request) : "not in the world";
-                    Respond(code, request, refusal == null ? (short)0 : ReturnRefused, refusal, null);
+                case OperationCode.SkillForget:
+                case OperationCode.LearnSkillItem:
+                    string refusal = !IsInGame ? "not in the world"
+                        : op == OperationCode.SkillSetBar ? SkillCasts.SetBar(server, body, request)
+                        : op == OperationCode.SkillForget ? SkillCasts.Forget(server.World, body, request)
+                        : server.World.Items.Learn(this, ItemContainers.Int(request, ParameterKey.ItemContainerId), it => it.DefinitionId == ItemContainers.Int(request, ParameterKey.ItemDefinitionId));
                     if (refusal == null)
                     {
-                        SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(body) } });
+                        // the changed body comes before the answer, which the windows refresh on
+                        SkillCasts.SendBody(this);
                     }
+                    Respond(code, request, refusal == null ? (short)0 : ReturnRefused, refusal, null);
+                    break;
+                case OperationCode.SkillSpent:
+                    string spendRefusal = IsInGame ? SkillCasts.Spend(server, body, request) : "not in the world";
+                    if (spendRefusal == null) SkillCasts.SendBody(this);
+                    else log.InfoFormat("skill points refused: {0}", spendRefusal);
                     break;
                 case OperationCode.ClientCalling:
                     server.Events.OnClientCalling(body, request);

@@ -1,14 +1,16 @@
 // Part of the game-server stand-in (not the game's server): the item containers of the world and
 // the things a player uses. Each player who enters gets an inventory and an equipment container and,
-// beside the place the body entered, three statics of their own: a workbench (its container is a
-// crafting window holding a blueprint and a little material), a construction site and a siege tent.
-// It answers use entity, interaction info, entity command, open and close container, move item, item
-// command and craft with recipe from their values and these containers, and tells the players that
-// look into a container what changed in it (the client's container events). A move takes time by
-// the item's weight; a player's moves run one after another, those asked for meanwhile wait (the
-// container is busy), and the mover is told each move's start, progress and end (game events). The
-// equipment takes weapons and armor, one of each kind (the one there is sent back to the inventory
-// with a move command), and the body wields and wears what it holds.
+// beside the place the body entered, statics of their own: a workbench (its container is a crafting
+// window holding a blueprint and a little material), a construction site and a siege tent, and 6
+// to the west the ability trainer (its skill loadout holds a trainer and a skill's pattern), the
+// skill library (a pattern) and the skill trainer. It answers use entity, interaction info, entity
+// command, open and close container, move item, item command (drop, learn) and craft with recipe
+// from their values and these containers, and tells the players that look into a container what
+// changed in it (the client's container events). A move takes time by the item's weight; a
+// player's moves run one after another, those asked for meanwhile wait (the container is busy),
+// and the mover is told each move's start, progress and end (game events). The equipment takes
+// weapons and armor, one of each kind (the one there is sent back to the inventory with a move
+// command), and the body wields and wears what it holds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +21,7 @@ using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Item;
 using TalGameCommon.Data.Opportunities;
+using TalGameCommon.Game.Helpers;
 
 namespace Server
 {
@@ -35,6 +38,8 @@ namespace Server
         public const int SiegeTentFeatureId = 7;
         public const int WallBlueprintId = 8;
         public const int StaffId = 9;
+        public const int MendPatternId = 10;
+        public const int AbilityTrainerId = 11;
         public const int SwordRecipeId = 1;
 
         /// <summary>
@@ -135,6 +140,8 @@ namespace Server
                 new ItemDefinition { Id = SiegeTentFeatureId, IniFileId = "feature-siege-tent", Name = "Siege tent", Type = "feature" },
                 new ItemDefinition { Id = WallBlueprintId, IniFileId = "blueprint_wall", Name = "Wall blueprint", Type = "blueprint", Provides = "wall", Costs = new Dictionary<string, int> { { "item_stone", 4 } } },
                 new ItemDefinition { Id = StaffId, IniFileId = "weapon_staff", Name = "Staff", Asset = "weapon_staff", Type = "weapon", Weight = 3f, IsEquipmentWeapon = true, EquipmentWeapon = WeaponType.staff },
+                new ItemDefinition { Id = MendPatternId, IniFileId = "pattern_mend", Name = "Mend pattern", Asset = "pattern", Type = "pattern", Provides = "skill_mend" },
+                new ItemDefinition { Id = AbilityTrainerId, IniFileId = "trainer_abilities", Name = "Ability trainer", Type = SkillPointsHelper.TrainerItemType, Tier = 3 },
             };
         }
 
@@ -200,6 +207,12 @@ namespace Server
                     NewItem(WallBlueprintId, 1), NewItem(StoneId, 2));
                 AddUsable(body, new Vec2(0f, -10f), "siege_tent", InteractionType.Open, ItemContainerType.Siege, "Siege tent", null,
                     NewItem(RamId, 1), NewItem(SelectTimeId, 1), NewItem(SiegeTentFeatureId, 1), NewItem(WoodId, 1));
+                AddUsable(body, new Vec2(-6f, 0f), "ability_trainer", InteractionType.Use, ItemContainerType.SkillLoadout, "Abilities", null,
+                    NewItem(AbilityTrainerId, 1), NewItem(MendPatternId, 1));
+                AddUsable(body, new Vec2(-6f, 4f), "skill_library", InteractionType.Use, ItemContainerType.Default, "Library", "SkillLibrary",
+                    NewItem(MendPatternId, 1));
+                AddUsable(body, new Vec2(-6f, -4f), "skill_trainer", InteractionType.Use, ItemContainerType.Default, "Trainer", "SkillTrainer",
+                    NewItem(AbilityTrainerId, 1));
             }
         }
 
@@ -339,12 +352,12 @@ namespace Server
                     items.EntityCommand(server, peer, target, command as string);
                     break;
                 case OperationCode.ItemCommand:
-                    if (!server.Social.ItemCommand(server, peer, request)) items.ItemCommand(peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
+                    if (!server.Social.ItemCommand(server, peer, request)) items.ItemCommand(server, peer, Int(request, ParameterKey.ItemContainerId), Int(request, ParameterKey.ItemId), command as string);
                     break;
             }
         }
 
-        private static int Int(Dictionary<byte, object> request, ParameterKey key)
+        internal static int Int(Dictionary<byte, object> request, ParameterKey key)
         {
             object value;
             return request.TryGetValue((byte)key, out value) && value is int ? (int)value : 0;
@@ -643,10 +656,24 @@ namespace Server
         }
 
         /// <summary>
-        /// "drop" throws the item away; other commands are not known.
+        /// "drop" throws the item away, "learn" learns the skill of a pattern; other commands are
+        /// not known.
         /// </summary>
-        private void ItemCommand(GamePeer peer, int containerId, int itemId, string command)
+        private void ItemCommand(GameServer server, GamePeer peer, int containerId, int itemId, string command)
         {
+            if (command == "learn")
+            {
+                string refusal = Learn(peer, containerId, it => it.Id == itemId);
+                if (refusal == null)
+                {
+                    SkillCasts.SendBody(peer);
+                }
+                else
+                {
+                    log.InfoFormat("learning from {0} in {1} refused: {2}", itemId, containerId, refusal);
+                }
+                return;
+            }
             var container = Find(containerId);
             if (command != "drop" || container == null || !IsAccessible(peer, container))
             {
@@ -661,6 +688,44 @@ namespace Server
             if (removed)
             {
                 SendRemoved(container, itemId);
+            }
+        }
+
+        /// <summary>
+        /// The body learns the skill of a pattern in the container (the first item that fits),
+        /// which is used up. Null when learned, else why not.
+        /// </summary>
+        public string Learn(GamePeer peer, int containerId, Func<Item, bool> fits)
+        {
+            var container = Find(containerId);
+            if (container == null || !IsAccessible(peer, container))
+            {
+                return "no such container";
+            }
+            Item pattern;
+            lock (sync)
+            {
+                pattern = container.List.FirstOrDefault(fits);
+                string refusal = pattern == null ? "the pattern is not there" : SkillCasts.Learn(peer.Body, Definition(pattern.DefinitionId));
+                if (refusal != null)
+                {
+                    return refusal;
+                }
+                container.List.Remove(pattern);
+            }
+            SendRemoved(container, pattern.Id);
+            return null;
+        }
+
+        /// <summary>
+        /// The level of the trainer whose container it is (0 for another or an unknown container).
+        /// </summary>
+        public int TrainerLevel(int containerId)
+        {
+            var container = Find(containerId);
+            lock (sync)
+            {
+                return container == null ? 0 : SkillPointsHelper.GetTrainerLevelFromTrainer(container.List.Select(it => UKTuple.Create(it, Definition(it.DefinitionId))).ToList());
             }
         }
 

@@ -1,10 +1,11 @@
 // Part of the game-server stand-in (not the game's server): the skills of the players' bodies. It
-// answers the cast operations (start, cancel, toggle) and the skill bar setup from their values and
-// the body's skill bar,
-// and tells every player in the world what follows as the client's events: the start and end of a
-// cast, a projectile flying to the cast's target, the damage where it lands and an effect there, and
-// the heal of a channelled skill while it is switched on. The stand-in knows two skills: Bolt (a cast
-// that shoots a projectile) and Mend (a channel that heals its caster once a second).
+// answers the cast operations (start, cancel, toggle), the skill bar setup, learning (from a
+// pattern item, ItemContainers.Learn), forgetting and spending skill points from their values and
+// the body's skills, and tells every player in the world what follows as the client's events: the
+// start and end of a cast, a projectile flying to the cast's target, the damage where it lands and
+// an effect there, and the heal of a channelled skill while it is switched on. The stand-in knows
+// two skills: Bolt (a staff skill, a cast that shoots a projectile) and Mend (a cloth skill, a
+// channel that heals its caster once a second).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,6 +15,7 @@ using TalGame.Common;
 using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
+using TalGameCommon.Data.Item;
 using TalGameCommon.Data.Skill;
 
 namespace Server
@@ -54,6 +56,7 @@ namespace Server
                 new SkillDefinition
                 {
                     Id = BoltId, IniFileId = "skill_bolt", Name = "Bolt", Description = "Shoots a bolt at the target.",
+                    Family = SkillFamily.WEAPON, FamilyWeapon = WeaponType.staff,
                     Animation = "cast_#weapon#", CastAsset = "vfx_cast_bolt",
                     InputModeDefault = SkillDefinition.InputModeDefaultType.KeyPress,
                     EnergyCost = Value(10f), CastTime = Value(0.5f), Cooldown = Value(1.5f),
@@ -62,6 +65,7 @@ namespace Server
                 new SkillDefinition
                 {
                     Id = MendId, IniFileId = "skill_mend", Name = "Mend", Description = "Heals while switched on.",
+                    Family = SkillFamily.ARMOR, FamilyArmor = ArmorType.cloth,
                     InputModeDefault = SkillDefinition.InputModeDefaultType.KeyPress, CanRunDuringCast = true,
                     EnergyCost = Value(MendEnergyPerSecond), CastTime = Value(0f), Cooldown = Value(0f),
                 },
@@ -74,7 +78,9 @@ namespace Server
         }
 
         /// <summary>
-        /// A new body's skill bar: Bolt in slot 0, Mend in slot 1.
+        /// A new body's skill bar: Bolt (a staff skill) in slot 0, Mend (a cloth skill) in slot 1,
+        /// both known at level 1; one weapon and one armor skill on the bar, up to four known skills,
+        /// three points a skill and four in all.
         /// </summary>
         public static SkillBelt NewSkillBelt()
         {
@@ -83,6 +89,11 @@ namespace Server
                 Skills = new List<SkillCastStatus> { new SkillCastStatus { Id = BoltId }, new SkillCastStatus { Id = MendId } },
                 KnownSkillDefIdLevelMap = new Dictionary<int, int> { { BoltId, 1 }, { MendId, 1 } },
                 MaxActiveSkillSlots = 2,
+                MaxActiveWeaponSkillSlots = 1,
+                MaxActiveArmorSkillSlots = 1,
+                MaxNumberOfKnownSkills = 4,
+                MaxPerSkillLevels = 3,
+                MaxTotalSkillLevels = 4,
             };
         }
 
@@ -247,30 +258,35 @@ namespace Server
 
         /// <summary>
         /// Puts the skills of the setup (Buffer, a SkillBarSetup) on the body's skill bar in its
-        /// order, with their spent points. Null when done, else why it is refused: every skill must
-        /// be known to the body, and no cast or channel may run.
+        /// order, with their points, as many slots as the bar has. Null when done, else why it is
+        /// refused: the setup must be valid for the body's skills and the level of the trainer
+        /// whose container it comes from (ItemContainerId; SkillBarSetup.IsValid), and no cast or
+        /// channel may run.
         /// </summary>
-        public static string SetBar(World world, Body body, Dictionary<byte, object> request)
+        public static string SetBar(GameServer server, Body body, Dictionary<byte, object> request)
         {
-            object buffer;
+            object buffer, containerId;
             if (!request.TryGetValue((byte)ParameterKey.Buffer, out buffer) || !(buffer is byte[]))
             {
                 return "no skill bar setup";
             }
             var setup = Data.Deserialize<SkillBarSetup>((byte[])buffer);
+            request.TryGetValue((byte)ParameterKey.ItemContainerId, out containerId);
+            int trainerLevel = server.World.Items.TrainerLevel(containerId is int ? (int)containerId : 0);
             lock (sync)
             {
                 var belt = body.SkillBelt;
-                double now = world.GameTime;
+                double now = server.World.GameTime;
                 if (belt.Skills.Any(it => it.IsToggled || (it.CastStartGameTime <= now && now < it.CastUntilGameTime)))
                 {
                     return "a skill is in use";
                 }
-                var ids = setup.SkillDefinitionIdSlots ?? new List<int>();
-                if (ids.Count > belt.MaxActiveSkillSlots || ids.Any(id => id != 0 && !belt.KnownSkillDefIdLevelMap.ContainsKey(id)))
+                string error = null;
+                if (!setup.IsValid(ref error, trainerLevel, belt, new SkillDefinitions { Definitions = Definitions() }))
                 {
-                    return "the setup holds skills the body does not know";
+                    return error;
                 }
+                var ids = setup.SkillDefinitionIdSlots.Take(belt.MaxActiveSkillSlots).ToList();
                 var old = belt.Skills;
                 belt.Skills = ids.Select((id, i) =>
                 {
@@ -281,6 +297,128 @@ namespace Server
                 }).ToList();
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Learns the skill the pattern provides, at level 1. Null when learned, else why not: the
+        /// item is no pattern of a skill, the skill is known, or the body knows as many skills as
+        /// it can.
+        /// </summary>
+        public static string Learn(Body body, ItemDefinition pattern)
+        {
+            var definition = pattern != null && pattern.Type == "pattern" ? Definitions().FirstOrDefault(it => it.IniFileId == pattern.Provides) : null;
+            if (definition == null)
+            {
+                return "nothing to learn from that";
+            }
+            lock (sync)
+            {
+                var belt = body.SkillBelt;
+                if (belt.KnownSkillDefIdLevelMap.ContainsKey(definition.Id))
+                {
+                    return definition.Name + " is known already";
+                }
+                if (belt.NumberOfKnownSkills >= belt.MaxNumberOfKnownSkills)
+                {
+                    return "no more skills can be known";
+                }
+                belt.KnownSkillDefIdLevelMap[definition.Id] = 1;
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Forgets the skill (SkillDefinitionId): its slot of the skill bar is emptied. Null when
+        /// done, else why it is refused: the skill is not known or cannot be forgotten, or it is in
+        /// use.
+        /// </summary>
+        public static string Forget(World world, Body body, Dictionary<byte, object> request)
+        {
+            object id;
+            request.TryGetValue((byte)ParameterKey.SkillDefinitionId, out id);
+            var definition = Definitions().FirstOrDefault(it => id is int && it.Id == (int)id);
+            lock (sync)
+            {
+                var belt = body.SkillBelt;
+                if (definition == null || !belt.KnownSkillDefIdLevelMap.ContainsKey(definition.Id))
+                {
+                    return "the skill is not known";
+                }
+                if (definition.IsImpossibleToForget)
+                {
+                    return definition.Name + " cannot be forgotten";
+                }
+                double now = world.GameTime;
+                var slot = belt.Skills.FirstOrDefault(it => it.Id == definition.Id);
+                if (slot != null && (slot.IsToggled || (slot.CastStartGameTime <= now && now < slot.CastUntilGameTime)))
+                {
+                    return definition.Name + " is in use";
+                }
+                belt.KnownSkillDefIdLevelMap.Remove(definition.Id);
+                if (slot != null)
+                {
+                    belt.Skills[belt.Skills.IndexOf(slot)] = new SkillCastStatus();
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Spends the body's skill points at a trainer (Buffer: skill definition id to points,
+        /// ItemContainerId: the trainer's container): each skill's known level becomes at least its
+        /// points, and the skill bar uses them. Null when done, else why it is refused: a skill not
+        /// known, more points on a skill than the trainer's level or the belt allows, more skills
+        /// than the balancing allows, or more points than the body has.
+        /// </summary>
+        public static string Spend(GameServer server, Body body, Dictionary<byte, object> request)
+        {
+            object buffer, containerId;
+            if (!request.TryGetValue((byte)ParameterKey.Buffer, out buffer) || !(buffer is byte[]))
+            {
+                return "no skill points";
+            }
+            var points = Data.Deserialize<Dictionary<int, int>>((byte[])buffer) ?? new Dictionary<int, int>();
+            request.TryGetValue((byte)ParameterKey.ItemContainerId, out containerId);
+            int trainerLevel = server.World.Items.TrainerLevel(containerId is int ? (int)containerId : 0);
+            var balancing = server.World.StaticBalancingContainer.Balancing;
+            lock (sync)
+            {
+                var belt = body.SkillBelt;
+                if (points.Keys.Any(id => !belt.KnownSkillDefIdLevelMap.ContainsKey(id)))
+                {
+                    return "a skill is not known";
+                }
+                if (points.Values.Any(it => it < 0 || it > trainerLevel || it > belt.MaxPerSkillLevels))
+                {
+                    return "more points on a skill than the trainer teaches";
+                }
+                if (points.Count(it => it.Value > 0) > balancing.MaxNumberOfSkillsToSpentPointsOn)
+                {
+                    return "points on too many skills";
+                }
+                if (points.Values.Sum() > body.Progress.SkillPoints)
+                {
+                    return "not enough skill points";
+                }
+                foreach (var spent in points)
+                {
+                    belt.KnownSkillDefIdLevelMap[spent.Key] = Math.Max(belt.KnownSkillDefIdLevelMap[spent.Key], spent.Value);
+                }
+                foreach (var slot in belt.Skills)
+                {
+                    int spent;
+                    slot.SkillPointsSpent = points.TryGetValue(slot.Id, out spent) ? spent : 0;
+                }
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Tells the player its body as it is now (its skills changed).
+        /// </summary>
+        public static void SendBody(GamePeer peer)
+        {
+            peer.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, Data.Serialize(peer.Body) } });
         }
 
         /// <summary>
