@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using ExitGames.Client.Photon;
 using PrilaRia;
 using Server;
@@ -13,9 +9,7 @@ using TalGame.Common;
 using TalGame.EventManagement;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
-using TalGameCommon.Data.Skill;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static Client.Tests.GameServerTests;
 
