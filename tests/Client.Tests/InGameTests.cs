@@ -301,7 +301,11 @@ namespace Client.Tests
 
             // two points on Bolt at the trainer (level 3)
             WalkTo("skill_trainer");
-            Say("key Space", "click ButtonAdd#1", "click ButtonAdd#1", "click ButtonSave");
+            Say("key Space");
+            // the trainer's skills show once the server's answer is in
+            Assert.True(RunUntil(() => Window<UnityUISkillTrainer>() != null && Window<UnityUISkillTrainer>().GetComponentsInChildren<UnityUISkillTrainerDetails>().Length == 2));
+            RunUntil(() => false, 0.3);
+            Say("click ButtonAdd#1", "click ButtonAdd#1", "click ButtonSave");
             Assert.True(RunUntil(() => Own().SkillsStatus[0].SkillPointsSpent == 2));
             Assert.Equal(2, ServerBody().SkillBelt.KnownSkillDefIdLevelMap[SkillCasts.BoltId]);
         }
