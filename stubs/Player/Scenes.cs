@@ -374,8 +374,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The in-game interface: the window managers; its Logout button takes the player back to
-        /// the menu (QUIT).
+        /// The in-game interface: the window managers, the HUD and the Lua GUI over it; its Logout
+        /// button takes the player back to the menu (QUIT).
         /// </summary>
         private static void IngameUI()
         {
@@ -391,8 +391,10 @@ namespace Player
             ChallengeHud(canvas.transform);
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
-            WorldEventScenes.Maps(Hud(canvas.transform));
+            var hud = Hud(canvas.transform);
+            WorldEventScenes.Maps(hud);
             SocialWindows(canvas.transform);
+            LuaGuiScenes.LuaGui(canvas.transform, hud);
         }
 
         private static void WindowsUI()
