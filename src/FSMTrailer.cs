@@ -52,7 +52,7 @@ public abstract class FSMTrailer :MonoBehaviour {
 				StopAndReset();
 			});
 
-			fsm.AddTransition(State.RESTART, Trigger.TICK, null, null, State.READY);                                   
+			fsm.AddTransition(State.RESTART, Trigger.TICK, null, null, State.SETUP);                                   
 			// A key press during a restart skips the stop step and goes to TEARDOWN.
 			fsm.AddTransition(State.RESTART, Trigger.ANY_KEY, null,null ,State.TEARDOWN);                                   
 		}

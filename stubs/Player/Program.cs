@@ -18,7 +18,7 @@
 //   show <object>         prints the texts shown by the object of that name and its children
 //   wait <seconds>        holds the next lines back
 //   focus                 the window loses the focus and gets it back (OnApplicationFocus)
-// usage: Player [--rest http://127.0.0.1:5080/] [client flags such as --no-pd]
+// usage: Player [--rest http://127.0.0.1:5080/] [--attract-mode] [client flags such as --no-pd]
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -49,6 +49,7 @@ namespace Player
             {
                 PointAt(args[rest + 1]);
             }
+            TrailerScenes.AttractMode = Array.IndexOf(args, "--attract-mode") >= 0;
             Boot();
             // the first scene loads; its Log4NetManager sets up the log, or the log goes to the console
             PlayerLoop.Step(1f / 60f);

@@ -31,6 +31,7 @@ namespace Player
             SceneManager.RegisterBuilder("IngameUI", IngameUI);
             SceneManager.RegisterBuilder("unityUI", WindowsUI);
             SceneManager.RegisterBuilder(DevToolScenes.SceneBot, DevToolScenes.Bot);
+            TrailerScenes.Register();
         }
 
         private static void Bootstrap()
@@ -140,6 +141,7 @@ namespace Player
             DevToolScenes.Feedback(ui);
             FreeUntilTimestamp(ui);
 
+            TrailerScenes.Menu();
             var menu = Script(Obj("OutOfGameMenu"), "OutOfGameMenu");
             Set(menu, "Screens", System.Array.ConvertAll(screens, s => s.gameObject.GetComponent("UnityUIScreen")));
             Set(menu, "MainNavigation", accountMenu);

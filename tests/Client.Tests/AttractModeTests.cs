@@ -1,9 +1,11 @@
-// Pending: compiles once src/AttractionMode.cs is in the build (it waits for OutOfGameMenu); then rename to
-// AttractModeTests.cs. Passed on a scratch copy with a placeholder OutOfGameMenu (Instance, fsm).
+using System.Collections.Generic;
+using System.IO;
 using System.Threading;
+using Player;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Client.Tests.GameServerTests;
 
 namespace Client.Tests
 {
@@ -23,23 +25,41 @@ namespace Client.Tests
             PlayerLoop.Step(0.02f);
         }
 
+        /// <summary>
+        /// The start's menu with --attract-mode: idle, it loads the intro trailer, whose movie plays,
+        /// ends and starts again until a key leads back to the menu; a quit plays the outro, then
+        /// the client quits.
+        /// </summary>
         [Fact]
-        public void IdleMenuLoadsTheIntroAndQuitLoadsTheOutro()
+        public void IdleMenuLoopsTheIntroUntilAKeyAndQuitPlaysTheOutro()
         {
-            StartIdleMenu(0.2f);
-            PlayerLoop.Step(0.02f);
-            Assert.NotEqual("Scenes/trailer_intro", SceneManager.GetActiveScene().name);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            var movies = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("FROM PLUGIN") && text.Contains("loaded")) movies.Add(text); };
+            Application.logMessageReceived += log;
+            TrailerScenes.AttractMode = true;
+            try {
+                Player.Program.Boot();
+                Assert.True(RunUntil(() => Terminal.MenuState == "LOGIN"));
+                Object.FindObjectOfType<AttractionMode>().Timeout = 0.5f;
+                Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Scenes/trailer_intro"));
+                // the stand-in's movie lasts 5 s: the loop loads it again
+                Assert.True(RunUntil(() => movies.Count == 2, 15));
+                Assert.True(RunUntil(() => Object.FindObjectOfType<PlayTrailer>().fsm.State == FSMTrailer.State.PLAYING));
 
-            Thread.Sleep(300);
-            PlayerLoop.Step(0.02f);
-            PlayerLoop.Step(0.02f);
-            Assert.Equal("Scenes/trailer_intro", SceneManager.GetActiveScene().name);
-
-            StartIdleMenu(30f);
-            Application.Quit();
-            PlayerLoop.Step(0.02f);
-            Assert.False(Application.QuitRequested);
-            Assert.Equal("Scenes/trailer_outro", SceneManager.GetActiveScene().name);
+                Terminal.Lines.Enqueue("key Space");
+                Assert.True(RunUntil(() => Terminal.MenuState == "LOGIN"));
+                Terminal.Lines.Enqueue("click Quit");
+                Assert.True(RunUntil(() => Application.QuitRequested, 15));
+                Assert.Contains("trailer_outro", movies[movies.Count - 1]);
+            } finally {
+                TrailerScenes.AttractMode = false;
+                Application.logMessageReceived -= log;
+                PlayerLoop.Reset();
+                Input.ResetAll();
+            }
         }
 
         [Fact]
