@@ -148,8 +148,8 @@ public class MapGenerator : MonoBehaviour
     /// with its biome, ground grid (WBZone.RasterZoneGround) and splat ground, and, in the zone that
     /// holds them (their parent zone, else the zone under them), entities (WBEntity), props
     /// (WBProp, PrefabGroup) with the collision of their Polygon2DCollider, polygon assets,
-    /// triggers and additional colliders; map-wide the areas, paths, graphs and roads, the minimap
-    /// and the audio trigger map.
+    /// triggers and additional colliders; map-wide the areas, paths, graphs and roads (WBRoads and
+    /// those the Roads steps laid), the minimap and the audio trigger map.
     /// </summary>
     public Map Export()
     {
@@ -316,6 +316,25 @@ public class MapGenerator : MonoBehaviour
         foreach (var roads in Root.EnumComponentsDeep<WBRoads>())
         {
             map.Roads.Add(roads.Export(ZoneSizeWorld, Vector3.zero));
+        }
+        // the roads a Roads step laid in the zones: for each configured path, the road graph of
+        // the step's layer as the step vectorizes it
+        var texPaths = Textures.FirstOrDefault(it => it != null && it.name == Config.LayoutPaths);
+        foreach (var step in GetComponentsInChildren<MapGeneratorStepRoads>().Where(it => it.Input_Layer != null && texPaths != null && Config.Paths != null))
+        {
+            float factor = step.Input_ZonesX * ZoneSizeWorld / step.Input_Layer.width;
+            foreach (var path in Config.Paths)
+            {
+                var lines = UKImageVectorization.BuildPaths(step.Input_Layer, path.RasterConfig.Config, null, (x, y, c) => c.a > 0.5f);
+                var nodes = UKImageVectorization.CreateNodes(lines.a, lines.b, Vector3.right * factor, Vector3.forward * factor);
+                map.Roads.Add(new MapRoads
+                {
+                    Name = path.Name,
+                    WidthPath = path.WidthPath,
+                    BorderPath = path.BorderPath,
+                    Nodes = nodes.Select(it => new MapRoads.Node { Position = it.Position.UnityToInGame(), ConnectedViaIndex = it.Connected.Select(n => n.Id).ToList() }).ToList()
+                });
+            }
         }
         var minimap = Root.EnumComponentsDeep<WBMinimap>().FirstOrDefault();
         map.MinimapSprite = minimap != null ? minimap.Sprite : null;

@@ -42,7 +42,7 @@ public class MapGeneratorStepAreas : MapGeneratorStepOneLayer
             {
                 for (int y = 0; y < trackTexture.height; y++)
                 {
-                    int index = x * trackTexture.width + y;
+                    int index = y * trackTexture.width + x;
                     if (funIsPathPixel(y, x, pixels[index]))
                     {
                         pixels[index] = info.Color.SetA(1f);

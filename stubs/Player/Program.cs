@@ -19,6 +19,7 @@
 //   wait <seconds>        holds the next lines back
 //   focus                 the window loses the focus and gets it back (OnApplicationFocus)
 // usage: Player [--rest http://127.0.0.1:5080/] [--attract-mode] [client flags such as --no-pd]
+//        Player --map-generator <layout.png> <out.map>   (the map generator, see MapGeneratorScenes)
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -44,6 +45,11 @@ namespace Player
 
         public static int Main(string[] args)
         {
+            int mapGenerator = Array.IndexOf(args, "--map-generator");
+            if (mapGenerator >= 0 && mapGenerator + 2 < args.Length)
+            {
+                return MapGeneratorScenes.Run(args[mapGenerator + 1], args[mapGenerator + 2]);
+            }
             int rest = Array.IndexOf(args, "--rest");
             if (rest >= 0 && rest + 1 < args.Length)
             {

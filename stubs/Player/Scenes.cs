@@ -347,6 +347,7 @@ namespace Player
                 Script(Obj(name), name);
             }
             WorldEventScenes.World();
+            MapGeneratorScenes.World(spawner as MapSpawner, Object.FindObjectOfType(typeof(InGamePrefabDb)) as InGamePrefabDb);
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
         }

@@ -8,20 +8,23 @@ namespace Server
 {
     public static class Program
     {
-        /// <summary>usage: Server [--rest http://127.0.0.1:5080/] [--game 5055]</summary>
+        /// <summary>usage: Server [--rest http://127.0.0.1:5080/] [--game 5055] [--map file.map]</summary>
         public static int Main(string[] args)
         {
             string restPrefix = "http://127.0.0.1:5080/";
             int gamePort = 5055;
+            TalGameCommon.Data.Map.Map map = null;
             for (int i = 0; i + 1 < args.Length; i += 2) {
                 if (args[i] == "--rest") {
                     restPrefix = args[i + 1];
                 } else if (args[i] == "--game") {
                     gamePort = int.Parse(args[i + 1]);
+                } else if (args[i] == "--map") {
+                    map = TalGameCommon.Data.Data.Deserialize<TalGameCommon.Data.Map.Map>(System.IO.File.ReadAllBytes(args[i + 1]));
                 }
             }
             using (var rest = RestServer.Start(restPrefix, "127.0.0.1:" + gamePort))
-            using (var game = GameServer.Start(gamePort)) {
+            using (var game = GameServer.Start(gamePort, map)) {
                 Console.WriteLine("REST on " + restPrefix + ", game server on 127.0.0.1:" + gamePort + "; Ctrl+C stops");
                 var stop = new ManualResetEvent(false);
                 Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };

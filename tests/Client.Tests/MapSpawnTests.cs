@@ -7,20 +7,25 @@ using Xunit;
 
 namespace Client.Tests
 {
-    /// <summary>J18, building the world from map data: MapSpawner loads the map file J19 made.</summary>
+    /// <summary>J19 and J18: the start's map generator makes a map file of a layout image, and MapSpawner builds the world from it.</summary>
     [Collection("engine")]
     public class MapSpawnTests
     {
+        /// <summary>
+        /// A layout of 3 x 2 zones through Player --map-generator, the map file it writes loaded as
+        /// MapSpawner's TestMapFile.
+        /// </summary>
         [Fact]
-        public void MapSpawnerBuildsTheZonesGroundsAndCollidersFromTheTestMapFile()
+        public void MapGeneratorMakesTheMapFileOfALayoutAndMapSpawnerBuildsItsZones()
         {
             string dataPath = Application.dataPath;
-            Application.dataPath = MapTests.NewFolder();
+            string folder = MapTests.NewFolder();
             try {
-                var g = MapTests.NewGenerator();
-                g.Generate();
-                string file = Path.Combine(Application.dataPath, "generated.map");
-                File.WriteAllBytes(file, g.Export().Serialize());
+                PlayerLoop.Reset();
+                string layout = Path.Combine(folder, "layout.png");
+                string file = Path.Combine(folder, "generated.map");
+                File.WriteAllBytes(layout, MapTests.Layout(48, 32).EncodeToPNG());
+                Assert.Equal(0, Player.Program.Main(new[] { "--map-generator", layout, file }));
 
                 PlayerLoop.Reset();
                 new GameObject("ClientConfig").AddComponent<ClientConfig>();
@@ -38,13 +43,13 @@ namespace Client.Tests
                     ZoneGroundSegments = 4, ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat")), SplattedTextures = new List<Texture2D>(),
                     CollisionLowHeight = 1, CollisionHighHeight = 4, LayerGround = new SingleUnityLayer(), LayerColliders = new SingleUnityLayer() };
                 go.SetActive(true);
-                for (int i = 0; i < 20; i++) {
+                for (int i = 0; i < 200 && go.GetComponent<ZoneCulling>().Zones == null; i++) {
                     PlayerLoop.Step(0.02f);
                 }
 
                 var zones = go.GetComponent<ZoneCulling>().Zones;
-                Assert.Equal(4, zones.Count);
-                var lakeZone = zones[2].transform;
+                Assert.Equal(6, zones.Count);
+                var lakeZone = zones[3].transform;
                 Assert.Equal(new Vector3(16, 0, 48), lakeZone.position);
                 // the splat ground: the shared plane of 4 x 4 quads from the zone's corner, weighing grass and sand
                 var ground = lakeZone.Find("ground/ground");
@@ -59,6 +64,8 @@ namespace Client.Tests
                 Assert.Equal((byte)1, grid.GetCell(16, 48).a);
                 Assert.Equal((byte)0, grid.GetCell(48, 48).a);
                 Assert.Equal(2, MapCurrent.Instance.GetGroundTypeAt(new Vector3(48, 0, 48)).GroundId);
+                // the road the generator laid, built again in the zones it crosses
+                Assert.True(zones[2].transform.Find("roads/road_road").GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
             } finally {
                 Application.dataPath = dataPath;
             }

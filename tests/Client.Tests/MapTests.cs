@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Player;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Map;
@@ -14,11 +15,6 @@ namespace Client.Tests
     [Collection("engine")]
     public class MapTests
     {
-        static readonly Color Grass = new Color(0f, 0.6f, 0f, 1f);
-        static readonly Color Sand = new Color(0.9f, 0.8f, 0.3f, 1f);
-        static readonly Color Lake = new Color(0f, 0f, 1f, 1f);
-        static readonly Color Road = new Color(1f, 0f, 0f, 1f);
-
         internal static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "maptests-" + Guid.NewGuid().ToString("N"));
@@ -26,86 +22,30 @@ namespace Client.Tests
             return dir;
         }
 
-        static Texture2D Layer(string name, Func<int, int, Color> paint)
+        /// <summary>
+        /// A layout of zones of 16 pixels (32 world units): grass on the left 16 pixels, sand beyond,
+        /// a lake in the upper left zone, a road across the lower zones.
+        /// </summary>
+        internal static Texture2D Layout(int width, int height)
         {
-            var t = new Texture2D(32, 32) { name = name };
-            for (int y = 0; y < 32; y++) for (int x = 0; x < 32; x++) t.SetPixel(x, y, paint(x, y));
-            return t;
-        }
-
-        static T Step<T>(GameObject generator, string layer) where T : MapGeneratorStepOneLayer
-        {
-            var step = generator.CreateChild(typeof(T).Name).AddComponent<T>();
-            step.Param_LayerName = layer;
-            return step;
-        }
-
-        static RasterConfig Raster(GameObject generator, bool outline)
-        {
-            var raster = generator.CreateChild("raster").AddComponent<RasterConfig>();
-            raster.Config = new UKImageVectorization.RasterConfig { CellSize = 1, IsOutline = outline };
-            return raster;
+            var layout = new Texture2D(width, height);
+            for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) {
+                bool lake = (x - 8) * (x - 8) + (y - 24) * (y - 24) <= 25;
+                layout.SetPixel(x, y, y == 8 || y == 9 ? MapGeneratorScenes.Road : lake ? MapGeneratorScenes.Lake : x < 16 ? MapGeneratorScenes.Grass : MapGeneratorScenes.Sand);
+            }
+            return layout;
         }
 
         /// <summary>
-        /// 2 x 2 zones of 16 pixels (32 world units): grass on the left, sand on the right, a lake in
-        /// the upper left zone (a pond prefab per lake area, per zone), a road across the lower zones.
+        /// The start's map generator (the map scene's steps) on a layout of 2 x 2 zones.
         /// </summary>
         internal static MapGenerator NewGenerator(int blurRadius = 0)
         {
             PlayerLoop.Reset();
-            var clear = new Color(0f, 0f, 0f, 0f);
-            var grass = new Texture2D(4, 4) { name = "grass" };
-            var sand = new Texture2D(4, 4) { name = "sand" };
-            var pond = new GameObject("Pond");
-            pond.AddComponent<PolygonFromMapGeneratedArea>();
-            pond.AddComponent<WBAdditionalColliders>();
-            pond.AddComponent<WBCollisionHeight>().IsLow = true;
-            pond.AddComponent<WBPolygonAsset>().Asset = "PondWater";
-
-            var go = new GameObject("Generator");
-            var g = go.AddComponent<MapGenerator>();
-            g.Config = go.AddComponent<MapGeneratorConfig>();
-            g.Config.ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat"));
-            g.Config.Areas = new List<MapGeneratorConfig.Area> { Area("grass", Grass, grass), Area("sand", Sand, sand) };
-            g.Config.Paths = new List<MapGeneratorConfig.Path> { new MapGeneratorConfig.Path { Name = "road", WidthPath = 3, BorderPath = 0.5f, RasterConfig = Raster(go, false) } };
+            var g = MapGeneratorScenes.Generator(Layout(32, 32));
             g.Seed = 7;
-            g.ZoneSizeWorld = 32;
-            g.ZoneSizePixels = 16;
-            g.ZoneGroundSegments = 4;
-            g.SplatSizeInPixels = 16;
             g.GroundSplatBlurRadius = blurRadius;
-            g.Textures = new List<Texture2D> {
-                Layer("grounds", (x, y) => x < 16 ? Grass : Sand),
-                Layer("areas", (x, y) => (x - 8) * (x - 8) + (y - 24) * (y - 24) <= 25 ? Lake : clear),
-                Layer("paths", (x, y) => y == 8 || y == 9 ? Road : clear) };
-            g.Prefabs = new List<GameObject>();
-            g.InGamePrefabDb = go.AddComponent<InGamePrefabDb>();
-            g.InGamePrefabDb.Prefabs = new List<GameObject> { GameObject.MakePrefab(pond) };
-            g.AssetTerrainDb = go.AddComponent<AssetTerrainDb>();
-            g.AssetTerrainDb.Terrains = new[] { new AssetTerrain { Tex = grass, GroundId = 1 }, new AssetTerrain { Tex = sand, GroundId = 2 } };
-
-            Step<MapGeneratorStepGround>(go, "grounds");
-            var areas = Step<MapGeneratorStepAreas>(go, "areas");
-            areas.Param_RasterConfig = Raster(go, true);
-            areas.Param_AreaInfos = new List<MapGeneratorStepAreas.AreaInfo> { new MapGeneratorStepAreas.AreaInfo { Name = "Lake#", Type = "lake", Color = Lake, EntityTemplate = "fisher" } };
-            var paths = Step<MapGeneratorStepPaths>(go, "paths");
-            paths.Param_RasterConfig = Raster(go, false);
-            paths.Param_PathInfos = new List<MapGeneratorStepPaths.PathInfo> { new MapGeneratorStepPaths.PathInfo { Name = "Road#", Type = "road", Color = Road } };
-            Step<MapGeneratorStepRoads>(go, "paths");
-            var ponds = Step<MapGeneratorStepPrefabInfoAreaPerZone>(go, "areas");
-            ponds.Param_Input = Lake;
-            ponds.Param_IsColorFilter = ponds.Param_IsRemoveMapFilter = true;
-            ponds.Param_GameObjects = new List<string> { "Pond" };
-            ponds.Param_RasterConfig = Raster(go, true);
-            go.CreateChild("borders").AddComponent<MapGeneratorStepMapBorders>();
             return g;
-        }
-
-        static MapGeneratorConfig.Area Area(string name, Color input, Texture2D texture)
-        {
-            var splat = new MapGeneratorConfig.SplatTexture { Texture = texture, Depth = 1 };
-            return new MapGeneratorConfig.Area { Name = name, Input = input, NoiseRange = new Vector2(0, 1), SplatTextures = new List<MapGeneratorConfig.SplatTexture> { splat } };
         }
 
         [Fact]
@@ -125,7 +65,7 @@ namespace Client.Tests
                 Assert.Same(g.Zones[1], g.Zones[0].NextDoorRight);
                 // ground ids from the splat ground, grass left and sand right
                 Assert.Equal(16 * 16, map.Zones[0].Ground.Types.Count);
-                Assert.Equal(1, map.Zones[0].GetGroundTypeAt(new Vec2(16, 16)).GroundId);
+                Assert.Equal(1, map.Zones[0].GetGroundTypeAt(new Vec2(16, 24)).GroundId);
                 Assert.Equal(2, map.Zones[3].GetGroundTypeAt(new Vec2(48, 48)).GroundId);
                 Assert.Equal(new[] { "grass", "sand" }, map.Zones[0].ZoneSplat.TexNames);
                 // the lake: an area around (16, 48) with its entity, a pond per zone as a low collider and polygon asset
@@ -139,6 +79,12 @@ namespace Client.Tests
                 var road = Assert.Single(map.Paths);
                 Assert.All(road.Points, p => Assert.Equal(18f, p.Y));
                 Assert.True(g.Zones[0].transform.Find("path_road").GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+                // the road the Roads step laid along it, as a road graph
+                var roads = Assert.Single(map.Roads);
+                Assert.Equal(new object[] { "road", 3f, 0.5f }, new object[] { roads.Name, roads.WidthPath, roads.BorderPath });
+                Assert.True(roads.Nodes.Count >= 2);
+                Assert.All(roads.Nodes, n => Assert.InRange(n.Position.Y, 16f, 20f));
+                Assert.All(roads.Nodes, n => Assert.NotEmpty(n.ConnectedViaIndex));
                 // each zone of the 2 x 2 map has walls on its 2 open sides and the corner between
                 Assert.All(map.Zones, z => Assert.Equal(3, z.CollisionInformations.Count(c => !c.IsLow)));
             } finally {
@@ -178,9 +124,9 @@ namespace Client.Tests
                 g.Generate();
                 var splat = (Texture2D)g.Zones[0].transform.Find("ground").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_TexSplat0");
                 // sand (channel 1) starts at the last column of the bordered 18 pixels; blurred 2 pixels inwards
-                Assert.Equal(0f, splat.GetPixel(14, 8).g);
-                Assert.InRange(splat.GetPixel(15, 8).g, 0.1f, 0.3f);
-                Assert.InRange(splat.GetPixel(17, 8).g, 0.5f, 0.7f);
+                Assert.Equal(0f, splat.GetPixel(14, 14).g);
+                Assert.InRange(splat.GetPixel(15, 14).g, 0.1f, 0.3f);
+                Assert.InRange(splat.GetPixel(17, 14).g, 0.5f, 0.7f);
             } finally {
                 Application.dataPath = dataPath;
             }

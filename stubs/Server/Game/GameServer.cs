@@ -33,7 +33,7 @@ namespace Server
         /// </summary>
         public readonly Social Social = new Social();
 
-        public readonly World World = new World();
+        public readonly World World;
 
         /// <summary>
         /// The world's happenings the tests trigger (markers, pings, popups, ...).
@@ -45,8 +45,9 @@ namespace Server
         /// </summary>
         public int Port { get; private set; }
 
-        private GameServer(int port)
+        private GameServer(int port, TalGameCommon.Data.Map.Map map)
         {
+            World = new World(map);
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -56,11 +57,12 @@ namespace Server
         }
 
         /// <summary>
-        /// Listens on 127.0.0.1:port (0 picks a free port, see Port) until disposed.
+        /// Listens on 127.0.0.1:port (0 picks a free port, see Port) until disposed; the world is on
+        /// the map given, or on the stand-in's own.
         /// </summary>
-        public static GameServer Start(int port)
+        public static GameServer Start(int port, TalGameCommon.Data.Map.Map map = null)
         {
-            var server = new GameServer(port);
+            var server = new GameServer(port, map);
             server.acceptThread.Start();
             server.timeThread.Start();
             log.InfoFormat("game server listens on 127.0.0.1:{0}", server.Port);

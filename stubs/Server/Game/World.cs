@@ -52,9 +52,12 @@ namespace Server
         /// </summary>
         public readonly ItemContainers Items = new ItemContainers();
 
-        public World()
+        /// <summary>
+        /// A world on the map given (a map file's, --map), or else on a map of one grass zone.
+        /// </summary>
+        public World(Map map = null)
         {
-            Map = CreateMap();
+            Map = map ?? CreateMap();
             MapBytes = Data.Serialize(Map);
             MapInfo = new MapInfo { Id = 1, BinaryHash = HashCalculator.Instance.Hash(MapBytes), IsDownloadable = false };
             ServerInfo = new ServerInfo { UsesOpenTime = false };
