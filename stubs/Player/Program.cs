@@ -20,6 +20,7 @@
 //   focus                 the window loses the focus and gets it back (OnApplicationFocus)
 // usage: Player [--rest http://127.0.0.1:5080/] [--attract-mode] [client flags such as --no-pd]
 //        Player --map-generator <layout.png> <out.map>   (the map generator, see MapGeneratorScenes)
+//        Player --test-bed NAME   (the test bed of that component, see TestBedScenes)
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -56,7 +57,15 @@ namespace Player
                 PointAt(args[rest + 1]);
             }
             TrailerScenes.AttractMode = Array.IndexOf(args, "--attract-mode") >= 0;
-            Boot();
+            int testBed = Array.IndexOf(args, "--test-bed");
+            if (testBed < 0)
+            {
+                Boot();
+            }
+            else if (testBed + 1 >= args.Length || !TestBedScenes.Boot(args[testBed + 1]))
+            {
+                return 1;
+            }
             // the first scene loads; its Log4NetManager sets up the log, or the log goes to the console
             PlayerLoop.Step(1f / 60f);
             var repository = log4net.LogManager.GetRepository(typeof(Program).Assembly);

@@ -357,7 +357,7 @@ namespace Player
         /// aim transforms, its network control, and the animation of its state (with an empty
         /// animation db; the art is left out).
         /// </summary>
-        private static GameObject Body()
+        internal static GameObject Body()
         {
             var body = GameObject.MakePrefab(Obj("Body"));
             body.AddComponent<CapsuleCollider>();

@@ -1,9 +1,10 @@
+using Player;
 using UnityEngine;
 using Xunit;
 
 namespace Client.Tests
 {
-    /// <summary>The lag test bed (LGLocal, LGNetwork, LGServer, LGRemote) run on the stand-in engine.</summary>
+    /// <summary>The lag test bed (LGLocal, LGNetwork, LGServer, LGRemote) as Player --test-bed LGLocal loads it.</summary>
     [Collection("engine")]
     public class LagTestBedTests
     {
@@ -13,13 +14,14 @@ namespace Client.Tests
             PlayerLoop.Reset();
             Input.ResetAll();
             Random.InitState(7);
-            var network = new GameObject("Network").AddComponent<LGNetwork>();
+            Assert.True(TestBedScenes.Boot("LGLocal"));
+            PlayerLoop.Step(1f / 60f);
+            var network = Object.FindObjectOfType<LGNetwork>();
             network.PacketLossPercent = 0f;
             network.LocationJitterPercent = 0f;
-            var local = new GameObject("Local").AddComponent<LGLocal>();
-            var server = new GameObject("Server").AddComponent<LGServer>();
-            var remote = new GameObject("Remote").AddComponent<LGRemote>();
-            local.Id = server.Id = remote.Id = 1;
+            var local = Object.FindObjectOfType<LGLocal>();
+            var server = Object.FindObjectOfType<LGServer>();
+            var remote = Object.FindObjectOfType<LGRemote>();
 
             Input.SetKey(KeyCode.RightArrow, true);
             for (int i = 0; i < 120; ++i) {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
-using DarkTonic.MasterAudio;
+using Player;
 using TalGameCommon.Data;
 using TalGameCommon.Data.Core;
 using TalGameCommon.Data.Map;
@@ -13,10 +13,32 @@ using Xunit;
 
 namespace Client.Tests
 {
-    /// <summary>The self-contained test beds of JOBS.md §6 that compute something, run on the stand-in engine.</summary>
+    /// <summary>
+    /// The self-contained test beds of JOBS.md §6 that compute something, as Player --test-bed NAME
+    /// loads them (TestBedScenes), and the editor tools among them, run on the stand-in engine.
+    /// </summary>
     [Collection("engine")]
     public class TestBedTests
     {
+        /// <summary>
+        /// Loads the bed's scene as Player --test-bed NAME does; its scripts have started.
+        /// </summary>
+        static T Bed<T>(string name) where T : Component
+        {
+            Assert.True(TestBedScenes.Boot(name));
+            PlayerLoop.Step(0.02f);
+            PlayerLoop.Step(0.02f);
+            return UnityEngine.Object.FindObjectOfType<T>();
+        }
+
+        static void Press(KeyCode key)
+        {
+            Input.SetKey(key, true);
+            PlayerLoop.Step(0.02f);
+            Input.SetKey(key, false);
+            PlayerLoop.Step(0.02f);
+        }
+
         static string NewFolder()
         {
             string dir = Path.Combine(Path.GetTempPath(), "testbed-" + Guid.NewGuid().ToString("N"));
@@ -32,10 +54,10 @@ namespace Client.Tests
             string persistent = Application.persistentDataPath;
             Application.persistentDataPath = NewFolder();
             try {
-                var test = new GameObject("ArtemisTest").AddComponent<ArtemisTest>();
-                test.Count = 20;
-                PlayerLoop.Step(0.02f);
-                test.Spawn();
+                var test = Bed<ArtemisTest>("ArtemisTest");
+                // F1, the inspector's Spawn
+                Press(KeyCode.F1);
+                long ticks = test.World.Clock.Ticks;
 
                 // the world steps on real time, once per frame at most: 0.05 s a step
                 Input.SetKey(KeyCode.RightArrow, true);
@@ -43,11 +65,11 @@ namespace Client.Tests
                     Thread.Sleep(60);
                     PlayerLoop.Step(0.02f);
                 }
-                Assert.Equal(2, test.World.Clock.Ticks);
+                Assert.Equal(ticks + 2, test.World.Clock.Ticks);
                 Assert.Equal(21, test.ActiveCount);
 
                 var dump = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "world.data")).Deserialize<ASWorldDump.Snapshot>();
-                Assert.Equal(2, dump.Ticks);
+                Assert.Equal(ticks + 2, dump.Ticks);
                 Assert.Equal(21, dump.Characters.Count);
                 // the keyboard character, spawned last at the origin: 2 steps at 5 units/s
                 Assert.Equal(0.5f, dump.Characters[20].Position.X, 3);
@@ -55,7 +77,9 @@ namespace Client.Tests
                 // the others wander at 2 units/s at most
                 Assert.All(dump.Characters.GetRange(0, 20), c => Assert.InRange(c.Position.Length, 0f, 15f + 0.2f));
 
-                test.Clear();
+                // F2, the inspector's Clear
+                Input.SetKey(KeyCode.RightArrow, false);
+                Press(KeyCode.F2);
                 Thread.Sleep(60);
                 PlayerLoop.Step(0.02f);
                 Assert.Equal(0, test.ActiveCount);
@@ -70,22 +94,17 @@ namespace Client.Tests
         {
             PlayerLoop.Reset();
             Input.ResetAll();
-            var gridObject = new GameObject("CollisionTestGrid");
-            gridObject.SetActive(false);
-            var grid = gridObject.AddComponent<CollisionTestGrid>();
-            grid.Area = new Rect(0f, 0f, 30f, 30f);
-            grid.CellsW = grid.CellsH = 30;
-            gridObject.SetActive(true);
+            // a 30 x 30 grid of 30 x 30 cells
+            var player = Bed<CollisionTestPlayer>("CollisionTestPlayer");
+            var grid = player.GridCollision;
             // the circle of radius 3 around cell (16, 10) blocks cells 13 to 19 of row 10
             Assert.Equal((byte)1, grid._Grid.GetCell(16, 10).a);
             Assert.Equal((byte)1, grid._Grid.GetCell(13, 10).a);
             Assert.Equal((byte)0, grid._Grid.GetCell(12, 10).a);
             Assert.Equal((byte)2, grid._Grid.GetCell(25, 25).a);
 
-            var player = new GameObject("CollisionTestPlayer").AddComponent<CollisionTestPlayer>();
-            player.GridCollision = grid;
-            player.transform.position = new Vector3(9f, 0f, 10.5f);
-            player.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+            // the player box, 0.5 wide, starts at (9, 10.5)
+            Assert.Equal(new Vector3(9f, 0f, 10.5f), player.transform.position);
             Input.SetKey(KeyCode.RightArrow, true);
             try {
                 // six seconds at 1 unit per second would take it to x 15
@@ -104,15 +123,8 @@ namespace Client.Tests
         public void CommandTestRunsItsSoundCommandToTheEndOrCancelsIt()
         {
             PlayerLoop.Reset();
-            var audio = new GameObject("MasterAudio").AddComponent<MasterAudio>();
-            var group = new GameObject("sfx_robe_quake_cast");
-            group.transform.parent = audio.transform;
-            var variation = new GameObject("quake1").AddComponent<SoundGroupVariation>();
-            variation.transform.parent = group.transform;
-            variation.GetComponent<AudioSource>().clip = AudioClip.Create("quake", 44100, 1, 44100, false);
-            var test = new GameObject("CommandTest").AddComponent<CommandTest>();
-            PlayerLoop.Step(0.1f);
-            var runner = test.GetComponent<UKCommandRunner>();
+            // its Execute and Cancel buttons are the immediate-mode GUI's: the test presses them
+            var runner = Bed<CommandTest>("CommandTest").GetComponent<UKCommandRunner>();
 
             runner.Execute();
             Assert.True(runner.Command.IsExecuting());
@@ -138,8 +150,7 @@ namespace Client.Tests
             Application.LogCallback listener = (message, stackTrace, type) => logs.Add(message);
             Application.logMessageReceived += listener;
             try {
-                new GameObject("TestYaml").AddComponent<TestYaml>();
-                PlayerLoop.Step(0.02f);
+                Bed<TestYaml>("TestYaml");
             } finally {
                 Application.logMessageReceived -= listener;
             }
@@ -154,13 +165,8 @@ namespace Client.Tests
         public void GameMathTestTellsPointsInsideTheTrapezoidFromThoseOutside()
         {
             PlayerLoop.Reset();
-            var test = new GameObject("GameMathTest").AddComponent<GameMathTest>();
-            test.From = new Vector2(0f, 0f);
-            test.To = new Vector2(10f, 0f);
-            test.FromSize = 2f;
-            test.ToSize = 6f;
-            test.Point = new GameObject("Point").transform;
-            test.SendMessage("OnDrawGizmos");
+            // from (0, 0), 2 wide, to (10, 0), 6 wide
+            Bed<GameMathTest>("GameMathTest").SendMessage("OnDrawGizmos");
 
             // halfway the trapezoid is 4 wide, so 2 to each side of the line
             Vec2 from = new Vec2(0f, 0f), to = new Vec2(10f, 0f);
@@ -176,7 +182,7 @@ namespace Client.Tests
         {
             PlayerLoop.Reset();
             UnityEngine.Random.InitState(3);
-            var test = new GameObject("GameTimeTest").AddComponent<GameTimeTest>();
+            var test = Bed<GameTimeTest>("GameTimeTest");
             float last = 0f;
             for (int i = 0; i < 200; ++i) {
                 PlayerLoop.Step(0.05f);
@@ -220,21 +226,9 @@ namespace Client.Tests
         {
             PlayerLoop.Reset();
             UnityEngine.Random.InitState(4);
-            new GameObject("MapCurrent").AddComponent<MapCurrent>();
-            var feet = new List<GameObject>();
-            foreach (var name in new[] { "left", "right" }) {
-                var foot = GameObject.MakePrefab(new GameObject(name));
-                foot.AddComponent<FootstepDestroyer>().FadeIn = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f));
-                feet.Add(foot);
-            }
-            var manager = new GameObject("FootstepManager").AddComponent<FootstepManager>();
-            manager.MaxSpawnedFootsteps = 3;
-            manager.PairOfFootsList = new List<FootstepManager.PairOfFoots> {
-                new FootstepManager.PairOfFoots { Name = "default", PrefabsLeft = new List<GameObject> { feet[0] }, PrefabsRight = new List<GameObject> { feet[1] } } };
-            var spawner = new GameObject("FootstepTestSpawner").AddComponent<FootstepTestSpawner>();
-            spawner.Distance = 1f;
-            spawner.Duration = 2f;
-            PlayerLoop.Step(0.1f);
+            // a step every 1, kept 2 s, the newest three: the test moves the spawner itself
+            var spawner = Bed<FootstepTestSpawner>("FootstepTestSpawner");
+            spawner.GetComponent<TimeCheckCube>().enabled = false;
 
             // a step each frame, right foot first: the queue drops the oldest beyond three
             for (int i = 1; i <= 6; ++i) {
@@ -265,28 +259,10 @@ namespace Client.Tests
             PlayerLoop.Reset();
             Input.ResetAll();
             UnityEngine.Random.InitState(5);
-            var body = new GameObject("Body");
-            body.SetActive(false);
-            body.transform.position = new Vector3(10f, 0f, 10f);
-            var state = body.AddComponent<BodyState>();
-            state.CurrentMaxSpeed = 3f;
-            body.AddComponent<InputState>();
-            var wander = body.AddComponent<RandomInputState>();
-            wander.Center = new Vector3(10f, 0f, 10f);
-            wander.Radius = 5f;
-            wander.IdleTime = 1f;
-            var focus = new GameObject("Focus");
-            focus.SetActive(false);
-            focus.transform.SetParent(body.transform, false);
-            var center = focus.AddComponent<CenterBetweenObjAndMouse>();
-            center.obj = body;
-            center.cursor = new GameObject("Cursor");
-            focus.SetActive(true);
-            body.SetActive(true);
-            var input = new GameObject("Input");
-            input.AddComponent<InputConfigReader>();
-            input.AddComponent<InputMode>().GetComponent<SetMouseCursor>().Cursors = new List<SetMouseCursor.CursorInfo>();
-            new GameObject("LocalTestController").AddComponent<LocalTestController>();
+            // the body (speed 3) wanders within 5 of (10, 0, 10), idling up to 1 s at each target
+            var wander = Bed<RandomInputState>("LocalTestController");
+            var state = wander.GetComponent<BodyState>();
+            var body = wander.gameObject;
 
             int arrivals = 0;
             bool moving = false;
