@@ -20,7 +20,9 @@
 //   show <object>         prints the texts shown by the object of that name and its children
 //   wait <seconds>        holds the next lines back
 //   focus                 the window loses the focus and gets it back (OnApplicationFocus)
-// usage: Player [--rest http://127.0.0.1:5080/] [client flags such as --no-pd]
+// usage: Player [--rest http://127.0.0.1:5080/] [--attract-mode] [client flags such as --no-pd]
+//        Player --map-generator <layout.png> <out.map>   (the map generator, see MapGeneratorScenes)
+//        Player --test-bed NAME   (the test bed of that component, see TestBedScenes)
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -46,12 +48,26 @@ namespace Player
 
         public static int Main(string[] args)
         {
+            int mapGenerator = Array.IndexOf(args, "--map-generator");
+            if (mapGenerator >= 0 && mapGenerator + 2 < args.Length)
+            {
+                return MapGeneratorScenes.Run(args[mapGenerator + 1], args[mapGenerator + 2]);
+            }
             int rest = Array.IndexOf(args, "--rest");
             if (rest >= 0 && rest + 1 < args.Length)
             {
                 PointAt(args[rest + 1]);
             }
-            Boot();
+            TrailerScenes.AttractMode = Array.IndexOf(args, "--attract-mode") >= 0;
+            int testBed = Array.IndexOf(args, "--test-bed");
+            if (testBed < 0)
+            {
+                Boot();
+            }
+            else if (testBed + 1 >= args.Length || !TestBedScenes.Boot(args[testBed + 1]))
+            {
+                return 1;
+            }
             // the first scene loads; its Log4NetManager sets up the log, or the log goes to the console
             PlayerLoop.Step(1f / 60f);
             var repository = log4net.LogManager.GetRepository(typeof(Program).Assembly);

@@ -31,6 +31,7 @@ namespace Player
             SceneManager.RegisterBuilder("IngameUI", IngameUI);
             SceneManager.RegisterBuilder("unityUI", WindowsUI);
             SceneManager.RegisterBuilder(DevToolScenes.SceneBot, DevToolScenes.Bot);
+            TrailerScenes.Register();
         }
 
         private static void Bootstrap()
@@ -141,6 +142,7 @@ namespace Player
             DevToolScenes.Feedback(ui);
             FreeUntilTimestamp(ui);
 
+            TrailerScenes.Menu();
             var menu = Script(Obj("OutOfGameMenu"), "OutOfGameMenu");
             Set(menu, "Screens", System.Array.ConvertAll(screens, s => s.gameObject.GetComponent("UnityUIScreen")));
             Set(menu, "MainNavigation", accountMenu);
@@ -367,6 +369,7 @@ namespace Player
             }
             WorldScenes.Prefabs(managers["InGamePrefabDb"], managers["ProjectileManager"], managers["VfxManager"]);
             WorldEventScenes.World(local != null ? local.transform : null);
+            MapGeneratorScenes.World(spawner as MapSpawner, Object.FindObjectOfType(typeof(InGamePrefabDb)) as InGamePrefabDb);
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
             WorldScenes.Zones(spawner, GameObject.Find("Focus"));
@@ -377,7 +380,7 @@ namespace Player
         /// aim transforms, its network control, the animation of its state and the parts of
         /// WorldScenes.Body (blank art).
         /// </summary>
-        private static GameObject Body(SkinnedMeshFactory factory)
+        internal static GameObject Body(SkinnedMeshFactory factory)
         {
             var body = GameObject.MakePrefab(Obj("Body"));
             body.AddComponent<CapsuleCollider>();
@@ -398,8 +401,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The in-game interface: the window managers (skills: SkillScenes); its Logout button
-        /// takes the player back to the menu (QUIT).
+        /// The in-game interface: the window managers (skills: SkillScenes), the HUD and the Lua GUI
+        /// over it; its Logout button takes the player back to the menu (QUIT).
         /// </summary>
         private static void IngameUI()
         {
@@ -415,9 +418,11 @@ namespace Player
             ChallengeHud(canvas.transform);
             WorldEventScenes.IngameUI(canvas.transform);
             DevToolScenes.InGame(canvas.transform);
-            WorldEventScenes.Maps(Hud(canvas.transform));
+            var hud = Hud(canvas.transform);
+            WorldEventScenes.Maps(hud);
             SocialWindows(canvas.transform);
             SkillWindows(canvas.transform);
+            LuaGuiScenes.LuaGui(canvas.transform, hud);
         }
 
         private static void WindowsUI()
