@@ -78,8 +78,18 @@ namespace Client.Tests
         /// </summary>
         private void Say(string line)
         {
-            Player.Terminal.Lines.Enqueue("key Return");
-            Player.Terminal.Lines.Enqueue("enter Input " + line);
+            Do("key Return", "enter Input " + line);
+        }
+
+        /// <summary>
+        /// Lines at the start's console, carried out.
+        /// </summary>
+        private static void Do(params string[] lines)
+        {
+            foreach (var line in lines)
+            {
+                Player.Terminal.Lines.Enqueue(line);
+            }
             Assert.True(RunUntil(() => Player.Terminal.Lines.IsEmpty));
             RunUntil(() => false, 0.1);
         }
@@ -265,15 +275,10 @@ namespace Client.Tests
 
             finder.ClanRecruitingList.ContentRect.GetComponentsInChildren<UnityUIClanRecruitingEntry>().Single(it => it.IsCurrentClan).ButtonAction.onClick.Invoke();
             var edit = Open<UnityUIClanDetailsEdit>();
-            edit.Save.onClick.Invoke();
+            Do("click Save");
             Assert.Equal("Please select a prime time start.", edit.Warning.text);
-            edit.PrimeTimeFrom.value = 18;
-            edit.PrimeTimeTo.value = 22;
-            // the window's own toggle, as a user clicks it
-            Player.Terminal.Lines.Enqueue("click de");
-            Assert.True(RunUntil(() => edit.Language[1].Check.isOn));
-            edit.Recruiting.value = 1;
-            edit.Save.onClick.Invoke();
+            // the window's own dropdowns and toggle, as a user sets them
+            Do("choose PrimeTimeFrom 18:00", "choose PrimeTimeTo 22:00", "click de", "choose Recruiting Apply", "click Save");
             Assert.True(RunUntil(() => finder.ClanRecruitingList.ListReadOnly.get.Count == 5 && finder.ClanRecruitingList.ListReadOnly.get[1].IsDataAvailable));
             var own = finder.ClanRecruitingList.ListReadOnly.get[1].Data;
             Assert.Equal("Wolves", own.Name);
