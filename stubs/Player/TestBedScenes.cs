@@ -366,23 +366,14 @@ namespace Player
         /// </summary>
         private static void Movie(string example)
         {
-            var camera = Obj("Camera").AddComponent<Camera>();
-            camera.orthographic = true;
-            var plane = Obj("MoviePlane");
-            plane.SetActive(false);
-            plane.AddComponent<MeshRenderer>();
-            var movie = Script(plane, "MimiMovie");
-            Set(movie, "m_matGamma", new Material(Shader.Find("Unlit/Texture")));
-            Set(movie, "m_matLinear", new Material(Shader.Find("Unlit/Texture")));
-            Set(movie, "m_strMoviePath", "/movies");
-            Set(movie, "m_arStrMovieFiles", new[] { "example.dorkus" });
-            plane.SetActive(true);
+            Camera camera;
+            var movie = TrailerScenes.MoviePlane("example.dorkus", out camera);
             var test = Script(Obj(example), example);
             Set(test, "m_exMovieTex", movie);
             if (example == "PlayMovieTextureExample")
             {
                 Set(test, "m_movieCam", camera);
-                Set(test, "m_transMoviePlane", plane.transform);
+                Set(test, "m_transMoviePlane", movie != null ? movie.transform : null);
             }
             else
             {

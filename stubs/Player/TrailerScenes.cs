@@ -37,7 +37,26 @@ namespace Player
         /// </summary>
         private static void Trailer(string movieFile, bool loop, string after)
         {
-            var camera = Obj("Camera").AddComponent<Camera>();
+            Camera camera;
+            var movie = MoviePlane(movieFile, out camera);
+            var plane = movie != null ? movie.gameObject : null;
+            var trailer = Script(Obj("Trailer"), "PlayTrailer");
+            Set(trailer, "Audio", trailer != null ? trailer.gameObject.AddComponent<AudioSource>() : null);
+            Set(trailer, "Movie", movie);
+            Set(trailer, "Camera", camera);
+            Set(trailer, "TransMoviePlane", plane != null ? plane.transform : null);
+            Set(trailer, "Loading", Obj("Loading"));
+            Set(trailer, "ShouldLoop", loop);
+            Set(trailer, "GotoSceneAfterFinish", after);
+        }
+
+        /// <summary>
+        /// The movie plane (MimiMovie) for the movie file under StreamingAssets/movies, before an
+        /// orthographic camera.
+        /// </summary>
+        internal static Component MoviePlane(string movieFile, out Camera camera)
+        {
+            camera = Obj("Camera").AddComponent<Camera>();
             camera.orthographic = true;
             // MimiMovie picks its material in Awake: the plane wakes once it holds them
             var plane = Obj("MoviePlane");
@@ -49,15 +68,7 @@ namespace Player
             Set(movie, "m_strMoviePath", "/movies");
             Set(movie, "m_arStrMovieFiles", new[] { movieFile });
             plane.SetActive(true);
-
-            var trailer = Script(Obj("Trailer"), "PlayTrailer");
-            Set(trailer, "Audio", trailer != null ? trailer.gameObject.AddComponent<AudioSource>() : null);
-            Set(trailer, "Movie", movie);
-            Set(trailer, "Camera", camera);
-            Set(trailer, "TransMoviePlane", plane.transform);
-            Set(trailer, "Loading", Obj("Loading"));
-            Set(trailer, "ShouldLoop", loop);
-            Set(trailer, "GotoSceneAfterFinish", after);
+            return movie;
         }
     }
 }

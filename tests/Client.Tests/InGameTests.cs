@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using ExitGames.Client.Photon;
 using PrilaRia;
@@ -22,21 +21,14 @@ namespace Client.Tests
     /// and "Other") before Alice joins; the tests act for them through the server's methods.
     /// </summary>
     [Collection("engine")]
-    public class InGameTests : IDisposable
+    public class InGameTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
         private readonly Body dummy;
         private readonly Body other;
         private readonly List<GameEvent> gameEvents = new List<GameEvent>();
 
         public InGameTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
             long uniqueId;
             dummy = server.World.SpawnPlayer("Dummy", out uniqueId);
             other = server.World.SpawnPlayer("Other", out uniqueId);
@@ -44,15 +36,6 @@ namespace Client.Tests
             UKMessenger.AddListener<GameEvent>("gameevent", new GameObject("Listener"), it => gameEvents.Add(it));
             // the bodies spawned with the assignment start and take their places
             RunUntil(() => false, 0.2);
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
         }
 
         private static Game game

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Server;
 using TalGame.Common.Api;
@@ -21,31 +20,15 @@ namespace Client.Tests
     /// workbench beside the entering body, a construction site 6 and a siege tent 10 to the south.
     /// </summary>
     [Collection("engine")]
-    public class ItemTests : IDisposable
+    public class ItemTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
         private readonly ConcurrentQueue<string> lines = Player.Terminal.Lines;
         private readonly Body own;
 
         public ItemTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
             StartTests.BootAndJoin(rest, "smith", "Smith");
             own = server.World.Bodies().Single();
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
         }
 
         private void Say(params string[] said)

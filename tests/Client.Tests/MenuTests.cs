@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Server;
 using TalGame.Common.Api;
@@ -16,29 +15,9 @@ namespace Client.Tests
     /// game unless the test says so.
     /// </summary>
     [Collection("engine")]
-    public class MenuTests : IDisposable
+    public class MenuTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
         private RestState.Account account;
-
-        public MenuTests()
-        {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
-        }
 
         private static void Say(params string[] said)
         {

@@ -19,34 +19,23 @@ namespace Client.Tests
     /// before Alice joins; the tests act for it through the server's Social.
     /// </summary>
     [Collection("engine")]
-    public class SocialTests : IDisposable
+    public class SocialTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
         private UnityUIChat chat { get { return UnityUIChat.Instance; } }
         private readonly List<string> errors = new List<string>();
 
         public SocialTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
             long uniqueId;
             server.World.SpawnPlayer("Dummy", out uniqueId);
             StartTests.BootAndJoin(rest, "alice", "Alice");
             Application.logMessageReceived += OnLog;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             Application.logMessageReceived -= OnLog;
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
+            base.Dispose();
         }
 
         private void OnLog(string message, string stackTrace, LogType type)
@@ -380,33 +369,17 @@ namespace Client.Tests
     /// its valley: the clan donation, with the rounds and the access rights as tabs.
     /// </summary>
     [Collection("engine")]
-    public class ValleyTests : IDisposable
+    public class ValleyTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
         private UnityUIRespectClanDonation valley;
 
         public ValleyTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = System.IO.Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
             StartTests.BootAndJoin(rest, "smith", "Smith");
             Assert.Null(server.Social.ClanCreate(server, "Smith", "Wolves"));
             Assert.True(RunUntil(() => LocalControlled.Instance.GetBody().ClanId != 0));
             Say("key G");
             Assert.True(RunUntil(() => (valley = UnityEngine.Object.FindObjectOfType<UnityUIRespectClanDonation>()) != null && valley.ButtonDonate.interactable));
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
         }
 
         private static void Say(params string[] said)

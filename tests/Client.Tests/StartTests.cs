@@ -14,6 +14,34 @@ using Xunit;
 namespace Client.Tests
 {
     /// <summary>
+    /// For the tests that drive the start: a fresh engine and persistent data folder, and both
+    /// halves of the server stand-in on free ports; disposing points the start away again.
+    /// </summary>
+    public abstract class StartFixture : IDisposable
+    {
+        protected readonly GameServer server;
+        protected readonly RestServer rest;
+
+        protected StartFixture()
+        {
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+            server = GameServer.Start(0);
+            rest = RestServer.Start("http://127.0.0.1:" + GameServerTests.FreePort() + "/", "127.0.0.1:" + server.Port);
+        }
+
+        public virtual void Dispose()
+        {
+            Player.Program.PointAt(null);
+            PlayerLoop.Reset();
+            Input.ResetAll();
+            server.Dispose();
+            rest.Dispose();
+        }
+    }
+
+    /// <summary>
     /// The start (JOBS.md §1): stubs/Player's scenes from Bootstrap through the out-of-game menu into
     /// the game, against both halves of the server stand-in started in-process, driven through the
     /// player's console lines as a user would. The Player assembly is reached by name, so this file

@@ -441,28 +441,11 @@ namespace Client.Tests
     /// map, the zergs' arrows, the storm's safe area, the opportunities and the statistics.
     /// </summary>
     [Collection("engine")]
-    public class WorldEventStartTests : IDisposable
+    public class WorldEventStartTests : StartFixture
     {
-        private readonly GameServer server;
-        private readonly RestServer rest;
-
         public WorldEventStartTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            server = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + server.Port);
             StartTests.BootAndJoin(rest, "mapper", "Mapper");
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            server.Dispose();
-            rest.Dispose();
         }
 
         private static void Press(KeyCode key)
