@@ -22,31 +22,14 @@ namespace Client.Tests
     /// user would; the bot is started as BotCheck does with -bot.
     /// </summary>
     [Collection("engine")]
-    public class DevToolTests : IDisposable
+    public class DevToolTests : StartFixture
     {
         private const string Key = "dev-tools-test";
 
-        private readonly GameServer game;
-        private readonly RestServer rest;
-
         public DevToolTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
-            game = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + game.Port);
             rest.State.AddRegistrationKey(Key);
             Player.Program.PointAt(rest.Prefix);
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            game.Dispose();
-            rest.Dispose();
         }
 
         /// <summary>
@@ -56,7 +39,7 @@ namespace Client.Tests
         private Body EnterGame()
         {
             StartTests.BootAndJoin(rest, "tester", "Hero");
-            return game.World.Bodies().Single(it => it.Name == "Hero");
+            return server.World.Bodies().Single(it => it.Name == "Hero");
         }
 
         /// <summary>
@@ -154,7 +137,7 @@ namespace Client.Tests
             var rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
             // the first commands: skip tutorial and debug collision
             Enter("click DevCommand#1", "click DevCommand#2");
-            Assert.True(RunUntil(() => game.PeersInGame().Single().Character.HasPlayedTutorial));
+            Assert.True(RunUntil(() => server.PeersInGame().Single().Character.HasPlayedTutorial));
             Assert.True(RunUntil(() => ConsoleOutput.Contains("> debug collision\ndebug collision on\n")));
 
             rows.Single(it => it.text == "spectator on").GetComponentInParent<Button>().onClick.Invoke();
@@ -288,7 +271,7 @@ namespace Client.Tests
             bot.Key = Key;
             bot.Username = "robot";
             bot.Password = "secret1";
-            Assert.True(RunUntil(() => game.PeersInGame().Count == 1 && LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null, 60));
+            Assert.True(RunUntil(() => server.PeersInGame().Count == 1 && LocalControlled.Instance != null && LocalControlled.Instance.GetBodyState() != null, 60));
             return bot;
         }
 
@@ -304,7 +287,7 @@ namespace Client.Tests
             Application.logMessageReceived += onLog;
             var bot = StartBot();
             Assert.NotNull(rest.State.FindAccount("robot"));
-            var body = game.World.Bodies().Single();
+            var body = server.World.Bodies().Single();
             Assert.Equal(bot.CharName, body.Name);
             Assert.StartsWith("bot", body.Name);
             Assert.True(ClientConfig.Instance.IsHeadless);
@@ -325,10 +308,10 @@ namespace Client.Tests
         public void BotTakesBotsChatCommands()
         {
             var bot = StartBot();
-            var peer = game.PeersInGame().Single();
+            var peer = server.PeersInGame().Single();
             long uniqueId;
-            game.World.SpawnPlayer("Dummy", out uniqueId);
-            Action<string> say = text => Assert.Null(game.Social.Chat(game, "Dummy", ChatMessageType.Global, text));
+            server.World.SpawnPlayer("Dummy", out uniqueId);
+            Action<string> say = text => Assert.Null(server.Social.Chat(server, "Dummy", ChatMessageType.Global, text));
 
             say("cast on");
             say("!bots use on");

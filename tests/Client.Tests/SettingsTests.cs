@@ -18,28 +18,12 @@ namespace Client.Tests
     /// again) shows it came back.
     /// </summary>
     [Collection("engine")]
-    public class SettingsTests : IDisposable
+    public class SettingsTests : StartFixture
     {
-        private readonly GameServer game;
-        private readonly RestServer rest;
 
         public SettingsTests()
         {
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
             PlayerPrefs.Reload();
-            game = GameServer.Start(0);
-            rest = RestServer.Start("http://127.0.0.1:" + FreePort() + "/", "127.0.0.1:" + game.Port);
-        }
-
-        public void Dispose()
-        {
-            Player.Program.PointAt(null);
-            PlayerLoop.Reset();
-            Input.ResetAll();
-            game.Dispose();
-            rest.Dispose();
         }
 
         /// <summary>
