@@ -323,8 +323,9 @@ namespace Client.Tests
             Assert.True(RunUntil(() => peer.Body.Energy.ValueAbsolute < 100f));
             say("!bots cast off");
             Assert.True(RunUntil(() => !bot.DoCast));
+            // the bot is put there (and may walk on at once)
             say("!bots adm teleport 20 30");
-            Assert.True(RunUntil(() => peer.Body.Position.X == 20f && peer.Body.Position.Y == 30f));
+            Assert.True(RunUntil(() => Math.Abs(peer.Body.Position.X - 20f) < 2f && Math.Abs(peer.Body.Position.Y - 30f) < 2f));
         }
     }
 }
