@@ -237,7 +237,7 @@ namespace Player
             var tabScript = Script(tab, "UnityUITab");
             Set(tabScript, "Label", Label("Label", tab.transform));
             Set(tabScript, "CheckButton", tab.AddComponent<Toggle>());
-            tab.AddComponent<PersistentToggle>().Target = tabScript;
+            OnValueChanged(tab.GetComponent<Toggle>(), tabScript, "ValueChange");
             Set(tabs, "TabTemplate", GameObject.MakePrefab(tab));
             Set(win, "Tabs", tabs);
             return GameObject.MakePrefab(window);

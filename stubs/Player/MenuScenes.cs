@@ -27,12 +27,7 @@ namespace Player
         private static Toggle Toggle(string name, Transform parent, Component target, string method)
         {
             var toggle = Obj(name, parent).AddComponent<Toggle>();
-            if (target != null)
-            {
-                var listener = toggle.gameObject.AddComponent<PersistentToggle>();
-                listener.Target = target;
-                listener.Method = method;
-            }
+            OnValueChanged(toggle, target, method);
             return toggle;
         }
 

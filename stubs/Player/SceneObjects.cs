@@ -94,6 +94,22 @@ namespace Player
             call.Argument = argument;
         }
 
+        /// <summary>
+        /// Wires a toggle to a method of a script, as the engine's persistent listeners do: with
+        /// the toggle's value, with a string argument the scene gives, or without arguments.
+        /// </summary>
+        public static void OnValueChanged(Toggle toggle, Component target, string method, string argument = null)
+        {
+            if (target == null)
+            {
+                return;
+            }
+            var call = toggle.gameObject.AddComponent<PersistentValueCall>();
+            call.Target = target;
+            call.Method = method;
+            call.Argument = argument;
+        }
+
         public static TextMeshProUGUI Label(string name, Transform parent, string text = "")
         {
             var label = Obj(name, parent).AddComponent<TextMeshProUGUI>();
@@ -220,6 +236,26 @@ namespace Player
             var method = Target.GetType().GetMethod(Method, Argument == null ? Type.EmptyTypes : new[] { typeof(string) });
             var arguments = Argument == null ? null : new object[] { Argument };
             GetComponent<Button>().onClick.AddListener(() => method.Invoke(Target, arguments));
+        }
+    }
+
+    /// <summary>
+    /// A listener a scene stores with a toggle: calls Method of Target on a change of its value,
+    /// with the value (a method taking a bool), with Argument (a method taking a string) or without
+    /// arguments.
+    /// </summary>
+    public class PersistentValueCall : MonoBehaviour
+    {
+        public Component Target;
+        public string Method;
+        public string Argument;
+
+        private void Awake()
+        {
+            var type = Target.GetType();
+            var withValue = Argument == null ? type.GetMethod(Method, new[] { typeof(bool) }) : null;
+            var method = withValue ?? type.GetMethod(Method, Argument != null ? new[] { typeof(string) } : Type.EmptyTypes);
+            GetComponent<Toggle>().onValueChanged.AddListener(on => method.Invoke(Target, withValue != null ? new object[] { on } : Argument != null ? new object[] { Argument } : null));
         }
     }
 }

@@ -264,12 +264,7 @@ namespace Player
             Set(character, "PanelBuy", panelBuy);
             var notification = Obj("Notification", panelNotification.transform).AddComponent<Toggle>();
             Set(character, "Notification", notification);
-            if (character != null)
-            {
-                var listener = notification.gameObject.AddComponent<PersistentToggle>();
-                listener.Target = character;
-                listener.Method = "OnNotificationChanged";
-            }
+            OnValueChanged(notification, character, "OnNotificationChanged");
             var play = Btn("Play", panelCharacter.transform);
             var queue = Btn("Queue", panelCharacter.transform);
             Set(character, "ButtonPlay", play);

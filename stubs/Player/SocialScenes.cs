@@ -298,7 +298,7 @@ namespace Player
             Set(script, "Label", Label("Label", tab.transform));
             var toggle = tab.AddComponent<Toggle>();
             Set(script, "CheckButton", toggle);
-            tab.AddComponent<PersistentToggle>().Target = script;
+            OnValueChanged(toggle, script, "ValueChange");
             Set(container, "TabTemplate", tab);
             Set(window.GetComponent("UnityUIWindow"), "Tabs", container);
         }
@@ -522,22 +522,6 @@ namespace Player
         {
             var field = Target.GetType().GetField(Field);
             GetComponent<InputField>().onValueChanged.AddListener(text => field.SetValue(Target, text));
-        }
-    }
-
-    /// <summary>
-    /// A listener a scene stores with a toggle: calls Method of Target on a change (a tab's
-    /// ValueChange), with the new value when the method takes one.
-    /// </summary>
-    public class PersistentToggle : MonoBehaviour
-    {
-        public Component Target;
-        public string Method = "ValueChange";
-
-        private void Awake()
-        {
-            var method = Target.GetType().GetMethod(Method);
-            GetComponent<Toggle>().onValueChanged.AddListener(on => method.Invoke(Target, method.GetParameters().Length == 1 ? new object[] { on } : null));
         }
     }
 }
