@@ -187,7 +187,6 @@ public class MapSpawner : UKUnitySingletonManuallyCreated<MapSpawner> {
                 goZone.transform.position = InGameUnits.InGameToUnity(zone.AABB.Center, 0);
                 goZone.AddComponent<MapZone>().Zone = zone;
                 goZone.GetComponent<MapZone>().Map = map;
-                goZone.GetComponent<MapZone>().TerrainLoader = PrefabTerrainLoader;
 
                 var spawner = goZone.AddComponent<ZoneSpawner>();
                 spawner.ZoneSpawnerConfig = ZoneSpawnerConfig;

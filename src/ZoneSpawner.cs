@@ -183,7 +183,7 @@ public class ZoneSpawner : MonoBehaviour
         
         if (!String.IsNullOrEmpty(zone.TerrainAsset))
         {
-            var terrainLoader = Instantiate(mapZone.TerrainLoader ) as TerrainLoader;
+            var terrainLoader = Instantiate(MapSpawner.Instance.PrefabTerrainLoader ) as TerrainLoader;
             var terrainLoaderComponent = terrainLoader.GetComponent<TerrainLoader>();
             terrainLoaderComponent.AssetName = zone.TerrainAsset;
             // The zone's TerrainLoader reference now points to this spawned copy.

@@ -100,30 +100,6 @@ namespace Player
             return generator;
         }
 
-        /// <summary>
-        /// What the world scene holds for a generated map's zones: the map spawner's splat ground
-        /// (4 x 4 quads a zone, the grass and sand textures), the colliders' heights and layers, and the
-        /// placeholder "Cube" that the zone spawner takes for an asset the prefab db lacks.
-        /// </summary>
-        public static void World(MapSpawner spawner, InGamePrefabDb prefabDb)
-        {
-            if (spawner != null)
-            {
-                var config = spawner.ZoneSpawnerConfig;
-                config.ZoneGroundSegments = 4;
-                config.ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat"));
-                config.SplattedTextures = new List<Texture2D> { new Texture2D(4, 4) { name = "grass" }, new Texture2D(4, 4) { name = "sand" } };
-                config.CollisionLowHeight = 1;
-                config.CollisionHighHeight = 4;
-                config.LayerGround = new SingleUnityLayer();
-                config.LayerColliders = new SingleUnityLayer();
-            }
-            if (prefabDb != null)
-            {
-                prefabDb.Prefabs.Add(GameObject.MakePrefab(new GameObject("Cube")));
-            }
-        }
-
         private static MapGeneratorConfig.Area Area(string name, Color input, Texture2D texture)
         {
             var splat = new MapGeneratorConfig.SplatTexture { Texture = texture, Depth = 1 };

@@ -364,7 +364,6 @@ namespace Player
             }
             WorldScenes.Prefabs(managers["InGamePrefabDb"], managers["ProjectileManager"], managers["VfxManager"]);
             WorldEventScenes.World(local != null ? local.transform : null);
-            MapGeneratorScenes.World(spawner as MapSpawner, Object.FindObjectOfType(typeof(InGamePrefabDb)) as InGamePrefabDb);
             ItemScenes.World(local != null ? local.transform : null);
             DevToolScenes.World(local != null ? local.transform : null);
             WorldScenes.Zones(spawner, GameObject.Find("Focus"));

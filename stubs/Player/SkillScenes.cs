@@ -1,7 +1,7 @@
 // Part of the start (stubs/Player): the in-game scene's skill windows, built as the scene holds
-// them: the skills window's manager (K) and the window contents that it and the item containers'
-// window manager build: the skills with their details and cast mode buttons, the ability trainer's
-// skill loadout, the skill library and the skill trainer (blank art).
+// them: the skills window's manager (K), the level-up announcement, and the window contents that
+// it and the item containers' window manager build: the skills with their details and cast mode
+// buttons, the ability trainer's skill loadout, the skill library and the skill trainer (blank art).
 using System.Collections.Generic;
 using TalGameCommon.Data;
 using TMPro;
@@ -14,13 +14,28 @@ namespace Player
     public static partial class Scenes
     {
         /// <summary>
-        /// The skills window's manager in the in-game interface.
+        /// The skills window's manager in the in-game interface, and the announcement of a level up
+        /// with the skill slots and points it brought (hidden until one comes).
         /// </summary>
         public static void SkillWindows(Transform ui)
         {
             var skills = Script(Obj("SkillsWindowManager", ui), "SkillsWindowManager");
             Set(skills, "LangAbilityInformation", "INGAME_UI.ABILITY_INFORMATION");
             Set(skills, "LangHelp", "HELP.SKILLS");
+            var levelUp = Obj("LevelUp", ui);
+            var announcement = Script(levelUp, "UnityUILevelUp");
+            Set(announcement, "Canvas", levelUp.AddComponent<CanvasGroup>());
+            Set(announcement, "ButtonCanvas", Btn("Close", levelUp.transform).gameObject.AddComponent<CanvasGroup>());
+            Set(announcement, "Background", Obj("Background", levelUp.transform).AddComponent<Image>());
+            foreach (var text in new[] { "Level", "Rank", "Gain" })
+            {
+                Set(announcement, text, Label(text, levelUp.transform));
+            }
+            Set(announcement, "FadeIn", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
+            Set(announcement, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f)));
+            Set(announcement, "FadeColor", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            Set(announcement, "FlashColor", Color.white);
+            OnClick(levelUp.GetComponentInChildren<Button>(), announcement, "Hide");
         }
 
         /// <summary>

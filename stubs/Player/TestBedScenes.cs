@@ -220,14 +220,14 @@ namespace Player
             // the world's clock and control of bodies (none is controlled here)
             Script(Obj("GameTime"), "GameTime");
             Script(Obj("LocalPlayer"), "LocalControlledManager");
-            var factory = Script(Obj("SkinnedMeshFactory"), "SkinnedMeshFactory");
-            Set(Script(Obj("BodyManager"), "BodyManager"), "Prefab", Scenes.Body(factory as SkinnedMeshFactory));
-            var weapons = factory.gameObject.AddComponent<AssetWeaponDb>();
-            weapons.Weapons = new[] { "staff", "sword", "bow" }.Select(it => new AssetWeapon { Name = it }).ToArray();
-            var armors = factory.gameObject.AddComponent<AssetArmorDb>();
-            armors.Armors = new[] { "armor_cloth", "armor_leather", "armor_plate" }.Select(it => new AssetArmor { Name = it }).ToArray();
-            Set(factory, "Weapons", weapons);
-            Set(factory, "Armors", armors);
+            // the world's mesh factory, its armor and weapon art (blank) under three names each
+            var factory = Script(Obj("SkinnedMeshFactory"), "SkinnedMeshFactory") as SkinnedMeshFactory;
+            WorldScenes.MeshFactory(factory);
+            var weapon = factory.Weapons.Weapons[0];
+            var armor = factory.Armors.Armors[0];
+            factory.Weapons.Weapons = new[] { "staff", "sword", "bow" }.Select(it => new AssetWeapon { Name = it, Main = weapon.Main }).ToArray();
+            factory.Armors.Armors = new[] { "armor_cloth", "armor_leather", "armor_plate" }.Select(it => new AssetArmor { Name = it, Asset = armor.Asset, SkinnedMeshRenderers = armor.SkinnedMeshRenderers }).ToArray();
+            Set(Script(Obj("BodyManager"), "BodyManager"), "Prefab", Scenes.Body(factory));
             var spawns = new List<GameObject>();
             for (int i = 0; i < 4; i++)
             {

@@ -1,8 +1,8 @@
 // Part of the start (stubs/Player): the world scene's configuration and art, which the scenes are
 // not written to hold, with blank placeholder art: the map spawner's zone configuration and its
-// view focus, the prefabs the world spawns by name (the fallback cube, the bolt and its impact, the
-// link between bodies), the body's mesh, animation, damage numbers and effect vfx, and the mesh
-// factory's armor and weapon.
+// view focus, the prefabs the world spawns by name (the fallback cube, the bolt, its cast and its
+// impact, the link between bodies, pond water), the body's mesh, animation, damage numbers and
+// effect vfx, and the mesh factory's armor and weapon.
 using System.Collections.Generic;
 using TalGameCommon.Data;
 using UnityEngine;
@@ -14,8 +14,8 @@ namespace Player
     {
         /// <summary>
         /// The zones' ground and colliders as the map spawner builds them (a splat material over
-        /// 4 x 4 segments, colliders 1 and 4 high), and the zone culling's view focus, the focus of
-        /// the player's camera.
+        /// 4 x 4 segments with the grass and sand textures a generated map's zones name, colliders
+        /// 1 and 4 high), and the zone culling's view focus, the focus of the player's camera.
         /// </summary>
         public static void Zones(Component spawner, GameObject viewFocus)
         {
@@ -23,7 +23,7 @@ namespace Player
             {
                 ZoneGroundSegments = 4,
                 ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat")),
-                SplattedTextures = new List<Texture2D>(),
+                SplattedTextures = new List<Texture2D> { new Texture2D(4, 4) { name = "grass" }, new Texture2D(4, 4) { name = "sand" } },
                 CollisionLowHeight = 1,
                 CollisionHighHeight = 4,
                 LayerGround = new SingleUnityLayer(),
@@ -31,14 +31,16 @@ namespace Player
             });
             if (spawner != null)
             {
-                Set(spawner.GetComponent("ZoneCulling"), "ViewFocus", viewFocus);
+                // zones show within a zone's width of the focus, so the one it stands in always does
+                Set(Set(spawner.GetComponent("ZoneCulling"), "ViewFocus", viewFocus), "CullingDistance", 32f);
             }
         }
 
         /// <summary>
         /// The prefabs of InGamePrefabDb the world spawns by name: the cube an unknown static or
-        /// zone asset falls back to, the bolt (the projectiles' fallback), its impact (the effects'
-        /// fallback; it shakes the camera) and the link between two bodies.
+        /// zone asset falls back to, the bolt (the projectiles' fallback), its cast effect, its
+        /// impact (the effects' fallback; it shakes the camera), the link between two bodies and a
+        /// generated map's pond water.
         /// </summary>
         public static void Prefabs(Component prefabDb, Component projectiles, Component vfx)
         {
@@ -54,7 +56,14 @@ namespace Player
             Script(impact, "CallCamShake");
             var link = Obj("FallbackLink");
             Script(link, "EffectLink");
-            var prefabs = new List<GameObject> { GameObject.MakePrefab(cube), GameObject.MakePrefab(bolt), GameObject.MakePrefab(impact), GameObject.MakePrefab(link) };
+            // the bolt's cast effect lasts as long as its cast (0.5 s)
+            var cast = Obj("vfx_cast_bolt");
+            Set(Script(cast, "SendStopEffectAfterDuration"), "Timeout", 0.5f);
+            Script(cast, "DeleteOnStopEffect");
+            // the water of a generated map's ponds, on the outline the map gives it
+            var water = Obj("PondWater");
+            Script(water, "Polygon2DCollider");
+            var prefabs = new List<GameObject> { GameObject.MakePrefab(cube), GameObject.MakePrefab(bolt), GameObject.MakePrefab(impact), GameObject.MakePrefab(link), GameObject.MakePrefab(cast), GameObject.MakePrefab(water) };
             Set(prefabDb, "Prefabs", prefabs);
             Set(projectiles, "FallbackPrefab", "projectile_bolt");
             Set(vfx, "FallbackEffectPrefab", "vfx_bolt_impact");

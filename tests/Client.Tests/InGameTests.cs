@@ -157,7 +157,11 @@ namespace Client.Tests
             Input.SetKey(KeyCode.Mouse0, false);
             Assert.True(casting.IsCastAnimationRunning);
             Assert.True(LocalControlled.Instance.GetComponent<InputReader>().IsCastingAMovementBlockingSkill);
+            // the cast effect shows for the length of the cast
+            Func<Transform> castEffect = () => VfxManager.Instance.transform.Find("vfx_cast_bolt(Clone)");
+            Assert.NotNull(castEffect());
             Assert.True(RunUntil(() => gameEvents.Any(it => it.Type == GameEvent.GameEventType.CastingFinished)));
+            Assert.True(RunUntil(() => castEffect() == null, 0.2));
             Assert.False(LocalControlled.Instance.GetComponent<InputReader>().IsCastingAMovementBlockingSkill);
             Assert.True(own.IsSkillNrOnCooldown(0, (float)game.GameTimeLocalExtrapolated));
             Assert.Equal(90f, ServerBody().Energy.ValueAbsolute);
@@ -348,6 +352,8 @@ namespace Client.Tests
             var own = Own();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);
             Aim(target.GameObject.transform.position);
+            // 12 short of the next level
+            ServerBody().Progress.XpCurrent = 88;
 
             Input.SetKey(KeyCode.Mouse0, true);
             Assert.True(RunUntil(() => ProjectileManager.Instance.GetComponentInChildren<ProjectileState>() != null));
@@ -365,9 +371,19 @@ namespace Client.Tests
             var number = target.GameObject.GetComponentsInChildren<TextMesh>().Single(it => it.name == "TextMesh");
             Assert.Equal("12", number.text);
             Assert.Equal(Color.red.r, number.color.r);
+            // the caster gains the damage as experience and reaches level 2
+            Assert.True(RunUntil(() => own.GetComponentsInChildren<TextMesh>().Any(it => it.name == "TextMesh" && it.text.StartsWith("12 "))));
+            Assert.True(RunUntil(() => GameObject.Find("LevelUp") != null));
+            Assert.Contains("2", GameObject.Find("LevelUp").transform.Find("Level").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal(new[] { 2, 5 }, new[] { ServerBody().Progress.Level, ServerBody().Progress.SkillPoints });
             var camera = Camera.main.transform;
             Assert.True(RunUntil(() => camera.localPosition != Vector3.zero, 1));
             Assert.True(RunUntil(() => camera.localPosition == Vector3.zero, 2));
+
+            // the dummy burns until the effect runs out
+            Assert.NotNull(target.GameObject.GetComponentInChildren<StatusVfxManager>());
+            Assert.True(RunUntil(() => target.GameObject.GetComponentInChildren<StatusVfxManager>() == null, 3));
+            Assert.Empty(target.BodyState.ActiveEffects);
         }
 
         [Fact]

@@ -27,23 +27,18 @@ namespace Client.Tests
                 File.WriteAllBytes(layout, MapTests.Layout(48, 32).EncodeToPNG());
                 Assert.Equal(0, Player.Program.Main(new[] { "--map-generator", layout, file }));
 
+                // the world scene of the start, its map spawner on the map file
                 PlayerLoop.Reset();
                 new GameObject("ClientConfig").AddComponent<ClientConfig>();
                 new GameObject("GlobalBalancing").AddComponent<GlobalBalancing>().Balancing = new Balancing { FarseerStaticCollisionCellsPerWorldUnit = 1f };
-                new GameObject("MapCurrent").AddComponent<MapCurrent>();
-                new GameObject("FOWSystem").AddComponent<FOWSystem>();
-                var water = new GameObject("PondWater");
-                water.AddComponent<Polygon2DCollider>();
-                new GameObject("InGamePrefabDb").AddComponent<InGamePrefabDb>().Prefabs = new List<GameObject> { GameObject.MakePrefab(water) };
-                var go = new GameObject("MapSpawner");
-                go.SetActive(false);
-                var spawner = go.AddComponent<MapSpawner>();
+                Player.Scenes.Register();
+                UnityEngine.SceneManagement.SceneManager.LoadScene("World");
+                PlayerLoop.Step(0.02f);
+                var spawner = MapSpawner.Instance;
+                var go = spawner.gameObject;
                 spawner.TestMapFile = file;
-                spawner.ZoneSpawnerConfig = new ZoneSpawner.Config {
-                    ZoneGroundSegments = 4, ZoneSplatMaterial = new Material(Shader.Find("Zone/Splat")), SplattedTextures = new List<Texture2D>(),
-                    CollisionLowHeight = 1, CollisionHighHeight = 4, LayerGround = new SingleUnityLayer(), LayerColliders = new SingleUnityLayer() };
-                go.SetActive(true);
-                for (int i = 0; i < 200 && go.GetComponent<ZoneCulling>().Zones == null; i++) {
+                spawner.enabled = true;
+                for (int i = 0; i < 200 && go.GetComponent<ZoneCulling>().Zones.Count == 0; i++) {
                     PlayerLoop.Step(0.02f);
                 }
 
@@ -55,7 +50,11 @@ namespace Client.Tests
                 var ground = lakeZone.Find("ground/ground");
                 Assert.Equal(new Vector3(0, 0, 32), ground.position);
                 Assert.Equal(32, ground.GetComponent<MeshFilter>().sharedMesh.triangles.Length / 3);
-                Assert.Equal(2f, ground.GetComponent<MeshRenderer>().sharedMaterial.GetFloat("_SplatCount"));
+                var splat = ground.GetComponent<MeshRenderer>().sharedMaterial;
+                Assert.Equal(2f, splat.GetFloat("_SplatCount"));
+                Assert.Equal(new[] { "grass", "sand" }, new[] { splat.GetTexture("_Tex0").name, splat.GetTexture("_Tex1").name });
+                // no zone has a terrain to load
+                Assert.All(zones, it => Assert.Null(it.TerrainLoader));
                 // the pond: a low collider mesh of its outline, its water polygon, and low cells in the grid
                 var pond = lakeZone.Find("colliders").GetComponentsInChildren<MeshCollider>().Single(c => !c.convex);
                 Assert.Equal(1f, pond.sharedMesh.bounds.size.y);

@@ -254,6 +254,23 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void BodyTesterSpawnsFourBodiesBakedWithAWeaponAndArmorOfTheFactorysDbs()
+        {
+            PlayerLoop.Reset();
+            Bed<BodyTester>("BodyTester");
+            for (int i = 0; i < 10; ++i) {
+                PlayerLoop.Step(0.05f);
+            }
+            var bodies = UnityEngine.Object.FindObjectsOfType<EquipmentState>();
+            Assert.Equal(4, bodies.Length);
+            foreach (var body in bodies) {
+                Assert.Contains(body.Weapon, new[] { "staff", "sword", "bow" });
+                Assert.Contains(body.Armor, new[] { "armor_cloth", "armor_leather", "armor_plate" });
+                Assert.Equal(3, body.transform.Find("Root").GetComponentInChildren<SkinnedMeshRenderer>().sharedMesh.vertexCount);
+            }
+        }
+
+        [Fact]
         public void RandomInputStateWandersTheBodyThatLocalTestControllerMovesInsideItsCircle()
         {
             PlayerLoop.Reset();

@@ -3,7 +3,9 @@
 // pattern item, ItemContainers.Learn), forgetting and spending skill points from their values and
 // the body's skills, and tells every player in the world what follows as the client's events: the
 // start and end of a cast, a projectile flying to the cast's target, the damage where it lands and
-// an effect there, and the heal of a channelled skill while it is switched on. The stand-in knows
+// an effect there, the burning it leaves on each body it hits until that runs out, the caster's
+// experience for each hit (and its level up), and the heal of a channelled skill while it is
+// switched on. The stand-in knows
 // two skills: Bolt (a staff skill, a cast that shoots a projectile) and Mend (a cloth skill, a
 // channel that heals its caster once a second).
 using System;
@@ -36,6 +38,17 @@ namespace Server
         /// Damage a bolt deals to each body it lands on (within its radius and a body's radius).
         /// </summary>
         public const float BoltDamage = 12f;
+
+        /// <summary>
+        /// The status effect a bolt leaves on each body it hits, and the seconds it lasts.
+        /// </summary>
+        public const EffectType BoltEffect = EffectType.MAG_DOT_ABS;
+        public const float BoltEffectSeconds = 3f;
+
+        /// <summary>
+        /// The experience a level takes, times the level reached (level 2 at 100, level 3 at 300).
+        /// </summary>
+        public const long ExperiencePerLevel = 100;
 
         /// <summary>
         /// Health Mend gives back each second while it is switched on, and the energy it takes.
@@ -470,8 +483,9 @@ namespace Server
         }
 
         /// <summary>
-        /// The bolt arrives: it is gone, every other body it reaches takes the damage, and the
-        /// impact shows where it landed.
+        /// The bolt arrives: it is gone, every other body it reaches takes the damage and burns for
+        /// a while, the caster gains the damage dealt as experience, and the impact shows where it
+        /// landed.
         /// </summary>
         private static void Land(GameServer server, Projectile projectile)
         {
@@ -485,6 +499,7 @@ namespace Server
                     {
                         other.Health.Value = other.Health.ValueAbsolute - BoltDamage;
                         other.IsDead = other.Health.ValueAbsolute <= 0;
+                        (other.Effects ?? (other.Effects = new List<EffectType>())).Add(BoltEffect);
                         hits.Add(other);
                     }
                 }
@@ -498,6 +513,62 @@ namespace Server
             {
                 SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.Damage, EntityId = hit.Id, OtherEntityId = projectile.SourceEntityId, Damage = BoltDamage, Position = hit.Position });
                 SendCore(server, hit);
+                SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.AddEffect, EntityId = hit.Id, Effect = BoltEffect, Count = 1 });
+                var burning = hit;
+                After(BoltEffectSeconds, () =>
+                {
+                    lock (sync)
+                    {
+                        burning.Effects.Remove(BoltEffect);
+                    }
+                    SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.RemoveEffect, EntityId = burning.Id, Effect = BoltEffect, Count = 1 });
+                });
+            }
+            var caster = world.Bodies().FirstOrDefault(it => it.Id == projectile.SourceEntityId);
+            if (caster != null && hits.Count > 0)
+            {
+                GainExperience(server, caster, (long)BoltDamage * hits.Count);
+            }
+        }
+
+        /// <summary>
+        /// The body gains the experience; reaching the next level, it levels up: one more skill
+        /// point and one more total skill level, and the next level takes the level's experience
+        /// times the level reached. Every player is told the gain, the level up with what it brought
+        /// (and the share of the world's bodies below that level), and the body as it is now.
+        /// </summary>
+        private static void GainExperience(GameServer server, Body body, long points)
+        {
+            LevelUpInfo levelUp = null;
+            lock (sync)
+            {
+                var progress = body.Progress;
+                progress.XpCurrent += points;
+                if (progress.XpCurrent >= progress.XpNextLevel)
+                {
+                    progress.Level++;
+                    progress.XpCurrentLevelStart = progress.XpNextLevel;
+                    progress.XpNextLevel += ExperiencePerLevel * progress.Level;
+                    progress.SkillPoints++;
+                    body.SkillBelt.MaxTotalSkillLevels++;
+                    var bodies = server.World.Bodies();
+                    levelUp = new LevelUpInfo
+                    {
+                        Level = progress.Level,
+                        PlayerPercentLowerThanMe = (float)bodies.Count(it => it.Progress != null && it.Progress.Level < progress.Level) / bodies.Count,
+                        MaxTotalSkillLevelsChange = 1,
+                    };
+                }
+            }
+            SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.Experience, EntityId = body.Id, Points = points });
+            if (levelUp != null)
+            {
+                SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.LevelUp, EntityId = body.Id, Points = levelUp.Level, Payload = Data.Serialize(levelUp) });
+            }
+            byte[] encoded = Data.Serialize(body);
+            foreach (var peer in server.PeersInGame())
+            {
+                peer.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
             }
         }
 
