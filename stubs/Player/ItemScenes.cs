@@ -2,8 +2,9 @@
 // which the scenes are not written to hold. The world gets the entity picking around the local
 // player (use key, interaction cursor and selector) and the look of the statics the server places;
 // the in-game interface gets the local player's windows and the context menu; the templates are
-// the item windows the window managers build (inventory, equipment, containers, crafting,
-// construction, siege and the siege tent's info panel), blank art.
+// the window (with its close and help buttons), the help and the item windows the window managers
+// build (inventory, equipment, containers, crafting, construction, siege and the siege tent's info
+// panel), blank art.
 using System.Collections.Generic;
 using TalGameCommon.Data;
 using UnityEngine;
@@ -174,7 +175,10 @@ namespace Player
         {
             var item = Item("Item", false);
             var blueprint = Item("Blueprint", true);
-            var templates = new List<GameObject> { Window() };
+            // the help a window's help button opens, in a window of its own
+            var help = Content("Help");
+            Label("TextHelp", help.transform);
+            var templates = new List<GameObject> { Window(), GameObject.MakePrefab(help) };
 
             foreach (var name in new[] { "Inventory", "Equipment", "ItemContainer", "DevContainer" })
             {
@@ -212,7 +216,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The window the item windows' contents sit in, with a tab each.
+        /// The window the item windows' contents sit in, with a tab each, its close button and its
+        /// help button (shown when the window is given help; it opens the help in a window).
         /// </summary>
         private static GameObject Window()
         {
@@ -225,7 +230,13 @@ namespace Player
             Set(win, "WindowRect", window.GetComponent<RectTransform>());
             var content = Obj("Content", window.transform).GetComponent<RectTransform>();
             Set(win, "Content", content);
-            Set(win, "HelpRect", Obj("HelpRect", window.transform).GetComponent<RectTransform>());
+            OnClick(Btn("Close", window.transform), win, "Close");
+            var helpRect = Obj("HelpRect", window.transform);
+            OnClick(Btn("Help", helpRect.transform), win, "ShowHelp");
+            Set(win, "HelpRect", helpRect.GetComponent<RectTransform>());
+            Set(win, "LangHelpTitle", "INGAME_UI.HELP");
+            Set(win, "HelpTemplate", "Help");
+            Set(win, "HelpWindowId", "help");
             // the tabs: a toggle each in the bar, their contents in the window's content
             var tabs = Script(window, "UnityUITabContainer");
             var bar = Obj("TabBar", window.transform);

@@ -3,9 +3,9 @@
 // (with their manager, the ones the client knows of and the player's body), the leaderboard pages,
 // the clan and party members' positions, the body updates the stats window reads and the event
 // schedule's texts; the in-game interface gets the server's popup with options, the window
-// managers of the statistics (with the leaderboard), the character's stats, the opportunities and
-// the exit menu (with their templates, the exit menu's with the language list, and the event
-// schedule's), and the HUD's minimap (with the storm), world map (with the admin's map info), fog
+// managers of the statistics, the character's stats, the opportunities and the exit menu (with
+// their templates, the statistics page's with its leaderboard, the exit menu's with the language
+// list, and the event schedule's), and the HUD's minimap (with the storm), world map (with the admin's map info), fog
 // of war and marker arrows. The settings are in SettingsScenes.
 using System.Collections.Generic;
 using UnityEngine;
@@ -75,21 +75,6 @@ namespace Player
             {
                 new StatisticsWindowManager.Tab { TemplateName = "ClanStatistic", TabTitle = "INGAME_UI.RESPECT", TabKey = "respect", PageKey = "Respect", IsActive = true },
             });
-            // the leaderboard: a row per entry of its model (LeaderboardModel, filled from outside)
-            var leaderboard = Obj("Leaderboard", statistics != null ? statistics.transform : canvas);
-            var controller = Script(leaderboard, "LeaderboardController");
-            Set(controller, "model", Script(leaderboard, "LeaderboardModel"));
-            Set(controller, "leaderboardContainer", Obj("Rows", leaderboard.transform).GetComponent<RectTransform>());
-            var row = GameObject.MakePrefab(Obj("LeaderboardRow"));
-            var rowScript = Script(row, "LeaderboardRow");
-            foreach (var text in new[] { "positionText", "nameText", "scoreText" })
-            {
-                Set(rowScript, text, Obj(text, row.transform).AddComponent<Text>());
-            }
-            Set(rowScript, "background", row.AddComponent<Image>());
-            Set(rowScript, "evenColor", Color.white);
-            Set(rowScript, "oddColor", new Color(1f, 1f, 1f, 0.667f));
-            Set(controller, "rowPrefab", rowScript);
             SettingsScenes.IngameUI(canvas);
         }
 
@@ -134,6 +119,21 @@ namespace Player
             Set(table, "ContentRect", Obj("Content", table.transform).GetComponent<RectTransform>());
             Set(table, "ContentTemplate", row);
             Set(statistic, "ContainerClanStatistic", table);
+            // the leaderboard of the page: a row per entry its model loads
+            var leaderboard = Obj("Leaderboard", statistic.transform);
+            var controller = Script(leaderboard, "LeaderboardController");
+            Set(controller, "model", Set(Script(leaderboard, "LeaderboardModel"), "Page", "Respect"));
+            Set(controller, "leaderboardContainer", Obj("Rows", leaderboard.transform).GetComponent<RectTransform>());
+            var leaderboardRow = GameObject.MakePrefab(Obj("LeaderboardRow"));
+            var rowScript = Script(leaderboardRow, "LeaderboardRow");
+            foreach (var text in new[] { "positionText", "nameText", "scoreText" })
+            {
+                Set(rowScript, text, Obj(text, leaderboardRow.transform).AddComponent<Text>());
+            }
+            Set(rowScript, "background", leaderboardRow.AddComponent<Image>());
+            Set(rowScript, "evenColor", Color.white);
+            Set(rowScript, "oddColor", new Color(1f, 1f, 1f, 0.667f));
+            Set(controller, "rowPrefab", rowScript);
 
             var stats = Template("Stats", "UnityUIStats", list);
             foreach (var field in typeof(UnityUIStats).GetFields())

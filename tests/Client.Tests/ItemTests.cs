@@ -170,7 +170,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void ADoubleClickEquipsTheSwordWithProgressTheServerSendsTheStaffBackAndTheBodyWieldsTheSword()
+        public void ADoubleClickEquipsTheSwordWithProgressTheServerSendsTheStaffBackAndTheBodyWieldsTheSwordUntilItIsDropped()
         {
             Say("key I");
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
@@ -187,6 +187,11 @@ namespace Client.Tests
             Assert.Equal(new[] { "Staff 1", "Stone 4", "Wood 5" }, Shown(Inventory()));
             Assert.Equal(ItemContainers.SwordId, server.World.Items.Find(own.EquipmentContainerId).List.Single().DefinitionId);
             Assert.Equal("item_sword", LocalControlled.Instance.GetBodyState().Weapon.Name);
+
+            // the worn sword dropped from the equipment window: the body wields what it entered with
+            Say("click Equipment", "rightclick Sword", "click INGAME_UI.DROP", "click Yes");
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState().Weapon.Name == "weapon_staff"));
+            Assert.Empty(server.World.Items.Find(own.EquipmentContainerId).List);
         }
 
         [Fact]

@@ -177,7 +177,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J48_AfterDontShowAgainTheClanPromptStaysAway()
+        public void J48_AfterDontShowAgainTheClanPromptStaysAwayAndItsWindowHasHelpAndCloses()
         {
             StartTests.BootAndJoin(rest, "loner", "Alone");
             int prompts = 0;
@@ -187,6 +187,11 @@ namespace Client.Tests
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectOfType<UIToggelPlayerPref>() != null, 15));
             Assert.False(UnityEngine.Object.FindObjectOfType<UIToggelPlayerPref>().GetComponent<Toggle>().isOn);
             Enter("click DontShowAgain");
+            // its window's help opens in a window of its own; the close buttons close both
+            Enter("click Help");
+            Assert.Contains(UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>(), it => it.name == "TextHelp" && it.text == "HELP.CLAN_AUTO_JOIN");
+            Enter("click Close", "click Close");
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<UnityUIWindow>());
 
             PlayerPrefs.Reload();
             Assert.Equal(1, PlayerPrefs.GetInt("dont_show_autojoin", 0));

@@ -283,9 +283,13 @@ namespace Client.Tests
             Assert.Null(server.Social.RespectGive(server, "Dummy", "Alice", true, true, out info));
             var popups = new List<string>();
             UKMessenger.AddListener<string>("popup.show", new GameObject("Popups"), it => popups.Add(it));
+            server.World.Bodies().Single(it => it.Name == "Alice").Progress.XpCurrent = 130;
             Press(KeyCode.P);
             var donation = Open<UnityUIRespectDonation>();
             Assert.True(RunUntil(() => donation.ButtonRespect.interactable));
+            // the round's tokens, the experience toward the next one and the round's end in whole hours
+            Assert.True(RunUntil(() => donation.TextDonationTokens.text == "Respect tokens: <color=#00FF00>3</color> (next in 70 XP)"), donation.TextDonationTokens.text);
+            Assert.Matches("^You can give respect for 2[34] ", donation.TextDonationTime.text);
 
             // the mistake: respect for oneself
             donation.InputRespect.text = "Alice";
@@ -295,6 +299,7 @@ namespace Client.Tests
             donation.InputRespect.text = "Dummy";
             donation.ButtonRespect.onClick.Invoke();
             Assert.True(RunUntil(() => UnityUIPopupYesNo.Instance.gameObject.activeSelf));
+            Assert.Equal("Give 10 respect to Dummy?", UnityUIPopupYesNo.Instance.Textbox.text);
             Yes();
             Assert.True(RunUntil(() => donation.ContainerRespect.ListReadOnly.get.Count == 1 && !donation.ButtonRespect.interactable));
             Assert.Equal("Dummy", donation.ContainerRespect.ListReadOnly.get[0].Name);

@@ -571,18 +571,15 @@ namespace Client.Tests
             Assert.Equal(new[] { "#1 Gold Clan 90", "#2 Iron Clan 40" }, rows.Select(it => it.Rank.text + " " + it.Name.text + " " + it.Score.text));
             // the player has no clan: no own row
             Assert.Equal("no clan", page.OwnName.text);
+            // the page's leaderboard shows the service's entries, best first
+            var leaderboard = page.GetComponentInChildren<LeaderboardController>().leaderboardContainer;
+            Assert.True(RunUntil(() => leaderboard.childCount == 2));
+            Assert.Equal(new[] { "1 Gold Clan 90", "2 Iron Clan 40" }, leaderboard.GetComponentsInChildren<LeaderboardRow>().Select(it => it.positionText.text + " " + it.nameText.text + " " + it.scoreText.text));
 
             SettingsTests.Enter("key L", "key C");
             var stats = UnityEngine.Object.FindObjectOfType<UnityUIStats>();
             Assert.Equal(new[] { "100", "100", "600" }, new[] { stats.HealthNumber.text, stats.EnergyNumber.text, stats.RunSpeedNumber.text });
             Assert.Equal(new[] { "INGAME_UI.HEALTH", "INGAME_UI.RUN_SPEED" }, new[] { stats.HealthTitle.text, stats.RunSpeedTitle.text });
-
-            // the leaderboard shows the entries its model is given
-            var leaderboard = UnityEngine.Object.FindObjectOfType<LeaderboardController>();
-            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Ann", score = 9 }, new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 7 } };
-            leaderboard.model.leaderboard.Set = new[] { new LeaderboardModel.TLeaderboardEntry { name = "Bob", score = 12 } };
-            var entries = leaderboard.leaderboardContainer.GetComponentsInChildren<LeaderboardRow>();
-            Assert.Equal(new[] { "1 Bob 12" }, entries.Select(it => it.positionText.text + " " + it.nameText.text + " " + it.scoreText.text));
 
             SettingsTests.Enter("key F7");
             Assert.True(RunUntil(() => Game.Instance.State == GameState.Disconnected));

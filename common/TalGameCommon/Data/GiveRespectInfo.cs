@@ -18,7 +18,7 @@ namespace TalGameCommon.Data
         public bool IsPlayer;
 
         /// <summary>
-        /// Respect points the player has.
+        /// Respect points a donation would give the player.
         /// </summary>
         [ProtoMember(3)]
         public int PlayerPoints;
@@ -33,7 +33,7 @@ namespace TalGameCommon.Data
         public bool IsClan;
 
         /// <summary>
-        /// Respect points the clan has.
+        /// Respect points a donation would give the clan.
         /// </summary>
         [ProtoMember(6)]
         public int ClanPoints;

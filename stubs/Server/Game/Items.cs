@@ -697,8 +697,8 @@ namespace Server
         }
 
         /// <summary>
-        /// "drop" throws the item away, "learn" learns the skill of a pattern; other commands are
-        /// not known.
+        /// "drop" throws the item away (the body is dressed again when it was worn), "learn" learns
+        /// the skill of a pattern; other commands are not known.
         /// </summary>
         private void ItemCommand(GameServer server, GamePeer peer, int containerId, int itemId, string command)
         {
@@ -729,6 +729,10 @@ namespace Server
             if (removed)
             {
                 SendRemoved(container, itemId);
+                if (container.Snapshot.Type == ItemContainerType.Equipment)
+                {
+                    Dress(server, peer.Body, container);
+                }
             }
         }
 

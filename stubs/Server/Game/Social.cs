@@ -29,12 +29,13 @@ namespace Server
         public const float ShoutRange = 60f;
 
         /// <summary>
-        /// Respect: tokens a character may give per round, the points one gift gives and the length
-        /// of a round.
+        /// Respect: tokens a character may give per round, the points one gift gives, the length
+        /// of a round and the experience a token is earned with.
         /// </summary>
         public const int RespectTokensPerRound = 3;
         public const int RespectPointsPerToken = 10;
         public const int RespectRoundSeconds = 24 * 3600;
+        public const int RespectXpPerToken = 100;
 
         /// <summary>
         /// A clan is judged once a week, the first time a week after it was founded.
@@ -176,7 +177,7 @@ namespace Server
                         answer = Payload(new NameQuery { Name = name, IsPlayer = IsPlayer(server, name), IsClan = named != null, ClanId = named != null ? named.Id : 0 });
                         return null;
                     case OperationCode.RespectQueryGeneralInfo:
-                        answer = Payload(GeneralRespect(self));
+                        answer = Payload(GeneralRespect(server, self));
                         return null;
                     case OperationCode.RespectQueryGive:
                     case OperationCode.RespectGive:

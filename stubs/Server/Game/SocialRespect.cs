@@ -30,16 +30,22 @@ namespace Server
             return respecter;
         }
 
-        private GeneralRespectInfo GeneralRespect(string name)
+        /// <summary>
+        /// The round's tokens and its end, and the experience the character still has to earn
+        /// toward its next token (a token each RespectXpPerToken).
+        /// </summary>
+        private GeneralRespectInfo GeneralRespect(GameServer server, string name)
         {
             var respecter = RespecterOf(name);
+            var body = BodyOf(server, name);
+            long experience = body != null && body.Progress != null ? body.Progress.XpCurrent : 0;
             return new GeneralRespectInfo
             {
                 UnixTimestampEndOfRespectPhase = respecter.RoundEnd,
                 DonationTokensLeft = respecter.TokensLeft,
                 IsDonationPossible = respecter.TokensLeft > 0 && !respecter.HasDonated,
                 HasDonatedThisRound = respecter.HasDonated,
-                ActiveXpTillNextToken = 100,
+                ActiveXpTillNextToken = RespectXpPerToken - (int)(experience % RespectXpPerToken),
             };
         }
 
