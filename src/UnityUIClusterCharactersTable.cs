@@ -63,12 +63,16 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
         }
     }
 
-    private void Start()
+    private void OnEnable()
     {
-        InvokeRepeating("Request", RequestTimeout, RequestTimeout);
         ClientConfig clientConfig = ClientConfig.Instance;
         this.apiChar = new TalGame.Common.Api.ApiCharCreation(clientConfig.UrlApiCharCreation);
         this.apiCluster = new TalGame.Common.Api.ApiCluster(clientConfig.UrlApiCluster, null);
+    }
+
+    private void Start()
+    {
+        InvokeRepeating("Request", RequestTimeout, RequestTimeout);
         this.OnRestart();
     }
 

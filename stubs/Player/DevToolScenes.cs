@@ -184,8 +184,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The world's camera (the main camera with its shaker, in a rig looking down at the focus
-        /// it follows) and the focus between the local player and the mouse, which puts the world
+        /// The world's camera (the main camera with its shaker, fog of war and shadow pass, in a rig
+        /// looking down at the focus it follows) and the focus between the local player and the mouse, which puts the world
         /// cursor where the mouse points on the ground; the entity picker sits on the cursor, so it
         /// picks what is under the mouse (Shift+OPEN_DATA_ADMIN, CALL_TARGET).
         /// </summary>
@@ -203,6 +203,13 @@ namespace Player
             camera.tag = "MainCamera";
             camera.transform.SetParent(rig.transform, false);
             Script(camera, "CamShaker");
+            // its image effects: the fog of war and the shadow pass (a camera rendering the shadows
+            // only, blended over the scene)
+            camera.AddComponent<FOWEffect>();
+            var shadows = Script(camera, "ShadowCameraPostPro");
+            Set(shadows, "ShadowOverlayShader", Shader.Find("Hidden/ShadowOverlay"));
+            Set(shadows, "ShadowCamera", Obj("ShadowCamera", camera.transform).AddComponent<Camera>());
+            Set(shadows, "Intensity", 1f);
             // the focus' scripts read their fields in Awake
             var focus = Obj("Focus");
             focus.SetActive(false);

@@ -306,7 +306,7 @@ namespace Player
                     pointedAt = Find(rest, it => true);
                     return pointedAt != null;
                 case "show":
-                    var shown = GameObject.Find(rest);
+                    var shown = Find(rest, it => true);
                     if (shown == null)
                     {
                         return false;

@@ -130,10 +130,12 @@ namespace Player
             CharacterCreation(screens[8].transform);
             ServerList(screens[9].transform);
             TriggerBtn("Cancel", screens[12].transform, "CANCEL");
-            // on every screen whose state takes QUIT (outside Steam the server list does not)
+            // on every screen whose state takes QUIT (the server list's only under Steam: USE_STEAM,
+            // as ClientConfig reads it, without --no-steam)
+            bool steam = System.Environment.GetEnvironmentVariable("USE_STEAM") == "true" && !UKCommandLineHelper.HasParameter(System.Environment.GetCommandLineArgs(), "--no-steam");
             foreach (var s in screens)
             {
-                if (s != screens[9])
+                if (s != screens[9] || steam)
                 {
                     TriggerBtn("Quit", s.transform, "QUIT");
                 }
@@ -403,6 +405,8 @@ namespace Player
             // named as the dev tools' "show ui" toggle looks it up
             var canvas = Obj("UnityUI");
             canvas.AddComponent<Canvas>();
+            // Alt+1 shows and hides it
+            Set(Script(canvas, "UnityUIShowHideLabel"), "Label", "ingame-ui");
             foreach (var name in new[] { "UnityUIWindowManager", "GeneralWindowManager", "ItemContainerManager", "UnityUIItemContainerWindowManager" })
             {
                 Script(Obj(name, canvas.transform), name);

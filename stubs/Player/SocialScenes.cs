@@ -32,6 +32,8 @@ namespace Player
             var blur = Script(cameraGo, "BlurCamera");
             Set(blur, "CameraObject", cameraGo.AddComponent<Camera>());
             Set(blur, "FadeIn", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.3f, 1f)));
+            // Alt+2 shows and hides the HUD
+            Set(Script(go, "UnityUIShowHideLabel"), "Label", "ingame-hud");
             var write = go.GetComponent("UnityUIGameInterfaceWrite");
             var global = Script(go, "UnityUIDataGlobal");
             var player = Script(Obj("LocalPlayer", go.transform), "UnityUIDataCharacter");

@@ -122,7 +122,8 @@ namespace Client.Tests
         /// <summary>
         /// TOGGLE_DEVTOOLS shows the registered toggles and commands; a command goes to the server,
         /// a toggle changes the client. TOGGLE_PING shows the performance line; the events are
-        /// counted by their code. Alt+3 hides what is labelled debug.
+        /// counted by their code. Alt+3 hides what is labelled debug, Alt+2 the HUD and Alt+1 the
+        /// in-game interface.
         /// </summary>
         [Fact]
         public void DevToolsRunServerCommandsAndLocalToggles()
@@ -160,6 +161,23 @@ namespace Client.Tests
             Assert.False(ui.activeSelf);
             Enter("click DevToggle#1");
             Assert.True(ui.activeSelf);
+            // Alt+2 hides and shows the HUD, Alt+1 the in-game interface
+            var hud = UnityUIGameInterface.Instance.gameObject;
+            Enter("key LeftAlt+Alpha2");
+            Assert.False(hud.activeSelf);
+            Enter("key LeftAlt+Alpha2", "key LeftAlt+Alpha1");
+            Assert.True(hud.activeSelf);
+            Assert.False(ui.activeSelf);
+            Enter("key LeftAlt+Alpha1");
+            Assert.True(ui.activeSelf);
+            // the main camera's fog of war (flipped) and shadow pass
+            rows = GameObject.Find("DevToolsPanel").GetComponentsInChildren<Text>();
+            rows.Single(it => it.text == "y flip").GetComponentInParent<Toggle>().isOn = true;
+            rows.Single(it => it.text == "fow").GetComponentInParent<Toggle>().isOn = false;
+            rows.Single(it => it.text == "shadows").GetComponentInParent<Toggle>().isOn = false;
+            Assert.True(Camera.main.GetComponent<FOWEffect>().YFlip);
+            Assert.False(Camera.main.GetComponent<FOWEffect>().enabled);
+            Assert.False(Camera.main.GetComponent<ShadowCameraPostPro>().enabled);
         }
 
         /// <summary>

@@ -79,6 +79,24 @@ namespace Client.Tests
         }
 
         [Fact]
+        public void J07_J08_EachSeasonShowsItsRowAndTheSecondTakesANewCharacter()
+        {
+            rest.State.AddCluster("season2");
+            LogIn();
+            UnityUIClusterCharactersTable[] rows = null;
+            Assert.True(RunUntil(() => (rows = UnityEngine.Object.FindObjectsOfType<UnityUIClusterCharactersTable>()).Length == 2 && rows.All(it => it.ContentRect.childCount > 0)));
+            Assert.Equal(new[] { "Season: local", "Season: season2" }, rows.Select(it => it.TitelBar.text).OrderBy(it => it));
+
+            // the second season's first free slot
+            var second = rows.Single(it => it.ClusterId == "season2").transform.GetSiblingIndex();
+            int before = rows.Where(it => it.transform.GetSiblingIndex() < second).Sum(it => it.GetComponentsInChildren<UnityEngine.UI.Button>().Count(button => button.name == "Create"));
+            Say("click Create#" + (before + 1));
+            Say("type CharacterName Second", "click Create");
+            Assert.True(RunUntil(() => Player.Terminal.MenuState == "SERVERLIST"));
+            Assert.Equal("season2", Sessions.CharactersOf(account.Id).Single().ClusterId);
+        }
+
+        [Fact]
         public void J10_TheSlotsNotificationToggleAsksForTheServersOpening()
         {
             LogIn("Hero");

@@ -133,6 +133,11 @@ namespace Client.Tests
                     {
                         StepUntil(() => Player.Terminal.MenuState == "MAIN_CHAR");
                         Assert.Equal("alice_on_steam", NewSession.Instance.Username);
+                        // under Steam the server list has Quit, which quits the program
+                        Player.Terminal.Lines.Enqueue("click Play");
+                        Player.Terminal.Lines.Enqueue("click Quit");
+                        StepUntil(() => Application.QuitRequested);
+                        Assert.Equal("SPLASH", Player.Terminal.MenuState);
                         continue;
                     }
                     Assert.True(string.IsNullOrEmpty(NewSession.Instance.SessionId));

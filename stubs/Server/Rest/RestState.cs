@@ -129,27 +129,42 @@ namespace Server
         private readonly List<OwnedProduct> starterProducts = new List<OwnedProduct>();
         private readonly Dictionary<string, string> steamLinks = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
+        private readonly string gameServerAddress;
+
         /// <summary>
         /// The state of a fresh service: cluster "local" of group "local", and in it the game
         /// server stand-in at gameServerAddress ("host:port") with app id "TalGameRpg".
         /// </summary>
         public RestState(string gameServerAddress)
         {
-            clusters.Add(new ApiClusterSync.Cluster { Id = "local", Name = "local", Group = "local", UnixTimestampStart = Now() });
-            servers.Add(new ApiServersSync.Server
+            this.gameServerAddress = gameServerAddress;
+            AddCluster("local");
+        }
+
+        /// <summary>
+        /// Adds a season: the cluster of that id and name in group "local", with the game server
+        /// stand-in as its server "&lt;id&gt;-1".
+        /// </summary>
+        public void AddCluster(string id)
+        {
+            lock (sync)
             {
-                Id = "local-1",
-                Name = "local",
-                Address = gameServerAddress,
-                AppId = "TalGameRpg",
-                Cluster = "local",
-                Group = "main",
-                Branch = BuildInfo.BRANCH_OR_MASTER,
-                Version = BuildInfo.VERSION,
-                BuildId = BuildInfo.ID.ToString(),
-                PrimeTime = "{\"start_gmt\": 18, \"end_gmt\": 22}",
-                CcuMax = 100,
-            });
+                clusters.Add(new ApiClusterSync.Cluster { Id = id, Name = id, Group = "local", UnixTimestampStart = Now() });
+                servers.Add(new ApiServersSync.Server
+                {
+                    Id = id + "-1",
+                    Name = id,
+                    Address = gameServerAddress,
+                    AppId = "TalGameRpg",
+                    Cluster = id,
+                    Group = "main",
+                    Branch = BuildInfo.BRANCH_OR_MASTER,
+                    Version = BuildInfo.VERSION,
+                    BuildId = BuildInfo.ID.ToString(),
+                    PrimeTime = "{\"start_gmt\": 18, \"end_gmt\": 22}",
+                    CcuMax = 100,
+                });
+            }
         }
 
         public static int Now()
