@@ -185,9 +185,10 @@ namespace Player
 
         /// <summary>
         /// The world's camera (the main camera with its shaker, fog of war and shadow pass, in a rig
-        /// looking down at the focus it follows) and the focus between the local player and the mouse, which puts the world
-        /// cursor where the mouse points on the ground; the entity picker sits on the cursor, so it
-        /// picks what is under the mouse (Shift+OPEN_DATA_ADMIN, CALL_TARGET).
+        /// looking down at the focus it follows) and the focus between the local player and the
+        /// mouse, which puts the world cursor where the mouse points on the ground; the entity
+        /// picker sits on the cursor, so it picks what is under the mouse (Shift+OPEN_DATA_ADMIN,
+        /// CALL_TARGET).
         /// </summary>
         public static void World(Transform localPlayer)
         {

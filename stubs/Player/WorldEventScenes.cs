@@ -5,8 +5,8 @@
 // schedule's texts; the in-game interface gets the server's popup with options, the window
 // managers of the statistics, the character's stats, the opportunities and the exit menu (with
 // their templates, the statistics page's with its leaderboard, the exit menu's with the language
-// list, and the event schedule's), and the HUD's minimap (with the storm), world map (with the admin's map info), fog
-// of war and marker arrows. The settings are in SettingsScenes.
+// list, and the event schedule's), and the HUD's minimap (with the storm), world map (with the
+// admin's map info), fog of war and marker arrows. The settings are in SettingsScenes.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,9 +5,8 @@
 // start and end of a cast, a projectile flying to the cast's target, the damage where it lands and
 // an effect there, the burning it leaves on each body it hits until that runs out, the caster's
 // experience for each hit (and its level up), and the heal of a channelled skill while it is
-// switched on. The stand-in knows
-// two skills: Bolt (a staff skill, a cast that shoots a projectile) and Mend (a cloth skill, a
-// channel that heals its caster once a second).
+// switched on. The stand-in knows two skills: Bolt (a staff skill, a cast that shoots a projectile)
+// and Mend (a cloth skill, a channel that heals its caster once a second).
 using System;
 using System.Collections.Generic;
 using System.Linq;
