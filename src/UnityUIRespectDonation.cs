@@ -233,7 +233,7 @@ public class UnityUIRespectDonation : MonoBehaviour
             int currentTimestamp = ((int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
             // For example, a phase ending 5400 seconds from now gives 90 minutes.
             int timeTillDonationPossibleMinutes = Mathf.RoundToInt((i.UnixTimestampEndOfRespectPhase - currentTimestamp) / 60.0f);
-            // Beyond 60 minutes the value switches to hours, so 90 minutes is 1.5 hours.
+            // Beyond 60 minutes the value switches to hours, so 90 minutes shows as 1.5 hours.
             // Exactly 60 minutes stays as 60 minutes.
             float timeDisplayed = timeTillDonationPossibleMinutes > 60 ? timeTillDonationPossibleMinutes / 60.0f : timeTillDonationPossibleMinutes;
             string timeMeasure = timeTillDonationPossibleMinutes > 60 ? "TIME.HOURS" : "TIME.MINUTES";

@@ -93,6 +93,9 @@ namespace Player
             var windows = Script(Obj("UnityUILocalPlayersWindows", canvas), "UnityUILocalPlayersWindows");
             Set(windows, "LangYourInventory", "INGAME_UI.INVENTORY");
             Set(windows, "LangYourEquipment", "INGAME_UI.EQUIPMENT");
+            Set(windows, "LangHelpInventory", "HELP.INVENTORY");
+            Set(windows, "LangHelpEquipment", "HELP.EQUIPMENT");
+            Set(canvas.GetComponentInChildren<UnityUIItemContainerWindowManager>(), "LangHelpDefault", "HELP.ITEM_CONTAINER");
             OnClick(Btn("Equipment", canvas), windows, "ToggleEquipment");
             // the body's command that puts it back where it entered, asked first
             var unstuck = Btn("Unstuck", canvas);

@@ -306,15 +306,13 @@ namespace Player
                     pointedAt = Find(rest, it => true);
                     return pointedAt != null;
                 case "show":
-                    var shown = Find(rest, it => true);
+                    // of the objects of that name, the first that shows text
+                    var shown = Find(rest, it => true, it => ShownTexts(it).Any());
                     if (shown == null)
                     {
                         return false;
                     }
-                    var texts = shown.GetComponentsInChildren<Text>().Select(it => it.text)
-                        .Concat(shown.GetComponentsInChildren<TextMeshProUGUI>().Select(it => it.text))
-                        .Concat(shown.GetComponentsInChildren<InputField>().Select(it => it.name + ": " + it.text));
-                    System.Console.WriteLine("[show " + rest + "] " + string.Join(" | ", texts.Where(it => !string.IsNullOrEmpty(it))));
+                    System.Console.WriteLine("[show " + rest + "] " + string.Join(" | ", ShownTexts(shown)));
                     return true;
                 case "wait":
                     float seconds;
@@ -423,9 +421,10 @@ namespace Player
 
         /// <summary>
         /// The object of that name (NAME#k: the k-th) that fits and that a user can reach now, in
-        /// the order they show; named as the scene names it, or else by a caption it shows.
+        /// the order they show; named as the scene names it, or else by a caption it shows. Of
+        /// these, only the preferred ones count when any is.
         /// </summary>
-        private static GameObject Find(string name, Func<GameObject, bool> fits)
+        private static GameObject Find(string name, Func<GameObject, bool> fits, Func<GameObject, bool> preferred = null)
         {
             int k = 1;
             int hash = name.LastIndexOf('#');
@@ -439,6 +438,10 @@ namespace Player
             {
                 named = reachable.Where(it => Captions(it).Contains(name)).ToList();
             }
+            if (preferred != null && named.Any(preferred))
+            {
+                named = named.Where(preferred).ToList();
+            }
             var roots = named.Select(it => it.transform.root).Distinct().ToList();
             return named.OrderBy(it => roots.IndexOf(it.transform.root)).ThenBy(Place, StringComparer.Ordinal).Skip(k - 1).FirstOrDefault();
         }
@@ -451,6 +454,17 @@ namespace Player
         {
             return go.activeInHierarchy && go.GetComponents<Selectable>().All(it => it.IsActive() && it.IsInteractable())
                 && go.GetComponentsInParent<CanvasGroup>().All(it => !it.enabled || (it.interactable && it.blocksRaycasts));
+        }
+
+        /// <summary>
+        /// The texts the object and everything below it show, and its input fields' texts.
+        /// </summary>
+        private static System.Collections.Generic.IEnumerable<string> ShownTexts(GameObject go)
+        {
+            return go.GetComponentsInChildren<Text>().Select(it => it.text)
+                .Concat(go.GetComponentsInChildren<TextMeshProUGUI>().Select(it => it.text))
+                .Concat(go.GetComponentsInChildren<InputField>().Select(it => it.name + ": " + it.text))
+                .Where(it => !string.IsNullOrEmpty(it));
         }
 
         /// <summary>
