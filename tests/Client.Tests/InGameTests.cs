@@ -150,6 +150,9 @@ namespace Client.Tests
             var own = Own();
             var casting = own.GetComponent<BodyCasting>();
             Aim(own.transform.position + new Vector3(4f, 0f, 0f));
+            // no energy comes back until the cast's cost is counted
+            float energyReg = ServerBody().EnergyReg;
+            ServerBody().EnergyReg = 0f;
 
             // slot 0 (Bolt) casts at once on the key: the server starts the cast, then finishes it
             Input.SetKey(KeyCode.Mouse0, true);
@@ -165,6 +168,9 @@ namespace Client.Tests
             Assert.False(LocalControlled.Instance.GetComponent<InputReader>().IsCastingAMovementBlockingSkill);
             Assert.True(own.IsSkillNrOnCooldown(0, (float)game.GameTimeLocalExtrapolated));
             Assert.Equal(90f, ServerBody().Energy.ValueAbsolute);
+            // the body's regeneration brings it back, and the client is told
+            ServerBody().EnergyReg = energyReg;
+            Assert.True(RunUntil(() => LocalControlled.Instance.GetBodyState().Energy.Value == 100f, 5));
 
             // slot 1 (Mend) is a channel: Q switches it on (it heals), Q again switches it off
             Input.SetKey(KeyCode.Q, true);
@@ -352,8 +358,9 @@ namespace Client.Tests
             var own = Own();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);
             Aim(target.GameObject.transform.position);
-            // 12 short of the next level
+            // 12 short of the next level; the dummy does not heal meanwhile
             ServerBody().Progress.XpCurrent = 88;
+            dummy.HealthReg = 0f;
 
             Input.SetKey(KeyCode.Mouse0, true);
             Assert.True(RunUntil(() => ProjectileManager.Instance.GetComponentInChildren<ProjectileState>() != null));

@@ -63,8 +63,10 @@ namespace Client.Tests
                 Assert.Equal((byte)1, grid.GetCell(16, 48).a);
                 Assert.Equal((byte)0, grid.GetCell(48, 48).a);
                 Assert.Equal(2, MapCurrent.Instance.GetGroundTypeAt(new Vector3(48, 0, 48)).GroundId);
-                // the road the generator laid, built again in the zones it crosses
-                Assert.True(zones[2].transform.Find("roads/road_road").GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+                // the road the generator laid, built again in the zones it crosses, with the road material
+                var road = zones[2].transform.Find("roads/road_road");
+                Assert.True(road.GetComponent<MeshFilter>().sharedMesh.vertexCount > 0);
+                Assert.NotNull(road.GetComponent<MeshRenderer>().sharedMaterial);
             } finally {
                 Application.dataPath = dataPath;
             }

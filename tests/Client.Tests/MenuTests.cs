@@ -94,6 +94,12 @@ namespace Client.Tests
             Say("type CharacterName Second", "click Create");
             Assert.True(RunUntil(() => Player.Terminal.MenuState == "SERVERLIST"));
             Assert.Equal("season2", Sessions.CharactersOf(account.Id).Single().ClusterId);
+
+            // played there, the character's row names the second season's server
+            Say("click Join");
+            Assert.True(RunUntil(() => server.PeersInGame().Count == 1));
+            Say("click Logout");
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUIClusterCharacter>().Any(it => it.TextName.text == "Second" && it.TextServer.text == "season2")));
         }
 
         [Fact]

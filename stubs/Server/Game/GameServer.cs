@@ -1,6 +1,6 @@
 // Part of the game-server stand-in (not the game's server): listens on 127.0.0.1 for the Photon
 // peer stand-in's TCP protocol (Protocol.cs), gives each connection a GamePeer and tells the
-// players in the world the time once a second.
+// players in the world the time once a second, when the bodies regenerate.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,13 +162,18 @@ namespace Server
         }
 
         /// <summary>
-        /// Sends the current tick to the players in the world once a second.
+        /// Sends the current tick to the players in the world once a second, after the bodies
+        /// regenerated for the time passed.
         /// </summary>
         private void SendTime()
         {
+            double last = World.GameTime;
             while (!stopping)
             {
                 Thread.Sleep(1000);
+                double now = World.GameTime;
+                SkillCasts.Regenerate(this, now - last);
+                last = now;
                 int ticks = World.RelativeTicks;
                 foreach (var peer in PeersInGame())
                 {

@@ -4,9 +4,10 @@
 // the body's skills, and tells every player in the world what follows as the client's events: the
 // start and end of a cast, a projectile flying to the cast's target, the damage where it lands and
 // an effect there, the burning it leaves on each body it hits until that runs out, the caster's
-// experience for each hit (and its level up), and the heal of a channelled skill while it is
-// switched on. The stand-in knows two skills: Bolt (a staff skill, a cast that shoots a projectile)
-// and Mend (a cloth skill, a channel that heals its caster once a second).
+// experience for each hit (and its level up), the heal of a channelled skill while it is switched
+// on, and the bodies' health and energy coming back by their regeneration. The stand-in knows two
+// skills: Bolt (a staff skill, a cast that shoots a projectile) and Mend (a cloth skill, a channel
+// that heals its caster once a second).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -597,6 +598,32 @@ namespace Server
                 SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.Heal, EntityId = body.Id, Heal = MendHeal, Position = body.Position });
                 SendCore(server, body);
             });
+        }
+
+        /// <summary>
+        /// Each living body gets back its health and energy regeneration (per second) for the
+        /// seconds passed, up to their maximum; every player is told what changed, as after a hit.
+        /// </summary>
+        public static void Regenerate(GameServer server, double seconds)
+        {
+            var changed = new List<Body>();
+            lock (sync)
+            {
+                foreach (var body in server.World.Bodies().Where(it => !it.IsDead))
+                {
+                    float health = body.Health.ValueAbsolute, energy = body.Energy.ValueAbsolute;
+                    body.Health.Value = health + (float)(body.HealthReg * seconds);
+                    body.Energy.Value = energy + (float)(body.EnergyReg * seconds);
+                    if (body.Health.ValueAbsolute != health || body.Energy.ValueAbsolute != energy)
+                    {
+                        changed.Add(body);
+                    }
+                }
+            }
+            foreach (var body in changed)
+            {
+                SendCore(server, body);
+            }
         }
 
         private static void SendCore(GameServer server, Body body)

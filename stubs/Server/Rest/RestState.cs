@@ -143,7 +143,8 @@ namespace Server
 
         /// <summary>
         /// Adds a season: the cluster of that id and name in group "local", with the game server
-        /// stand-in as its server "&lt;id&gt;-1".
+        /// stand-in as its server "&lt;id&gt;-1", of its own app id ("TalGameRpg" for "local",
+        /// else "TalGameRpg-&lt;id&gt;").
         /// </summary>
         public void AddCluster(string id)
         {
@@ -155,7 +156,7 @@ namespace Server
                     Id = id + "-1",
                     Name = id,
                     Address = gameServerAddress,
-                    AppId = "TalGameRpg",
+                    AppId = id == "local" ? "TalGameRpg" : "TalGameRpg-" + id,
                     Cluster = id,
                     Group = "main",
                     Branch = BuildInfo.BRANCH_OR_MASTER,
