@@ -13,9 +13,10 @@ namespace Player
     public static class WorldScenes
     {
         /// <summary>
-        /// The zones' ground, roads and colliders as the map spawner builds them (a splat material over
-        /// 4 x 4 segments with the grass and sand textures a generated map's zones name, a blank road
-        /// material, colliders 1 and 4 high), and the zone culling's view focus, the focus of the player's camera.
+        /// The zones' ground, roads and colliders as the map spawner builds them (a splat material
+        /// over 4 x 4 segments with the grass and sand textures a generated map's zones name, a
+        /// blank road material, colliders 1 and 4 high), and the zone culling's view focus, the
+        /// focus of the player's camera.
         /// </summary>
         public static void Zones(Component spawner, GameObject viewFocus)
         {
