@@ -91,8 +91,9 @@ namespace Client.Tests
         static T Await<T>(Promise<T> p)
         {
             T value = default(T);
-            p.Done(v => value = v);
-            StepUntil(() => p.IsFulfilled);
+            var settled = false;
+            p.Done(v => value = v).Always(() => settled = true);
+            StepUntil(() => settled);
             Assert.True(p.IsResolved, "rejected: " + ((Deferred)p).ErrorMessage);
             return value;
         }
