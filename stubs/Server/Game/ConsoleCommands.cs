@@ -151,7 +151,7 @@ namespace Server
             }
         }
 
-        private static void SendBody(GameServer server, Body body)
+        internal static void SendBody(GameServer server, Body body)
         {
             byte[] encoded = Data.Serialize(body);
             foreach (var peer in server.PeersInGame())

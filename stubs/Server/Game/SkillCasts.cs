@@ -565,11 +565,7 @@ namespace Server
             {
                 SendGameEvent(server, new GameEvent { Type = GameEvent.GameEventType.LevelUp, EntityId = body.Id, Points = levelUp.Level, Payload = Data.Serialize(levelUp) });
             }
-            byte[] encoded = Data.Serialize(body);
-            foreach (var peer in server.PeersInGame())
-            {
-                peer.SendEvent(EventCode.UpdateBody, new Dictionary<byte, object> { { (byte)ParameterKey.Buffer, encoded } });
-            }
+            ConsoleCommands.SendBody(server, body);
         }
 
         /// <summary>
