@@ -43,8 +43,8 @@ public class AnimationEventsStateMachineBehaviour : StateMachineBehaviour
 
     public void SendEvent (Animator animator, AssetSkillAnimationInfo.AnimEvent ev)
     {
-        // Only the broadcast path passes Value; the plain send carries no argument.
+        // Both the broadcast and the plain send pass Value.
         if (ev.IsBroadcast) animator.BroadcastMessage(ev.Name, ev.Value);
-        else animator.SendMessage(ev.Name);
+        else animator.SendMessage(ev.Name, ev.Value);
     }
 }
