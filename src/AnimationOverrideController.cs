@@ -273,7 +273,7 @@ public class AnimationOverrideController : MonoBehaviour
         Animator.gameObject.BroadcastMessage("EventDisableIk", SendMessageOptions.DontRequireReceiver);
 
         float speedMiddle = info.SpeedMiddle;
-        if (info.ClipIntro != null)
+        if (info.ClipIntro != null && info.ClipMiddle != null)
         {
             // Middle speed is fitted to the time left after the intro: with a 3s plan, a 1s intro
             // at speed 1 and a 4s middle clip, speed is 4 / 2 = 2.
