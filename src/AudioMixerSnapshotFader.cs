@@ -36,19 +36,20 @@ public class AudioMixerSnapshotFader : UKUnitySingletonManuallyCreated<AudioMixe
 	}
 
 	/// <summary>
-	/// Fades to the named snapshot, holds it for duration seconds, then fades back to whatever
-	/// DefaultSnapshot is at that moment.
+	/// Fades to the named snapshot, holds it for duration seconds, then fades back to the override
+	/// snapshot if one is set, else to whatever DefaultSnapshot is at that moment.
 	/// </summary>
 	private IEnumerator CoFadeToSnapshot( string snaptshot, float duration )
 	{
 		AudioMixerSnapshot snap = Mixer.FindSnapshot( snaptshot );
 		Mixer.TransitionToSnapshots( new AudioMixerSnapshot[] { snap }, new float[] { 1.0f }, FadeTime );
 		yield return new WaitForSeconds( duration );
-		Mixer.TransitionToSnapshots( new AudioMixerSnapshot[] { DefaultSnapshot }, new float[] { 1.0f }, FadeTime );
+		AudioMixerSnapshot back = overrideSnapShot != null ? overrideSnapShot : DefaultSnapshot;
+		Mixer.TransitionToSnapshots( new AudioMixerSnapshot[] { back }, new float[] { 1.0f }, FadeTime );
 	}
 
 	/// <summary>
-	/// Later resets and duck endings return to this snapshot.
+	/// Later resets, and duck endings with no override set, return to this snapshot.
 	/// </summary>
 	public void FadeAndSetDefaultSnapshot( AudioMixerSnapshot snapshot )
 	{
