@@ -33,6 +33,17 @@ public class ConeRenderer : MonoBehaviour
         UpdateConeMesh();
     }
 
+    private void OnDestroy()
+    {
+        if (coneMesh != null)
+        {
+            if (Application.isPlaying)
+                Destroy(coneMesh);
+            else
+                DestroyImmediate(coneMesh);
+        }
+    }
+
     private void UpdateConeMesh()
     {
         vs.Clear();

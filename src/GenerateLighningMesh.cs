@@ -224,6 +224,14 @@ public class GenerateLighningMesh : MonoBehaviour {
         }
     }
 
+    private void OnDestroy()
+    {
+        if (m_Mesh != null)
+        {
+            Destroy(m_Mesh);
+        }
+    }
+
     private void OffsetTexture(Material _matMaterial, Vector2 _v2Offset)
     {
         _matMaterial.SetTextureOffset(m_strTextureVariable, _v2Offset);
