@@ -31,6 +31,8 @@ public class DataCastMode : UKUnitySingletonManuallyCreated<DataCastMode>
     /// </summary>
     Dictionary<int, SkillDefinition.InputModeDefaultType> perSkillSetting = new Dictionary<int, SkillDefinition.InputModeDefaultType>();
 
+    int loadGeneration;
+
     void Start()
     {
         // Reloads on every entry into the game, since the skill definitions may have changed.
@@ -47,13 +49,14 @@ public class DataCastMode : UKUnitySingletonManuallyCreated<DataCastMode>
 
     IEnumerator CoLoadAndApply()
     {
-        // Stops any earlier load that is still waiting, so only one runs at a time. This also
-        // cancels every other coroutine on this component.
-        this.StopAllCoroutines();
+        // A newer load makes any earlier load that is still waiting stop, so only one runs at a time.
+        int generation = ++loadGeneration;
         // Waits until the input reader, storage and skill definitions all exist before loading.
         while ( UKUnitySingletonManuallyCreated<InputReader>.Instance == null || Storage.Instance == null || UKUnitySingletonManuallyCreated<Skills>.Instance == null || UKUnitySingletonManuallyCreated<Skills>.Instance.SkillDefinitions == null )
         {
             yield return null;
+            if ( generation != loadGeneration )
+                yield break;
         }
 
         TryToLoad();
