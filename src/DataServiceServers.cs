@@ -118,11 +118,11 @@ public class DataServiceServers : UKUnitySingletonManuallyCreated<DataServiceSer
   }
 
   /// <summary>
-  /// With load ordering, load dominates and ping breaks ties, e.g. load 3 and ping 40 weigh 30040;
+  /// With load ordering, load dominates and ping breaks ties, e.g. load 3 and ping 40 weigh 300040;
   /// unknown ping counts as 99999.
   /// </summary>
   int OrderWeight(Entry it, bool orderByLoad) {
-    if (orderByLoad) return it.Load * 10000 + (it.Ping <= 0 ? 99999 : it.Ping);
+    if (orderByLoad) return it.Load * 100000 + (it.Ping <= 0 ? 99999 : it.Ping);
 
     if (it.Ping > 0) return it.Ping;
     return 99999;
