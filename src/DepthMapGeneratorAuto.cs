@@ -30,6 +30,8 @@ public class DepthMapGeneratorAuto : DepthMapGenerator
 
         mDepthCamera.targetTexture = DepthTexture;
         mDepthCamera.RenderWithShader(Shader.Find("Hidden/Camera-CustomDepthTexture"), "RenderType");
+
+        Graphics.Blit(source, destination);
     }
 
     private void CreateDepthCamera()
