@@ -129,17 +129,18 @@ public class FootstepManager : UKUnitySingletonManuallyCreated<FootstepManager>
 
         // Lower tick means older, so Dequeue removes the oldest footsteps first. With a cap of
         // 100, the 101st spawn evicts the earliest one.
-        prioQueue.Enqueue(fd.Node, tickOfBirth);
-        while (prioQueue.Count > Mathf.Min(HARD_FOOTSTEP_MAX, MaxSpawnedFootsteps))
+        while (prioQueue.Count > 0 && prioQueue.Count >= Mathf.Min(HARD_FOOTSTEP_MAX, MaxSpawnedFootsteps))
         {
             // ManuallyRemove is expected to call back into OnRemoveFootstep, which drops the id.
             // The node has already left the queue at this point.
             FootstepDestroyer fd2 = prioQueue.Dequeue().FootstepDestroyer;
             if (fd2 != null)
             {
+                fd2.Node = null;
                 fd2.ManuallyRemove();
             }
         }
+        prioQueue.Enqueue(fd.Node, tickOfBirth);
     }
 
     /// <summary>
@@ -149,7 +150,10 @@ public class FootstepManager : UKUnitySingletonManuallyCreated<FootstepManager>
     public void OnRemoveFootstep(FootstepDestroyer fd)
     {
         activeIds.Remove(fd.Id);
-        prioQueue.Remove(fd.Node);
+        if (fd.Node != null)
+        {
+            prioQueue.Remove(fd.Node);
+        }
         fd.Node = null;
     }
 
