@@ -96,7 +96,7 @@ public class GraphTool : MonoBehaviour {
 					length +=Vector2.Distance(it.Points[i], it.Points[i+1]);
                 }
 				return new MapGraph.Edge() {
-					Points = it.Points.Select(p => new Vec2(p.x, p.y)).ToList(),
+					Points = it.Points.Select(p => p + InGameUnits.UnityToInGame(it.transform.position).ToVector2()).Select(p => new Vec2(p.x, p.y)).ToList(),
 					Weight = 1,
 					Length = length,
 					SrcVertexIdx = -1,
