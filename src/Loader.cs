@@ -253,6 +253,11 @@ public class Loader: UKUnitySingletonManuallyCreated<Loader>
                     log.InfoFormat("try to load the map from local cache {0}", localFilename);
                 }
                 data = Storage.Instance.LoadBinary(localFilename);
+                // A cached file whose hash does not match is ignored so the map is downloaded again.
+                if (mi.BinaryHash > 0 && mi.BinaryHash != HashCalculator.Instance.Hash(data))
+                {
+                    data = null;
+                }
             }
             catch (Exception ex)
             {
