@@ -642,7 +642,7 @@ public class LocalControlled : UKUnitySingletonManuallyCreated<LocalControlled>
             gameState.CharacterName = body.Name;
             gameState.Health = body.Health;
             gameState.Energy = body.Energy;
-            gameState.SkillsStatus = body.SkillBelt.Skills;
+            gameState.SkillsStatus = body.SkillBelt != null ? body.SkillBelt.Skills : null;
             gameState.BaseMaxSpeed = body.BaseMaxSpeed;
             gameState.HealthReg = body.HealthReg;
             gameState.EnergyReg = body.EnergyReg;
