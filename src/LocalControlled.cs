@@ -706,9 +706,10 @@ public class LocalControlled : UKUnitySingletonManuallyCreated<LocalControlled>
     }
 
     /// <summary>
-    /// Returns the body to network control. Safe to call when no body is assigned.
+    /// Returns the body to network control. Safe to call when no body is assigned. Without announce
+    /// no one hears of it, as when control passes straight to another body.
     /// </summary>
-    public void DeAssignControlledBody()
+    public void DeAssignControlledBody(bool announce = true)
     {
         capsuleCollider = null;
         if (bodyContainer != null)
@@ -720,7 +721,10 @@ public class LocalControlled : UKUnitySingletonManuallyCreated<LocalControlled>
             bodyContainer.BodyState.gameObject.SendMessage("OnLocalControlledStop");
             bodyContainer = null;
 
-            UKMessenger.Broadcast("local_controlled.deassigned");
+            if (announce)
+            {
+                UKMessenger.Broadcast("local_controlled.deassigned");
+            }
         }
     }
 

@@ -85,6 +85,14 @@ public class LocalControlledManager : UKUnitySingletonManuallyCreated<LocalContr
     public void StartControlling(int entityId, long entityUid)
     {
         log.InfoFormat("start controlling {0} uid {1}", entityId, entityUid);
+        if (isAssigned && controlledEntityId != entityId)
+        {
+            controlledContainer = null;
+            if (localControlled != null)
+            {
+                localControlled.DeAssignControlledBody(false);
+            }
+        }
         isAssigned = true;
         controlledEntityId = entityId;
         controlledEntityUid = entityUid;
