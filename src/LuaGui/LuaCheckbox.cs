@@ -26,7 +26,12 @@ namespace LuaGui
 					Lua.lua_pushboolean(L, Convert.ToInt32(obj.GetComponent<UnityEngine.UI.Toggle>().isOn));
 					// Uses stack index 1 as the error handler, so whatever sits there when this
 					// fires handles errors.
-					Lua.lua_pcall(L, 2, 0, 1);
+					if (Lua.lua_pcall(L, 2, 0, 1) != 0) {
+						string s = LuaGuiUtils.ToReadableString(L, -1);
+						Lua.lua_pop(L, 1);
+						LuaGuiInit.debug += s;
+						Debug.LogError(s);
+					}
 				} else {
 					Lua.lua_pop(L, 1);
 				}

@@ -74,7 +74,15 @@ namespace LuaGui
 					}
 
 					// The error handler index 1 assumes a handler function sits at stack slot 1.
-					lua_pcall(L, i, 0, 1);
+					if (lua_pcall(L, i, 0, 1) != 0)
+					{
+						string s = ToReadableString(L, -1);
+						lua_pop(L, 1);
+
+						LuaGuiInit.debug += s;
+
+						Debug.LogError(s);
+					}
 				}
 				else
 				{
@@ -86,6 +94,8 @@ namespace LuaGui
 				int i = lua_gettop(L);
 				// On failure the top of the stack is treated as the error message.
 				string s = (i > 0)? ToReadableString(L, i): "no message on stack, " + e.Message;
+				if (i > 1)
+					lua_pop(L, 1);
 
 				LuaGuiInit.debug += s;
 
@@ -127,7 +137,15 @@ namespace LuaGui
 						i++;
 					}
 
-					lua_pcall(L, i, 0, 1);
+					if (lua_pcall(L, i, 0, 1) != 0)
+					{
+						string s = ToReadableString(L, -1);
+						lua_pop(L, 1);
+
+						LuaGuiInit.debug += s;
+
+						Debug.LogError(s);
+					}
 				}
 				else
 				{
@@ -138,6 +156,8 @@ namespace LuaGui
 			{
 				int i = lua_gettop(L);
 				string s = (i > 0)? ToReadableString(L, i): "no message on stack, " + e.Message;
+				if (i > 1)
+					lua_pop(L, 1);
 
 				LuaGuiInit.debug += s;
 
@@ -159,7 +179,16 @@ namespace LuaGui
 				reader.Close();
 			}
 
-			luaL_loadstring(L, (string) luaCode[fileName]);
+			if (luaL_loadstring(L, (string) luaCode[fileName]) != 0)
+			{
+				string s = ToReadableString(L, -1);
+				lua_pop(L, 1);
+
+				LuaGuiInit.debug += s;
+
+				Debug.LogError(s);
+				return;
+			}
 
 			try
 			{
@@ -169,6 +198,8 @@ namespace LuaGui
 			{
 				int i = lua_gettop(L);
 				string s = (i > 0)? ToReadableString(L, i): "no message on stack, " + e.Message;
+				if (i > 1)
+					lua_pop(L, 1);
 
 				LuaGuiInit.debug += s;
 

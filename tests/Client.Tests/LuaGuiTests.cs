@@ -62,13 +62,15 @@ namespace Client.Tests
             }
         }
 
-        [Fact]
-        public void LuaErrorIsCaughtAndReportedAndTheGuiGoesOn()
+        [Theory]
+        [InlineData("failing.lua", "function OnLoad(player)\n  Missing()\nend\n", ":2: attempt to call a nil value (global 'Missing')")]
+        [InlineData("unclosed.lua", "function OnLoad(player\nend\n", ":2: ')' expected near 'end'")]
+        public void LuaErrorIsCaughtAndReportedAndTheGuiGoesOn(string file, string script, string message)
         {
             PlayerLoop.Reset();
             string dir = Directory.CreateTempSubdirectory().FullName;
             Directory.CreateDirectory(Path.Combine(dir, "gui", "lua"));
-            File.WriteAllText(Path.Combine(dir, "gui", "lua", "failing.lua"), "function OnLoad(player)\n  Missing()\nend\n");
+            File.WriteAllText(Path.Combine(dir, "gui", "lua", file), script);
             string streamingAssets = Application.streamingAssetsPath;
             Application.streamingAssetsPath = dir;
             var errors = new List<string>();
@@ -78,7 +80,7 @@ namespace Client.Tests
                 var hud = new GameObject("GameInterface");
                 new GameObject("LocalPlayer").AddComponent<UnityUIDataCharacter>().transform.SetParent(hud.transform);
                 var gui = (LuaGuiInit)LuaGuiScenes.LuaGui(new GameObject("UnityUI").transform, hud.transform);
-                gui.luaFile = "failing.lua";
+                gui.luaFile = file;
                 for (int i = 0; i < 3; ++i) {
                     PlayerLoop.Step(0.02f);
                 }
@@ -87,7 +89,7 @@ namespace Client.Tests
                 Application.logMessageReceived -= log;
                 Application.streamingAssetsPath = streamingAssets;
             }
-            Assert.Contains(errors, e => e.Contains(":2: attempt to call a nil value (global 'Missing')"));
+            Assert.Contains(errors, e => e.Contains(message));
         }
     }
 }
