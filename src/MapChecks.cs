@@ -53,7 +53,7 @@ public static class MapChecks
                     // Instances whose world height lies outside the range -2 to 3 are reported. A
                     // group with several such instances yields one problem per instance.
                     if(p.y < -2 || p.y > 3){
-                        errorDesc = $"prefab groups with flying asset ({pi.Prefab.name}) at {p}";
+                        errorDesc = $"prefab groups with flying asset ({(pi.Prefab != null ? pi.Prefab.name : "missing prefab")}) at {p}";
                         problems.Add(new Problem(errorDesc, item.gameObject));
                     }
                 }
