@@ -196,16 +196,17 @@ public class MapFileDebug : MonoBehaviour
             if (zone.AssetInstances != null && zone.AssetInstances.Count > 0)
             {
                 var zoneGoPrefabs = go2.CreateChild("prefabs");
-                // When the zone centre is outside PrefabBounds, continue skips the rest of this
-                // zone: its entities, triggers, terrain and collision are dropped as well, and
-                // only the empty prefabs object is kept.
+                // When the zone centre is outside PrefabBounds, the prefab groups of this zone
+                // are skipped and only the empty prefabs object is kept; the rest of the zone
+                // still loads.
+                var prefabsInBounds = true;
                 if (OnlyLoadPrefabsInBounds)
                 {
                     if(!PrefabBounds.Contains(wb.Area.center))
-                        continue;
+                        prefabsInBounds = false;
                 }
 
-                if (!IgnorePrefabGroups)
+                if (!IgnorePrefabGroups && prefabsInBounds)
                 {
                     foreach (var assetInstance in zone.AssetInstances)
                     {
