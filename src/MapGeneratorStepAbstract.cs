@@ -149,6 +149,7 @@ public abstract class MapGeneratorStepAbstract : MonoBehaviour
         if (filteredList.Count == 0)
         {
             Debug.LogWarning(gameObject, gameObject);
+            return null;
         }
 
         return PickRandom(filteredList);
