@@ -92,11 +92,11 @@ public class MapGeneratorStepPrefabInfoAreaPerZone : MapGeneratorStepOneLayer
 				var px = (x - additionalBorder + 0.5f);
 				var py = (y - additionalBorder + 0.5f);
 
-				// Both flags must be set for any pixel to pass: without the colour filter or the
-				// removed-map filter nothing is vectorized.
+				// Each filter is applied only when its flag is set; a disabled filter passes every
+				// pixel.
 				return c.a > 0.5f
-				&& Param_IsColorFilter && MapGeneratorHelper.ColorEq(c, Param_Input, 0.1f)
-				&& (Param_IsRemoveMapFilter && !MapGeneratorStepRemoveMap.IsWorldRemoved(zone.transform.position + px * axisX + py * axisY, CheckRemoveColliders, CheckRoads, CheckGras));
+				&& (!Param_IsColorFilter || MapGeneratorHelper.ColorEq(c, Param_Input, 0.1f))
+				&& (!Param_IsRemoveMapFilter || !MapGeneratorStepRemoveMap.IsWorldRemoved(zone.transform.position + px * axisX + py * axisY, CheckRemoveColliders, CheckRoads, CheckGras));
 			};
 
 			var rasterNPath = UKImageVectorization.BuildPaths(zonePixels, zoneW, zoneH, Param_RasterConfig.Config, null, colorFilter);
