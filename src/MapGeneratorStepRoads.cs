@@ -49,7 +49,7 @@ public class MapGeneratorStepRoads : MapGeneratorStepOneLayer
                     // The clip box spans one zone in X and Z, starting at the zone origin, and
                     // half a zone in height centred on the zone's Y. Geometry from other zones is
                     // cut away.
-                    Vector3 boundsMin = zone.transform.position - new Vector3(0, 1, 0) * generator.ZoneSizeWorld * 0.5f;
+                    Vector3 boundsMin = zone.transform.position - new Vector3(0, 1, 0) * generator.ZoneSizeWorld * 0.25f;
                     Vector3 boundsMax = boundsMin + new Vector3(generator.ZoneSizeWorld, generator.ZoneSizeWorld * 0.5f, generator.ZoneSizeWorld);
                     Bounds bounds = new Bounds((boundsMin + boundsMax) * 0.5f, boundsMax - boundsMin);
                     ProceduralToolkit.MeshDraft dr = MeshDraftE.CutEverythingButAABB(PathMeshGenerator.BuildMeshPath(new Vector3(0, 1, 0), path.WidthPath, path.BorderPath, nodes), bounds);
