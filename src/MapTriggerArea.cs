@@ -24,9 +24,9 @@ public class MapTriggerArea : MonoBehaviour
         meshColliderMeshData = Polygon2DCollider.CreateMesh(0, 2, Trigger.ConvexHull.Select(it => new Vector2(it.X, it.Y)), this);
 
         meshCollider = gameObject.AddComponent<MeshCollider>();
-        // Non-convex keeps the hull shape exactly; Unity needs convex for trigger mesh colliders
-        // on some setups, so check trigger events if this changes.
-        meshCollider.convex = false;
+        // Convex keeps the hull shape, as the hull is already convex; Unity needs convex for trigger
+        // mesh colliders, so check trigger events if this changes.
+        meshCollider.convex = true;
         meshCollider.sharedMesh = meshColliderMeshData;
         meshCollider.isTrigger = true;
     }
