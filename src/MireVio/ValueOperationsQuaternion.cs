@@ -22,9 +22,8 @@ namespace MireVio
 		}
 		public Quaternion GetChangeFromAToB(Quaternion a, Quaternion b)
 		{
-			// The delta is built from the Euler angle vectors of both rotations, not from the
-			// rotations directly.
-			return Quaternion.FromToRotation(a.eulerAngles, b.eulerAngles);
+			// The delta is the rotation which, multiplied on the right of a, yields b.
+			return Quaternion.Inverse(a) * b;
 		}
 		public bool IsZero(Quaternion a)
 		{
