@@ -49,6 +49,7 @@ public class ObjectSelection : MonoBehaviour
 		{
 			if (type == SelectionType.Mesh)
 			{
+				Hide();
 				CustomCursorSelectionObject otherselect = entity.GetComponent<CustomCursorSelectionObject>();
 				if (otherselect != null && otherselect.SelectionObject != null)
 				{
@@ -76,8 +77,7 @@ public class ObjectSelection : MonoBehaviour
 
 			else if (type == SelectionType.Object)
 			{
-				// Only the Object path clears the previous selection first; in the Mesh path a
-				// previous Object highlight can keep its _Selection value.
+				// The previous selection is cleared first so its highlight does not persist.
 				Hide();
 				if(entity.gameObject != null)
 				{
