@@ -87,6 +87,7 @@ public class PetController : MonoBehaviour {
     // clear any existing pets
     void OnDisable() {
         ClearPet();
+        activePet = null;
     }
 
     void OnDestroy() {
