@@ -59,7 +59,7 @@ public class PiwikTrackingConfigFromBuildInfo : MonoBehaviour
 
         // FirstOrDefault on a list of structs gives a default struct rather than null, so HasValue
         // holds even when no name matched; Configs itself must not be null.
-        if (activeConfig.HasValue)
+        if (activeConfig.HasValue && activeConfig.Value.Name != null)
         {
             config.PiwikUrl = activeConfig.Value.PiwikUrl;
             config.IdSite = activeConfig.Value.IdSite;
@@ -131,6 +131,8 @@ public class PiwikTracking : UKUnitySingletonManuallyCreated<PiwikTracking> {
 
     public void _Track(string relativeUrl, string actionName, bool isNewVisit = false)
     {
+        if (!IsEnabled)
+            return;
         this.StartCoroutine(UKUnitySingletonManuallyCreated<PiwikTracking>.Instance.CoTrack(relativeUrl, actionName, isNewVisit));
     }
 
@@ -199,6 +201,8 @@ public class PiwikTracking : UKUnitySingletonManuallyCreated<PiwikTracking> {
 
     public void _TrackEvent(string category, string action, string name, float val)
     {
+        if (!IsEnabled)
+            return;
         // Sends the event twice: once as Matomo event parameters and once as a page view whose
         // path holds the event fields.
         this.StartCoroutine(UKUnitySingletonManuallyCreated<PiwikTracking>.Instance.CoTrack("/custom_event", "custom", false, new Dictionary<string, string>
