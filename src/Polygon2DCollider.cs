@@ -561,7 +561,7 @@ public class Polygon2DCollider : MonoBehaviour
 			// Vertices are filtered by world height, then brought back to local space and
 			// flattened to XZ.
 			var points = mf.sharedMesh.vertices
-				.Select(it => base.transform.TransformPoint(it))
+				.Select(it => mf.transform.TransformPoint(it))
 				.Where(it => FilterMinY <= it.y && it.y <= FilterMaxY)
 				.Select(it => base.transform.InverseTransformPoint(it))
 				.Select(it => new Vector2(it.x, it.z)).ToList();
@@ -702,12 +702,16 @@ public class Polygon2DCollider : MonoBehaviour
 	{
 		// Only the local x and z offset moves into the outline; local y, rotation and scale are
 		// kept.
+		var lp = this.transform.localPosition;
+		var ls = this.transform.localScale;
+		var offset = Quaternion.Inverse(this.transform.localRotation) * new Vector3(lp.x, 0, lp.z);
+		offset = new Vector3(offset.x / ls.x, offset.y / ls.y, offset.z / ls.z);
 		for (int i = 0; i < this.HullInLocalSpace.Count; i++)
 		{
-			this.HullInLocalSpace[i] += new Vector2(this.transform.localPosition.x, this.transform.localPosition.z);
+			this.HullInLocalSpace[i] += new Vector2(offset.x, offset.z);
 		}
 
-		this.transform.localPosition = Vector3.zero;
+		this.transform.localPosition = new Vector3(0, lp.y, 0);
 	}
 
 	public List<Vector2> GetHullInOtherLocalSpace(Transform other)
