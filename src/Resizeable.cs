@@ -153,9 +153,9 @@ public class Resizeable : MonoBehaviour, IPointerDownHandler, IDragHandler
             // resize
             Vector2 mouseDiff = eventData.position - eventStartPos;
             // Without a CanvasScaler the scale is 1. With one, a 1920 wide screen and a 1280
-            // reference width give a scale of 1.5.
-            var scaleX = (canvasScaler != null) ? Screen.width/canvasScaler.referenceResolution.x : 1;
-            var scaleY = (canvasScaler != null) ? Screen.height/canvasScaler.referenceResolution.y : 1;
+            // reference width give a scale of 1280/1920.
+            var scaleX = (canvasScaler != null) ? canvasScaler.referenceResolution.x/Screen.width : 1;
+            var scaleY = (canvasScaler != null) ? canvasScaler.referenceResolution.y/Screen.height : 1;
 
             // Screen y grows upward, so dragging the bottom edge down gives a negative
             // mouseDiff.y, and subtracting it increases the height.
