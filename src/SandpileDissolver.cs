@@ -29,9 +29,9 @@ public class SandpileDissolver : MonoBehaviour
         }
         else
         {
-            // When playing backward the timer starts just below 1 so the first frame is still
-            // inside the curve range.
-            m_fTimer = 0.99f;
+            // When playing backward the timer starts just below the full duration so the first
+            // frame is still inside the curve range.
+            m_fTimer = 0.99f * m_fDuration;
         }
         m_v4Settings = m_Material.GetVector("_Settings");
 	}	
