@@ -76,7 +76,7 @@ public class SkinnedMeshBaker : MonoBehaviour
   }
 
   /// <summary>
-  /// Gives the last mesh back on despawn; the field is not cleared, so a later bake returns it
+  /// Gives the last mesh back on despawn and clears the field, so a later bake does not return it
   /// again.
   /// </summary>
   public void OnDespawn()
@@ -84,6 +84,7 @@ public class SkinnedMeshBaker : MonoBehaviour
     if (this.lastBakedObject == null)
       return;
     UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(this.lastBakedObject);
+    this.lastBakedObject = null;
   }
 
   /// <summary>
