@@ -24,6 +24,8 @@ public class SkinnedMeshBaker : MonoBehaviour
     // The mesh is made before Root is checked, so without Root it is handed straight back to the
     // factory.
     GameObject skinnedMesh = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Bake(skinParts, weapon, armor, this.TagTexture, sharedMaterials);
+    if (skinnedMesh == null)
+      return;
     if (this.Root == null)
     {
       SkinnedMeshBaker.log.Info((object) "no root there so destroy the baked object");
@@ -94,6 +96,8 @@ public class SkinnedMeshBaker : MonoBehaviour
   public void Bake(string otherAsset)
   {
     GameObject skinnedMesh = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Bake(otherAsset);
+    if (skinnedMesh == null)
+      return;
     AssetOther assetOther = UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Others.FindByName(otherAsset);
     if (assetOther != null)
     {

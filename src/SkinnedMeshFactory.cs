@@ -158,6 +158,7 @@ public class SkinnedMeshFactory : UKUnitySingletonManuallyCreated<SkinnedMeshFac
     if (pick == null)
     {
       if (log.IsErrorEnabled) log.Error("no other asset found: " + otherAsset);
+      return null;
     }
     else
     {
@@ -166,7 +167,7 @@ public class SkinnedMeshFactory : UKUnitySingletonManuallyCreated<SkinnedMeshFac
 
     SkinnedMeshCombiner.Infos spec = new SkinnedMeshCombiner.Infos();
 
-    // A missing asset is logged above but pick is still dereferenced here, so it throws.
+    // A missing asset is logged above and returns null before reaching this point.
     var smrs = pick.Asset.GetComponentsInChildren<SkinnedMeshRenderer>();
     spec.AtlasPadding = 0;
     spec.SharedMaterials = smrs[0].sharedMaterials;
@@ -224,6 +225,7 @@ public class SkinnedMeshFactory : UKUnitySingletonManuallyCreated<SkinnedMeshFac
     if (pick == null)
     {
       if (log.IsErrorEnabled) log.Error("no armor found: " + armor);
+      return null;
     }
     else
     {
@@ -249,13 +251,12 @@ public class SkinnedMeshFactory : UKUnitySingletonManuallyCreated<SkinnedMeshFac
     _bakeCounts++;
 
     AssetWeapon w = Weapons.FindByName(weapon);
-    // Weapons.FindByName result is used without a null check, so an unknown weapon name throws
-    // here.
-    if (w.HasSlot(true))
+    // A missing or unknown weapon leaves the character without a weapon.
+    if (w != null && w.HasSlot(true))
       AttachWeapon(go, ref weaponSlot, ref weaponObj, w, "WeaponSlot", true);
-    if (w.HasSlot(false))
+    if (w != null && w.HasSlot(false))
       AttachWeapon(go, ref weaponSlotOff, ref weaponObjOff, w, "WeaponSlotOff", false);
-    if (w.AnimatorOverrideController != null)
+    if (w != null && w.AnimatorOverrideController != null)
     {
       Animator animator = go.GetComponentInChildren<Animator>();
       animator.runtimeAnimatorController = w.AnimatorOverrideController;
