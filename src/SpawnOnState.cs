@@ -19,6 +19,8 @@ public class SpawnOnState : MonoBehaviour {
 	
 	GameObject gameobjectOnStart;
 	GameObject gameobjectOnDestroy;
+	bool hasStaticRadius;
+	float staticRadius;
 	// Use this for initialization
 	void Start () {
 		gameobjectOnStart = UKObjectRecycler.Instance.GetObject(this.GameobjectOnStart);
@@ -37,19 +39,33 @@ public class SpawnOnState : MonoBehaviour {
 		// Adds to the existing scale; with the defaults, x and z grow by up to 0.25 and y by up to
 		// 1.
 		gameobjectOnStart.transform.localScale += RandomScale * UnityEngine.Random.value;
+
+		if (hasStaticRadius) {
+			ApplyRadiusScale();
+		}
+	}
+
+	private void ApplyRadiusScale()
+	{
+		for (int i = 0; i < gameobjectOnStart.transform.childCount; i++)
+		{
+			gameobjectOnStart.transform.GetChild(i).localScale = Vector3.one * ScaleFactor * staticRadius;
+		}
 	}
 
 	/// <summary>
 	/// Receives the SendMessage from StaticManager.SpawnStatic and scales the children of the
-	/// assigned GameobjectOnStart, which is not the spawned copy.
+	/// spawned copy of GameobjectOnStart.
 	/// </summary>
 	void OnSpawnStatic(Static info)
     {
         if (ScaleByRadius)
         {
-            for (int i = 0; i < GameobjectOnStart.transform.childCount; i++)
+            staticRadius = info.Radius;
+            hasStaticRadius = true;
+            if (gameobjectOnStart)
             {
-                GameobjectOnStart.transform.GetChild(i).localScale = Vector3.one * ScaleFactor * info.Radius;
+                ApplyRadiusScale();
             }
         }
     }
