@@ -83,7 +83,7 @@ public class StatsWindowManager : UKUnitySingletonManuallyCreated<StatsWindowMan
 	/// Windows without UnityUIStats content are ignored.
 	/// </summary>
 	void Window_EvClose(UnityUIWindow window) {
-		UnityUIStats statsWindow = window.GetComponent<UnityUIStats>();
+		UnityUIStats statsWindow = window.GetComponentInChildren<UnityUIStats>(true);
 		if(statsWindow == null) {
 			return;
 		}
