@@ -18,13 +18,13 @@ public class StorageMemory : IStorage
 	
 	public void SaveBinary (string file, byte[] buffer){
 		string key = GetCompleteKey(file);
-		data[key] = System.Text.Encoding.UTF8.GetString(buffer);
+		data[key] = Convert.ToBase64String(buffer);
 	}
 	
 	public byte[] LoadBinary (string file){
 		string key = GetCompleteKey(file);
 		// Throws KeyNotFoundException for a key never saved; check Exists first.
-		return System.Text.Encoding.UTF8.GetBytes(data[key]);
+		return Convert.FromBase64String(data[key]);
 	}
 	
 	public void SaveText (string file, string text){
