@@ -39,6 +39,7 @@ public class StunMaterialAnimator : MonoBehaviour {
 			{
 				m_aefCharakterMaterialRef.BulgeIntensity = 0.0f;
 				m_bFadeIn = true;
+				m_fTimer = Time.deltaTime;
 				enabled = false;
 			}
 		}
