@@ -222,10 +222,9 @@ public class TargetPreview : UKMonoBehaviour {
         {
             return true;
         }
-        if (showCone && p.DistTo(d) < radius + coneRadius)
+        if (showCone && p.DistTo(s) < radius + coneRadius)
         {
-            // The angle is measured from the caster, although the distance check above is measured
-            // from the destination.
+            // The angle and the distance check above are both measured from the caster.
             float angle = TalGameCommon.Data.Core.Vec2.AngleInDegBetween(lineDirInGame, s.To(p));
             if(angle <= coneAngle / 2f)
             {
@@ -245,10 +244,12 @@ public class TargetPreview : UKMonoBehaviour {
         }
         if (showSymetricTrapezoid)
         {
-            // The aim vector is clamped to trapezoidLength, ending the shape at that length from
-            // the caster at most.
-            TalGameCommon.Data.Core.Vec2 start = s + lineDirInGame.ClampToLength(trapezoidLength);
-            if(TalGameCommon.Game.Helpers.GameMathHelper.IsInsideSymetricTrapezoid(p, s, start, trapezoidStartWidth, trapezoidEndWidth))
+            // The shape starts trapezoidStartDist along the aim direction and is trapezoidLength
+            // long, matching the drawn trapezoid.
+            TalGameCommon.Data.Core.Vec2 lineDirNormInGame = lineDirInGame.NormalizeOrZero;
+            TalGameCommon.Data.Core.Vec2 start = s + lineDirNormInGame * trapezoidStartDist;
+            TalGameCommon.Data.Core.Vec2 end = s + lineDirNormInGame * (trapezoidStartDist + trapezoidLength);
+            if(TalGameCommon.Game.Helpers.GameMathHelper.IsInsideSymetricTrapezoid(p, start, end, trapezoidStartWidth, trapezoidEndWidth))
             {
                 return true;
             }
@@ -305,9 +306,10 @@ public class TargetPreview : UKMonoBehaviour {
 			var gridResult = UKUnitySingletonManuallyCreated<MapCurrent>.Instance.GridCollision.MyRaycast(start, end, GridRaycastThreshold, false, ref head, ref steps);
 			if(gridResult.c)
 			{
-				// The grid distance is in game units while a physics hitDistance is in Unity
-				// units; they are compared directly.
-				float dist = start.DistTo(gridResult.a);
+				// The grid distance is in game units, so it is scaled to Unity units along the
+				// ray before comparing with a physics hitDistance.
+				float gridLength = start.DistTo(end);
+				float dist = gridLength > 0f ? start.DistTo(gridResult.a) / gridLength * maxDistance : 0f;
 				if (!wasHit || dist < hitDistance)
 				{
 					wasHit = true;
