@@ -87,7 +87,7 @@ public class TerrainPart : MonoBehaviour
         UnityEngine.Terrain bottom = TerrainPart.GetByPos(this.x, this.y - 1);
         UnityEngine.Terrain top = TerrainPart.GetByPos(this.x, this.y + 1);
         // Unity's argument order here is left, top, right, bottom.
-        this._terrain.SetNeighbors(left, bottom, right, top);
+        this._terrain.SetNeighbors(left, top, right, bottom);
     }
 
     private void Update()
