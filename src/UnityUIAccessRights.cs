@@ -128,23 +128,23 @@ public class UnityUIAccessRights : MonoBehaviour
                             Tr._("INGAME_UI.PLAYER"), Tr._("INGAME_UI.CLAN"),
                             () =>
                             {
-                                PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, AllowList.ItemContainerId,
+                                PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, container.ItemContainerId,
                                     string.Format("{0}-character-add", access), name);
                             },
                             () => {
-                                PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, AllowList.ItemContainerId,
+                                PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, container.ItemContainerId,
                                     string.Format("{0}-clan-add", access), name);
                             });
                     }
                     else
                     {
-                        PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, AllowList.ItemContainerId,
+                        PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, container.ItemContainerId,
                             string.Format("{0}-clan-add", access), name);
                     }
                 } 
                 else if (nameQuery.IsPlayer)
                 {
-                    PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, AllowList.ItemContainerId,
+                    PrilaRia.InGameState.Instance.SendItemContextCommand(UKUnitySingletonManuallyCreated<Game>.Instance, itemTuple.a.Id, container.ItemContainerId,
                         string.Format("{0}-character-add", access), name);
                 }
                 else
