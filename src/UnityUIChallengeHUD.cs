@@ -51,9 +51,9 @@ public class UnityUIChallengeHUD : UnityUITable<UnityUIChallengeHUD.Entry>
 
     public void RefreshChallenges()
     {
-        // Returns early while inactive; because the method deactivates the object when the list is
-        // empty, an empty HUD stays hidden and stops refreshing itself.
-        if (!gameObject.activeInHierarchy)
+        // Returns early while a parent is inactive; an HUD hidden by this method for an empty list
+        // keeps refreshing and shows itself again once challenges are available.
+        if (transform.parent != null && !transform.parent.gameObject.activeInHierarchy)
         {
             return;
         }

@@ -203,10 +203,9 @@ namespace UnityEngine
                 if (entry.At > Time.time || !invokes.Contains(entry)) {
                     continue;
                 }
-                if (!entry.Target || !entry.Target.gameObject.activeInHierarchy) {
-                    if (!entry.Target) {
-                        invokes.Remove(entry);
-                    }
+                // as in the engine, an invoke fires on an inactive object too; a destroyed one drops it
+                if (!entry.Target) {
+                    invokes.Remove(entry);
                     continue;
                 }
                 if (entry.Repeat > 0f) {
