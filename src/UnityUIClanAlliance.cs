@@ -35,6 +35,7 @@ public class UnityUIClanAlliance : MonoBehaviour
 
     private void OnRestart()
     {
+        this.loaded = false;
         if (this.ClanId > 0)
         {
             // Loads the clan, then all friend and enemy clans in one batch to resolve their names.
@@ -72,6 +73,7 @@ public class UnityUIClanAlliance : MonoBehaviour
                             Name = (idNameMap.ContainsKey(it) ? idNameMap[it].Name : "???")
                         });
                     }
+                    this.loaded = true;
                     this.Refresh();
                 });
             });
@@ -79,6 +81,7 @@ public class UnityUIClanAlliance : MonoBehaviour
         else
         {
             this.alliances.Clear();
+            this.loaded = true;
             this.Refresh();
         }
     }
@@ -129,6 +132,10 @@ public class UnityUIClanAlliance : MonoBehaviour
     /// </summary>
     private void Save()
     {
+        if (!this.loaded)
+        {
+            return;
+        }
         ClanAlliance clanAlliance = new ClanAlliance
         {
             Id = this.ClanId,
@@ -169,6 +176,8 @@ public class UnityUIClanAlliance : MonoBehaviour
     public UnityUIClanAllianceList ListEnemy;
 
     private int ErrorCount;
+
+    private bool loaded;
 
     private List<UnityUIClanAlliance.Entry> alliances = new List<UnityUIClanAlliance.Entry>();
 
