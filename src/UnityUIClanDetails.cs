@@ -116,7 +116,7 @@ public class UnityUIClanDetails : MonoBehaviour
             return null;
         }
 
-        if (link.IndexOf("http://") == -1 && link.IndexOf("https://") == -1)
+        if (!link.StartsWith("http://", StringComparison.OrdinalIgnoreCase) && !link.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
         {
             return string.Format("http://{0}", link);
         }
