@@ -52,14 +52,19 @@ public class UnityUIClanRecruiting : MonoBehaviour
         }
         lockList = true;
 
-        // lockList is only released in the inner callback, so if the list request fails the lock
-        // stays set and later refreshes do nothing.
+        // lockList is released in the callbacks, also when the list request fails.
         PromiseBreaker.IfNull(
             DataServiceFinder.ClanGetListAndMaxEntries(page * MaxEntryPerPage, MaxEntryPerPage, IsShowingClosedClans),
             gameObject)
-        .Done(
+        .Always(
             responseClanList =>
             {
+                if (responseClanList == null)
+                {
+                    lockList = false;
+                    return;
+                }
+
                 // finder clan
                 PromiseBreaker.IfNull(
                     DataServiceFinder.ClanGetMy(),
