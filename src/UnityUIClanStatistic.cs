@@ -46,11 +46,17 @@ public class UnityUIClanStatistic : MonoBehaviour {
         if (isRequestRunning || UKUnitySingletonManuallyCreated<DataServiceStatistics>.Instance == null) return;
 
         isRequestRunning = true;
+        var requestedKey = this.PageKey;
         UKUnitySingletonManuallyCreated<DataServiceStatistics>.Instance.RequestStatistics(this.PageKey, this.gameObject, (response) =>
         {
             // The flag is reset only inside the callback, so a request that never answers blocks
             // every later request.
             this.isRequestRunning = false;
+            if (requestedKey != this.PageKey)
+            {
+                this.Request();
+                return;
+            }
             this.stats = response;
             this.Refresh();
         });
