@@ -147,10 +147,10 @@ public class UnityUIClusterCharactersTable : UnityUITable<UnityUIClusterCharacte
                                                    Id = it.Id,
                                                    Name = it.Name,
                                                    CurrentServerId = it.CurrentServerId,
-                                                   CurrentServerName = serverIdMap.ContainsKey(it.CurrentServerId) ? serverIdMap[it.CurrentServerId].Name : it.CurrentServerId,
-                                                   CurrentServerQueue = serverIdMap.ContainsKey(it.CurrentServerId) ? serverIdMap[it.CurrentServerId].Queue : 0,
+                                                   CurrentServerName = it.CurrentServerId != null && serverIdMap.ContainsKey(it.CurrentServerId) ? serverIdMap[it.CurrentServerId].Name : it.CurrentServerId,
+                                                   CurrentServerQueue = it.CurrentServerId != null && serverIdMap.ContainsKey(it.CurrentServerId) ? serverIdMap[it.CurrentServerId].Queue : 0,
                                                    RequiresTutorial = !it.HasPlayedTutorial,
-                                                   IsServerOffline = serverIdMap.ContainsKey(it.CurrentServerId) ? !serverIdMap[it.CurrentServerId].IsAlive : false,
+                                                   IsServerOffline = it.CurrentServerId != null && serverIdMap.ContainsKey(it.CurrentServerId) ? !serverIdMap[it.CurrentServerId].IsAlive : false,
                                                    IsNotificationOnOpen = it.IsNotificationOnOpen,
                                                    Mode = Entry.ModeType.CHARACTER,
                                                }).ToList();

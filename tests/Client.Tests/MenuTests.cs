@@ -29,10 +29,10 @@ namespace Client.Tests
         }
 
         /// <summary>
-        /// Signs up "alice" with the characters (and a free period, if given), boots the start and
-        /// logs in as a user does, up to the character menu.
+        /// Signs up "alice" with the characters (and a free period or the characters' current server,
+        /// if given), boots the start and logs in as a user does, up to the character menu.
         /// </summary>
-        private string LogIn(string character = null, int freeUntilTs = 0)
+        private string LogIn(string character = null, int freeUntilTs = 0, string currentServerId = "")
         {
             rest.State.AddRegistrationKey("menu-test");
             var session = rest.State.Signup("alice", "secret1", "menu-test");
@@ -41,6 +41,10 @@ namespace Client.Tests
                 rest.State.CreateCharacter(session, "local", new ApiClusterSync.CharacterCreation { Name = character });
             }
             account = rest.State.FindAccount("alice");
+            foreach (var it in Sessions.CharactersOf(account.Id))
+            {
+                it.CurrentServerId = currentServerId;
+            }
             account.FreeUntilTs = freeUntilTs;
             Player.Program.PointAt(rest.Prefix);
             Player.Program.Boot();
@@ -100,6 +104,13 @@ namespace Client.Tests
             Assert.True(RunUntil(() => server.PeersInGame().Count == 1));
             Say("click Logout");
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUIClusterCharacter>().Any(it => it.TextName.text == "Second" && it.TextServer.text == "season2")));
+        }
+
+        [Fact]
+        public void J07_ACharacterOnNoServerShowsInItsSeasonsRow()
+        {
+            LogIn("Hero", currentServerId: null);
+            Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUIClusterCharacter>().Any(it => it.TextName.text == "Hero")));
         }
 
         [Fact]
