@@ -215,6 +215,10 @@ public class UnityUIFoW : MonoBehaviour
         if (storage.Exists(uscid))
         {
             this.mapData = TalGameCommon.Data.Data.Deserialize<bool[]>(storage.LoadBinary(uscid));
+            if (this.mapData.Length < texWidth * texHeight)
+            {
+                System.Array.Resize(ref this.mapData, texWidth * texHeight);
+            }
         }
         else
         {

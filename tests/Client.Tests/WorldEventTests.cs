@@ -245,6 +245,12 @@ namespace Client.Tests
             RunUntil(() => false, 0.1);
             Assert.True(again.HasFogByPosition(here.x, here.z));
             Assert.False(again.HasFogByPosition(bounds.xMin, bounds.yMin));
+            UnityEngine.Object.Destroy(again.gameObject);
+
+            // an area saved on a smaller map grows to this one
+            Storage.Instance.SaveBinary(key, Data.Serialize(new bool[4]));
+            var grown = FogOfWar(own.transform);
+            Assert.True(RunUntil(() => grown.HasFogByPosition(here.x, here.z)));
         }
 
         [Fact]
