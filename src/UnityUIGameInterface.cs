@@ -1031,7 +1031,7 @@ public class UnityUIGameInterface : UKUnitySingletonManuallyCreated<UnityUIGameI
 		
 		if (LocalPlayer != null && LocalPlayer.Id == data.Id) {
 			data.Type = UnityUIDataCharacter.DataCharacterType.Self;
-		} else if (LocalPlayer != null && data.IsInSameParty) {
+		} else if (LocalPlayer != null && body.IsInSameParty) {
 			data.Type = UnityUIDataCharacter.DataCharacterType.Party;
 		} else if (LocalPlayer != null && isData && data.ClanId == LocalPlayer.ClanId) {
 			data.Type = UnityUIDataCharacter.DataCharacterType.Clan;
