@@ -15,11 +15,12 @@ public class UnityUIHoverAnimation : MonoBehaviour, IPointerEnterHandler, IPoint
         
     public void OnPointerEnter(PointerEventData eventData)
     {
-        // Changes only the stored name; nothing here plays the animation. A new animation is not
+        // Stores the name and plays the animation. A new animation is not
         // picked while the current one is still playing.
         if (active && !Effect.isPlaying && curAnimation != EnterAnimation)
         {
             curAnimation = EnterAnimation;
+            Effect.Play(curAnimation);
         }
     }
 
@@ -29,6 +30,7 @@ public class UnityUIHoverAnimation : MonoBehaviour, IPointerEnterHandler, IPoint
         if (active && !Effect.isPlaying && curAnimation != LeaveAnimation)
         {
             curAnimation = LeaveAnimation;
+            Effect.Play(curAnimation);
         }
     }
 

@@ -95,6 +95,12 @@ namespace UnityEngine
         public bool isPlaying {
             get { return false; }
         }
+
+        /// <summary>No clip plays, so this answers false as the engine does for a clip it cannot play.</summary>
+        public bool Play(string animation)
+        {
+            return false;
+        }
     }
 
     public class Animator : Behaviour
