@@ -53,7 +53,7 @@ public class UnityUIInfoImageHUD : MonoBehaviour
                 // Timestamps become remaining time by subtracting the current server or game time.
                 if (element.TypeValue == InfoType.UnixtimeDiff)
                 {
-                    compare = compare - UKUnitySingletonManuallyCreated<GameTime>.Instance.ServerUnixTimestamp;
+                    compare = dataInfo.GetDataInteger(element.InfoFilledValue) - UKUnitySingletonManuallyCreated<GameTime>.Instance.ServerUnixTimestamp;
                 }
                 else if (element.TypeValue == InfoType.GametimeDiff)
                 {
@@ -62,7 +62,7 @@ public class UnityUIInfoImageHUD : MonoBehaviour
 
                 if (element.TypeMax == InfoType.UnixtimeDiff)
                 {
-                    compareMax = compareMax - UKUnitySingletonManuallyCreated<GameTime>.Instance.ServerUnixTimestamp;
+                    compareMax = dataInfo.GetDataInteger(element.InfoFilledMax) - UKUnitySingletonManuallyCreated<GameTime>.Instance.ServerUnixTimestamp;
                 }
                 else if (element.TypeMax == InfoType.GametimeDiff)
                 {

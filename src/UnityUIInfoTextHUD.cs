@@ -86,7 +86,7 @@ public class UnityUIInfoTextHUD : MonoBehaviour {
                 else if (info.Type == InfoType.CountdownUnixtime) {
                     // Remaining seconds until a server unix timestamp; a past timestamp gives a
                     // negative number.
-                    textVariables.Add(TimeUtils.FormatCountdownNice(Mathf.FloorToInt(dataInfo.GetDataFloat(info.DataName)) - GameTime.Instance.ServerUnixTimestamp));
+                    textVariables.Add(TimeUtils.FormatCountdownNice(dataInfo.GetDataInteger(info.DataName) - GameTime.Instance.ServerUnixTimestamp));
                 }
                 else if (info.Type == InfoType.CountdownGametime) {
                     // Same countdown, measured against the locally extrapolated game time,
