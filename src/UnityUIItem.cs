@@ -239,7 +239,7 @@ public class UnityUIItem : MonoBehaviour {
 
         ItemDefinition def = Items.Instance != null ? Items.Instance.GetDefinitionById(this.item.DefinitionId) : null;
 
-        if (def.ContextMenuCommands != null) {
+        if (def != null && def.ContextMenuCommands != null) {
             foreach (string command in def.ContextMenuCommands) {
                 // The command is copied into a local per iteration so that each closure keeps its
                 // own command.
