@@ -13,9 +13,9 @@ public class UnityUIItemMoveOnClick : MonoBehaviour, IPointerDownHandler {
 	private float time;
 
 	void Start() {
-		// Starting at the current time means a single press right after Start already counts as a
+		// Starting far in the past means a single press right after Start does not count as a
 		// double click.
-		time = Time.time;
+		time = float.NegativeInfinity;
 	}
 
 	private TalGameCommon.Data.Body GetLocalBody()
