@@ -117,6 +117,10 @@ public class UnityUIAccessRights : MonoBehaviour
 
                 // find control item
                 var itemTuple = UKUnitySingletonManuallyCreated<ItemContainerManager>.Instance.EnumItemsWithDefinitionsOfContainer(container.ItemContainerId).FirstOrDefault(it => it.b.Provides == "access-control");
+                if (itemTuple.a == null)
+                {
+                    return;
+                }
 
                 // A name that is both clan and player asks the user which one is meant.
                 if (nameQuery.IsClan)
@@ -161,6 +165,10 @@ public class UnityUIAccessRights : MonoBehaviour
 
         // find control item
         var itemTupleList = UKUnitySingletonManuallyCreated<ItemContainerManager>.Instance.EnumItemsWithDefinitionsOfContainer(container.ItemContainerId).FirstOrDefault(it => it.b.Provides == "access-control");
+        if (itemTupleList.a == null)
+        {
+            return;
+        }
 
         // Only allow sends a command here.
         if (allow)

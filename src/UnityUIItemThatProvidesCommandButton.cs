@@ -34,8 +34,10 @@ public class UnityUIItemThatProvidesCommandButton : MonoBehaviour {
             param = InputParam.text;
         }
 
-        // No item matching Provides leaves itemContainer at its default, so its .a is not an item
-        // here.
+        // Without an item matching Provides there is nothing to send the command to.
+        if (!itemui.EnumItemsWithDefinitions().Any(it => it.b.Provides == Provides)) {
+            return;
+        }
         InGameState.Instance.SendItemContextCommand(Game.Instance, itemContainer.a.Id, itemui.ItemContainerId, Command, param);
 	}
 }
