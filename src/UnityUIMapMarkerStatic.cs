@@ -96,6 +96,6 @@ public class UnityUIMapMarkerStatic : UKMonoBehaviour
             , 0));
 
         BlinkAnimation.gameObject.SetActive(IsBlinkingAllowed && IsBlinking);
-        Direction.gameObject.SetActive(!InMapRange);
+        Direction.gameObject.SetActive(!InMapRange && IsForcedInRange);
     }
 }
