@@ -68,7 +68,7 @@ public class UnityUISelectionHUD : UKMonoBehaviour
         positionVisible = CachedTransform.position;
         globalComponent = globalObject.GetComponent(globalComponentName);
         // Bound once here; Update reads the target through this reader every frame.
-        targetField = UnityUIHelper.GetComponentMemberReader(targetComponent, targetSource);
+        targetField = UnityUIHelper.GetComponentMemberReader(globalComponent, targetSource);
         nameUI = CachedTransform.Find("Name").GetComponent<Text>();
         healthUI = CachedTransform.Find("HealthBar").GetComponent<UnityUIStatusBar>();
         energyUI = CachedTransform.Find("EnergyBar").GetComponent<UnityUIStatusBar>();
