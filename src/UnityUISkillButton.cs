@@ -201,7 +201,7 @@ public class UnityUISkillButton : UKMonoBehaviour
 		{
 			// Swaps the sprite only when the name differs, so the sprite is not reloaded each
 			// frame.
-			if (!string.IsNullOrEmpty(skillImage) && skillIcon.sprite.name != skillImage)
+			if (!string.IsNullOrEmpty(skillImage) && (skillIcon.sprite == null || skillIcon.sprite.name != skillImage))
 			{
 				UnityUIHelper.SetSprite(skillIcon, UKUnitySingletonManuallyCreated<UnityUISprites>.Instance.GetByName(skillImage));
 			}
