@@ -108,7 +108,7 @@ public class UnityUISkillLoadoutSkillInBelt : MonoBehaviour
         // the skill slot is locked
         if (SkillSlotLocked == true)
         {
-            UnityUIHelper.SetText(TextDescription, "INGAME_UI.SKILL_SLOT_LOCKED_AT_LEVEL {0}");
+            UnityUIHelper.SetTextFormat(TextDescription, "INGAME_UI.SKILL_SLOT_LOCKED_AT_LEVEL {0}", SkillLockLevel);
             SkillLevel.SetActive(true);
 
             ImageSkill.sprite = UnityUISprites.Instance.GetByName("icon-skill-locked");
