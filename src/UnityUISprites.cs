@@ -35,12 +35,12 @@ public class UnityUISprites : UKUnitySingletonManuallyCreated<UnityUISprites> {
     }
 
     public void Invalidate(string name) {
-        if (quickAccess != null && quickAccess.ContainsKey(name)) {
+        if (quickAccess != null && name != null && quickAccess.ContainsKey(name)) {
             quickAccess.Remove(name);
         }
     }
     public bool IsAvailableInQuickAcccess(string name) {
-        return quickAccess != null && quickAccess.ContainsKey(name);
+        return quickAccess != null && name != null && quickAccess.ContainsKey(name);
     }
 
     /// <summary>
@@ -146,8 +146,8 @@ public class UnityUISprites : UKUnitySingletonManuallyCreated<UnityUISprites> {
 
     HashSet<string> missingLogged = new HashSet<string>();
     void CheckMissing(string name) {
-        // Unlike GetByName, this also runs for a null name, and ContainsKey throws on null.
-        if (logMissingOnes && quickAccess != null && !quickAccess.ContainsKey(name) && !missingLogged.Contains(name)) {
+        // Unlike GetByName, this also runs for a null name, which is skipped since ContainsKey throws on null.
+        if (logMissingOnes && name != null && quickAccess != null && !quickAccess.ContainsKey(name) && !missingLogged.Contains(name)) {
             Debug.LogWarningFormat("missing sprite: {0}", name);
             missingLogged.Add(name);
         }
