@@ -248,11 +248,11 @@ public class UnityUIStatusBar : UKMonoBehaviour
                     {
                         if (value >= 1000)
                         {
-                            UnityUIHelper.SetText(StatusText, string.Format("{0} {1:0.}K / {2:0.}K {3}", prefix._(), valueText * Multiplier * 0.001f, maxValue * 0.001f, affix));
+                            UnityUIHelper.SetText(StatusText, string.Format("{0} {1:0.}K / {2:0.}K {3}", prefix._(), valueText * Multiplier * 0.001f, maxValue * Multiplier * 0.001f, affix));
                         }
                         else
                         {
-                            UnityUIHelper.SetText(StatusText, string.Format("{0} {1:0.} / {2:0.}K {3}", prefix._(), valueText, maxValue * Multiplier * 0.001f, affix));
+                            UnityUIHelper.SetText(StatusText, string.Format("{0} {1:0.} / {2:0.}K {3}", prefix._(), valueText * Multiplier, maxValue * Multiplier * 0.001f, affix));
                         }
                     }
                 }
