@@ -90,7 +90,7 @@ public class UnityUITreeNode : MonoBehaviour {
         while (childs.Count > 0) {
             // Children can already be destroyed along with a parent, so only live ones are
             // destroyed, but every entry is removed from the list.
-            if (childs[0].gameObject != null) {
+            if (childs[0] != null) {
                 GameObject.Destroy(childs[0].gameObject);
             }
 
@@ -108,7 +108,7 @@ public class UnityUITreeNode : MonoBehaviour {
             // Any children already shown are cleared in the callback, so a second reply does not
             // add duplicate rows.
             DataAdminTreeService.GetChildsAt(Path, (List<UKTuple<string, string>> l) => {
-                if (gameObject == null) {
+                if (this == null) {
                     return; // deleted since
                 }
                 
