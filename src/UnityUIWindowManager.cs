@@ -96,7 +96,7 @@ public class UnityUIWindowManager : UKUnitySingletonManuallyCreated<UnityUIWindo
 		}
 		else
 		{
-			win = CreateWindow(title, subtitle, help, tmplWindow, content, id, uuid, resizeGridX, resizeGridY);
+			return CreateWindow(title, subtitle, help, tmplWindow, content, id, uuid, resizeGridX, resizeGridY);
 		}
 
 		// Placement runs after the window is registered, because the free-spot search reads the
@@ -115,7 +115,7 @@ public class UnityUIWindowManager : UKUnitySingletonManuallyCreated<UnityUIWindo
 	{
 		var width = Screen.width / Scaler.scaleFactor;
 		var height = Screen.height / Scaler.scaleFactor;
-		var windowRect = new Rect(new Vector2(Borders.Left, Borders.Bottom),
+		var windowRect = new Rect(new Vector2(Borders.Left, Borders.Top),
 			new Vector2(width - Borders.Left - Borders.Right, height - Borders.Bottom - Borders.Top));
 		return windowRect;
 	}
@@ -307,7 +307,7 @@ public class UnityUIWindowManager : UKUnitySingletonManuallyCreated<UnityUIWindo
 		// When no spot is free, windows cascade by overlapDistance for each other window, e.g. 3
 		// windows with 32 gives an offset of 96.
 		RectTransform rt = window.GetComponent<RectTransform>();
-		windowBounds.min = new Vector2(xMin + windowsBounds.Count * overlapDistance, yMax - windowsBounds.Count * overlapDistance);
+		windowBounds.center = new Vector2(xMin + windowsBounds.Count * overlapDistance, yMax - windowsBounds.Count * overlapDistance);
 		SetRectTransformToRect(rt, windowBounds);
 	}
 
