@@ -66,7 +66,7 @@ public class UnityUIZergPing : MonoBehaviour
 			if (timer <= fadeInTime)
 				Canvas.alpha = Mathf.Lerp(AlphaHidden, AlphaDefault, FadeIn.Evaluate(timer));
 			else if (timer >= MaxTime - fadeOutTime)
-				Canvas.alpha = Mathf.Lerp(AlphaDefault, AlphaHidden, FadeIn.Evaluate(timer - MaxTime + fadeOutTime));
+				Canvas.alpha = Mathf.Lerp(AlphaDefault, AlphaHidden, FadeOut.Evaluate(timer - MaxTime + fadeOutTime));
 			else if (Canvas.alpha != AlphaDefault)
 				Canvas.alpha = AlphaDefault;
 

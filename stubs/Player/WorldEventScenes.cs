@@ -323,7 +323,7 @@ namespace Player
             Set(zergPingScript, "Icon", Obj("Icon", zergPing.transform).GetComponent<RectTransform>());
             Set(zergPingScript, "Canvas", zergPing.AddComponent<CanvasGroup>());
             Set(zergPingScript, "FadeIn", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
-            Set(zergPingScript, "FadeOut", new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(0.5f, 0f)));
+            Set(zergPingScript, "FadeOut", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f)));
             Set(hud, "ZergPingMarker", zergPing);
 
             // the arrows at the screen's edge toward the zergs and toward the events' markers,
