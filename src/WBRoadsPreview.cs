@@ -12,13 +12,24 @@ public class WBRoadsPreview : MonoBehaviour {
     public Material Material;
     public LayerMask RenderLayer;
 
+    private Mesh previewMesh;
+
     /// <summary>
     /// Rebuilds and exports the whole mesh every frame.
     /// </summary>
     private void Update() {
-        Mesh mesh = Generate();
+        if (previewMesh != null) {
+            DestroyImmediate(previewMesh);
+        }
+        previewMesh = Generate();
 
-        Graphics.DrawMesh(mesh, transform.position, transform.rotation, Material, RenderLayer.value);
+        Graphics.DrawMesh(previewMesh, transform.position, transform.rotation, Material, RenderLayer.value);
+    }
+
+    private void OnDestroy() {
+        if (previewMesh != null) {
+            DestroyImmediate(previewMesh);
+        }
     }
 
     private Mesh Generate() {
