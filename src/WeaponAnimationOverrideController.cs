@@ -138,8 +138,7 @@ public class WeaponAnimationOverrideController : MonoBehaviour {
 	public void StopAnimation(){
         if (Animator == null) return;
 
-        // Stop and Cancel are both handled by StoppableTimeout; this class only drops its
-        // reference.
+        // Stop is handled by StoppableTimeout; this class only drops its reference.
         if (currentTimeout != null) {
             currentTimeout.Stop();
         }
@@ -153,6 +152,6 @@ public class WeaponAnimationOverrideController : MonoBehaviour {
         if (currentTimeout != null) {
             currentTimeout.Cancel();
         }
-        currentTimeout = null;
+        ForcefullyStopCurrentAnimation();
     }
 }
