@@ -35,7 +35,7 @@ public class ZoneCulling : MonoBehaviour {
     }
 
     private void TriggerRecheck() {
-        if (ViewFocus == null) 
+        if (ViewFocus == null || Zones == null) 
             return;
 
         Vec2 ingamePos = InGameUnits.UnityToInGame(ViewFocus.transform.position);
@@ -62,9 +62,9 @@ public class ZoneCulling : MonoBehaviour {
 
     IEnumerator Start(){
 
-        // Only waits while both fields are null; if Zones is still null when ViewFocus is set, the
-        // loop below fails.
-        while(Zones == null && ViewFocus == null) {
+        // Waits until Zones is set; ViewFocus may still be null, in which case every zone counts
+        // as visible.
+        while(Zones == null) {
             yield return null;
         }
 
