@@ -17,8 +17,8 @@ public class lightScript : MonoBehaviour {
 	{
 		if (Impact)
 		{
-			// At 60 fps each frame removes 49 * 0.0001 / 0.0167, about 0.29.
-			gameObject.GetComponent<Light>().intensity -= (float) 1.0f / Time.deltaTime * Sqr * (float) 0.0001f;
+			// Removes 49 * 0.0001 * 3600, about 17.6, per second; at 60 fps that is about 0.29 each frame.
+			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * (float) 0.0001f * 3600.0f;
 			if (gameObject.GetComponent<Light>().intensity <= 0.0f)
 			{
 				Destroy(gameObject);
