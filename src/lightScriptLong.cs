@@ -17,8 +17,8 @@ public class lightScriptLong : MonoBehaviour
 	{
 		if (Impact)
 		{
-			// At 60 fps each frame removes 25 * 0.00005 / 0.0167, about 0.075.
-			gameObject.GetComponent<Light>().intensity -= (float) 1.0f / Time.deltaTime * Sqr * (float) 0.00005f;
+			// Removes 25 * 0.00005 * 3600 = 4.5 per second, about 0.075 per frame at 60 fps.
+			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * (float) 0.00005f * 3600.0f;
 			if (gameObject.GetComponent<Light>().intensity <= 0.0f)
 			{
 				Destroy(gameObject);
