@@ -28,7 +28,7 @@ public class SkinnedMeshBaker : MonoBehaviour
       return;
     if (this.Root == null)
     {
-      SkinnedMeshBaker.log.Info((object) "no root there so destroy the baked object");
+      SkinnedMeshBaker.log.Info("no root there so destroy the baked object");
       UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(skinnedMesh);
     }
     else
@@ -46,34 +46,34 @@ public class SkinnedMeshBaker : MonoBehaviour
       skinnedMesh.transform.parent = this.Root.transform;
       skinnedMesh.ResetTransformLocal();
       this.EnsureZeroPosAndRotationHack(skinnedMesh);
-      Animator component1 = skinnedMesh.GetComponent<Animator>();
+      Animator animator = skinnedMesh.GetComponent<Animator>();
       // Expects a child named Renderer with a SkinnedMeshRenderer and the animation components on
       // the Animator object; missing ones throw here.
-      SkinnedMeshRenderer component2 = ((Component) skinnedMesh.transform.Find("Renderer")).GetComponent<SkinnedMeshRenderer>();
-      ((Component) component1).gameObject.GetComponent<BodyStateToLookAtIkCall>().BodyStateToLookAt = this.BodyStateToLookAt;
-      ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation = ((Component) this).gameObject.GetComponent<BodyStateToAnimation>();
-      ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation.HasLayerWeights = true;
-      this.BodyStateToAnimation.Animator = component1;
-      ((Renderer) component2).enabled = true;
-      int num = LayerMask.NameToLayer("Character");
-      ((Component) component1).gameObject.layer = num;
-      ((Component) component2).gameObject.layer = num;
+      SkinnedMeshRenderer skinnedMeshRenderer = skinnedMesh.transform.Find("Renderer").GetComponent<SkinnedMeshRenderer>();
+      animator.gameObject.GetComponent<BodyStateToLookAtIkCall>().BodyStateToLookAt = this.BodyStateToLookAt;
+      animator.gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation = this.gameObject.GetComponent<BodyStateToAnimation>();
+      animator.gameObject.GetComponent<CharacterAnimationEvents>().BodyStateToAnimation.HasLayerWeights = true;
+      this.BodyStateToAnimation.Animator = animator;
+      skinnedMeshRenderer.enabled = true;
+      int characterLayer = LayerMask.NameToLayer("Character");
+      animator.gameObject.layer = characterLayer;
+      skinnedMeshRenderer.gameObject.layer = characterLayer;
       // Resetting the avatar makes the Animator rebind to the new skeleton.
-      Avatar avatar = component1.avatar;
-      component1.avatar = (Avatar) null;
-      component1.avatar = avatar;
+      Avatar avatar = animator.avatar;
+      animator.avatar = null;
+      animator.avatar = avatar;
       if (this.TintColor.HasValue)
       {
         // Shared materials are changed, so the tint reaches every renderer using those materials.
-        foreach (Material sharedMaterial in ((Renderer) component2).sharedMaterials)
+        foreach (Material sharedMaterial in skinnedMeshRenderer.sharedMaterials)
           sharedMaterial.SetColor("_ClanColor", this.TintColor.Value);
       }
-      this.LastBakedSkinnedMeshRenderer = component2;
+      this.LastBakedSkinnedMeshRenderer = skinnedMeshRenderer;
       this.BodyStateToAnimation.SetInitialState();
-      FOWRenderers component3 = this.GetComponent<FOWRenderers>();
-      if (component3 != null)
-        component3.Rebuild();
-      ((Component) this).gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
+      FOWRenderers fowRenderers = this.GetComponent<FOWRenderers>();
+      if (fowRenderers != null)
+        fowRenderers.Rebuild();
+      this.gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
     }
   }
 
@@ -106,15 +106,15 @@ public class SkinnedMeshBaker : MonoBehaviour
     }
     if (this.Root == null)
     {
-      SkinnedMeshBaker.log.Info((object) "no root there so destroy the baked object");
+      SkinnedMeshBaker.log.Info("no root there so destroy the baked object");
       UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(skinnedMesh);
     }
     else
     {
       if (this.EquipmentState != null)
       {
-        this.EquipmentState.Weapon = (string) null;
-        this.EquipmentState.Armor = (string) null;
+        this.EquipmentState.Weapon = null;
+        this.EquipmentState.Armor = null;
       }
       if (this.lastBakedObject != null)
         UKUnitySingletonManuallyCreated<SkinnedMeshFactory>.Instance.Return(this.lastBakedObject);
@@ -122,44 +122,44 @@ public class SkinnedMeshBaker : MonoBehaviour
       skinnedMesh.transform.parent = this.Root.transform;
       skinnedMesh.ResetTransformLocal();
       this.EnsureZeroPosAndRotationHack(skinnedMesh);
-      Animator component1 = skinnedMesh.GetComponent<Animator>();
-      SkinnedMeshRenderer componentInChildren = ((Component) skinnedMesh.transform).GetComponentInChildren<SkinnedMeshRenderer>();
-      if (component1 != null)
+      Animator animator = skinnedMesh.GetComponent<Animator>();
+      SkinnedMeshRenderer skinnedMeshRenderer = skinnedMesh.transform.GetComponentInChildren<SkinnedMeshRenderer>();
+      if (animator != null)
       {
-        BodyStateToLookAtIkCall component2 = ((Component) component1).gameObject.GetComponent<BodyStateToLookAtIkCall>();
-        if (component2 != null)
-          component2.BodyStateToLookAt = this.BodyStateToLookAt;
-        CharacterAnimationEvents component3 = ((Component) component1).gameObject.GetComponent<CharacterAnimationEvents>();
-        if (component3 != null)
+        BodyStateToLookAtIkCall lookAtIkCall = animator.gameObject.GetComponent<BodyStateToLookAtIkCall>();
+        if (lookAtIkCall != null)
+          lookAtIkCall.BodyStateToLookAt = this.BodyStateToLookAt;
+        CharacterAnimationEvents animationEvents = animator.gameObject.GetComponent<CharacterAnimationEvents>();
+        if (animationEvents != null)
         {
-          component3.BodyStateToAnimation = ((Component) this).gameObject.GetComponent<BodyStateToAnimation>();
+          animationEvents.BodyStateToAnimation = this.gameObject.GetComponent<BodyStateToAnimation>();
           // Unlike equipment meshes these run without animation layer weights.
-          component3.BodyStateToAnimation.HasLayerWeights = false;
+          animationEvents.BodyStateToAnimation.HasLayerWeights = false;
         }
-        this.BodyStateToAnimation.Animator = component1;
+        this.BodyStateToAnimation.Animator = animator;
       }
-      ((Renderer) componentInChildren).enabled = true;
-      int num = LayerMask.NameToLayer("Character");
-      if (component1 != null)
-        ((Component) component1).gameObject.layer = num;
-      ((Component) componentInChildren).gameObject.layer = num;
-      if (component1 != null)
+      skinnedMeshRenderer.enabled = true;
+      int characterLayer = LayerMask.NameToLayer("Character");
+      if (animator != null)
+        animator.gameObject.layer = characterLayer;
+      skinnedMeshRenderer.gameObject.layer = characterLayer;
+      if (animator != null)
       {
-        Avatar avatar = component1.avatar;
-        component1.avatar = (Avatar) null;
-        component1.avatar = avatar;
+        Avatar avatar = animator.avatar;
+        animator.avatar = null;
+        animator.avatar = avatar;
       }
       if (this.TintColor.HasValue)
       {
-        foreach (Material sharedMaterial in ((Renderer) componentInChildren).sharedMaterials)
+        foreach (Material sharedMaterial in skinnedMeshRenderer.sharedMaterials)
           sharedMaterial.SetColor("_ClanColor", this.TintColor.Value);
       }
-      this.LastBakedSkinnedMeshRenderer = componentInChildren;
+      this.LastBakedSkinnedMeshRenderer = skinnedMeshRenderer;
       this.BodyStateToAnimation.SetInitialState();
-      FOWRenderers component4 = this.GetComponent<FOWRenderers>();
-      if (component4 != null)
-        component4.Rebuild();
-      ((Component) this).gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
+      FOWRenderers fowRenderers = this.GetComponent<FOWRenderers>();
+      if (fowRenderers != null)
+        fowRenderers.Rebuild();
+      this.gameObject.BroadcastMessage("MeshBakerFinished", SendMessageOptions.DontRequireReceiver);
     }
   }
 
@@ -184,9 +184,8 @@ public class SkinnedMeshBaker : MonoBehaviour
       if (t.localPosition.sqrMagnitude > float.Epsilon)
         t.localPosition = Vector3.zero;
       t.localRotation = Quaternion.identity;
-      yield return (object) new WaitForEndOfFrame();
-      int num = i + 1;
-      i = num;
+      yield return new WaitForEndOfFrame();
+      i++;
     }
   }
 }
