@@ -42,7 +42,7 @@ using UnityEngine;
     if (Game.Instance == null)
     {
       if (log.IsWarnEnabled)
-        log.Warn((object) "there is not game instance -> network controlled is disabled");
+        log.Warn("there is not game instance -> network controlled is disabled");
       this.enabled = false;
     }
   }
@@ -94,13 +94,13 @@ using UnityEngine;
   /// </summary>
   private bool ProcessAndCheckForTeleport(int lastRelativeTeleportTick)
   {
-    bool flag = false;
+    bool isNewTeleport = false;
     if (lastRelativeTeleportTick > this.lastRelativeTickOfProcessedTeleport)
     {
       this.lastRelativeTickOfProcessedTeleport = lastRelativeTeleportTick;
-      flag = true;
+      isNewTeleport = true;
     }
-    return flag;
+    return isNewTeleport;
   }
 
   /// <summary>
@@ -111,14 +111,14 @@ using UnityEngine;
   {
     double timeGameOnTickStart = GameTime.Instance.TimeGameOnTickStart;
     this.SpawnPositionUpdateDebug(body.PositionChangeCounter, InGameUnits.InGameToUnity(body.Position, 0.0f), timeGameOnTickStart, InGameUnits.InGameToUnity(body.Velocity.NormalizeOrZero, 0.0f));
-    Vector3 vector3 = InGameUnits.InGameToUnity(body.Velocity, 0.0f);
+    Vector3 velocity = InGameUnits.InGameToUnity(body.Velocity, 0.0f);
     // A body that cannot move is given zero velocity so the smoothing does not extrapolate it away
     // from its position.
     if (body.IsUnableToMove)
-      vector3 = Vector3.zero;
+      velocity = Vector3.zero;
     // The teleport check runs inside this call and updates the stored tick as a side effect, so it
     // must be called once per update.
-    this.remotePosition.Set(body.PositionChangeCounter, timeGameOnTickStart, InGameUnits.InGameToUnity(body.Position, 0.0f), vector3, this.ProcessAndCheckForTeleport(body.LastRelativeTeleportTickMod));
+    this.remotePosition.Set(body.PositionChangeCounter, timeGameOnTickStart, InGameUnits.InGameToUnity(body.Position, 0.0f), velocity, this.ProcessAndCheckForTeleport(body.LastRelativeTeleportTickMod));
     this.bodyState.HealthReg = body.HealthReg;
     this.bodyState.EnergyReg = body.EnergyReg;
     this.bodyState.DeterminationCurrent = body.DeterminationCurrent.Value;
@@ -128,9 +128,9 @@ using UnityEngine;
     this.bodyState.ViewAt = InGameUnits.InGameToUnity(body.LookAt, 0.0f);
     this.bodyState.BaseMaxSpeed = body.BaseMaxSpeed;
     this.bodyState.CurrentMaxSpeed = body.CurrentMaxSpeed;
-    Vector3 vector3_1 = InGameUnits.InGameToUnity(body.Velocity.NormalizeOrZero, 0.0f);
+    Vector3 direction = InGameUnits.InGameToUnity(body.Velocity.NormalizeOrZero, 0.0f);
     // Movement depends on speed, so BaseMaxSpeed and CurrentMaxSpeed must be set before this line.
-    this.bodyState.Movement = this.bodyState.CurrentMaxSpeed >= this.VelocityMovementThreshold ? vector3_1.normalized : Vector3.zero;
+    this.bodyState.Movement = this.bodyState.CurrentMaxSpeed >= this.VelocityMovementThreshold ? direction.normalized : Vector3.zero;
     this.bodyState.IsDead = body.IsDead;
     this.bodyState.IsHidden = body.IsHidden;
     this.bodyState.UpdateClanFriendEnemyFlags(body.ClanId);
@@ -167,13 +167,13 @@ using UnityEngine;
   {
     if (this.capsuleCollider == null)
       return;
-    ((Collider) this.capsuleCollider).enabled = true;
+    this.capsuleCollider.enabled = true;
   }
 
   private void OnDisable()
   {
     if (this.capsuleCollider == null)
       return;
-    ((Collider) this.capsuleCollider).enabled = false;
+    this.capsuleCollider.enabled = false;
   }
 }
