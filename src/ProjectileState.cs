@@ -49,8 +49,8 @@ public class ProjectileState : MonoBehaviour
         GridCollision gridCollision = MapCurrent.Instance.GridCollision;
         // Half-side of a square inscribed in the circle: radius 1 gives about 0.707, keeping the
         // grid box inside the sphere.
-        float num = Mathf.Sqrt(this.Radius * this.Radius / 2f);
-        TalGameCommon.Data.Core.Rect2 rect2 = new TalGameCommon.Data.Core.Rect2(InGameUnits.UnityToInGame(this.transform.position), TalGameCommon.Data.Core.Vec2.One * num);
+        float halfSide = Mathf.Sqrt(this.Radius * this.Radius / 2f);
+        TalGameCommon.Data.Core.Rect2 rect2 = new TalGameCommon.Data.Core.Rect2(InGameUnits.UnityToInGame(this.transform.position), TalGameCommon.Data.Core.Vec2.One * halfSide);
         if (gridCollision.HasCollisionDetailed(rect2, this.CollisionGridThreshold))
           this.TriggerCollision();
       }
@@ -59,6 +59,6 @@ public class ProjectileState : MonoBehaviour
 
   private void TriggerCollision()
   {
-    Object.Destroy((Object) this.gameObject);
+    Object.Destroy(this.gameObject);
   }
 }

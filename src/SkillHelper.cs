@@ -10,10 +10,10 @@ public static class SkillHelper
   /// </summary>
   public static CappedValueDouble CalculateCastTime(SkillDefinition skillDef, double castUntilTime, double gameTime, int skillPoints)
   {
-    float num1 = skillDef.CastTime != null ? skillDef.CastTime.Get(skillPoints) : 0.0f;
-    double num2 = castUntilTime - (double) num1;
-    double num3 = castUntilTime - num2;
-    return new CappedValueDouble(num3 - (castUntilTime - gameTime), num3);
+    float castTime = skillDef.CastTime != null ? skillDef.CastTime.Get(skillPoints) : 0.0f;
+    double castStart = castUntilTime - castTime;
+    double duration = castUntilTime - castStart;
+    return new CappedValueDouble(duration - (castUntilTime - gameTime), duration);
   }
 
   /// <summary>
@@ -27,11 +27,11 @@ public static class SkillHelper
       if (current.CastUntilGameTime >= gameTime)
       {
         // E.g. start 4, until 6, now 5 gives 1 of 2 seconds done.
-        double num1 = (double) current.CastUntilGameTime - (double) current.CastStartGameTime;
-        double num2 = num1 - (current.CastUntilGameTime - gameTime);
-        return new UKTuple<int?, CappedValueDouble?>(new int?(current.Id), new CappedValueDouble?(new CappedValueDouble(num2, num1)));
+        double duration = current.CastUntilGameTime - current.CastStartGameTime;
+        double done = duration - (current.CastUntilGameTime - gameTime);
+        return new UKTuple<int?, CappedValueDouble?>(new int?(current.Id), new CappedValueDouble?(new CappedValueDouble(done, duration)));
       }
     }
-    return new UKTuple<int?, CappedValueDouble?>((int?) null, new CappedValueDouble?());
+    return new UKTuple<int?, CappedValueDouble?>(null, new CappedValueDouble?());
   }
 }

@@ -9,14 +9,14 @@ public class SkinnedMeshDebug : MonoBehaviour
   /// </summary>
   private void OnDrawGizmos()
   {
-    SkinnedMeshRenderer component = this.GetComponent<SkinnedMeshRenderer>();
-    if (component == null)
+    SkinnedMeshRenderer skinnedMeshRenderer = this.GetComponent<SkinnedMeshRenderer>();
+    if (skinnedMeshRenderer == null)
       return;
-    foreach (Transform bone in component.bones)
+    foreach (Transform bone in skinnedMeshRenderer.bones)
     {
       Gizmos.color = Color.magenta;
-      Gizmos.DrawSphere(((Component) bone).transform.position, 0.025f);
-      Gizmos.DrawLine(((Component) bone).transform.position, ((Component) ((Component) bone).transform.parent).transform.position);
+      Gizmos.DrawSphere(bone.transform.position, 0.025f);
+      Gizmos.DrawLine(bone.transform.position, bone.transform.parent.transform.position);
     }
   }
 }

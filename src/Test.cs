@@ -269,7 +269,7 @@ public class Test : MonoBehaviour {
 	public void BuildMeshZone() {
 		MeshDraft draft = new MeshDraft();
 		Vector2 size = new Vector2( 50, 50 );
-		int segments = (int)50;
+		int segments = 50;
 		draft.Add( MeshDraft.Plane( size.x, size.y, segments, segments ) );
 
 		AssignMesh( ObjZone.GetComponent<MeshFilter>(), draft );

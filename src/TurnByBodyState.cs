@@ -27,7 +27,7 @@ using UnityEngine;
     {
       // Sign of the cross with up tells which side the view lies on; positive means a turn to the
       // right.
-      return (double) Vector3.Dot(Vector3.Cross(Vector3.up, this.bodyState.BodyRotationDirection), this.bodyState.ViewForward) > 0.0;
+      return Vector3.Dot(Vector3.Cross(Vector3.up, this.bodyState.BodyRotationDirection), this.bodyState.ViewForward) > 0.0;
     }
   }
 

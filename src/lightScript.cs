@@ -18,7 +18,7 @@ public class lightScript : MonoBehaviour {
 		if (Impact)
 		{
 			// Removes 49 * 0.0001 * 3600, about 17.6, per second; at 60 fps that is about 0.29 each frame.
-			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * (float) 0.0001f * 3600.0f;
+			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * 0.0001f * 3600.0f;
 			if (gameObject.GetComponent<Light>().intensity <= 0.0f)
 			{
 				Destroy(gameObject);

@@ -18,7 +18,7 @@ public class lightScriptLong : MonoBehaviour
 		if (Impact)
 		{
 			// Removes 25 * 0.00005 * 3600 = 4.5 per second, about 0.075 per frame at 60 fps.
-			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * (float) 0.00005f * 3600.0f;
+			gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * 0.00005f * 3600.0f;
 			if (gameObject.GetComponent<Light>().intensity <= 0.0f)
 			{
 				Destroy(gameObject);
