@@ -1,4 +1,4 @@
-// Part of the start (stubs/Player): the map generator (J19), an editor tool, with the editor's part
+// Part of the start (stubs/Player): the map generator, an editor tool, with the editor's part
 // and no more (--map-generator <layout.png> <out.map>): a map scene's MapGenerator holding the
 // layout, its config and its steps, then what the editor's Generate and Export do. The layout is
 // painted in four colours: grass (0, 153, 0) and sand (230, 204, 77) grounds, lakes (0, 0, 255,

@@ -9,7 +9,7 @@ using static Client.Tests.GameServerTests;
 
 namespace Client.Tests
 {
-    /// <summary>J55: AttractionMode plays the intro trailer after the menu has been idle, the outro on quit.</summary>
+    /// <summary>AttractionMode plays the intro trailer after the menu has been idle, the outro on quit.</summary>
     [Collection("engine")]
     public class AttractModeTests
     {

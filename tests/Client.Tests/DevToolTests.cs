@@ -17,7 +17,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// Developer and support tools (JOBS.md J49-J53): stubs/Player's scenes against both halves of
+    /// Developer and support tools: stubs/Player's scenes against both halves of
     /// the server stand-in, driven through the player's console lines (keys, typing, clicks) as a
     /// user would; the bot is started as BotCheck does with -bot.
     /// </summary>

@@ -15,7 +15,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game (JOBS.md J20-J24): stubs/Player's scenes started as a user does (login, Play, Join)
+    /// In game: stubs/Player's scenes started as a user does (login, Play, Join)
     /// against the game-server stand-in, driven through the player's console lines and keys; the
     /// mouse is kept on what the player aims at. The world holds two more players' bodies ("Dummy"
     /// and "Other") before Alice joins; the tests act for them through the server's methods.
@@ -74,7 +74,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J18_TheZoneAroundTheBodyShowsAndLoadsItsTerrain()
+        public void TheZoneAroundTheBodyShowsAndLoadsItsTerrain()
         {
             var zone = UnityEngine.Object.FindObjectsOfType<MapZone>().Single();
             Assert.True(RunUntil(() => zone.IsVisible && zone.TerrainLoader.State == TerrainLoader.StateType.LOADED));
@@ -82,7 +82,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J20_RightKeyMovesTheBodyAndTheServerFollows()
+        public void RightKeyMovesTheBodyAndTheServerFollows()
         {
             var own = Own();
             Vec2 start = ServerBody().Position;
@@ -145,7 +145,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J21_SkillKeysCastBoltAndToggleMendAndTheCastModeButtonSwitchesBoltsMode()
+        public void SkillKeysCastBoltAndToggleMendAndTheCastModeButtonSwitchesBoltsMode()
         {
             var own = Own();
             var casting = own.GetComponent<BodyCasting>();
@@ -242,7 +242,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J22_SkillsKeyShowsTheBarAndTheLoadoutForgetsLearnsAndAppliesASkill()
+        public void SkillsKeyShowsTheBarAndTheLoadoutForgetsLearnsAndAppliesASkill()
         {
             Say("key K");
             Assert.True(RunUntil(() => SkillsWindowManager.Instance.IsSkillsOpen));
@@ -304,7 +304,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J23_BodiesAreBakedAndMoveAndAnimateAsTheServerActsForThem()
+        public void BodiesAreBakedAndMoveAndAnimateAsTheServerActsForThem()
         {
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);
             var animator = target.GameObject.GetComponentInChildren<Animator>();
@@ -353,7 +353,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J24_TheBoltFliesHitsTheDummyAndShowsImpactDamageNumberAndShake()
+        public void TheBoltFliesHitsTheDummyAndShowsImpactDamageNumberAndShake()
         {
             var own = Own();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id);

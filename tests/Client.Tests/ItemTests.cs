@@ -14,7 +14,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// Using entities, items, crafting, construction and siege (JOBS.md J25-J28): stubs/Player's
+    /// Using entities, items, crafting, construction and siege: stubs/Player's
     /// scenes started as a user does (login, Play, Join) against the game-server stand-in, then
     /// driven through the player's console lines, keys and the item windows. The server puts a
     /// workbench beside the entering body, a construction site 6 and a siege tent 10 to the south.
@@ -67,7 +67,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J25_TheWorkbenchInReachShowsTheCraftCursorAndUseOpensItAndUnstuckIsConfirmed()
+        public void TheWorkbenchInReachShowsTheCraftCursorAndUseOpensItAndUnstuckIsConfirmed()
         {
             var workbench = Usable("workbench");
             Assert.True(RunUntil(() => RaycastToEntity.Instance.CurrentEntityInfo != null && SetMouseCursorPrio.Instance.OverrideCursor == "cursor_craft"));
@@ -88,7 +88,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J26_InventoryKeyShowsTheItemsADropMovesOneAndItsDropCommandThrowsItAway()
+        public void InventoryKeyShowsTheItemsADropMovesOneAndItsDropCommandThrowsItAway()
         {
             Say("key I");
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
@@ -116,7 +116,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J27_ACraftShortOfStoneEndsInTheErrorPopupAndWithTheInventorysStoneItCrafts()
+        public void ACraftShortOfStoneEndsInTheErrorPopupAndWithTheInventorysStoneItCrafts()
         {
             var crafting = OpenWorkbench();
             Say("click Select", "click Craft");
@@ -138,7 +138,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J28_ConstructionAndSiegeWindowsSplitTheirItemsAndTheTentShowsItsPhase()
+        public void ConstructionAndSiegeWindowsSplitTheirItemsAndTheTentShowsItsPhase()
         {
             // the tent's info text over it (on the world's HUD, hidden while a window is open): the
             // countdown to the siege its placing announced

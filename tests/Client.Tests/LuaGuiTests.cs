@@ -11,7 +11,7 @@ using static Client.Tests.GameServerTests;
 
 namespace Client.Tests
 {
-    /// <summary>J54: the GUI that LuaGuiInit builds over the in-game HUD from the Lua scripts in StreamingAssets/gui.</summary>
+    /// <summary>The GUI that LuaGuiInit builds over the in-game HUD from the Lua scripts in StreamingAssets/gui.</summary>
     [Collection("engine")]
     public class LuaGuiTests
     {

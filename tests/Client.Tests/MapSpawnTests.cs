@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Client.Tests
 {
-    /// <summary>J19 and J18: the start's map generator makes a map file of a layout image, and MapSpawner builds the world from it.</summary>
+    /// <summary>The start's map generator makes a map file of a layout image, and MapSpawner builds the world from it.</summary>
     [Collection("engine")]
     public class MapSpawnTests
     {

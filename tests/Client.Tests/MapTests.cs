@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Client.Tests
 {
-    /// <summary>J19, generating a map with MapGenerator and its steps, and the rules J18 and J19 rest on.</summary>
+    /// <summary>Generating a map with MapGenerator and its steps, and the rules that generating and spawning a map rest on.</summary>
     [Collection("engine")]
     public class MapTests
     {

@@ -9,7 +9,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// The out-of-game menu's screens (JOBS.md J07, J08, J10, J13-J16): stubs/Player's scenes
+    /// The out-of-game menu's screens: stubs/Player's scenes
     /// started as a user does against the REST stand-in, driven through the player's console
     /// lines. The account signs up with a registration key of the test's own and does not own the
     /// game unless the test says so.
@@ -60,7 +60,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J07_J08_ANewPlayerCountsNoCharacterCreatesAFriendlyOneAndReservesANameWithinTheAllowance()
+        public void ANewPlayerCountsNoCharacterCreatesAFriendlyOneAndReservesANameWithinTheAllowance()
         {
             LogIn();
             Assert.True(RunUntil(() => Shown("AccountMenu").Contains("Characters: 0")), Shown("AccountMenu"));
@@ -83,7 +83,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J07_J08_EachSeasonShowsItsRowAndTheSecondTakesANewCharacter()
+        public void EachSeasonShowsItsRowAndTheSecondTakesANewCharacter()
         {
             rest.State.AddCluster("season2");
             LogIn();
@@ -107,14 +107,14 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J07_ACharacterOnNoServerShowsInItsSeasonsRow()
+        public void ACharacterOnNoServerShowsInItsSeasonsRow()
         {
             LogIn("Hero", currentServerId: null);
             Assert.True(RunUntil(() => UnityEngine.Object.FindObjectsOfType<UnityUIClusterCharacter>().Any(it => it.TextName.text == "Hero")));
         }
 
         [Fact]
-        public void J10_TheSlotsNotificationToggleAsksForTheServersOpening()
+        public void TheSlotsNotificationToggleAsksForTheServersOpening()
         {
             LogIn("Hero");
             Say("click Notification");
@@ -124,7 +124,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J13_J14_ChallengesShowWithTheBuyCardARedrawReplacesOneAndAnUnlockedAvatarIsChosen()
+        public void ChallengesShowWithTheBuyCardARedrawReplacesOneAndAnUnlockedAvatarIsChosen()
         {
             foreach (var id in new[] { "kill", "walk", "craft" })
             {
@@ -150,7 +150,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J13_TheGamesHudListsTheChallengesDrawnInTheMenu()
+        public void TheGamesHudListsTheChallengesDrawnInTheMenu()
         {
             rest.State.AddChallengeDefinition(new ApiChallenges.Challenge { Id = "kill", Name = "kill", Text = "Kill 3", Type = "daily", ScoreGoal = 3, Xp = 50 });
             LogIn("Hero");
@@ -165,7 +165,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J15_J16_AProductIsSwitchedOnTheBuySlotOpensTheStoreAndComingBackAsksForOwnershipAgain()
+        public void AProductIsSwitchedOnTheBuySlotOpensTheStoreAndComingBackAsksForOwnershipAgain()
         {
             LogIn("Hero", 2000000000);
             // the free period's banner shows after the login

@@ -63,7 +63,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J01_LoginFormSignsInAndLoadsTheAccountState()
+        public void LoginFormSignsInAndLoadsTheAccountState()
         {
             LoginScene();
             SignedUp("alice");
@@ -104,7 +104,7 @@ namespace Client.Tests
         /// the game to buy.
         /// </summary>
         [Fact]
-        public void J02_SteamLoginFromTheStartSignsInALinkedSteamUserOnly()
+        public void SteamLoginFromTheStartSignsInALinkedSteamUserOnly()
         {
             foreach (var name in new[] { "alice", "late" })
             {
@@ -161,7 +161,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J03_RegisterFormRefusesMismatchedPasswordsAndASignupReachesTheRegisterState()
+        public void RegisterFormRefusesMismatchedPasswordsAndASignupReachesTheRegisterState()
         {
             LoginScene();
             state.AddRegistrationKey("k1");
@@ -191,7 +191,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J06_LogoutForgetsTheSession()
+        public void LogoutForgetsTheSession()
         {
             LoginScene();
             SignedUp("alice");

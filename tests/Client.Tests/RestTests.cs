@@ -15,7 +15,7 @@ using Xunit;
 namespace Client.Tests
 {
     /// <summary>
-    /// The account and menu jobs (J01–J16, J41) through the first commit's REST wrappers (and the
+    /// The account and menu jobs through the first commit's REST wrappers (and the
     /// Api clients the menus create in place), against the REST stand-in started in-process.
     /// </summary>
     [Collection("engine")]
@@ -119,7 +119,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J01_LoginOpensASessionForAnAccountThatOwnsNothing()
+        public void LoginOpensASessionForAnAccountThatOwnsNothing()
         {
             Scene();
             SignedUp("alice");
@@ -144,7 +144,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J03_SignupNeedsAKeyTheServiceKnowsAndUsesItUp()
+        public void SignupNeedsAKeyTheServiceKnowsAndUsesItUp()
         {
             Scene();
             var refused = Rejected(AccountRestApi.Instance.Signup("bob", Password, "made-up"));
@@ -156,7 +156,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J04_PasswordResetIsSentForKnownAccountsOnly()
+        public void PasswordResetIsSentForKnownAccountsOnly()
         {
             Scene();
             SignedUp("alice");
@@ -167,7 +167,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public async System.Threading.Tasks.Task J05_MailCountsOnceItsLinkWasFollowed()
+        public async System.Threading.Tasks.Task MailCountsOnceItsLinkWasFollowed()
         {
             Scene();
             var session = SignedUp("alice");
@@ -185,7 +185,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J07_SeasonsServersAndCharacterLimitComeFromTheServices()
+        public void SeasonsServersAndCharacterLimitComeFromTheServices()
         {
             Scene();
             var session = SignedUp("alice");
@@ -203,7 +203,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J08_CharacterIsCreatedWithinTheLimitAndWithAValidName()
+        public void CharacterIsCreatedWithinTheLimitAndWithAValidName()
         {
             Scene();
             var session = SignedUp("alice");
@@ -221,7 +221,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J09_DeletedCharacterIsGone()
+        public void DeletedCharacterIsGone()
         {
             Scene();
             var session = SignedUp("alice");
@@ -235,7 +235,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J10_NotificationOnServerOpenIsKeptPerCharacter()
+        public void NotificationOnServerOpenIsKeptPerCharacter()
         {
             Scene();
             var session = SignedUp("alice");
@@ -248,7 +248,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J13_ChallengesAreDrawnRedrawnOnceAndClaimedForFame()
+        public void ChallengesAreDrawnRedrawnOnceAndClaimedForFame()
         {
             Scene();
             var session = SignedUp("alice");
@@ -279,7 +279,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J14_ProfileShowsOnlyUnlockedEntries()
+        public void ProfileShowsOnlyUnlockedEntries()
         {
             Scene();
             var session = SignedUp("alice");
@@ -297,7 +297,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J15_ProductsToggleTheirFeaturesAndTheLinkTokenCanBeRevoked()
+        public void ProductsToggleTheirFeaturesAndTheLinkTokenCanBeRevoked()
         {
             Scene();
             var session = SignedUp("alice");
@@ -344,7 +344,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J16_OwnershipAndFreePeriodAreWhatTheServiceWasTold()
+        public void OwnershipAndFreePeriodAreWhatTheServiceWasTold()
         {
             Scene();
             var session = SignedUp("alice");
@@ -357,7 +357,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J41_LeaderboardPagesAreRankedByNumber()
+        public void LeaderboardPagesAreRankedByNumber()
         {
             Scene();
             state.SetLeaderboardEntry("local", 4, 11, "alice", 30);

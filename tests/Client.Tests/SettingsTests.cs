@@ -12,7 +12,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// J44–J48, the settings, in stubs/Player's scenes against both halves of the server stand-in:
+    /// The settings, in stubs/Player's scenes against both halves of the server stand-in:
     /// each is changed through the player's console lines as a user would, then a "restart" (every
     /// object gone as the engine quits, the start booted anew, reading Storage and PlayerPrefs
     /// again) shows it came back.
@@ -65,7 +65,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J44_MusicVolumeFromTheExitMenusAudioGoesToTheMixerIsSavedAndComesBackAfterRestart()
+        public void MusicVolumeFromTheExitMenusAudioGoesToTheMixerIsSavedAndComesBackAfterRestart()
         {
             StartTests.BootAndJoin(rest, "listener", "Ears");
             // the scene's curve puts a full volume at the top of the mixer's range
@@ -82,7 +82,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J44_MasterScalesAChannelBeforeTheCurveAndAMutedChannelIsSilent()
+        public void MasterScalesAChannelBeforeTheCurveAndAMutedChannelIsSilent()
         {
             StartTests.Boot(rest);
             AudioManager.Instance.ApplyVolumeConfig(new AudioWindowManager.AudioConfig
@@ -95,7 +95,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J45_RebindFromTheExitMenusControlsFreesTheKeyAndComesBackWithTheCameraLock()
+        public void RebindFromTheExitMenusControlsFreesTheKeyAndComesBackWithTheCameraLock()
         {
             StartTests.BootAndJoin(rest, "binder", "Keys");
             bool changed = false;
@@ -117,7 +117,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J46_TheControlsWidthFollowsTheScreenResolution()
+        public void TheControlsWidthFollowsTheScreenResolution()
         {
             StartTests.BootAndJoin(rest, "viewer", "Eyes");
             Enter("key J");
@@ -133,7 +133,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J47_TheExitMenusLanguageIsDownloadedStoredAndComesBackOfflineAfterRestart()
+        public void TheExitMenusLanguageIsDownloadedStoredAndComesBackOfflineAfterRestart()
         {
             // the served French file lacks MENU.SEASON, which then keeps its English fallback
             rest.State.SetTranslation("master/lang_fr.json", "[{\"key\": \"YES\", \"text\": \"Oui (serveur)\", \"group\": \"INGAME_UI\", \"context\": \"\", \"max_len\": \"0\"}]");
@@ -154,7 +154,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J48_HudFoldAndMapLayerAreSavedInUiConfigAndComeBackAfterRestart()
+        public void HudFoldAndMapLayerAreSavedInUiConfigAndComeBackAfterRestart()
         {
             StartTests.BootAndJoin(rest, "folder", "Folds");
             var opportunities = UnityUIGameInterface.Instance.OpportunitiesHUD.OpportunityList.gameObject;
@@ -177,7 +177,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J48_AfterDontShowAgainTheClanPromptStaysAwayAndItsWindowHasHelpAndCloses()
+        public void AfterDontShowAgainTheClanPromptStaysAwayAndItsWindowHasHelpAndCloses()
         {
             StartTests.BootAndJoin(rest, "loner", "Alone");
             int prompts = 0;

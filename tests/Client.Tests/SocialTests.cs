@@ -14,7 +14,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game, social (JOBS.md J29-J35): stubs/Player's scenes started as a user does (login, Play,
+    /// In game, social: stubs/Player's scenes started as a user does (login, Play,
     /// Join) against the game-server stand-in. The world holds one more player's body ("Dummy")
     /// before Alice joins; the tests act for it through the server's Social.
     /// </summary>
@@ -115,7 +115,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J29_ChatAndAQuickShoutGoToTheirChannelsAndAWhisperWithoutTextIsNotSent()
+        public void ChatAndAQuickShoutGoToTheirChannelsAndAWhisperWithoutTextIsNotSent()
         {
             Enter();
             // TAB goes to the next channel's tab
@@ -144,7 +144,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J30_AnInvitedPlayerAcceptsTheWindowListsThePartyAndTheOwnRowHasNoKick()
+        public void AnInvitedPlayerAcceptsTheWindowListsThePartyAndTheOwnRowHasNoKick()
         {
             Enter();
             Assert.Null(server.Social.PartyInvite(server, "Dummy", "Alice"));
@@ -169,7 +169,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J31_AnInvitationIsDeclinedAClanFoundedWithAValidNameAndLeft()
+        public void AnInvitationIsDeclinedAClanFoundedWithAValidNameAndLeft()
         {
             Enter();
             Assert.Null(server.Social.ClanCreate(server, "Dummy", "Ravens"));
@@ -208,7 +208,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J32_TheLeaderMakesAMemberRecruiterAndAddsAFriendClanButNotAnUnknownOne()
+        public void TheLeaderMakesAMemberRecruiterAndAddsAFriendClanButNotAnUnknownOne()
         {
             Enter();
             long uniqueId;
@@ -238,7 +238,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J33_TheFinderListsTheClansAndTheLeaderDescribesTheOwnAfterAMissingPrimeTime()
+        public void TheFinderListsTheClansAndTheLeaderDescribesTheOwnAfterAMissingPrimeTime()
         {
             Enter();
             long uniqueId;
@@ -276,7 +276,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J34_RespectGoesToAnotherPlayerOnceAndNotToOneself()
+        public void RespectGoesToAnotherPlayerOnceAndNotToOneself()
         {
             Enter();
             GiveRespectInfo info;
@@ -317,7 +317,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J35_TheDefenceHistoryShowsTheJudgedRoundsAndTheReminderComesBeforeTheNext()
+        public void TheDefenceHistoryShowsTheJudgedRoundsAndTheReminderComesBeforeTheNext()
         {
             Enter();
             var history = UnityEngine.Object.Instantiate(UnityUITemplates.Instance.GetByName("ClanDefenseHistory"), UnityUIWindowManager.Instance.transform).GetComponent<UnityUIClanDefenseHistory>();
@@ -369,7 +369,7 @@ namespace Client.Tests
     }
 
     /// <summary>
-    /// The clan's valley (JOBS.md J32, J34, J35): stubs/Player's scenes started as a user does,
+    /// The clan's valley: stubs/Player's scenes started as a user does,
     /// driven through the player's console lines. Smith founds a clan; the judgement key (G) opens
     /// its valley: the clan donation, with the rounds and the access rights as tabs.
     /// </summary>
@@ -396,7 +396,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J35_TheJudgementKeyOpensTheClansValleyWithItsRounds()
+        public void TheJudgementKeyOpensTheClansValleyWithItsRounds()
         {
             Assert.True(UnityUIGameInterface.Instance.IsJudgementOpen());
             Assert.Equal("Wolves", valley.GetComponentInParent<UnityUIWindow>().Title.text);
@@ -404,7 +404,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J34_GoodsPutIntoTheValleyAreDonatedForTheirWorthToTheClan()
+        public void GoodsPutIntoTheValleyAreDonatedForTheirWorthToTheClan()
         {
             int inventory = LocalControlled.Instance.GetBody().InventoryContainerId;
             var wood = server.World.Items.Find(inventory).List.Single(it => it.DefinitionId == ItemContainers.WoodId);
@@ -421,7 +421,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J32_TheLeaderLetsAPlayerInButNotAnUnknownName()
+        public void TheLeaderLetsAPlayerInButNotAnUnknownName()
         {
             long uniqueId;
             server.World.SpawnPlayer("Dummy", out uniqueId);

@@ -42,7 +42,7 @@ namespace Client.Tests
     }
 
     /// <summary>
-    /// The start (JOBS.md §1): stubs/Player's scenes from Bootstrap through the out-of-game menu into
+    /// The start: stubs/Player's scenes from Bootstrap through the out-of-game menu into
     /// the game, against both halves of the server stand-in started in-process, driven through the
     /// player's console lines as a user would. The Player assembly is reached by name, so this file
     /// builds wherever the tests build.

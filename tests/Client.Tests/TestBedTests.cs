@@ -14,7 +14,7 @@ using Xunit;
 namespace Client.Tests
 {
     /// <summary>
-    /// The self-contained test beds of JOBS.md §6 that compute something, as Player --test-bed NAME
+    /// The self-contained test beds that compute something, as Player --test-bed NAME
     /// loads them (TestBedScenes), and the editor tools among them, run on the stand-in engine.
     /// </summary>
     [Collection("engine")]

@@ -21,7 +21,7 @@ using static Client.Tests.GameServerTests;
 namespace Client.Tests
 {
     /// <summary>
-    /// In game (JOBS.md J36-J43): the first commit's components for the map markers, calls, event
+    /// In game: the first commit's components for the map markers, calls, event
     /// schedule and storm, server popups and commands, AFK, the exit menu and the lobby, built as
     /// the scenes hold them and joined to the game-server stand-in on a loopback port, whose
     /// WorldEvents send what these jobs react to. The world holds one more player's body ("Dummy").
@@ -254,7 +254,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J37_CallTargetMarksTheCalledEntityForEveryone()
+        public void CallTargetMarksTheCalledEntityForEveryone()
         {
             Enter();
             var target = BodyManager.Instance.FindByEntityId(dummy.Id).BodyState;
@@ -269,7 +269,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J36_MarkersAndPingsReachTheMarkerHud()
+        public void MarkersAndPingsReachTheMarkerHud()
         {
             var hud = new GameObject("MarkerHUD").AddComponent<UnityUIMarkerHUD>();
             hud.ValidMarkerImage = "icon-map-camp";
@@ -298,7 +298,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J39_TheScheduleKeyOpensTheServersEventSchedule()
+        public void TheScheduleKeyOpensTheServersEventSchedule()
         {
             Enter();
             int now = GameTime.Instance.ServerUnixTimestamp;
@@ -391,7 +391,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J42_AServerPopupIsAnsweredAndAdminCommandsRun()
+        public void AServerPopupIsAnsweredAndAdminCommandsRun()
         {
             Enter();
             var popup = UnityUIPopupOptions.Instance;
@@ -416,7 +416,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J43_EscapeOpensTheExitMenuAndItsButtonsCloseIt()
+        public void EscapeOpensTheExitMenuAndItsButtonsCloseIt()
         {
             Enter();
 
@@ -443,7 +443,7 @@ namespace Client.Tests
     }
 
     /// <summary>
-    /// J36 and J38–J41 in the start's in-game scene (stubs/Player): the HUD's minimap and world
+    /// In the start's in-game scene (stubs/Player): the HUD's minimap and world
     /// map, the zergs' arrows, the storm's safe area, the opportunities and the statistics.
     /// </summary>
     [Collection("engine")]
@@ -468,7 +468,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J36_MarkersShowOnBothMapsAndTheAdminTeleportsByTheWorldMap()
+        public void MarkersShowOnBothMapsAndTheAdminTeleportsByTheWorldMap()
         {
             var hud = UnityUIGameInterface.Instance;
             var own = server.World.Bodies().Single();
@@ -498,7 +498,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J38_AZergAlertPointsAnArrowFromTheHudsMiddleToTheScreensEdgeUntilItsTimeout()
+        public void AZergAlertPointsAnArrowFromTheHudsMiddleToTheScreensEdgeUntilItsTimeout()
         {
             var own = server.World.Bodies().Single();
             var hud = GameObject.Find("ZergHUD");
@@ -515,7 +515,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J39_TheStormsSafeAreaLiesInTheFogOfWarsSquareOverTheMap()
+        public void TheStormsSafeAreaLiesInTheFogOfWarsSquareOverTheMap()
         {
             var values = new Dictionary<string, Value>
             {
@@ -543,7 +543,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J40_TheKnownOpportunitiesAreTrackedSolvedAndHintedNearMarkersAndInZones()
+        public void TheKnownOpportunitiesAreTrackedSolvedAndHintedNearMarkersAndInZones()
         {
             var hints = new List<string>();
             UKMessenger.AddListener<string>("ev.system_msg", new GameObject("Listener"), it => hints.Add(it));
@@ -565,7 +565,7 @@ namespace Client.Tests
         }
 
         [Fact]
-        public void J41_StatisticsStatsAndLeaderboardShowAndTheSessionsStatsAreSavedOnLeaving()
+        public void StatisticsStatsAndLeaderboardShowAndTheSessionsStatsAreSavedOnLeaving()
         {
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 11, "Iron Clan", 40);
             rest.State.SetLeaderboardEntry(NewSession.Instance.ClusterId ?? "", 1, 12, "Gold Clan", 90);
