@@ -35,7 +35,7 @@ public class UnityUIItemThatProvidesCommandButton : MonoBehaviour {
         }
 
         // Without an item matching Provides there is nothing to send the command to.
-        if (!itemui.EnumItemsWithDefinitions().Any(it => it.b.Provides == Provides)) {
+        if (itemContainer.a == null) {
             return;
         }
         InGameState.Instance.SendItemContextCommand(Game.Instance, itemContainer.a.Id, itemui.ItemContainerId, Command, param);
