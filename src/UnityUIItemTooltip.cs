@@ -99,7 +99,7 @@ public class UnityUIItemTooltip : MonoBehaviour, IPointerEnterHandler, IPointerE
 			if (def != null) {
 				if (!string.IsNullOrEmpty(def.UseTooltipFromItem)) {
 					// Switches to another definition for the tooltip; if that lookup fails, def
-					// becomes null and the title stays "unknown".
+					// becomes the "no item" definition.
 					def = Items.Instance.GetDefinitionByIniFileId(def.UseTooltipFromItem);
 				}
 				
