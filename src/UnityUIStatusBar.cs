@@ -240,7 +240,7 @@ public class UnityUIStatusBar : UKMonoBehaviour
             }
             else if (showMaxValue)
             {
-                // With ShortNumbers and neither number reaching 1000, this branch writes no text,
+                // With ShortNumbers, a value of 1000 or more over a max below 1000 writes no text,
                 // so the previous text stays.
                 if (ShortNumbers && (value >= 1000 || maxValue >= 1000))
                 {
