@@ -94,10 +94,9 @@ namespace Client.Tests
             Assert.True(RunUntil(() => Inventory() != null && Inventory().PanelContent.transform.childCount == 3));
             Assert.Equal(new[] { "Stone 4", "Sword 1", "Wood 5" }, Shown(Inventory()));
 
-            // the sword dragged onto the workbench's window, where its material takes it (a press
-            // within half a second of the item's showing would count as a double click)
+            // the sword dragged onto the workbench's window, where its material takes it, as soon as
+            // the window shows: the drag's press is no double click
             var crafting = OpenWorkbench();
-            RunUntil(() => false, 0.6);
             Say("drag Sword Crafting");
             Assert.True(RunUntil(() => crafting.Contributions.Items.Count() == 3 && Inventory().Items.Count() == 2));
             Assert.False(UnityUIDragArea.Instance.DragIcon.gameObject.activeSelf);
