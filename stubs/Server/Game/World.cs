@@ -111,7 +111,7 @@ namespace Server
                     WeightMax = 100f,
                     SkillBelt = SkillCasts.NewSkillBelt(),
                     // level 1 with four skill points to spend at a trainer
-                    Progress = new CharacterProgress { Level = 1, XpNextLevel = 100, SkillPoints = 4 },
+                    Progress = new CharacterProgress { Level = 1, XpNextLevel = SkillCasts.ExperiencePerLevel, SkillPoints = 4 },
                     Armor = new Armor { Name = "armor_cloth", Type = ArmorType.cloth, Parts = new List<string>() },
                     Weapon = new Weapon { Name = "weapon_staff", Type = WeaponType.staff },
                 };
