@@ -193,12 +193,12 @@ public class BodyState : UKMonoBehaviour {
         {
             if (self != null && self.activeInHierarchy && LocalControlled.Instance != null)
             {
-                var self2 = LocalControlled.Instance.GetBody();
+                var self2 = BodyManager.Instance.FindByEntityId(GetComponent<EntityInfo>().EntityId);
                 if (self2 != null)
                 {
-                    // Passes the local player's clan id, so for the local body this recomputes its
-                    // own standing against its own clan.
-                    UpdateClanFriendEnemyFlags(self2.ClanId);
+                    // Passes this body's own clan id, so the flags tell its standing against the local
+                    // player's clan.
+                    UpdateClanFriendEnemyFlags(self2.MostRecentBodyData.ClanId);
                 }
             }
         });

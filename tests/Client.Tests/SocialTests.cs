@@ -235,6 +235,17 @@ namespace Client.Tests
             Assert.True(RunUntil(() => alliance.ListFriends.ListReadOnly.get.Count == 1));
             Assert.Equal("Ravens", alliance.ListFriends.ListReadOnly.get[0].Name);
             Assert.True(RunUntil(() => DataServiceClans.Instance.GetClan(2) != null && (DataServiceClans.Instance.GetClan(2).AllianceFriendClanIds ?? new List<int>()).SequenceEqual(new[] { 1 })));
+            // Dummy goes over to the friend clan, and stays a friend when Alice's clan changes again
+            Assert.Null(server.Social.ClanLeave(server, "Dummy"));
+            Assert.Null(server.Social.ClanInvite(server, "Carl", "Dummy"));
+            Assert.Null(server.Social.ClanAccept(server, "Dummy", 1));
+            var dummyState = BodyManager.Instance.FindByEntityId(server.World.Bodies().Single(it => it.Name == "Dummy").Id).BodyState;
+            Assert.True(RunUntil(() => dummyState.IsClanFriend));
+            int invalidated = 0;
+            UKMessenger.AddListener("clan.invalidate", new GameObject("Listener"), () => invalidated++);
+            Click(alliance, "AddAsFriend");
+            Assert.True(RunUntil(() => invalidated > 0));
+            Assert.True(dummyState.IsClanFriend);
         }
 
         [Fact]
