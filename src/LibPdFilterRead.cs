@@ -37,10 +37,10 @@ public class LibPdFilterRead : MonoBehaviour
 		
 	void OnApplicationQuit() 
 	{
+        islibpdready = false;
         LibPD.Print -= ReceivePrint;
         closePatch(SPatch);
         LibPD.Release();         
-        islibpdready = false;
     }
 		
     public void OnDestroy() 
