@@ -165,7 +165,7 @@ namespace LuaGui
 		}
 
 		public int Lua_ReloadLUA(Lua.lua_State L) {
-			Reload ();
+			Invoke ("Reload", 0f);
 			return 0;
 		}
 
@@ -223,6 +223,7 @@ namespace LuaGui
 			// The duplicate pushed earlier serves as __index, making the metatable its own lookup
 			// table.
 			Lua.lua_setfield(L, -2, (Lua.CharPtr)"__index");
+			Lua.lua_pop(L, 1);
 		}
 	}
 }
