@@ -29,12 +29,12 @@ public class StaticAssetInformations : MonoBehaviour {
 				return StaticAssetInformations.DetailType.DETAIL;
 			} else
 				return StaticAssetInformations.DetailType.UNKNOWN;
-		// Between 0.5 and 0.75 IMPORTANT drops to TINY_DETAIL, while under 0.5 it gives DETAIL.
+		// Between 0.5 and 0.75 IMPORTANT drops to DETAIL, and under 0.5 to TINY_DETAIL.
 		case StaticAssetInformations.DetailType.IMPORTANT:
 			if (scaling < 0.5f) {
-				return StaticAssetInformations.DetailType.DETAIL;
-			} else if (scaling < 0.75f) {
 				return StaticAssetInformations.DetailType.TINY_DETAIL;
+			} else if (scaling < 0.75f) {
+				return StaticAssetInformations.DetailType.DETAIL;
 			} else
 				return StaticAssetInformations.DetailType.IMPORTANT;
 		case StaticAssetInformations.DetailType.DETAIL:
