@@ -304,13 +304,7 @@ public class Translation : UKUnitySingletonManuallyCreated<Translation>
     {
         if (s == null)
             return "";
-        return JSONValue.Escape(s)
-            .Replace("\n", "\\n")
-            .Replace("\r", "\\r")
-            .Replace("\t", "\\t")
-            .Replace("\"", "\\\"")
-            .Replace("\\", "\\\\")
-            .Replace("\r", "\\r");
+        return JSONValue.Escape(s);
     }
 
     private string GetSystemLanguage()
