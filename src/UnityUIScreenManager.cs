@@ -33,9 +33,9 @@ public class UnityUIScreenManager : UKUnitySingletonManuallyCreated<UnityUIScree
 	/// <param name="screen">Screen to show</param>
     public void ShowScreen(UnityUIScreen screen)
     {
-        // Showing the screen that is already active does nothing, which avoids a redundant Hide
-        // and Show with their sounds and tracking.
-        if (this.currentActiveScreen == screen)
+        // Showing the screen that is already active and visible does nothing, which avoids a
+        // redundant Hide and Show with their sounds and tracking.
+        if (this.currentActiveScreen == screen && screen.IsVisible)
         {
             return;
         }
