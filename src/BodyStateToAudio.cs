@@ -18,13 +18,13 @@ public class BodyStateToAudio : MonoBehaviour
     void Start()
     {
         Rebind();
-
-        StartCoroutine(CoIdle());
     }
     
     void OnEnable()
     {
         Rebind();
+
+        StartCoroutine(CoIdle());
     }
 
     /// <summary>
