@@ -88,7 +88,7 @@ public class PiwikTracking : UKUnitySingletonManuallyCreated<PiwikTracking> {
         string deviceUniqueIdentifier = SystemInfo.deviceUniqueIdentifier;
 
         // Convert the identifier to a 32-bit unsigned integer.
-        UInt32 toBeHashed = BitConverter.ToUInt32(Encoding.UTF8.GetBytes(deviceUniqueIdentifier), 0);
+        UInt32 toBeHashed = TalGameCommon.Utils.HashCalculator.Instance.Hash(Encoding.UTF8.GetBytes(deviceUniqueIdentifier));
 
         // Convert the identifier back to a string to produce a hashed version of the original identifier.
         string hashedDeviceIdentifier = toBeHashed.ToString("X").ToLower();
